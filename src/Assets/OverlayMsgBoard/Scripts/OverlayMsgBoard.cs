@@ -1,0 +1,6 @@
+public enum eCustomPopupAlignment
+{
+    BOTTOM_LEFT,
+    BOTTOM_CENTER,
+    BOTTOM_RIGHT
+}

@@ -1,0 +1,8 @@
+public enum eCameraAvailability
+{
+    NONE,
+    FRONT,
+    BACK,
+    BOTH,
+    UNSPECIFIED_LOCATION
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ITappable
+{
+	bool OnTapped (TouchEvent evt);
+}

@@ -1,0 +1,5 @@
+public interface INativePopupListener
+{
+	void OnNativePopupCancel(string buttonIndex);
+	void OnNativePopupOtherButton(string buttonIndex);
+}

@@ -1,0 +1,5 @@
+public enum UIUserNotificationActivationMode : int
+{
+	UIUserNotificationActivationModeForeground, 
+	UIUserNotificationActivationModeBackground
+}

@@ -1,0 +1,7 @@
+internal struct SwrveABCDStruct
+{
+	public uint A;
+	public uint B;
+	public uint C;
+	public uint D;
+}

@@ -1,0 +1,4 @@
+public class GGTScrollDataItem : ScrollDataItem
+{
+    public GGTScrollRow m_GGTScrollRow;
+}

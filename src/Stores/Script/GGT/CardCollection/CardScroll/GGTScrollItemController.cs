@@ -1,0 +1,6 @@
+public class GGTScrollItemController : ScrollItemController
+{
+    public void AdjustContainPositions()  {
+        base.AdjustItemContainerPosition();
+    }
+}

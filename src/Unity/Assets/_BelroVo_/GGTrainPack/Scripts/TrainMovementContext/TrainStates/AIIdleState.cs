@@ -1,0 +1,7 @@
+//----------------------------------------------------------------------------------------------
+/// AIIdleState defines the train's behavior while it is waiting to start the race.
+//----------------------------------------------------------------------------------------------
+public class AIIdleState : TrainIdleState
+{
+
+}
