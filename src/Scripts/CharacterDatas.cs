@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using GameConstants;
 using CharComponent;
-using GameEnums;
+using static GameEnums;
 using PandaInjection;
 
 public class CharacterDatas

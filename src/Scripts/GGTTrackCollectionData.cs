@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using GameConstants;
-using GameEnums;
+using static GameEnums;
 
 public class GGTDataItem
 {

@@ -1,6 +1,6 @@
 using TelraTia.Videos.VideoResources;
 using GameConstants;
-using GameEnums;
+using static GameEnums;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace TelraTia.Extensions
+{
+	public static class ListExtensions
+	{
+		// Fisher-Yates shuffle in place
+		public static void Shuffle<T>(this IList<T> list)
+		{
+			for (int i = list.Count - 1; i > 0; i--)
+			{
+				int j = Random.Range(0, i + 1);
+				T temp = list[i];
+				list[i] = list[j];
+				list[j] = temp;
+			}
+		}
+	}
+}
