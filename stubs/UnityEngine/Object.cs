@@ -92,7 +92,9 @@ namespace UnityEngine
                     if (type.IsInstanceOfType(c)) result.Add(c);
                 }
             }
-            return result.ToArray();
+            var typed = (Object[])Array.CreateInstance(type.IsSubclassOf(typeof(Object)) || type == typeof(Object) ? type : typeof(Object), result.Count);
+            result.CopyTo(typed);
+            return typed;
         }
     }
 }
