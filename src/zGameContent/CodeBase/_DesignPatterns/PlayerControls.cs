@@ -185,9 +185,9 @@ public class PlayerControls : MonoBehaviour
 	{
 		CancelTimers();
 
-		m_TapButtonPanel.Show(0f, shouldAutoHide:false, shouldDisableControls:true);
-		m_BoostButtonPanel.Hide(0f, shouldAutoHide: false, shouldDisableControls: true);
-		m_EventButtonPanel.Hide(0f, shouldAutoHide: false, shouldDisableControls: true);
+		m_TapButtonPanel.Show(0f, false, true);
+		m_BoostButtonPanel.Hide(0f, false, true);
+		m_EventButtonPanel.Hide(0f, false, true);
 		m_IsInEvent = false;
 
 		m_TapPulseHint.Reset();

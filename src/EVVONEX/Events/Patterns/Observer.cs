@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// A MonoBehaviour that watches subjects.
+/// </summary>
+public class Observer : MonoBehaviour, IObserver
+{
+	public virtual void OnNotify(ISubject aSubject, System.Object aArgs)
+	{
+	}
+}

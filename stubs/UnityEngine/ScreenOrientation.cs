@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.ScreenOrientation (the Unity engine is not part of this project).
+namespace UnityEngine
+{
+    public enum ScreenOrientation
+    {
+        Portrait = 1,
+        PortraitUpsideDown = 2,
+        LandscapeLeft = 3,
+        LandscapeRight = 4,
+        AutoRotation = 5
+    }
+}
