@@ -24,6 +24,7 @@ namespace UnityEngine
         public int cullingMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
+        public RenderTexture targetTexture { get; set; }
 
         // Scene data would tag the main camera; where no camera is tagged, the first enabled one stands in.
         public static Camera main

@@ -1,8 +1,9 @@
 // Part of the Unity engine stand-in: the host API that plays the Unity player's part.
 // The player program and the tests drive the engine through it: reset, boot scene 0, step frames,
-// send input and focus. One frame: time advances by FrameStep (scaled by Time.timeScale), then Start
+// send input and focus. One frame: time advances by FrameStep (scaled by Time.timeScale), the scene loads
+// and other operations asked for in the last frame complete, then Start
 // for new behaviours, FixedUpdate per Time.fixedDeltaTime (with trigger checks), Update, Invoke and
-// coroutines, LateUpdate, end-of-frame coroutines, scene loads and finally destruction.
+// coroutines, LateUpdate, end-of-frame coroutines and finally destruction.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -100,6 +101,16 @@ namespace UnityEngine
         {
             Time.Advance(FrameStep);
 
+            // Scene loads and other operations asked for last frame complete as this one begins.
+            foreach (var op in s_Operations.ToArray())
+            {
+                if (op.m_Work == null || op.m_Work(op))
+                {
+                    s_Operations.Remove(op);
+                    op.Complete();
+                }
+            }
+
             foreach (var b in Behaviours())
             {
                 if (b.m_EnabledState && !b.m_Started && !b.m_Destroyed)
@@ -128,15 +139,6 @@ namespace UnityEngine
             if (LateFrame != null) LateFrame();
             Scheduler.Run(Coroutine.Wait.EndOfFrame);
             Input.EndFrame();
-
-            foreach (var op in s_Operations.ToArray())
-            {
-                if (op.m_Work == null || op.m_Work(op))
-                {
-                    s_Operations.Remove(op);
-                    op.Complete();
-                }
-            }
 
             foreach (var pending in s_PendingDestroy.ToArray())
             {

@@ -100,7 +100,14 @@ namespace UnityEngine
                 if (type == typeof(GameObject)) return child;
                 return component;
             }
-            if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateInstance(type);
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                var asset = (ScriptableObject)NewInstance(type);
+                asset.name = fieldName;
+                if (depth < MaxFillDepth) Fill(asset, depth + 1);
+                asset.EngineCreate();
+                return asset;
+            }
             if (typeof(Object).IsAssignableFrom(type)) return Placeholder(type, fieldName);
             if (type.IsDefined(typeof(SerializableAttribute), false) && depth < MaxFillDepth && type.GetConstructor(Type.EmptyTypes) != null)
             {
