@@ -134,12 +134,13 @@ public static class Program
             if (component is Transform) continue;
             var behaviour = component as Behaviour;
             string part = component.GetType().Name + (behaviour != null && !behaviour.enabled ? " (off)" : "");
-            foreach (var property in new[] { "text", "sprite", "isOn", "isPlaying" })
+            foreach (var property in new[] { "text", "CurrentSprite", "sprite", "isOn", "isPlaying" })
             {
                 var info = component.GetType().GetProperty(property);
                 if (info == null || info.GetIndexParameters().Length > 0) continue;
                 var value = info.GetValue(component);
-                if (value is string) part += " \"" + value + "\"";
+                if (value is string && property == "CurrentSprite") part += " sprite=" + value;
+                else if (value is string) part += " \"" + value + "\"";
                 else if (value is UnityEngine.Object) part += " " + property + "=" + ((UnityEngine.Object)value).name;
                 else if (value is bool && (bool)value) part += " " + property;
             }

@@ -12,9 +12,9 @@ public class LocalizationTests : EngineTest
 
         var winText = Object.Instantiate(prefab);
 
-        Sprite sprite = winText.GetComponent<AlriLix>().sprite;
-        Assert.Equal("WINS_" + LocalizationManager.Instance.Language, sprite.name);
-        Assert.Equal("WINS_EN", sprite.name);
+        string sprite = winText.GetComponent<AlriLix>().CurrentSprite;
+        Assert.Equal("WINS_" + LocalizationManager.Instance.Language, sprite);
+        Assert.Equal("WINS_EN", sprite);
     }
 
     [Fact]

@@ -35,14 +35,6 @@ public class AlriLix : MonoBehaviour
         set { SwitchSprite(value); }
     }
 
-    /// <summary>
-    /// The sprite shown (null without an atlas or a sprite name).
-    /// </summary>
-    public Sprite sprite
-    {
-        get { return m_Sprite; }
-    }
-
     public Color color
     {
         get { return m_Color; }
