@@ -29,11 +29,11 @@ public class ContainerTests : EngineTest
     [Fact]
     public void TypeSafeEnumValuesAndNamesRoundTrip()
     {
-        Assert.Equal("DRAG_STATE", (string)Camera3D.eStateId.DRAG_STATE);
-        Camera3D.eStateId state = "ZOOM_OUT_STATE";
-        Assert.Same(Camera3D.eStateId.ZOOM_OUT_STATE, state);
+        Assert.Equal("RACING", (string)eRaceStateId.RACING);
+        var state = TypeSafeEnum.CastedImplicitOperator<eRaceStateId>("PREVIEW");
+        Assert.Same(eRaceStateId.PREVIEW, state);
         Assert.Equal(6, state.Values.Count);
-        Assert.Throws<System.InvalidCastException>(() => TypeSafeEnum.CastedImplicitOperator<Camera3D.eStateId>("FLYING"));
+        Assert.Throws<System.InvalidCastException>(() => TypeSafeEnum.CastedImplicitOperator<eRaceStateId>("FLYING"));
     }
 
     [Fact]

@@ -240,6 +240,7 @@ namespace UnityEngine
 
         static Object CloneAsset(Object original)
         {
+            if (original is Material) return new Material((Material)original) { name = original.name + "(Clone)" };
             var copy = (Object)NewInstance(original.GetType());
             var fields = IsEngineType(original.GetType()) ? AllFields(original.GetType()) : SerializedFields(original.GetType());
             foreach (var field in fields) field.SetValue(copy, CopyValue(field.GetValue(original), new Dictionary<Object, Object>(), 0));
