@@ -1,10 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using GameConstants;
-using CharComponent;
 using static GameEnums;
-using PandaInjection;
 
 public class CharacterDatas
 {
@@ -17,10 +14,10 @@ public class CharacterDatas
 
     public void Init()
     {
-        m_CharaterDatas = new List<CharacterData>( GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME.Count );
+        m_CharaterDatas = new List<CharacterData>( GameConstants.TRAIN_IDS_TO_CHARACTER_NAME.Count );
         foreach(eTrainIDs eChar in Enum.GetValues( typeof(eTrainIDs) ))
         {
-            if( eChar != eTrainIDs.INVALID && GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME.ContainsKey(eChar) )
+            if( eChar != eTrainIDs.INVALID && GameConstants.TRAIN_IDS_TO_CHARACTER_NAME.ContainsKey(eChar) )
             {
                 CharacterData data = new CharacterData( eChar );
                 data.LoadAll();
@@ -137,27 +134,27 @@ public class CharacterDatas
 
         public void SaveStartingSpeedStat()
         {
-            SaveManager.Instance.Save(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_STARTING_SPEED_STAT_SAVE_KEY, m_CurrentStartingSpeedStat);
+            SaveManager.Instance.Save(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_STARTING_SPEED_STAT_SAVE_KEY, m_CurrentStartingSpeedStat);
         }
 
         public void SaveAccelerationStat()
         {
-            SaveManager.Instance.Save(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_ACCELERATION_STAT_SAVE_KEY, m_CurrentAccelerationStat);
+            SaveManager.Instance.Save(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_ACCELERATION_STAT_SAVE_KEY, m_CurrentAccelerationStat);
         }
 
         public void SaveBoostStat()
         {
-            SaveManager.Instance.Save(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_BOOST_STAT_SAVE_KEY, m_CurrentBoostStat);
+            SaveManager.Instance.Save(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_BOOST_STAT_SAVE_KEY, m_CurrentBoostStat);
         }
 
         public void SaveCogProgression()
         {
-            SaveManager.Instance.Save(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PROGRESSION_SAVE_KEY, m_CogWheelProgression);
+            SaveManager.Instance.Save(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PROGRESSION_SAVE_KEY, m_CogWheelProgression);
         }
 
         public void SaveCogPiecesCollected()
         {
-            SaveManager.Instance.Save(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PIECES_COLLECTED_SAVE_KEY, m_CogPiecesCollected);
+            SaveManager.Instance.Save(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PIECES_COLLECTED_SAVE_KEY, m_CogPiecesCollected);
         }
 
         public void SaveAll()
@@ -178,21 +175,21 @@ public class CharacterDatas
 
         public void LoadAll()
         {
-            m_CurrentStartingSpeedStat = SaveManager.Instance.Load(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_STARTING_SPEED_STAT_SAVE_KEY, 0);
-            m_CurrentAccelerationStat = SaveManager.Instance.Load(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_ACCELERATION_STAT_SAVE_KEY, 0);
-            m_CurrentBoostStat = SaveManager.Instance.Load(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_BOOST_STAT_SAVE_KEY, 0);
+            m_CurrentStartingSpeedStat = SaveManager.Instance.Load(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_STARTING_SPEED_STAT_SAVE_KEY, 0);
+            m_CurrentAccelerationStat = SaveManager.Instance.Load(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_ACCELERATION_STAT_SAVE_KEY, 0);
+            m_CurrentBoostStat = SaveManager.Instance.Load(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_BOOST_STAT_SAVE_KEY, 0);
 
-            m_CogWheelProgression = SaveManager.Instance.Load(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PROGRESSION_SAVE_KEY, 0);
-            m_CogPiecesCollected = SaveManager.Instance.Load(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PIECES_COLLECTED_SAVE_KEY, 0);
+            m_CogWheelProgression = SaveManager.Instance.Load(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PROGRESSION_SAVE_KEY, 0);
+            m_CogPiecesCollected = SaveManager.Instance.Load(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PIECES_COLLECTED_SAVE_KEY, 0);
         }
 
         public void ResetAll()
         {
-            SaveManager.Instance.Remove(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_STARTING_SPEED_STAT_SAVE_KEY);
-            SaveManager.Instance.Remove(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_ACCELERATION_STAT_SAVE_KEY);
-            SaveManager.Instance.Remove(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_BOOST_STAT_SAVE_KEY);
-            SaveManager.Instance.Remove(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PROGRESSION_SAVE_KEY);
-            SaveManager.Instance.Remove(GameConstants.GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PIECES_COLLECTED_SAVE_KEY);
+            SaveManager.Instance.Remove(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_STARTING_SPEED_STAT_SAVE_KEY);
+            SaveManager.Instance.Remove(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_ACCELERATION_STAT_SAVE_KEY);
+            SaveManager.Instance.Remove(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_BOOST_STAT_SAVE_KEY);
+            SaveManager.Instance.Remove(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PROGRESSION_SAVE_KEY);
+            SaveManager.Instance.Remove(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PIECES_COLLECTED_SAVE_KEY);
         }
 
         public CharacterCard.eCharacterEvolution GetCurrentCharacterEvolution()

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GameConstants;
 using static GameEnums;
 
 public class GGTDataItem
@@ -51,23 +50,23 @@ public class GGTTrackCollectionData
 
     public void InitData()
     {
-        Add(eTrackTypes.FUNNEL_TUNNEL, eTrackPreviewBorderColors.GREEN, GameConstants.GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.FUNNEL_TUNNEL], 
-            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.FUNNEL_TUNNEL));
-        Add(eTrackTypes.DARING_DOCKS, eTrackPreviewBorderColors.BLUE, GameConstants.GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.DARING_DOCKS],
-            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.DARING_DOCKS));
-        Add(eTrackTypes.CHILLY_CASTLE, eTrackPreviewBorderColors.RED, GameConstants.GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.CHILLY_CASTLE],
-            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.CHILLY_CASTLE));
-        Add(eTrackTypes.ROARING_FALLS, eTrackPreviewBorderColors.ORANGE, GameConstants.GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.ROARING_FALLS],
-            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.ROARING_FALLS));
+        Add(eTrackTypes.FUNNEL_TUNNEL, eTrackPreviewBorderColors.GREEN, GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.FUNNEL_TUNNEL], 
+            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.FUNNEL_TUNNEL));
+        Add(eTrackTypes.DARING_DOCKS, eTrackPreviewBorderColors.BLUE, GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.DARING_DOCKS],
+            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.DARING_DOCKS));
+        Add(eTrackTypes.CHILLY_CASTLE, eTrackPreviewBorderColors.RED, GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.CHILLY_CASTLE],
+            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.CHILLY_CASTLE));
+        Add(eTrackTypes.ROARING_FALLS, eTrackPreviewBorderColors.ORANGE, GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.ROARING_FALLS],
+            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.ROARING_FALLS));
 
-        Add(eTrackTypes.FUNNEL_TUNNEL, eTrackPreviewBorderColors.GREEN, GameConstants.GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.FUNNEL_TUNNEL],
-            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.FUNNEL_TUNNEL));
-        Add(eTrackTypes.DARING_DOCKS, eTrackPreviewBorderColors.BLUE, GameConstants.GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.DARING_DOCKS],
-            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.DARING_DOCKS));
-        Add(eTrackTypes.CHILLY_CASTLE, eTrackPreviewBorderColors.RED, GameConstants.GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.CHILLY_CASTLE],
-            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.CHILLY_CASTLE));
-        Add(eTrackTypes.ROARING_FALLS, eTrackPreviewBorderColors.ORANGE, GameConstants.GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.ROARING_FALLS],
-            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.ROARING_FALLS));
+        Add(eTrackTypes.FUNNEL_TUNNEL, eTrackPreviewBorderColors.GREEN, GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.FUNNEL_TUNNEL],
+            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.FUNNEL_TUNNEL));
+        Add(eTrackTypes.DARING_DOCKS, eTrackPreviewBorderColors.BLUE, GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.DARING_DOCKS],
+            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.DARING_DOCKS));
+        Add(eTrackTypes.CHILLY_CASTLE, eTrackPreviewBorderColors.RED, GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.CHILLY_CASTLE],
+            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.CHILLY_CASTLE));
+        Add(eTrackTypes.ROARING_FALLS, eTrackPreviewBorderColors.ORANGE, GameConstants.TRACK_IDS_TO_SCENE_NAME[eTrackTypes.ROARING_FALLS],
+            ApplicationServices.Instance.GameStatusService.UseReversedTracks && GameConstants.REVERSABLE_TRACKS.Contains(eTrackTypes.ROARING_FALLS));
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using TelraTia.Videos.VideoResources;
-using GameConstants;
 using static GameEnums;
 using System.Collections.Generic;
 using UnityEngine;
@@ -104,11 +103,11 @@ public class TrackCard : GGTScrollerElement
     public void Initialize( GGTTrackDataItem data )
 	{
         m_GGTTrackDataItem = data;
-		m_TrackImage.material = Resources.Load<Material>(GameConstants.GameConstants.TRACK_IDS_TO_STILL_IMAGE_RESOURCE_PATH[data.TrackTypeID]);
+		m_TrackImage.material = Resources.Load<Material>(GameConstants.TRACK_IDS_TO_STILL_IMAGE_RESOURCE_PATH[data.TrackTypeID]);
 
         InitBordersAndTitle(data);
 
-        VideoResource vRes = Resources.Load<VideoResource>( GameConstants.GameConstants.TRACK_IDS_TO_TRACK_SELECTION_VIDEO_RESOURCE_PATH[data.TrackTypeID] );
+        VideoResource vRes = Resources.Load<VideoResource>( GameConstants.TRACK_IDS_TO_TRACK_SELECTION_VIDEO_RESOURCE_PATH[data.TrackTypeID] );
         m_TrackSelectionVideoController.Init(vRes);
 
         if (m_ReversedUIButton != null && m_ReversedIcon != null)
@@ -213,7 +212,7 @@ public class TrackCard : GGTScrollerElement
                 m_TitleRenderer.material = m_TitleMaterialCopy;
                 m_TrackImage.material = m_TrackImageMaterialCopy;
 
-                SetUpBoundedText(GameConstants.GameConstants.TRACK_IDS_TO_LOCALIZATION_KEY[data.TrackTypeID]);
+                SetUpBoundedText(GameConstants.TRACK_IDS_TO_LOCALIZATION_KEY[data.TrackTypeID]);
 
                 m_OverrideMaterials.Add(m_BorderMaterialCopy);
                 m_OverrideMaterials.Add(m_TitleMaterialCopy);

@@ -75,6 +75,8 @@ public class GameEnums : object {
 
 	public enum eTrackTypes {
 		NONE = 0,
+		NO_TRACK_SELECTED = NONE,
+		SIMPLE = NONE,
 		FUNNEL_TUNNEL = 1,
 		DARING_DOCKS = 2,
 		CHILLY_CASTLE = 3,
@@ -82,6 +84,7 @@ public class GameEnums : object {
 	}
 
 	public enum eTrainIDs {
+		INVALID = -1,
 		NONE = 0,
 		LORVOLIA = 1,
 		JAMES = 2,

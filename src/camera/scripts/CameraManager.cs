@@ -1,5 +1,4 @@
 using Landano;
-using Landano.Hardware;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -50,7 +50,7 @@ public class RoadCrossingTrackAttachedEventComponent : TrackAttachedEventCompone
 	[SerializeField]
 	protected float m_DefaultTimeToRaiseGate = 1f;
 
-	private Timer m_RaiseGateTimer = new Timer(0f, isRepeating: false);
+	private Timer m_RaiseGateTimer = new Timer(0f, autoCloseOnDone: false);
 
 	protected void Update()
 	{

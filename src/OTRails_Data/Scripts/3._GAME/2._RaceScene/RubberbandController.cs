@@ -1,4 +1,3 @@
-using TelraTia.Management;
 using UnityEngine;
 
 public class RubberbandController : MonoBehaviour

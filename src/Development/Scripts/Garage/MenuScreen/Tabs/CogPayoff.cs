@@ -2,7 +2,6 @@ using System;
 using TelraTia.Voiceovers.VoiceoverResources;
 using CartoonFX;
 using DG.Tweening;
-using Telemetry_LDA;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TelraTia.Management;
 
 public class RaceRacingState : RaceBaseState
 {

@@ -284,16 +284,16 @@ public class GGTScrollRowItemAnchor : MonoBehaviour
         switch (rowIndex)
         {
             case 1:
-                m_FirstChoiceZoomLocation = isTopHalf ? CardCollectionView.eCardZoomPositions.TopLeft : CardCollectionView.eCardZoomPositions.BottomLeft;
-                m_BackUpZoomLocation = isTopHalf ? CardCollectionView.eCardZoomPositions.BottomLeft : CardCollectionView.eCardZoomPositions.TopLeft;
+                m_FirstChoiceZoomLocation = isTopHalf ? CardCollectionView.eCardZoomPositions.TOP_LEFT : CardCollectionView.eCardZoomPositions.BOTTOM_LEFT;
+                m_BackUpZoomLocation = isTopHalf ? CardCollectionView.eCardZoomPositions.BOTTOM_LEFT : CardCollectionView.eCardZoomPositions.TOP_LEFT;
                 break;
             case 2:
-                m_FirstChoiceZoomLocation = isTopHalf ? CardCollectionView.eCardZoomPositions.TopMiddle : CardCollectionView.eCardZoomPositions.BottomMiddle;
-                m_BackUpZoomLocation = isTopHalf ? CardCollectionView.eCardZoomPositions.BottomMiddle : CardCollectionView.eCardZoomPositions.TopMiddle;
+                m_FirstChoiceZoomLocation = isTopHalf ? CardCollectionView.eCardZoomPositions.TOP_MIDDLE : CardCollectionView.eCardZoomPositions.BOTTOM_MIDDLE;
+                m_BackUpZoomLocation = isTopHalf ? CardCollectionView.eCardZoomPositions.BOTTOM_MIDDLE : CardCollectionView.eCardZoomPositions.TOP_MIDDLE;
                 break;
             case 3:
-                m_FirstChoiceZoomLocation = isTopHalf ? CardCollectionView.eCardZoomPositions.TopRight : CardCollectionView.eCardZoomPositions.BottomRight;
-                m_BackUpZoomLocation = isTopHalf ? CardCollectionView.eCardZoomPositions.BottomRight : CardCollectionView.eCardZoomPositions.TopRight;
+                m_FirstChoiceZoomLocation = isTopHalf ? CardCollectionView.eCardZoomPositions.TOP_RIGHT : CardCollectionView.eCardZoomPositions.BOTTOM_RIGHT;
+                m_BackUpZoomLocation = isTopHalf ? CardCollectionView.eCardZoomPositions.BOTTOM_RIGHT : CardCollectionView.eCardZoomPositions.TOP_RIGHT;
                 break;
         }
     }

@@ -2,9 +2,11 @@ public class TierService:GGTService
 {
     public enum eDeviceTier
     {
+        NONE = -1,
         LOW,
         MID,
-        HIGH
+        HIGH,
+        TIER_0 = LOW
     }
 
     public enum eFeatureID

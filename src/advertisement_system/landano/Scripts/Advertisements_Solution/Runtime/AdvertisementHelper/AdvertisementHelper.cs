@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
-using LandanoInternetReachability;
 using TelraTia.AgeGates;
 using TelraTia.Configurations;
 using TelraTia.DataServerClientModule;

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Diagnostics;
 using UnityEngine;
+using TelraTia.Videos.VideoResources.Attributes.ConditionalHide;
 
 [ExecuteInEditMode]
 public class PropGroupLoader : MonoBehaviour

@@ -85,7 +85,7 @@ public class TrainAutopilotState : BasicTrainState
                 GameSceneServices.Instance.GameSceneAudioService.Play3DSFXUnderTransform(gameObject, AudioManager.eSfxType.SFX, gameObject.transform, WhistleSFXClip);
             }
 
-            if (stuntType != TrainBodyAnimationController.eStuntType.None)
+            if (stuntType != TrainBodyAnimationController.eStuntType.NONE)
             {
                 List<Wagon> wagons = TrainMovementContext.TrainController.Wagons;
 
