@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement (the Unity engine is not part of this project).
 // Scene files are not written: loading a scene named N makes one root GameObject named N holding the
-// MonoBehaviour class of that name (if the game has one), filled as scene data would fill it.
+// MonoBehaviour class of that name (if the game has one; a full name picks one of two classes of one name), filled as scene data would fill it.
 // Scene 0 is the boot scene that the host builds.
 using System;
 using System.Collections.Generic;

@@ -54,7 +54,7 @@ namespace UnityEngine
             Type type;
             if (s_GameTypes.TryGetValue(name, out type)) return type;
             var candidates = EngineHost.GameAssemblies.SelectMany(a => a.GetTypes())
-                .Where(t => t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition);
+                .Where(t => (t.Name == name || t.FullName == name) && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition);
             type = candidates.OrderBy(t => t.Namespace == null ? 0 : 1).FirstOrDefault();
             s_GameTypes[name] = type;
             return type;
