@@ -8,4 +8,8 @@ public class Observer : MonoBehaviour, IObserver
 	public virtual void OnNotify(ISubject aSubject, System.Object aArgs)
 	{
 	}
+
+	protected virtual void OnDestroy()
+	{
+	}
 }
