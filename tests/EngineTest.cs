@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -13,8 +14,26 @@ public abstract class EngineTest : IDisposable
     protected EngineTest()
     {
         EngineHost.Reset(DataPath);
+        ResetPlainSingletons();
         Debug.Errors.Clear();
         EngineHost.Boot();
+    }
+
+    // The game's plain singletons (Singleton<T>) are made again on first use, as in a new run of the program.
+    static void ResetPlainSingletons()
+    {
+        foreach (Type type in typeof(Singleton<>).Assembly.GetTypes())
+        {
+            if (type.ContainsGenericParameters) continue;
+            for (Type t = type.BaseType; t != null; t = t.BaseType)
+            {
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Singleton<>))
+                {
+                    t.GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+                    break;
+                }
+            }
+        }
     }
 
     public virtual void Dispose()

@@ -1,7 +1,6 @@
 using TelraTia.Extensions;
 using UnityEngine;
 using System.Collections;
-using TelraTia.LevelBuilder;
 
 namespace TelraTia.StoreFront
 {
