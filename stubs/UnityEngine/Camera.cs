@@ -111,5 +111,8 @@ namespace UnityEngine
         }
 
         public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
+
+        // Nothing is drawn.
+        public void Render() { }
     }
 }

@@ -18,7 +18,7 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal SceneData m_Scene;
         internal bool m_IsAsset;
-        readonly Transform m_Transform;
+        Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }
 
@@ -91,6 +91,7 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             if (componentType == typeof(Transform)) return m_Transform;
+            if (componentType == typeof(RectTransform)) return UseRectTransform();
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (var type in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
@@ -104,6 +105,24 @@ namespace UnityEngine
             EngineHost.Register(component);
             if (activeInHierarchy) component.EngineActivate();
             return component;
+        }
+
+        // A RectTransform takes the place of the plain Transform, keeping its place in the hierarchy and its local transform.
+        RectTransform UseRectTransform()
+        {
+            var rect = m_Transform as RectTransform;
+            if (rect != null) return rect;
+            var old = m_Transform;
+            rect = new RectTransform { m_GameObject = this, m_Parent = old.m_Parent };
+            rect.m_Children.AddRange(old.m_Children);
+            foreach (var child in old.m_Children) child.m_Parent = rect;
+            if (old.m_Parent != null) old.m_Parent.m_Children[old.m_Parent.m_Children.IndexOf(old)] = rect;
+            rect.localPosition = old.localPosition;
+            rect.localRotation = old.localRotation;
+            rect.localScale = old.localScale;
+            m_Components[m_Components.IndexOf(old)] = rect;
+            m_Transform = rect;
+            return rect;
         }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }

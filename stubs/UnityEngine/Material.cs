@@ -10,6 +10,7 @@ namespace UnityEngine
         readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
         readonly Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
         readonly Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
+        readonly Dictionary<string, Vector2> m_Scales = new Dictionary<string, Vector2>();
         readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 
         public Material() { }
@@ -17,15 +18,21 @@ namespace UnityEngine
         public Material(Material source)
         {
             name = source.name;
+            shader = source.shader;
+            renderQueue = source.renderQueue;
             m_Floats = new Dictionary<string, float>(source.m_Floats);
             m_Colors = new Dictionary<string, Color>(source.m_Colors);
             m_Vectors = new Dictionary<string, Vector4>(source.m_Vectors);
             m_Offsets = new Dictionary<string, Vector2>(source.m_Offsets);
+            m_Scales = new Dictionary<string, Vector2>(source.m_Scales);
             m_Textures = new Dictionary<string, Texture>(source.m_Textures);
         }
 
+        public Shader shader { get; set; }
+        public int renderQueue { get; set; } = 2000;
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+        public Vector2 mainTextureScale { get { Vector2 v; return m_Scales.TryGetValue("_MainTex", out v) ? v : Vector2.one; } set { m_Scales["_MainTex"] = value; } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         public bool HasProperty(string name)

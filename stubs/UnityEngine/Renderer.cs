@@ -8,6 +8,8 @@ namespace UnityEngine
         Material m_SharedMaterial;
         bool m_IsInstance;
 
+        public bool enabled { get; set; } = true;
+
         public Material sharedMaterial
         {
             get { return m_SharedMaterial; }

@@ -173,6 +173,7 @@ namespace UnityEngine
         static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
         {
             var copy = new GameObject(source.name, true);
+            if (source.transform is RectTransform) copy.AddComponent(typeof(RectTransform));
             copy.m_ActiveSelf = false;
             copy.tag = source.tag;
             copy.layer = source.layer;

@@ -2,6 +2,12 @@
 // A sprite holds the texture, rect and pivot it was cut with.
 namespace UnityEngine
 {
+    public enum SpriteMeshType
+    {
+        FullRect,
+        Tight
+    }
+
     public sealed class Sprite : Object
     {
         internal Texture2D m_Texture;
@@ -19,6 +25,11 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = pivot };
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
+        {
+            return Create(texture, rect, pivot);
         }
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Playables;
 
 /// <summary>
 /// Script that handles the VFX and behavior for the train boost

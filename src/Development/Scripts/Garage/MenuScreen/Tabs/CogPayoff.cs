@@ -1,6 +1,5 @@
 using System;
 using TelraTia.Voiceovers.VoiceoverResources;
-using CartoonFX;
 using DG.Tweening;
 using System.Collections.Generic;
 using UnityEngine;
