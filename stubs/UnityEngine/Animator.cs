@@ -1,55 +1,60 @@
-// Part of the Unity engine stand-in: UnityEngine.Animator, as a plain recorder of the state it is told to play
-// (no controller asset, no transitions). Minimal: what the Cinemachine stand-in's state-driven camera reads.
+// Stand-in for UnityEngine.Animator and AnimatorStateInfo (the Unity engine is not part of this project).
+// Nothing is animated: the animator records the state it is told to play and the parameters it is given.
+// StringToHash is the CRC-32 of the name, so a hash is the same from run to run.
+using System.Collections.Generic;
 using System.Text;
 
 namespace UnityEngine
 {
+    public sealed class Animator : Behaviour
+    {
+        const string BaseLayer = "Base Layer.";
+        static readonly Dictionary<int, string> s_Names = new Dictionary<int, string>();
+
+        readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
+        readonly HashSet<int> m_Triggers = new HashSet<int>();
+        int m_StateHash;
+
+        public float speed { get; set; } = 1f;
+
+        public static int StringToHash(string name)
+        {
+            int hash = (int)Crc32.Compute(Encoding.UTF8.GetBytes(name));
+            lock (s_Names) s_Names[hash] = name;
+            return hash;
+        }
+
+        public void Play(string stateName) { Play(StringToHash(stateName)); }
+        public void Play(int stateNameHash) { m_StateHash = stateNameHash; }
+        public void SetTrigger(int id) { m_Triggers.Add(id); }
+        public void SetFloat(int id, float value) { m_Floats[id] = value; }
+
+        // The state last played, on its layer (the base layer).
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            string name;
+            lock (s_Names) s_Names.TryGetValue(m_StateHash, out name);
+            if (name == null) return new AnimatorStateInfo(m_StateHash, m_StateHash);
+            string shortName = name.StartsWith(BaseLayer) ? name.Substring(BaseLayer.Length) : name;
+            return new AnimatorStateInfo(StringToHash(shortName), StringToHash(BaseLayer + shortName));
+        }
+    }
+
     public struct AnimatorStateInfo
     {
-        internal int m_FullPathHash;
-        internal int m_ShortNameHash;
+        internal AnimatorStateInfo(int shortNameHash, int fullPathHash)
+        {
+            this.shortNameHash = shortNameHash;
+            this.fullPathHash = fullPathHash;
+        }
 
-        public int fullPathHash { get { return m_FullPathHash; } }
-        public int shortNameHash { get { return m_ShortNameHash; } }
+        public int shortNameHash { get; }
+        public int fullPathHash { get; }
 
         public bool IsName(string name)
         {
             int hash = Animator.StringToHash(name);
-            return hash == m_FullPathHash || hash == m_ShortNameHash;
-        }
-    }
-
-    public class Animator : Behaviour
-    {
-        // The states played so far, per layer; a layer nothing was played on is in the state with hash 0.
-        readonly System.Collections.Generic.Dictionary<int, int> m_States = new System.Collections.Generic.Dictionary<int, int>();
-
-        public void Play(string stateName) { Play(StringToHash(stateName), -1); }
-        public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer); }
-        public void Play(int stateNameHash) { Play(stateNameHash, -1); }
-
-        public void Play(int stateNameHash, int layer)
-        {
-            m_States[layer < 0 ? 0 : layer] = stateNameHash;
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            int hash;
-            m_States.TryGetValue(layerIndex, out hash);
-            return new AnimatorStateInfo { m_FullPathHash = hash, m_ShortNameHash = hash };
-        }
-
-        // Unity's hash of a state or parameter name: the CRC-32 of its UTF-8 bytes.
-        public static int StringToHash(string name)
-        {
-            uint crc = 0xFFFFFFFFu;
-            foreach (byte b in Encoding.UTF8.GetBytes(name ?? ""))
-            {
-                crc ^= b;
-                for (int i = 0; i < 8; i++) crc = (crc & 1u) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
-            }
-            return unchecked((int)~crc);
+            return hash == shortNameHash || hash == fullPathHash;
         }
     }
 }
