@@ -470,6 +470,21 @@ public static class GameConstants
 	public const float JUMP_LOW_PASS_FILTER_FREQUENCY = 1500f;
 	public const float RF_FLY_BY_LOW_PASS_FILTER_FREQUENCY = 3000f;
 
+	// Settings of a 3D sound effect whose caller gives none, and of a train's idle engine loop.
+	public static readonly AudioManager.AudioSourceData DEFAULT_3D_AUDIO_SOURCE_DATA = new AudioManager.AudioSourceData(false, 1f, 1f, 1f, 350f, AudioRolloffMode.Logarithmic);
+	public static readonly AudioManager.AudioSourceData TRAIN_IDLE_AUDIO_SOURCE_DATA = new AudioManager.AudioSourceData(true, 1f, 1f, 1f, 350f, AudioRolloffMode.Logarithmic);
+
+	// A train's idle engine loop, from the race's start until it sets off.
+	public static readonly AudioManager.LoopingSFXData TRAIN_IDLE_LOOPING_SFX = new AudioManager.LoopingSFXData("TrainIdleLoop", "GGT2_IG_IddleTrain_START", "GGT2_IG_IddleTrain_LOOP", "GGT2_IG_IddleTrain_END");
+
+	// Ambience of the tracks that have one, during the preview fly-by.
+	public static readonly Dictionary<GameEnums.eTrackTypes, AudioManager.LoopingSFXData> AMBIENT_LOOPING_SFX_FOR_TRACK = new Dictionary<GameEnums.eTrackTypes, AudioManager.LoopingSFXData>
+	{
+		{ GameEnums.eTrackTypes.FUNNEL_TUNNEL, new AudioManager.LoopingSFXData("AmbientLoop", "GGT2_AMB_FTunnels_START", "GGT2_AMB_FTunnels_LOOP", "GGT2_AMB_FTunnels_END") },
+		{ GameEnums.eTrackTypes.DARING_DOCKS, new AudioManager.LoopingSFXData("AmbientLoop", "GGT2_AMB_RDocks_START", "GGT2_AMB_RDocks_LOOP", "GGT2_AMB_RDocks_END") },
+		{ GameEnums.eTrackTypes.CHILLY_CASTLE, new AudioManager.LoopingSFXData("AmbientLoop", "GGT2_AMB_Castle_START", "GGT2_AMB_Castle_LOOP", "GGT2_AMB_Castle_END") },
+	};
+
 	// Voice-overs played once per saved game; each is its own save key.
 	public static readonly List<string> VO_SAVE_KEYS = new List<string>
 	{

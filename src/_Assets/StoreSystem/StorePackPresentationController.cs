@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using TelraTia.PackDefinitionModule;
-using TelraTia.Voiceovers.VoiceoverControllers;
 using TelraTia.Voiceovers.VoiceoverResources;
 
 public class StorePackPresentationController : MonoBehaviour

@@ -28,7 +28,7 @@ public class GameSceneAudioService : GGTGameService
     private void Update()
     {
         // Handle lowering resource usage and save performance
-        if (Time.time - m_LastProcessUpdateTime <= PROCESS_UPDATE_INTERVAL)
+        if (m_SFX3DAudioSourceHandlers == null || Time.time - m_LastProcessUpdateTime <= PROCESS_UPDATE_INTERVAL)
         {
             return;
         }

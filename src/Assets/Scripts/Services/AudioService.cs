@@ -60,7 +60,7 @@ public class AudioService : GGTService
 		}
 	}
 
-	public void PlayMusic(string path, bool fadeIn, bool forcePlay)
+	public void PlayMusic(string path, bool fadeIn = true, bool forcePlay = true)
 	{
 		if (!AudioManager.Instance.IsPlayingMusic || forcePlay)
         {
@@ -69,7 +69,7 @@ public class AudioService : GGTService
         }
 	}
 
-	public void PlayMusic(AudioClip audioClip, bool fadeIn, bool forcePlay)
+	public void PlayMusic(AudioClip audioClip, bool fadeIn = true, bool forcePlay = true)
 	{
 		if (!AudioManager.Instance.IsPlayingMusic || forcePlay)
 		{

@@ -28,7 +28,7 @@ public class VOUtilities : MonoBehaviour {
 		{GameEnums.eTrainIDs.FLYNN,				"CHAR_NAME_FLYNN"},
 		{GameEnums.eTrainIDs.GORDON,			"CHAR_NAME_GORDON"},
 		{GameEnums.eTrainIDs.JAMES,				"CHAR_NAME_JAMES"},
-		{GameEnums.eTrainIDs.MARVIS,			"CHAR_NAME_LORVOLIA"},
+		{GameEnums.eTrainIDs.MARVIS,			"CHAR_NAME_MARVIS"},
 		{GameEnums.eTrainIDs.NIA,				"CHAR_NAME_NIA"},
 		{GameEnums.eTrainIDs.PERCY,				"CHAR_NAME_PERCY"},
 		{GameEnums.eTrainIDs.REBECCA,			"CHAR_NAME_REBECCA"},

@@ -123,7 +123,7 @@ public class RaceCountdown : MonoBehaviour
 		m_CountdownSequence = DOTween.Sequence();
 
 		bool playFTUXVo = (SaveManager.Instance.Load("LAST_MISSION_FAILED", false) || SaveManager.Instance.Load("FTUX_INITIAL_BOOST", true)) &&
-		                  ApplicationServices.Instance.AudioService.CanPlayOncePerSessionVO(VOName: "INITIAL_BOOST");
+		                  ApplicationServices.Instance.AudioService.CanPlayOncePerSessionVO(voName: "INITIAL_BOOST");
 
 		if(playFTUXVo)
 		{

@@ -152,14 +152,14 @@ public class RaceEndState : RaceBaseState {
 
         VOController.StopAllVoiceOvers();
         if (winner.IsHuman) {
-            VOController.PlayVoiceOverQueuedOnce(VoiceoverResourcesSamples.RACING_FINISH_WIN_1);
+            VOController.PlayVoiceOverQueuedOnce(VoiceOverData.RACING_FINISH_WIN_1);
 
-            string voiceOverSampleRef = RaceUtilities.Instance.GetTrainRatioOnRace(winner.DistanceWhenOvertakingAI, winner.RaceLane) > TURN_OF_EVENT_RATIO && ApplicationServices.Instance.GameStatusService.GameMode == GameEnums.eGameModes.SINGLE_PLAYER ? VoiceoverResourcesSamples.RACING_FINISH_TURN_OF_EVENTS : VOUtilities.GetRandomVO(VoiceoverResourcesSamples.RACING_FINISH_WIN_2_A, VoiceoverResourcesSamples.RACING_FINISH_WIN_2_B, VoiceoverResourcesSamples.RACING_FINISH_WIN_2_C, VoiceoverResourcesSamples.RACING_FINISH_WIN_2_D);
+            string voiceOverSampleRef = RaceUtilities.Instance.GetTrainRatioOnRace(winner.DistanceWhenOvertakingAI, winner.RaceLane) > TURN_OF_EVENT_RATIO && ApplicationServices.Instance.GameStatusService.GameMode == GameEnums.eGameModes.SINGLE_PLAYER ? VoiceOverData.RACING_FINISH_TURN_OF_EVENTS : VOUtilities.GetRandomVO(VoiceOverData.RACING_FINISH_WIN_2_A, VoiceOverData.RACING_FINISH_WIN_2_B, VoiceOverData.RACING_FINISH_WIN_2_C, VoiceOverData.RACING_FINISH_WIN_2_D);
 
             VOController.PlayVoiceOverQueuedOnce(voiceOverSampleRef);
         } else {
-            VOController.PlayVoiceOverQueuedOnce(VOUtilities.GetRandomVO(VoiceoverResourcesSamples.RACING_FINISH_LOSE_1, VoiceoverResourcesSamples.RACING_FINISH_LOSE_2));
-            VOController.PlayVoiceOverQueuedOnce(VoiceoverResourcesSamples.RACING_FINISH_LOSE_HINT, delegate (VoiceoverResource VoiceoverResources) {
+            VOController.PlayVoiceOverQueuedOnce(VOUtilities.GetRandomVO(VoiceOverData.RACING_FINISH_LOSE_1, VoiceOverData.RACING_FINISH_LOSE_2));
+            VOController.PlayVoiceOverQueuedOnce(VoiceOverData.RACING_FINISH_LOSE_HINT, delegate (VoiceoverResource VoiceoverResources) {
                 GameSceneServices.Instance.GameUIService.FlashCharacterSelectButton();
             });
         }
