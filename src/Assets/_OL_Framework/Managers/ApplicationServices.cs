@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GGT;
 using Landano.Advertisements;
 
 public class ApplicationServices : MonoBehaviour
