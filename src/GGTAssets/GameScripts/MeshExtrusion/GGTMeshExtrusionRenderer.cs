@@ -1,5 +1,4 @@
 using System;
-using TelraTia.Serialization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
