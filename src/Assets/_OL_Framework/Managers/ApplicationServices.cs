@@ -278,6 +278,9 @@ public class ApplicationServices : MonoBehaviour
 			m_Services[i].Init();
 		}
 
+		// Load the A/B test configuration: trials, two-player lock and progression block
+		_ = ABTestConfiguration.Instance;
+
 		// Unlock store items
 		if (m_UnlockAll)
 		{
