@@ -1,4 +1,3 @@
-using TelraTia.Localization.LocalizationResources;
 using TelraTia.SOLRALIO.Core.ObjectPooling;
 using TelraTia.SOLRALIO.Gameplay;
 using TelraTia.SOLRALIO.Gameplay.GameSessions;
