@@ -1,6 +1,3 @@
-using TelraTia.SOLRALIO.Gameplay.RailRunner.TrainSpawning;
-using TelraTia.SOLRALIO.Localization;
-using TelraTia.SOLRALIO.TrackSpawning;
 using TelraTia.Views;
 using DG.Tweening;
 using System;

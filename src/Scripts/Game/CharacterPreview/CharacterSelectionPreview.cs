@@ -1,9 +1,3 @@
-using TelraTia.SOLRALIO.Core.ObjectPooling;
-using TelraTia.SOLRALIO.Gameplay;
-using TelraTia.SOLRALIO.Gameplay.GameSessions;
-using TelraTia.SOLRALIO.Gameplay.RailRunner.PowerupSpawning;
-using TelraTia.SOLRALIO.Gameplay.RailRunner.TrainSpawning;
-using TelraTia.SOLRALIO.Interior;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,3 @@
-using TelraTia.SOLRALIO.Gameplay.RailRunner.TrainSpawning;
-using TelraTia.SOLRALIO.Localization;
 using TelraTia.Views;
 using DG.Tweening;
 using System;
