@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
-using Landano.Utilities;
-using Landano.Debugging;
 using TelraTia.MoreApps;
 using TelraTia.Videos.VideoResources;
 

@@ -1,4 +1,3 @@
-using TelraTia.Views;
 using DG.Tweening;
 using System;
 using System.Collections.Generic;

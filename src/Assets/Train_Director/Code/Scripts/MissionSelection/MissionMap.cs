@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System;
-using Landano.Presentations;
 using TelraTia.Extensions;
 using UnityEngine;
 

@@ -1,11 +1,7 @@
-using TelraTia.FTUX;
-using TelraTia.GoogleAnalyticsV4;
 using TelraTia.MoreApps;
 using TelraTia.Settings.Configurations;
-using TelraTia.UI;
 using Landano.Advertisements;
 using DG.Tweening;
-using Stats;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

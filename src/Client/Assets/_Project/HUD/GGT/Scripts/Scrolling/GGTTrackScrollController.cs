@@ -3,7 +3,6 @@ using System.Linq;
 using DG.Tweening;
 using UnityEngine;
 using TelraTia.Voiceovers.VoiceoverResources;
-using UIStructures;
 
 /// <summary>
 /// Scroll controller for the GGT Tracks.
