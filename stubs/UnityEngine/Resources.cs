@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.Resources and TextAsset (the Unity engine is not part of this project).
 // Data is read from the Resources folder beside the program: text at <path>.xml|.json|.txt|.bytes|.csv
 // is a TextAsset, and a ScriptableObject's fields are read from <path>.json. A component or GameObject
-// path gives a prefab template (filled as scene data would fill it) that Instantiate copies. Any other
+// path gives a prefab template (filled as scene data would fill it; it holds the game's class named after the
+// path's last part when that class is of the type asked for) that Instantiate copies. Any other
 // asset is a blank placeholder.
 using System;
 using System.Collections.Generic;
@@ -84,7 +85,10 @@ namespace UnityEngine
             if (type == typeof(GameObject) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type))
             {
                 var template = new GameObject(name, true);
-                Component component = type == typeof(GameObject) || type == typeof(Object) ? null : template.AddComponent(type);
+                // A prefab whose name is a class of the game (of the type asked for) holds that class, as a scene's root does.
+                Type prefabType = typeof(Component).IsAssignableFrom(type) ? Serializer.FindGameType(name) : null;
+                if (prefabType == null || !type.IsAssignableFrom(prefabType)) prefabType = type;
+                Component component = type == typeof(GameObject) || type == typeof(Object) ? null : template.AddComponent(prefabType);
                 Serializer.FillObject(template, 0);
                 return component != null ? (Object)component : template;
             }

@@ -1,8 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
-using gallaVex.GGT2;
 using Newtonsoft.Json;
-using gallaVex.GGT2.CampaignV2;
 
 public class TrainBoostState : BasicTrainState
 {

@@ -96,6 +96,7 @@ public class EngineRacingStats
 
     public EngineRacingStats(GameEnums.eTrainIDs characterId, bool isHuman)
     {
+        InitializeStaticDictionaries();
         m_UpdatePlayerEvaluation = isHuman && ApplicationServices.Instance.GameStatusService.GameMode == GameEnums.eGameModes.SINGLE_PLAYER;
 
         if (isHuman)
@@ -214,7 +215,7 @@ public class EngineRacingStats
         BoostStat = rivalStats.BoostStat;
         InitialBoostStat = rivalStats.InitialBoostStat;
 
-        if (!ApplicationServices.IsInstanceNull && !ApplicationServices.Instance.VideoRecordingMode)
+        if (characterData != null && !ApplicationServices.IsInstanceNull && !ApplicationServices.Instance.VideoRecordingMode)
         {
             AccelerationStat = characterData.CurrentAccelerationStat;
             BoostStat = characterData.CurrentBoostStat;

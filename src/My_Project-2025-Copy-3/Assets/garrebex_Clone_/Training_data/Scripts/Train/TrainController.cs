@@ -7,6 +7,8 @@ public class TrainController : Player
     protected const string TRAIN_MOVEMENT_CONTEXT_PREFAB_PATH = "Prefabs/Trains/TrainMovementStateMachine";
     protected const string AI_MOVEMENT_CONTEXT_PREFAB_PATH = "Prefabs/Trains/AIMovementStateMachine";
 
+    public enum eTrainSize { SMALL, MEDIUM, LARGE }
+
     [SerializeField] protected TrainCameraAnchorController m_TrainCameraAnchorController;
 
     [SerializeField] protected Transform m_TrainVisualAnchor;
@@ -348,7 +350,7 @@ public class TrainController : Player
                     }
                 }
 
-                trackAttachedEvent.Trigger(TrainMovementContext.TrainController.Vehicle);
+                trackAttachedEvent.Trigger(TrainMovementContext.TrainController.Vehicle, false);
             }
         }
     }

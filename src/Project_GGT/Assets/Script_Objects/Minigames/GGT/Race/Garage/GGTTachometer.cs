@@ -119,6 +119,7 @@ public class Tachometer : MonoBehaviour {
 
         m_TachometerAnimation.Play(TACHOMETER_ANIMATION_NAME);
 
+        m_TachometerLightTimer.m_OnDone -= BlinkLight;
         m_TachometerLightTimer.m_OnDone += BlinkLight;
         m_TachometerLightTimer.Start();
 
