@@ -79,6 +79,8 @@ namespace UnityEngine
                 var value = DefaultFor(field.FieldType, field.Name, owner, depth);
                 if (value != null) field.SetValue(target, value);
             }
+            var receiver = target as ISerializationCallbackReceiver;
+            if (receiver != null) receiver.OnAfterDeserialize();
         }
 
         static object DefaultFor(Type type, string fieldName, Component owner, int depth)
