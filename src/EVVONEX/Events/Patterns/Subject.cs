@@ -21,7 +21,7 @@ public class Subject : MonoBehaviour, ISubject
 		m_Observers.Remove(aObserver);
 	}
 
-	public void NotifyObservers(System.Object args = null)
+	public virtual void NotifyObservers(System.Object args = null)
 	{
 		// Copy, as an observer may unregister itself while being notified
 		foreach (IObserver observer in m_Observers.ToArray())
