@@ -1,19 +1,29 @@
 // Stand-in for UnityEngine.AndroidJavaObject / AndroidJavaClass (the Unity engine is not part of this project).
 // There is no device here: every Java call returns its type's default, and a Java object asked for is a blank one.
+// The calls made are kept in Calls ("class.method(arguments)") so the host can see what the device was asked.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
+        public static readonly List<string> Calls = new List<string>();
+
+        readonly string m_ClassName;
+
+        static AndroidJavaObject() { EngineHost.Resetting += Calls.Clear; }
+
+        public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
 
         static T Default<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("") : default(T); }
 
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return Default<T>(); }
-        public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return Default<T>(); }
+        void Record(string methodName, object[] args) { Calls.Add(m_ClassName + "." + methodName + "(" + string.Join(", ", args ?? new object[0]) + ")"); }
+
+        public void Call(string methodName, params object[] args) { Record(methodName, args); }
+        public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return Default<T>(); }
+        public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
+        public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return Default<T>(); }
         public T GetStatic<T>(string fieldName) { return Default<T>(); }
         public void Dispose() { }
     }

@@ -363,6 +363,8 @@ public class MainMenuView : View
 
     protected void OnSettingsButtonFired()
     {
+        m_NextFlowLocation = "GO_TO_SETTINGS";
+        MainMenuOutro();
     }
 
     protected void OnForceUpgradePayoffButton()

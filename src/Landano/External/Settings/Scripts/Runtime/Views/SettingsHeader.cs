@@ -4,7 +4,6 @@ using TelraTia.BelnoTra;
 using TelraTia.BelnoTra.Styles;
 using TelraTia.Configurations;
 using TelraTia.Settings.Configurations;
-using Debug = TelraTia.DebugUtilities.Debug;
 
 namespace TelraTia.Settings.Views
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TelraTia.BelnoTra;
-using Debug = TelraTia.DebugUtilities.Debug;
 
 namespace TelraTia.Settings.Views
 {

@@ -5,7 +5,6 @@ using TelraTia.Settings.Configurations;
 using TelraTia.Settings.Initialization;
 using TelraTia.Settings.Views.Sections;
 using System.Collections.Generic;
-using TelraTia.BelnoTra.Initialization;
 
 namespace TelraTia.Settings.Views
 {
@@ -15,6 +14,7 @@ namespace TelraTia.Settings.Views
         [Header("Content"), SerializeField] private GameObject m_Content = default;
 
         private SettingsSection[] m_Sections;
+        private bool m_HasCustomButtons;
 
         public override void OnViewLoaded(Dictionary<string, object> parameters)
         {
@@ -67,8 +67,9 @@ namespace TelraTia.Settings.Views
 
         private void ApplyCustomButtons(SettingsConfiguration config)
         {
-            if (config.CustomButtons.Count > 0)
+            if (config.CustomButtons.Count > 0 && !m_HasCustomButtons)
             {
+                m_HasCustomButtons = true;
                 for (int i = 0; i < config.CustomButtons.Count; i++)
                 {
                     GameObject newRow = Instantiate(config.CustomButtons[i]);

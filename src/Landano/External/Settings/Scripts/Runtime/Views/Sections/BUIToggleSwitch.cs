@@ -1,0 +1,33 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TelraTia.BelnoTra
+{
+    /// <summary>
+    /// An on/off switch. Each time it is flipped, its listeners hear the new value.
+    /// </summary>
+    public class BUIToggleSwitch : Selectable
+    {
+        [SerializeField] private bool m_IsOn = false;
+
+        public event Action<bool> ValueChanged;
+
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set
+            {
+                if (m_IsOn != value)
+                {
+                    m_IsOn = value;
+
+                    if (ValueChanged != null)
+                    {
+                        ValueChanged(m_IsOn);
+                    }
+                }
+            }
+        }
+    }
+}
