@@ -21,6 +21,9 @@ namespace UnityEngine
             this.format = format;
         }
 
+        // The render texture drawn into (null: the screen).
+        public static RenderTexture active { get; set; }
+
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
     }

@@ -74,6 +74,17 @@ public static class GenericFunctions
 	}
 
 	/// <summary>
+	/// Clears the render texture to transparent (depth and colour), so that it shows nothing until it is drawn into again.
+	/// </summary>
+	public static void ClearRenderTexture(RenderTexture renderTexture)
+	{
+		RenderTexture previous = RenderTexture.active;
+		RenderTexture.active = renderTexture;
+		GL.Clear(true, true, Color.clear);
+		RenderTexture.active = previous;
+	}
+
+	/// <summary>
 	/// A debug shortcut to own every store product. Products are owned only through the store's
 	/// purchases, so this does not unlock anything.
 	/// </summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using TelraTia.UI.Animations;
 using TelraTia.Utilities;
 using TelraTia.Videos.UI;
 using TelraTia.Videos.VideoResources;
@@ -275,7 +274,7 @@ namespace TelraTia.Videos.Views
 		
 		private void Skip()
 		{
-			if(m_Player != null)
+			if(m_Player != null && m_Resource != null && m_Resource.IsSkippable)
 			{
 				m_Player.Skip();
 			}

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
-using TelraTia.FlowEditor;
 
 namespace TelraTia.Videos.Views
 {

@@ -300,7 +300,7 @@ namespace TelraTia.Videos
 
                         if (source != null && index >= 0)
                         {
-                            source.volume *= volume;
+                            source.volume = volume;
                             player.SetTargetAudioSource(index, source);
                         }
                     }
@@ -477,6 +477,7 @@ namespace TelraTia.Videos
                 player.errorReceived += OnErrorReceived;
                 player.frameDropped += OnFrameDropped;
                 player.frameReady += OnFrameReady;
+                player.loopPointReached += OnLoopPointReached;
                 player.prepareCompleted += OnPrepareCompleted;
                 player.seekCompleted += OnSeekCompleted;
                 player.started += OnStarted;

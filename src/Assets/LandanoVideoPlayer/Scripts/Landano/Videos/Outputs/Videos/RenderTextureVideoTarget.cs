@@ -50,6 +50,7 @@ namespace TelraTia.Videos.Output.Video
             if (m_Texture != null)
             {
                 m_Texture = new RenderTexture((int)size.x, (int)size.y, m_Texture.depth, m_Texture.format);
+                NotifyModified();
             }
         }
 
