@@ -22,11 +22,11 @@ public class CameraFovController : MonoBehaviour
 
     #region Static Readonly Variables
     static readonly Dictionary<int, float> s_MaxFovPerTrackDictionary = new Dictionary<int, float>{
-        {(int)TrackTypes.Straight, 115},
-        {(int)TrackTypes.Underground, 115},
-        {(int)TrackTypes.Curvy, 100},
-        {(int)TrackTypes.Cliffhanger, 75},
-        {(int)TrackTypes.Mountain, 75}
+        {(int)GameEnums.eTrackTypes.NONE, 115},
+        {(int)GameEnums.eTrackTypes.FUNNEL_TUNNEL, 115},
+        {(int)GameEnums.eTrackTypes.DARING_DOCKS, 100},
+        {(int)GameEnums.eTrackTypes.CHILLY_CASTLE, 75},
+        {(int)GameEnums.eTrackTypes.ROARING_FALLS, 75}
     };
     #endregion
 

@@ -21,6 +21,14 @@ public static class GenericFunctions
 		GameEnums.eScreenRatio.iPhone_X
 	};
 
+	// The game mode and the trains of the current game, as the telemetry events report them.
+	public class GGTTelemetryData
+	{
+		public GameEnums.eGameModes GameMode;
+		public string TrainPlayer1;
+		public string TrainPlayer2;
+	}
+
 	// Public Properties ------------------------------------------------------------------------------
 	public static GameEnums.eDeviceType DeviceType
 	{
@@ -82,6 +90,15 @@ public static class GenericFunctions
 		RenderTexture.active = renderTexture;
 		GL.Clear(true, true, Color.clear);
 		RenderTexture.active = previous;
+	}
+
+	/// <summary>
+	/// Shows the train's name, as written in the given language's atlas of words, on the sprite.
+	/// </summary>
+	public static void SetTrainNameImage(GameEnums.eTrainIDs trainId, string language, AlriLix sprite)
+	{
+		AlriLixAtlasData atlasData = Resources.Load<AlriLixAtlasData>("SpriteAtlases/WinEvolveUpgradeAtlas_" + language + "/WinEvolveUpgradeAtlas_" + language + "Data");
+		sprite.SwitchCollectionAndSprite(atlasData, GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[trainId]);
 	}
 
 	/// <summary>

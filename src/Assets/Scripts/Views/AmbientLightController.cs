@@ -26,8 +26,15 @@ public class AmbientLightController : MonoBehaviour
 	}
 
 	[SerializeField] private AmbientLight m_AmbientLight = new AmbientLight();
+	[SerializeField] private Light m_MainLight = null;
 
 	private AmbientLight m_PreviousAmbientLight = null;
+
+	public Light MainLight { get { return m_MainLight; } }
+	public AmbientLight PreviousAmbientLight { get { return m_PreviousAmbientLight; } }
+
+	// Whether CleanUp puts the previous ambient light back (a screen that takes it over sets this off)
+	public bool RevertToPreviousAmbientLightOnCleanUp { get; set; } = true;
 
 	public void Initialize()
 	{
@@ -38,7 +45,8 @@ public class AmbientLightController : MonoBehaviour
 
 	public void CleanUp()
 	{
-		if (m_PreviousAmbientLight != null)
+		// Restores the ambient light that was in place before Initialize
+		if (m_PreviousAmbientLight != null && RevertToPreviousAmbientLightOnCleanUp)
 		{
 			m_PreviousAmbientLight.ApplyAmbientLight();
 			m_PreviousAmbientLight = null;

@@ -961,7 +961,7 @@ public class CharacterCard : GGTScrollerElement
 			}
 			else
 			{
-				Quaremex.LogError("Null resource name for: " + characterName);
+				Debudge.LogError("Null resource name for: " + characterName);
 			}
 
 			if(m_AnimatedBackground == null)

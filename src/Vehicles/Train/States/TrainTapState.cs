@@ -320,11 +320,11 @@ public class TrainTapState : BasicTrainState
 		if (TrainMovementContext.TrainController.IsHuman && 
 			TrainMovementContext.CurrentVelocity <= ACCEL_HINT_MIN_VELOCITY &&
 			ApplicationServices.Instance.GameStatusService.GameMode == GameEnums.eGameModes.SINGLE_PLAYER &&
-			SaveManager.Instance.Load(SaveDataIDs.eIDs.LAST_MISSION_FAILED, false) &&
-			!SaveManager.Instance.Load(SaveDataIDs.eIDs.LAST_MISSION_FAILED_VO_PLAYED, true))
+			SaveManager.Instance.Load(SaveDataConstants.LAST_MISSION_FAILED, false) &&
+			!SaveManager.Instance.Load(SaveDataConstants.LAST_MISSION_FAILED_VO_PLAYED, true))
 		{
 			VOController.PlayVoiceOverQueuedOnce(VOController.eVOID.FTUX_ACCELERATION_HINT_2);
-			SaveManager.Instance.Save(SaveDataIDs.eIDs.LAST_MISSION_FAILED_VO_PLAYED, true);
+			SaveManager.Instance.Save(SaveDataConstants.LAST_MISSION_FAILED_VO_PLAYED, true);
 			m_FailedRaceAccelerationHintTimer.Stop();
 		}
 	}

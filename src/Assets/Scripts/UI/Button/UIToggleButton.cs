@@ -5,6 +5,11 @@ public class UIToggleButton : UIButton
 {
 	public bool m_ButtonOn = false;
 
+	public void SetButtonOn(bool isOn)
+	{
+		m_ButtonOn = isOn;
+	}
+
 	public override void OnButtonFire()
 	{
 		m_ButtonOn = !m_ButtonOn;

@@ -113,7 +113,7 @@ public class TrainVFXController : MonoBehaviour
             m_TrainVFXList[i].InitPosition();
         }
 
-        if (ApplicationServices.Instance.TierService.GetTierForFeature(TierService.eFeatureID.OPTIONAL_VFX) != TierConfig.TIER.LOW)
+        if (ApplicationServices.Instance.TierService.GetTierForFeature(TierService.eFeatureID.OPTIONAL_VFX) != TierService.eDeviceTier.LOW)
         {
             PlayTrainVFX(eTrainVFX.CHIMNEY_SMOKE, 0f);
         }

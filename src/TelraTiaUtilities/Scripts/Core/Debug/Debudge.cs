@@ -20,6 +20,11 @@ public static class Debudge
 		Log(tag, string.Format(format, args));
 	}
 
+	public static void LogWarning(string message)
+	{
+		Debug.LogWarning(message);
+	}
+
 	public static void LogWarning(string tag, string message)
 	{
 		Debug.LogWarning("[" + tag + "] " + message);

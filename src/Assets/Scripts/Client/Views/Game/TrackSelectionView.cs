@@ -256,11 +256,11 @@ public class TrackSelectionView : View
 		m_StoreButtonAnimation.gameObject.SetActive(true);
 		m_StoreButton.gameObject.SetActive(false);
 		m_DisableButtonPressTimer.Start(m_StoreButtonAnimation.GetClip(UNLOCK_ANIMATION).length);
-		m_ProceedButton.SetActive(false);
+		m_ProceedButton.SetEnabled(false);
 		m_TouchBlocker.gameObject.SetActive(true);
 		m_DisableButtonPressTimer.m_OnDone = () =>
 		{
-			m_ProceedButton.SetActive(true);
+			m_ProceedButton.SetEnabled(true);
 			m_TouchBlocker.gameObject.SetActive(false);
 		};
 

@@ -710,7 +710,7 @@ public class MissionMap : MonoBehaviour
         for (int i = 0; i < m_CurrentMissions.Count; i++)
         {
             // Animate in each mission
-            m_CurrentMissions[i].ScaleVisual(true);
+            m_CurrentMissions[i].ScaleVisual(true, false);
         }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TelraTia.Voiceovers;
+using VoiceoverResources = TelraTia.Voiceovers.VoiceoverResources;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.SceneManagement;

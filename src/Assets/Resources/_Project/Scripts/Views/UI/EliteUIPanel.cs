@@ -39,6 +39,15 @@ public class EliteUIPanel : MonoBehaviour
 		get { return m_PanelStatus; }
 	}
 
+	/// <summary>
+	/// Duration of Show and Hide when none is given.
+	/// </summary>
+	public float AnimationDuration
+	{
+		get { return m_Duration; }
+		set { m_Duration = value; }
+	}
+
 	#region MonoBehaviour
 
 	protected virtual void Awake()

@@ -163,7 +163,7 @@ public class GGTBaseScrollController : SubjectObserver
 
                 m_TouchDisableTimerTriggerAction += ActivateTouchController;
 
-                float touchDisableTime = (ApplicationServices.Instance.TierService.CurrentTier == ePerformanceTiers.LOW_END) ? TOUCH_DISABLE_TIME_LOW_END : TOUCH_DISABLE_TIME;
+                float touchDisableTime = (ApplicationServices.Instance.TierService.CurrentTier == TierService.eDeviceTier.LOW) ? TOUCH_DISABLE_TIME_LOW_END : TOUCH_DISABLE_TIME;
                 StartTimer(m_TouchDisableTimer, touchDisableTime, m_TouchDisableTimerTriggerAction);
             }
         }

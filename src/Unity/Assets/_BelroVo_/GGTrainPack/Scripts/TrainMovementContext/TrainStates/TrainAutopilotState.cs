@@ -28,7 +28,7 @@ public class TrainAutopilotState : BasicTrainState
 
         //hide the players' existing button as the new one will fade in
         m_TrickPerformed = false;
-        TrainMovementContext.TrainController.PlayerRaceUI.PlayerControls.AccelerationButtonPanel.Hide(instant: false, recordHintSeen: true);
+        TrainMovementContext.TrainController.PlayerRaceUI.PlayerControls.AccelerationButtonPanel.Hide(false, true);
         
         if (TrainMovementContext.CurrentVelocity < RacingStats.AutopilotStateMinVelocity)
         {
