@@ -1,6 +1,7 @@
 // Stand-in for the Swrve SDK's SwrveComponent and SwrveSDK (Swrve, the remote configuration and analytics service,
 // is a package not part of this project). The SDK is never initialised here, so no remote value (a pack made free or
-// moved, for one) ever reaches the game. The component is made on first use, as the boot scene would hold it.
+// moved, for one) ever reaches the game, and the events the game would send (its ads, for one) are only logged. The
+// component is made on first use, as the boot scene would hold it.
 using SwrveUnity.ResourceManager;
 using UnityEngine;
 
@@ -9,6 +10,11 @@ public class SwrveComponent : MonoBehaviour
     static SwrveComponent s_Instance;
 
     public SwrveSDK SDK = new SwrveSDK();
+
+    public bool IsInitialized
+    {
+        get { return SDK.Initialised; }
+    }
 
     public static SwrveComponent Instance
     {
@@ -36,4 +42,10 @@ public class SwrveSDK
 
     // The user's remote resources, there once the SDK is initialised.
     public SwrveResourceManager ResourceManager { get; private set; }
+
+    // A named event is sent to Swrve's analytics; here it is written to the log.
+    public void NamedEvent(string name)
+    {
+        Debug.Log("Swrve event: " + name);
+    }
 }

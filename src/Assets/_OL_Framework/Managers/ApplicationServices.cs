@@ -281,6 +281,11 @@ public class ApplicationServices : MonoBehaviour
 		// Load the A/B test configuration: trials, two-player lock and progression block
 		_ = ABTestConfiguration.Instance;
 
+		// Start the advertisement system: the ad services register with the AdvertisementHelper
+		Landano.Chartboost.CBWrapper.Load();
+		Landano.Advertisements.Swrve.SwrveWrapper.Load();
+		AdvertisementHelper.Initialize();
+
 		// Unlock store items
 		if (m_UnlockAll)
 		{

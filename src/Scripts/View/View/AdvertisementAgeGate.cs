@@ -4,7 +4,6 @@ using TelraTia.AgeGates.Legacy.Views;
 using UnityEngine.SceneManagement;
 using Landano.Advertisements.Utilities;
 using TelraTia.AgeGates;
-using TelraTia.AgeGates.Utilities;
 
 namespace Landano.Advertisements.Views
 {

@@ -45,18 +45,17 @@ namespace Landano.Advertisements.Utilities
                     {
                         m_LocalizedText.m_LocalizedKey = AdvertisementHelper.Configuration.RemoveAdsBannerOverrideKey;
                     }
+                    else if (AdvertisementHelper.CanToggleAdvertisement())
+                    {
+                        m_LocalizedText.m_LocalizedKey = ADVERTISEMENT_TOGGLE_REMOVES_ADS;
+                    }
+                    else
+                    {
+                        m_LocalizedText.m_LocalizedKey = ADVERTISEMENT_REMOVES_ADS;
+                    }
                     
                     m_LocalizedText.RefreshText();
                 }
-            }
-
-            if (AdvertisementHelper.CanToggleAdvertisement())
-            {
-                m_LocalizedText.m_LocalizedKey = ADVERTISEMENT_TOGGLE_REMOVES_ADS;
-            }
-            else
-            {
-                m_LocalizedText.m_LocalizedKey = ADVERTISEMENT_REMOVES_ADS;
             }
         }
 

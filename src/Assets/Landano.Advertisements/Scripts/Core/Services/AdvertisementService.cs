@@ -105,6 +105,7 @@ namespace Landano.Advertisements.Services
         public AdvertisementService(string serviceName)
         {
             ServiceInfo.ServiceName = serviceName;
+            ServiceInfo.LocationsServed = new LinkedList<string>(AdServiceInfo.Empty.LocationsServed);
         }
 
         /// <summary>

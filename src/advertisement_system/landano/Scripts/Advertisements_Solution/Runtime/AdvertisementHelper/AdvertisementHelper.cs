@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using TelraTia.AgeGates;
 using TelraTia.Configurations;
+using TelraTia.DataServerClientModule;
 using Landano.Advertisements.Configurations;
 using Landano.Advertisements.Services;
 using Landano.Advertisements.Utilities;
@@ -636,7 +637,7 @@ namespace Landano.Advertisements
                 for (int i = 0; i < invalidEntries.Count; i++)
                 {
                     string entry = invalidEntries[i];
-                    if (!m_Configuration.ListOfAdServices.Contains(entry))
+                    if (!m_Configuration.ListOfAdServices.Keys.Cast<string>().Any(key => key.ToUpper() == entry.ToUpper()))
                     {
                         m_OnStartCacheStatusCheck.Remove(entry);
                     }
@@ -857,6 +858,7 @@ namespace Landano.Advertisements
                 }
 
                 SaveManager.Instance.Save(LAST_COUNTRY_INITIALIZED, newCountry);
+                m_LastCountryInitialized = newCountry;
             }
         }
 
