@@ -316,7 +316,7 @@ public class StorePackPresentationController : MonoBehaviour
 
             for (int i = 0; i < m_StoreCharacterPreviewTrackController.Count; i++)
             {
-                m_StoreCharacterPreviewTrackController[m_CurrentTrainPresentationIndex].m_OnPresentationDone -= OnCurrentTrainPresentationDone;
+                m_StoreCharacterPreviewTrackController[i].m_OnPresentationDone -= OnCurrentTrainPresentationDone;
             }
         }
     }
@@ -622,7 +622,7 @@ public class StorePackPresentationController : MonoBehaviour
     protected void UpdateMoveTowardScreenCenterX()
     {
         float ratio = DG.Tweening.Core.Easing.EaseManager.Evaluate(MOVE_TOWARD_SCREEN_CENTER_X_EASE_TYPE, MOVE_TOWARD_SCREEN_CENTER_X_EASE_FUNCTION,
-            m_PayoffDelayTimer.Ratio, m_PayoffDelayTimer.StartTime, 0, 0);
+            m_PayoffDelayTimer.Ratio, 1f, 0, 0);
         transform.localPosition = Vector3.Lerp(m_PrePayoffLocalPosition, m_PayoffLocalPosition, ratio);
     }
 

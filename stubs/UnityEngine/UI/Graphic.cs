@@ -5,5 +5,7 @@ namespace UnityEngine.UI
     public abstract class Graphic : MonoBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
+
+        public virtual Material material { get; set; }
     }
 }

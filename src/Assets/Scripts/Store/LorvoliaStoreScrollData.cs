@@ -104,6 +104,7 @@ public class LorvoliaStoreScrollData : ScrollData
 
     protected void Reorder()
     {
+        m_PackOrder.Clear();
         m_PackOrder.AddRange(GameConstants.STORE_PRIORITY_PACK_ORDER);
 
         List<ScrollDataItem> items = new List<ScrollDataItem>();

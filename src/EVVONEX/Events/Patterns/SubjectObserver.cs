@@ -6,4 +6,8 @@ public class SubjectObserver : Subject, IObserver
 	public virtual void OnNotify(ISubject aSubject, System.Object aArgs)
 	{
 	}
+
+	protected virtual void Start()
+	{
+	}
 }

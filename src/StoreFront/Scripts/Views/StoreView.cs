@@ -120,7 +120,7 @@ namespace TelraTia.StoreFront.Views
 
 		private bool IsAgeGateEnabled()
 		{
-			return !FromViewKey.Contains(m_SettingsViewKey);
+			return string.IsNullOrEmpty(FromViewKey) || !FromViewKey.Contains(m_SettingsViewKey);
 		}
     }
 }

@@ -90,6 +90,14 @@ public class UIButton : Subject, IButton, ITouchable
 		}
 	}
 
+	/**
+	* Show the sprite of the button's current state again, after its sprite names changed
+	*/
+	public void RefreshVisualStartState()
+	{
+		SwitchSprite(m_IsPressed ? m_ButtonDownSpriteName : m_ButtonUpSpriteName);
+	}
+
 	#endregion
 
 	#region IButton

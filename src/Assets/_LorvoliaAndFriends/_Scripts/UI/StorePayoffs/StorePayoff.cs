@@ -345,7 +345,7 @@ public class StorePayoff : MonoBehaviour
 			//Destroy cards
 			for(int index = m_CurrentCards.Count - 1; index >= 0; index --)
 			{
-				Destroy(m_CurrentCards[index]);
+				Destroy(m_CurrentCards[index].gameObject);
 			}
 
 			m_CurrentCards.Clear();

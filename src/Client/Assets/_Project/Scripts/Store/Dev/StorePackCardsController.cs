@@ -47,7 +47,7 @@ public class StorePackCardsController : MonoBehaviour
         {
             for (int i = m_Cards.Count - 1; i >= 0; --i)
             {
-                Destroy(m_Cards[i]);
+                Destroy(m_Cards[i].gameObject);
             }
             m_Cards.Clear();
             m_Cards = null;
