@@ -296,6 +296,15 @@ public static class GameConstants
 		{ GameEnums.eTrackTypes.ROARING_FALLS, "RoaringFalls_PreviewSeen" },
 	};
 
+	// Laps of a race on each track, by the evolution of the player's card.
+	public static readonly Dictionary<GameEnums.eTrackTypes, Dictionary<CharacterCard.eCharacterEvolution, int>> TRACK_IDS_TO_LAP_DICTIONARY = new Dictionary<GameEnums.eTrackTypes, Dictionary<CharacterCard.eCharacterEvolution, int>>
+	{
+		{ GameEnums.eTrackTypes.FUNNEL_TUNNEL, LapsByEvolution(2, 2, 3, 3) },
+		{ GameEnums.eTrackTypes.DARING_DOCKS, LapsByEvolution(2, 2, 3, 3) },
+		{ GameEnums.eTrackTypes.CHILLY_CASTLE, LapsByEvolution(2, 2, 3, 3) },
+		{ GameEnums.eTrackTypes.ROARING_FALLS, LapsByEvolution(2, 2, 3, 3) },
+	};
+
 	// Tracks that can be raced in the reverse direction.
 	public static readonly List<GameEnums.eTrackTypes> REVERSABLE_TRACKS = new List<GameEnums.eTrackTypes>
 	{
@@ -507,4 +516,15 @@ public static class GameConstants
 	}
 
 	#endregion
+
+	private static Dictionary<CharacterCard.eCharacterEvolution, int> LapsByEvolution(int copper, int silver, int gold, int foil)
+	{
+		return new Dictionary<CharacterCard.eCharacterEvolution, int>
+		{
+			{ CharacterCard.eCharacterEvolution.COPPER, copper },
+			{ CharacterCard.eCharacterEvolution.SILVER, silver },
+			{ CharacterCard.eCharacterEvolution.GOLD, gold },
+			{ CharacterCard.eCharacterEvolution.FOIL, foil },
+		};
+	}
 }

@@ -27,6 +27,7 @@ public static class GenericFunctions
 		public GameEnums.eGameModes GameMode;
 		public string TrainPlayer1;
 		public string TrainPlayer2;
+		public string RivalTrain;
 	}
 
 	// Public Properties ------------------------------------------------------------------------------
@@ -90,6 +91,18 @@ public static class GenericFunctions
 		RenderTexture.active = renderTexture;
 		GL.Clear(true, true, Color.clear);
 		RenderTexture.active = previous;
+	}
+
+	public static GGTTelemetryData GetGenericTelemetryData()
+	{
+		GameStatusService gameStatus = ApplicationServices.Instance.GameStatusService;
+		GGTTelemetryData telemetryData = new GGTTelemetryData();
+		telemetryData.GameMode = gameStatus.GameMode;
+		telemetryData.TrainPlayer1 = gameStatus.TrainData1 != null ? gameStatus.TrainData1.TrainID.ToString() : string.Empty;
+		telemetryData.TrainPlayer2 = gameStatus.TrainData2 != null ? gameStatus.TrainData2.TrainID.ToString() : string.Empty;
+		// In a single player game, the second train is the rival's
+		telemetryData.RivalTrain = telemetryData.TrainPlayer2;
+		return telemetryData;
 	}
 
 	/// <summary>

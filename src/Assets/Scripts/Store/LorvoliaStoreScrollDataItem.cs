@@ -1,4 +1,3 @@
-using TelraTia.BelnoTra.Localization;
 using TelraTia.UnityIAP.Products;
 using TelraTia.UnityIAP;
 using TelraTia.StoreFront;

@@ -26,6 +26,15 @@ namespace TelraTia.AgeGates.Utilities
 			set { m_FlowAction = value; }
 		}
 
+		// How the age gate view asks and answers: its challenge, its close button, the attempts it allows,
+		// whether it saves the birth year and whether it shows its result or a leaving message.
+		public AgeGate.eChallengeType ChallengeType { get; set; }
+		public bool FullScreenCloseButtonEnabled { get; set; }
+		public int MaxAttempts { get; set; }
+		public bool SaveBirthYear { get; set; }
+		public bool ShowResultMessage { get; set; }
+		public bool ShowLeavingAgeGate { get; set; }
+
 		public void ShowAgeGate()
 		{
 			Dictionary<string, object> parameters = new Dictionary<string, object>();

@@ -4,6 +4,7 @@ using TelraTia.AgeGates.Legacy.Views;
 using UnityEngine.SceneManagement;
 using Landano.Advertisements.Utilities;
 using TelraTia.AgeGates;
+using TelraTia.AgeGates.Utilities;
 
 namespace Landano.Advertisements.Views
 {

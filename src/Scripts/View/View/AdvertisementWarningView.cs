@@ -1,5 +1,6 @@
 using System;
 using TelraTia.AgeGates;
+using TelraTia.AgeGates.Utilities;
 using TelraTia.BelnoTra.Views.Dialogs;
 using Landano.Advertisements.Configurations;
 using UnityEngine;

@@ -59,6 +59,14 @@ public class View : Subject
 	}
 
 	/**
+	* Whether the device runs at the lowest tier (such devices go through the buffer view between heavy scenes)
+	*/
+	protected bool IsLowEnd()
+	{
+		return ApplicationServices.Instance.TierService.CurrentTier == TierService.eDeviceTier.LOW;
+	}
+
+	/**
 	* Called by the flow once the scene of the view is loaded, with the flow parameters
 	*/
 	public virtual void OnViewLoaded(Dictionary<string, object> parameters)
