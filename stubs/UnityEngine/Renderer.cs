@@ -1,11 +1,12 @@
 // Stand-in for UnityEngine.Renderer and MeshRenderer (the Unity engine is not part of this project).
 // Nothing is drawn: a renderer holds its material, and its bounds are the world box of what it shows
 // (the laid-out text of a TextMesh on its object; otherwise an empty box at its position).
+// Scene data would give every renderer a material: here a renderer starts with a blank one.
 namespace UnityEngine
 {
     public class Renderer : Component
     {
-        Material m_SharedMaterial;
+        Material m_SharedMaterial = new Material { name = "Default-Material" };
         bool m_IsInstance;
 
         public bool enabled { get; set; } = true;

@@ -75,12 +75,15 @@ public class View : Subject
 		SetState(eStateId.LOADED);
 	}
 
+	/**
+	* The flow is told first, so that the view may trigger its next action as soon as it is opened
+	*/
 	public void OpenView(Dictionary<string, object> parameters)
 	{
 		SetState(eStateId.OPENING);
-		OnViewOpened();
-		SetState(eStateId.OPENED);
 		FlowManager.Instance.OnViewOpenedOrFocusGained();
+		SetState(eStateId.OPENED);
+		OnViewOpened();
 	}
 
 	public void CloseView(Dictionary<string, object> parameters = null)
@@ -103,9 +106,9 @@ public class View : Subject
 	{
 		m_Parameters = parameters ?? new Dictionary<string, object>();
 		SetState(eStateId.FOCUS_GAINING);
-		OnFocusGain();
-		SetState(eStateId.OPENED);
 		FlowManager.Instance.OnViewOpenedOrFocusGained();
+		SetState(eStateId.OPENED);
+		OnFocusGain();
 	}
 
 	/**
