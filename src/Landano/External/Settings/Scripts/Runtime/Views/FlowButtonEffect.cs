@@ -9,9 +9,33 @@ namespace TelraTia.BelnoTra
     {
         [SerializeField] private string m_Action = default;
 
+        private BUIButton m_Button = null;
+
         public string Action
         {
             set { m_Action = value; }
+        }
+
+        private void OnEnable()
+        {
+            m_Button = GetComponent<BUIButton>();
+            if (m_Button != null)
+            {
+                m_Button.Released += OnButtonReleased;
+            }
+        }
+
+        private void OnDisable()
+        {
+            if (m_Button != null)
+            {
+                m_Button.Released -= OnButtonReleased;
+            }
+        }
+
+        private void OnButtonReleased(IBUIButton button)
+        {
+            FlowManager.Instance.TriggerAction(m_Action);
         }
     }
 }
