@@ -263,6 +263,10 @@ public class ApplicationServices : MonoBehaviour
 	public void Init()
 	{
 		CreateInstance();
+		if (m_Instance != this)
+		{
+			return;
+		}
 		m_Services.Clear();
 		m_Services.Add(m_CharactersService);
         m_Services.Add(m_RivalDataService);
