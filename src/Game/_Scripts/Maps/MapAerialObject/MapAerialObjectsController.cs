@@ -11,6 +11,8 @@ public class MapAerialObjectsController : MonoBehaviour
         {MapAerialObject.eAerialObjects.FLYINGBIRD_ORANGE, "Prefabs/Aerials/FlyingBird_Orange"},
         {MapAerialObject.eAerialObjects.ALBATROSS, "Prefabs/Aerials/Albatross"},
         {MapAerialObject.eAerialObjects.PIDGEON, "Prefabs/Aerials/Bird"},
+        {MapAerialObject.eAerialObjects.SEAGULL, "Prefabs/Aerials/Seagull"},
+        {MapAerialObject.eAerialObjects.STERNA, "Prefabs/Aerials/Sterna"},
         {MapAerialObject.eAerialObjects.HOT_AIR_BALLOON_1, "Prefabs/Aerials/HotAirBalloons 1"},
         {MapAerialObject.eAerialObjects.HOT_AIR_BALLOON_2, "Prefabs/Aerials/HotAirBalloons 2"},
         {MapAerialObject.eAerialObjects.HOT_AIR_BALLOON_3, "Prefabs/Aerials/HotAirBalloons 3"},

@@ -115,7 +115,7 @@ public class TrainVFXController : MonoBehaviour
 
         if (ApplicationServices.Instance.TierService.GetTierForFeature(TierService.eFeatureID.OPTIONAL_VFX) != TierService.eDeviceTier.LOW)
         {
-            PlayTrainVFX(eTrainVFX.CHIMNEY_SMOKE, 0f);
+            PlayTrainVFX(eTrainVFX.CHIMNEY_SMOKE, -1f);
         }
     }
 

@@ -155,7 +155,7 @@ public class PayoffTrainCamera : MonoBehaviour
 	{
 		if (m_SpinningCog1 != null && m_SpinningCog2 != null && m_SpinningCog3)
 		{
-			this.StartStoppableCoroutine(SpinningCogs(), true);
+			m_SpinningCogs = this.StartStoppableCoroutine(SpinningCogs(), true);
 		}
 	}
 

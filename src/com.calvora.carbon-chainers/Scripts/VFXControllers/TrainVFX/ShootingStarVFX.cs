@@ -98,7 +98,7 @@ public class ShootingStarVFX : TrainBoostVFX
 
             m_FadeInTweener.Rewind();
 
-            m_FadeOutTweener = m_TrailRendererSharedMaterialCopy.DOFade(1.0f, "_TintColor", FADE_DURATION).OnComplete(OnTrailFaded);
+            m_FadeOutTweener = m_TrailRendererSharedMaterialCopy.DOFade(0.0f, "_TintColor", FADE_DURATION).OnComplete(OnTrailFaded);
             m_FadeOutTweener.SetAutoKill(false);
 
             m_FadeOutTweener.Rewind();

@@ -165,9 +165,9 @@ public class ThunderDriveVFX : TrainBoostVFX
 
 	public override void StartVFX(float duration)
 	{
-        base.StartVFX(duration);
-
         Reset();
+
+        base.StartVFX(duration);
 
         m_BoltParticleSystem.Play();
 		m_LingeringParticleSystemVertical.Play();

@@ -203,13 +203,13 @@ public class WaterBoostVFX : TrainBoostVFX
 
     public override void CleanUp()
     {
-        base.CleanUp();
-
         // Remove movement register
         if (m_TrainController != null)
         {
             m_TrainController.OnTrainMove -= MoveWagons;
         }
+
+        base.CleanUp();
 
         // Destroy material deep copy
         if (m_WaterMat != null)
