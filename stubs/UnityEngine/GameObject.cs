@@ -18,6 +18,8 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal SceneData m_Scene;
         internal bool m_IsAsset;
+        // Made by the filler for a serialized field: scene data that the stand-in placed under the field's owner.
+        internal bool m_FilledForField;
         Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }

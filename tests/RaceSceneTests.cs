@@ -1,0 +1,242 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Xunit.Abstractions;
+
+public class RaceSceneTests : EngineTest
+{
+    readonly ITestOutputHelper m_Out;
+    public RaceSceneTests(ITestOutputHelper output) { m_Out = output; }
+
+    static FlowManager Flow { get { return FlowManager.Instance; } }
+
+    // Boots the game as the player does, up to the application services.
+    static void Boot()
+    {
+        // The boot scene's cameras, kept across scenes.
+        var main = new GameObject("MainCamera");
+        main.SetActive(false);
+        main.AddComponent<Camera>();
+        main.AddComponent<ManagedCamera>().m_CameraName = "MainCamera";
+        UnityEngine.Object.DontDestroyOnLoad(main);
+        main.SetActive(true);
+        var gui = new GameObject("GUICamera");
+        gui.SetActive(false);
+        var guiCamera = gui.AddComponent<Camera>();
+        guiCamera.orthographic = true;
+        guiCamera.orthographicSize = 384f;
+        gui.AddComponent<ManagedCamera>().m_CameraName = "GUICamera";
+        UnityEngine.Object.DontDestroyOnLoad(gui);
+        gui.SetActive(true);
+
+        Flow.Initialize("XML/Flow", "GAME_RELATED_INITIALIZER");
+        Flow.Launch();
+        for (int i = 0; i < 3000 && ApplicationServices.IsInstanceNull; i++) EngineHost.Frame();
+        Assert.False(ApplicationServices.IsInstanceNull);
+        for (int i = 0; i < 3000 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MAIN_MENU"); i++) EngineHost.Frame();
+        Assert.Equal("MAIN_MENU", Flow.CurrentView.Key);
+        Assert.False(ApplicationServices.IsInstanceNull, "application services kept across scenes");
+    }
+
+    static void SetField(object target, string field, object value)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) { f.SetValue(target, value); return; }
+        }
+        throw new ArgumentException(field);
+    }
+
+    // A train's visual prefab holds the id of its train.
+    static void TrainVisualPrefab(GameEnums.eTrainIDs id)
+    {
+        SetField(Resources.Load<TrainVisual>(GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH[id]), "m_TrainID", id);
+    }
+
+    static TrackAnchor Anchor(GameObject piece, string name, Vector3 position, Vector3 outward)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(piece.transform, false);
+        go.transform.localPosition = position;
+        go.transform.localRotation = Quaternion.LookRotation(outward);
+        var anchor = go.AddComponent<TrackAnchor>();
+        anchor.m_AnchorPosition = go.transform;
+        return anchor;
+    }
+
+    static TrackPath Path(GameObject lane, string id, TrackAnchor start, TrackAnchor end, string next)
+    {
+        var go = new GameObject("Path" + id);
+        go.transform.SetParent(lane.transform, false);
+        var path = go.AddComponent<TrackPath>();
+        path.m_Id = id;
+        path.m_StartAnchor = start;
+        path.m_EndAnchor = end;
+        path.m_ConnectingPaths.Add(next);
+        return path;
+    }
+
+    // A track event on a path, with the components it fires.
+    static void Event(GameObject lane, string name, TrackPath path, float ratio, params Type[] components)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(lane.transform, false);
+        var trackEvent = go.AddComponent<TrackAttachedEvent>();
+        trackEvent.m_TrackPath = path;
+        trackEvent.m_RatioOnPath = ratio;
+        foreach (Type type in components)
+        {
+            trackEvent.TrackAttachedEventComponents.Add((TrackAttachedEventComponent)go.AddComponent(type));
+        }
+    }
+
+    // One lane: a closed lap of four paths (two 100-unit straights joined by two turns), the start and the lap line
+    // at its beginning.
+    static RaceLane Lane(GameObject track, string name, float z)
+    {
+        var lane = new GameObject(name);
+        lane.transform.SetParent(track.transform, false);
+        lane.transform.localPosition = new Vector3(0f, 0f, z);
+        var a = Path(lane, name + "A", Anchor(lane, "A0", Vector3.zero, Vector3.left), Anchor(lane, "A1", new Vector3(100f, 0f, 0f), Vector3.right), name + "B");
+        var b = Path(lane, name + "B", Anchor(lane, "B0", new Vector3(100f, 0f, 0f), Vector3.left), Anchor(lane, "B1", new Vector3(100f, 0f, 10f), Vector3.left), name + "C");
+        Path(lane, name + "C", Anchor(lane, "C0", new Vector3(100f, 0f, 10f), Vector3.right), Anchor(lane, "C1", new Vector3(0f, 0f, 10f), Vector3.left), name + "D");
+        Path(lane, name + "D", Anchor(lane, "D0", new Vector3(0f, 0f, 10f), Vector3.right), Anchor(lane, "D1", Vector3.zero, Vector3.right), name + "A");
+        Event(lane, "Start", a, 0f, typeof(StartTrackAttachedEventComponent));
+        Event(lane, "Lap", a, 0.5f, typeof(LapTrackAttachedEventComponent));
+        var raceLane = lane.AddComponent<RaceLane>();
+        SetField(raceLane, "m_StartTrackPath", a);
+        SetField(raceLane, "m_SecondTrackPath", b);
+        return raceLane;
+    }
+
+    // The track scene as it would be saved: the race's services and the level (two lanes), baked as the editor bakes it.
+    static void LayOutTrack(Scene scene, LoadSceneMode mode)
+    {
+        if (scene.name != "FunnelTunnel") return;
+        GameObject root = scene.GetRootGameObjects()[0];
+
+        var servicesPrefab = Resources.Load<GameSceneServices>("GameSceneServices");
+        var context = servicesPrefab.RaceController.RaceContext.gameObject;
+        if (context.transform.childCount == 0)
+        {
+            foreach (var state in new[] { Tuple.Create("NONE", typeof(RaceNoneState), ""), Tuple.Create("INIT", typeof(RaceInitState), "PREVIEW"),
+                Tuple.Create("PREVIEW", typeof(RacePreviewState), "START"), Tuple.Create("START", typeof(RaceStartState), "RACING"),
+                Tuple.Create("RACING", typeof(RaceRacingState), ""), Tuple.Create("END", typeof(RaceEndState), "") })
+            {
+                var go = new GameObject(state.Item1);
+                go.transform.SetParent(context.transform, false);
+                var raceState = (RaceBaseState)go.AddComponent(state.Item2);
+                raceState.m_RaceStateId = state.Item1;
+                raceState.m_NextRaceStateId = state.Item3;
+            }
+        }
+        UnityEngine.Object.Instantiate(servicesPrefab).transform.SetParent(root.transform, false);
+
+        var utilitiesPrefab = Resources.Load<RaceUtilities>("RaceUtilities");
+        var utilities = UnityEngine.Object.Instantiate(utilitiesPrefab);
+        utilities.transform.SetParent(root.transform, false);
+        var lanes = new System.Collections.Generic.List<RaceLane> { Lane(utilities.gameObject, "Left", 0f), Lane(utilities.gameObject, "Right", 30f) };
+        SetField(utilities, "m_RaceLanes", lanes);
+        utilities.UpdateInfos();
+    }
+
+    // The VS loading screen prefab's seven rival stars.
+    static GGTLoadingScreenRivalStars LoadingScreenStars()
+    {
+        var loading = Resources.Load<GGTLoadingScreen>("Prefabs/Loading/GGTLoading");
+        var stars = (GGTLoadingScreenRivalStars)typeof(GGTLoadingScreen).GetField("m_RightStars", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loading);
+        var list = (System.Collections.Generic.List<GameObject>)typeof(GGTLoadingScreenRivalStars).GetField("m_RivalStars", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(stars);
+        for (int i = list.Count; i < 7; i++)
+        {
+            var star = new GameObject("Star" + i);
+            star.transform.SetParent(stars.transform, false);
+            list.Add(star);
+        }
+        // The reward's cogs wait hidden.
+        foreach (string cog in new[] { "m_CogPiece1", "m_CogPiece2", "m_CogPiece3" })
+        {
+            ((GameObject)typeof(GGTLoadingScreen).GetField(cog, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loading)).SetActive(false);
+        }
+        // Where the trains come from and where they crash.
+        Action<string, float> place = (field, x) => ((Transform)typeof(GGTLoadingScreen).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loading)).localPosition = new Vector3(x, 0f, 0f);
+        place("m_LeftTrainOutViewPosition", -1000f);
+        place("m_LeftTrainInViewPosition", -300f);
+        place("m_LeftTrainFinalViewPosition", -200f);
+        place("m_RightTrainOutViewPosition", 1000f);
+        place("m_RightTrainInViewPosition", 300f);
+        place("m_RightTrainFinalViewPosition", 200f);
+        return stars;
+    }
+
+    // A single-player race against a level-5 rival for two cogs, picked from the menus.
+    static void PickRace()
+    {
+        var status = ApplicationServices.Instance.GameStatusService;
+        status.GameMode = GameEnums.eGameModes.SINGLE_PLAYER;
+        status.TrainData1 = status.TrainCollection.FindById(GameEnums.eTrainIDs.LORVOLIA);
+        status.TrainData2 = status.TrainCollection.FindById(GameEnums.eTrainIDs.NIA);
+        status.TrackData = status.TrackCollection.FindByType(GameEnums.eTrackTypes.FUNNEL_TUNNEL);
+        status.CurrentMissionReward = 2;
+        status.RivalLevel = 5;
+        TrainVisualPrefab(GameEnums.eTrainIDs.LORVOLIA);
+        TrainVisualPrefab(GameEnums.eTrainIDs.NIA);
+        SceneManager.sceneLoaded += LayOutTrack;
+    }
+
+    // As the track selection does: the loading screen, and once it has shown, the race scene.
+    static void ShowLoadingScreenThenRace()
+    {
+        Action onShown = null;
+        onShown = () =>
+        {
+            ApplicationServices.Instance.LoadingScreenService.m_OnLoadingScreenShown -= onShown;
+            Flow.TriggerAction("GO_TO_GAMESCENE", null, null, LoadSceneMode.Single);
+        };
+        ApplicationServices.Instance.LoadingScreenService.m_OnLoadingScreenShown += onShown;
+        ApplicationServices.Instance.LoadingScreenService.Show();
+    }
+
+    [Fact]
+    public void PickingARaceShowsTheVersusScreenThenLoadsTheTrackAndBothTrains()
+    {
+        Boot();
+        PickRace();
+        var stars = LoadingScreenStars();
+        ShowLoadingScreenThenRace();
+
+        // The trains come in from both sides and crash together; then the rival's stars, the reward's cogs and the VS logo.
+        var screen = UnityEngine.Object.FindObjectOfType<GGTLoadingScreen>();
+        var trains = screen.GetComponentsInChildren<TrainVisual>();
+        Assert.Equal(2, trains.Length);
+        Assert.Equal(-1000f, trains[0].transform.localPosition.x, 1);
+        Assert.Equal(1000f, trains[1].transform.localPosition.x, 1);
+        Assert.False(screen.transform.Find("m_RightStars").gameObject.activeSelf);
+        EngineHost.Wait(1.5f);
+        Assert.Equal(-200f, trains[0].transform.localPosition.x, 1);
+        Assert.Equal(200f, trains[1].transform.localPosition.x, 1);
+        // Rival level 5: the pattern 0011111.
+        var shownStars = screen.transform.Find("m_RightStars");
+        Assert.True(shownStars.gameObject.activeSelf);
+        for (int i = 0; i < 7; i++)
+        {
+            Assert.Equal(i < 5, shownStars.Find("Star" + i).gameObject.activeSelf);
+        }
+        Assert.True(screen.transform.Find("m_CogPiece1").gameObject.activeSelf);
+        Assert.True(screen.transform.Find("m_CogPiece2").gameObject.activeSelf);
+        Assert.False(screen.transform.Find("m_CogPiece3").gameObject.activeSelf);
+        Assert.True(screen.transform.Find("m_VSLogo").gameObject.activeSelf);
+        Assert.Equal("MAIN_MENU", Flow.CurrentView.Key);
+
+        // Two seconds after the logo, the race scene: the track, both trains with their visuals, and the loading screen gone.
+        EngineHost.Wait(3f);
+        Assert.Equal("GAME_SCENE", Flow.CurrentView.Key);
+        Assert.True(SceneManager.GetSceneByName("FunnelTunnel").isLoaded);
+        var loading = UnityEngine.Object.FindObjectOfType<GameSceneLoadingManager>();
+        Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, loading.TrainControllerOne.TrainVisual.TrainID);
+        Assert.Equal(GameEnums.eTrainIDs.NIA, loading.TrainControllerTwo.TrainVisual.TrainID);
+        Assert.True(UnityEngine.Object.FindObjectOfType<GGTLoadingScreen>() == null);
+    }
+}
