@@ -3,12 +3,12 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
+// The race scene, entered as the menus enter it: the VS loading screen, then GO_TO_GAMESCENE -> GameSceneView, whose
+// track scene loads empty here; the test lays out what it would hold (the race's services, two lanes of rails with
+// their start and lap events, the cameras' dolly tracks) when it loads.
 public class RaceSceneTests : EngineTest
 {
-    readonly ITestOutputHelper m_Out;
-    public RaceSceneTests(ITestOutputHelper output) { m_Out = output; }
 
     static FlowManager Flow { get { return FlowManager.Instance; } }
 
@@ -112,6 +112,19 @@ public class RaceSceneTests : EngineTest
         return raceLane;
     }
 
+    // The scene's data reaches further down than the stand-in's filler goes: fill what is still empty below.
+    static void FillDeeper(GameObject root)
+    {
+        var fill = typeof(GameObject).Assembly.GetType("UnityEngine.Serializer").GetMethod("FillObject", BindingFlags.Static | BindingFlags.NonPublic);
+        for (int pass = 0; pass < 2; pass++)
+        {
+            foreach (var t in root.GetComponentsInChildren<Transform>(true))
+            {
+                fill.Invoke(null, new object[] { t.gameObject, 1 });
+            }
+        }
+    }
+
     // The track scene as it would be saved: the race's services and the level (two lanes), baked as the editor bakes it.
     static void LayOutTrack(Scene scene, LoadSceneMode mode)
     {
@@ -133,9 +146,33 @@ public class RaceSceneTests : EngineTest
                 raceState.m_NextRaceStateId = state.Item3;
             }
         }
+        FillDeeper(servicesPrefab.gameObject);
+        var cameras = (System.Collections.Generic.List<PlayerCamerasController>)typeof(GameCamerasController).GetField("m_PlayerCamerasControllers", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(servicesPrefab.GameCamerasController);
+        foreach (string side in new[] { "Left", "Right" })
+        {
+            if (cameras.Count == 2) break;
+            var playerCameras = Resources.Load<PlayerCamerasController>("Cameras/" + side + "/PlayerCamerasController");
+            playerCameras.transform.SetParent(servicesPrefab.GameCamerasController.transform, false);
+            cameras.Add(playerCameras);
+        }
         UnityEngine.Object.Instantiate(servicesPrefab).transform.SetParent(root.transform, false);
 
         var utilitiesPrefab = Resources.Load<RaceUtilities>("RaceUtilities");
+        // The final cameras run along a dolly track.
+        foreach (var dollyController in utilitiesPrefab.GetComponentsInChildren<TimeBasedDollyCameraController>(true))
+        {
+            var field = typeof(TimeBasedDollyCameraController).GetField("m_CinemachineVirtualCamera", BindingFlags.Instance | BindingFlags.NonPublic);
+            var virtualCamera = (Cinemachine.CinemachineVirtualCamera)field.GetValue(dollyController);
+            if (virtualCamera == null)
+            {
+                virtualCamera = dollyController.gameObject.AddComponent<Cinemachine.CinemachineVirtualCamera>();
+                field.SetValue(dollyController, virtualCamera);
+            }
+            if (virtualCamera.GetComponent<Cinemachine.CinemachineTrackedDolly>() == null)
+            {
+                virtualCamera.gameObject.AddComponent<Cinemachine.CinemachineTrackedDolly>().m_Path = virtualCamera.gameObject.AddComponent<Cinemachine.CinemachinePath>();
+            }
+        }
         var utilities = UnityEngine.Object.Instantiate(utilitiesPrefab);
         utilities.transform.SetParent(root.transform, false);
         var lanes = new System.Collections.Generic.List<RaceLane> { Lane(utilities.gameObject, "Left", 0f), Lane(utilities.gameObject, "Right", 30f) };
@@ -184,6 +221,13 @@ public class RaceSceneTests : EngineTest
         TrainVisualPrefab(GameEnums.eTrainIDs.LORVOLIA);
         TrainVisualPrefab(GameEnums.eTrainIDs.NIA);
         SceneManager.sceneLoaded += LayOutTrack;
+
+        // The train prefab's parts point at its own vehicle.
+        var train = Resources.Load<TrainController>("Prefabs/Trains/BasicTrain");
+        foreach (var anchors in train.GetComponentsInChildren<TrainCameraAnchorController>(true))
+        {
+            SetField(anchors, "m_VehicleBase", train.Vehicle);
+        }
     }
 
     // As the track selection does: the loading screen, and once it has shown, the race scene.
