@@ -18,6 +18,7 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal SceneData m_Scene;
         internal bool m_IsAsset;
+        internal bool m_Filled; // made by filling in place of scene data
         Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }

@@ -97,6 +97,8 @@ namespace UnityEngine.SceneManagement
             var component = target as Component;
             var go = component != null ? component.gameObject : target as GameObject;
             if (go == null) return;
+            // An object that filling put under its owner stands for scene data, which would have held it as a root
+            if (go.transform.parent != null && go.m_Filled && !go.IsAsset) go.transform.SetParent(null, true);
             if (go.transform.parent != null)
             {
                 Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");

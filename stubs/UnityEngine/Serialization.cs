@@ -93,6 +93,7 @@ namespace UnityEngine
             {
                 if (owner == null || depth >= MaxFillDepth) return null;
                 var child = new GameObject(fieldName);
+                child.m_Filled = true;
                 child.m_ActiveSelf = false;
                 child.transform.SetParent(owner.transform, false);
                 Component component = type == typeof(GameObject) || type == typeof(Transform) ? child.transform : child.AddComponent(type);

@@ -306,7 +306,7 @@ public class RivalMissionIcon : MonoBehaviour
     public void ReparentCogRewardVisuals(Transform parent)
     {
         m_CogRewardAnchor.transform.parent = parent;
-        m_LeftPieceRewardTweener.Kill();
+        if (m_LeftPieceRewardTweener != null) m_LeftPieceRewardTweener.Kill();
     }
 
     public void PlayUnlockAnimation()

@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// The mission map, the card payoff after a won race, the cog upgrade and the card evolution, as the flow reaches them.
+public class MissionMapTests : EngineTest
+{
+    static FlowManager Flow { get { return FlowManager.Instance; } }
+
+    static readonly GameEnums.eTrackTypes[] ZONES =
+    {
+        GameEnums.eTrackTypes.FUNNEL_TUNNEL, GameEnums.eTrackTypes.DARING_DOCKS,
+        GameEnums.eTrackTypes.CHILLY_CASTLE, GameEnums.eTrackTypes.ROARING_FALLS
+    };
+
+    [Fact]
+    public void FirstMapShowsTheFunnelTunnelRivalOnlyAndItsZoneStartsTheRace()
+    {
+        Boot();
+        OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+        Assert.Empty(Debug.Errors);
+
+        // Two rivals of Lorvolia's first pool, each on a zone of its own; "0/6" to the first evolution.
+        var icons = Object.FindObjectsOfType<RivalMissionIcon>();
+        Assert.Equal(2, icons.Length);
+        Assert.All(icons, i => Assert.Contains(i.RivalId, new[] { GameEnums.eTrainIDs.JAMES, GameEnums.eTrainIDs.PERCY, GameEnums.eTrainIDs.EMILY }));
+        Assert.NotEqual(icons[0].MissionAnchor.m_TrackType, icons[1].MissionAnchor.m_TrackType);
+        var ui = Object.FindObjectOfType<MissionMap>().MissionMapUI;
+        Assert.Equal("0", ui.DefeatedRivalText.m_Text.text);
+        Assert.Equal("/6", ui.RivalPoolText.m_Text.text);
+
+        // The first time, only the funnel tunnel's rival is shown.
+        var funnel = icons.Single(i => i.transform.Find("m_VisualContainer").gameObject.activeSelf);
+        Assert.Equal(GameEnums.eTrackTypes.FUNNEL_TUNNEL, funnel.MissionAnchor.m_TrackType);
+
+        // Its zone picks that rival and track, then the loading screen shows and the race starts.
+        Tap(funnel.MissionAnchor.m_Button);
+        var status = ApplicationServices.Instance.GameStatusService;
+        Assert.Equal(funnel.RivalId, status.TrainData2.TrainID);
+        Assert.Equal(GameEnums.eTrackTypes.FUNNEL_TUNNEL, status.TrackData.TrackTypeID);
+        EngineHost.Wait(2f);
+        Assert.NotNull(Object.FindObjectOfType<GGTLoadingScreen>());
+        EngineHost.Wait(4f);
+        Assert.Equal("GO_TO_GAMESCENE", Flow.LastUsedActionKey);
+    }
+
+    [Fact]
+    public void ALockedZoneGoesToTheStoreAndBackGoesToCharacterSelect()
+    {
+        Boot();
+        SaveManager.Instance.Save(MissionMap.FTUX_COMPLETED_KEY, true);
+        OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+        var locked = Object.FindObjectsOfType<RivalMissionIcon>().Single(i => i.MissionAnchor.m_TrackType != GameEnums.eTrackTypes.FUNNEL_TUNNEL);
+        Assert.False(locked.MissionAnchor.m_IsUnlocked);
+
+        var lockedTrack = locked.MissionAnchor.m_TrackType;
+        Tap(locked.MissionAnchor.m_Button);
+        Assert.Equal("GO_TO_STORE", Flow.LastUsedActionKey);
+        EngineHost.Frames(5);
+        Assert.Equal("STORE", Flow.CurrentView.Key);
+        Assert.Equal(GameConstants.TRACK_ID_TO_TRACK_PACK[lockedTrack], ((Dictionary<string, object>)typeof(View).GetField("m_Parameters", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Flow.CurrentView))["SnapToPack"]);
+
+        OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+        Input.PressKey(KeyCode.Escape);
+        EngineHost.Frame();
+        Input.ReleaseKey(KeyCode.Escape);
+        EngineHost.Frames(5);
+        Assert.Equal("GO_TO_PLAYER_SELECTION", Flow.LastUsedActionKey);
+    }
+
+    static void Tap(UIButton button)
+    {
+        button.OnButtonDown();
+        button.OnButtonUp();
+        button.OnButtonFire();
+        EngineHost.Frames(1);
+    }
+
+    internal static void Boot()
+    {
+        // The GUI camera of the boot scene.
+        var guiCamera = new GameObject("GUICamera");
+        guiCamera.SetActive(false);
+        var camera = guiCamera.AddComponent<Camera>();
+        camera.orthographic = true;
+        camera.orthographicSize = 384f;
+        guiCamera.AddComponent<ManagedCamera>().m_CameraName = "GUICamera";
+        guiCamera.SetActive(true);
+
+        Flow.Initialize("XML/Flow", "GAME_RELATED_INITIALIZER");
+        Flow.Launch();
+        for (int i = 0; i < 600 && (Flow.CurrentView == null || Flow.CurrentView.Key == "GAME_RELATED_INITIALIZER"); i++)
+        {
+            EngineHost.Frame();
+        }
+        EngineHost.Frames(3);
+
+        // The boot scene's services hold the evolution ramp textures of the cards.
+        var maps = new List<CharactersService.CardEvolutionTextureMap>();
+        foreach (CharacterCard.eCharacterEvolution evolution in Enum.GetValues(typeof(CharacterCard.eCharacterEvolution)))
+        {
+            var entry = new CharactersService.CardEvolutionTextureMap();
+            Set(entry, "m_Evolution", evolution);
+            Set(entry, "m_EvolutionRampTexturePath", "Textures/Cards/Ramp_" + evolution);
+            maps.Add(entry);
+        }
+        Set(ApplicationServices.Instance.CharactersService, "m_CardEvolutionTextureMap", maps);
+        // The train visual prefabs, each with its train.
+        foreach (var pair in GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH)
+        {
+            Set(Resources.Load<TrainVisual>(pair.Value), "m_TrainID", pair.Key);
+        }
+        LayOutCards(Resources.Load<CharacterCard>("Prefabs/CharacterCard/CharacterCard").gameObject);
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+    }
+
+    // Scene data deeper than the stand-in's filler goes (the particle systems of the attractors, the text meshes
+    // of the counters...): each behaviour of the scene, and each plain serialized part of it, is filled in its turn.
+    internal static void FillDeeper(GameObject root)
+    {
+        const System.Reflection.BindingFlags STATIC = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+        Type serializer = typeof(GameObject).Assembly.GetType("UnityEngine.Serializer");
+        var fill = serializer.GetMethod("Fill", STATIC);
+        var fillPlain = serializer.GetMethod("FillPlain", STATIC);
+        var serializedFields = serializer.GetMethod("SerializedFields", STATIC);
+        foreach (var behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            fill.Invoke(null, new object[] { behaviour, 0 });
+            foreach (System.Reflection.FieldInfo field in (System.Reflection.FieldInfo[])serializedFields.Invoke(null, new object[] { behaviour.GetType() }))
+            {
+                object value = field.GetValue(behaviour);
+                if (value != null && !(value is Object) && !(value is string) && field.FieldType.IsClass && field.FieldType.IsDefined(typeof(SerializableAttribute), false))
+                {
+                    fillPlain.Invoke(null, new object[] { value, behaviour, 0 });
+                }
+            }
+        }
+    }
+
+    // A card as its prefab holds it: a row of empty and full cogs per stat.
+    static void LayOutCards(GameObject root)
+    {
+        foreach (var card in root.GetComponentsInChildren<CharacterCard>(true))
+        {
+            foreach (string stat in new[] { "m_StartingSpeedCogStats", "m_AccelerationCogStats", "m_BoostCogStats" })
+            {
+                var cogs = new List<CharacterCard.CogStat>();
+                for (int i = 0; i < 6; i++)
+                {
+                    var cog = new CharacterCard.CogStat();
+                    Set(cog, "m_EmptyCog", Child<MeshRenderer>(card.gameObject, stat + "Empty" + i));
+                    Set(cog, "m_StatCog", Child<MeshRenderer>(card.gameObject, stat + "Full" + i));
+                    cogs.Add(cog);
+                }
+                Set(card, stat, cogs);
+            }
+        }
+    }
+
+    static void OpenMap(GameEnums.eTrainIDs trainId, Dictionary<string, object> parameters = null)
+    {
+        var status = ApplicationServices.Instance.GameStatusService;
+        status.GameMode = GameEnums.eGameModes.SINGLE_PLAYER;
+        status.TrainData1 = status.TrainCollection.FindById(trainId);
+        SceneManager.sceneLoaded -= LayOutMap;
+        SceneManager.sceneLoaded += LayOutMap;
+        Flow.TriggerAction("GO_TO_MISSION_SELECTION", parameters ?? new Dictionary<string, object> { { MissionSelectionView.FROM_PLAYER_SELECTION_KEY, true } });
+        EngineHost.Frames(5);
+    }
+
+    // What the map scene holds: a zone per track, each with its anchor, border, highlights and button.
+    static void LayOutMap(Scene scene, LoadSceneMode mode)
+    {
+        if (scene.name != "MissionSelectionView") return;
+        var map = scene.GetRootGameObjects()[0].GetComponentInChildren<MissionMap>(true);
+        var anchors = new List<MissionMap.MissionAnchor>();
+        foreach (var track in ZONES)
+        {
+            var zone = new GameObject(track.ToString());
+            zone.transform.SetParent(map.transform, false);
+            anchors.Add(new MissionMap.MissionAnchor
+            {
+                m_TrackType = track,
+                m_TrackAnchor = Child<Transform>(zone, "m_TrackAnchor"),
+                m_ZoneBorder = Child<MeshRenderer>(zone, "m_ZoneBorder"),
+                m_SelectedHighlight = Child<Transform>(zone, "m_SelectedHighlight"),
+                m_SelectedZoneHighlight = Child<Transform>(zone, "m_SelectedZoneHighlight"),
+                m_Button = Child<UIButton>(zone, "m_Button"),
+            });
+        }
+        Set(map, "m_SerializedMissionAnchors", anchors);
+        FillDeeper(scene.GetRootGameObjects()[0]);
+        LayOutCards(scene.GetRootGameObjects()[0]);
+        SceneManager.sceneLoaded -= LayOutMap;
+    }
+
+    static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        var child = new GameObject(name);
+        child.transform.SetParent(parent.transform, false);
+        return child.GetComponent<T>() ?? child.AddComponent<T>();
+    }
+}
