@@ -72,6 +72,76 @@ public class MissionMapTests : EngineTest
         Assert.Equal("GO_TO_PLAYER_SELECTION", Flow.LastUsedActionKey);
     }
 
+    [Fact]
+    public void AfterAWonRaceThePayoffFliesTheRewardCogsToTheCardAndReturnsToTheMap()
+    {
+        Boot();
+        var status = ApplicationServices.Instance.GameStatusService;
+        status.GameMode = GameEnums.eGameModes.SINGLE_PLAYER;
+        status.TrainData1 = status.TrainCollection.FindById(GameEnums.eTrainIDs.LORVOLIA);
+        status.TrainAwaitingPayoff = GameEnums.eTrainIDs.LORVOLIA;
+        status.CurrentMissionReward = 2;
+
+        SceneManager.sceneLoaded += LayOutPayoff;
+        Flow.TriggerAction("GO_TO_CARD_EVOLUTION");
+        EngineHost.Frames(5);
+        Assert.Equal("CARD_EVOLUTION", Flow.CurrentView.Key);
+        Assert.Empty(Debug.Errors);
+
+        // The train turns into its card and the reward's cog pieces fly into its wheel (not yet full: no upgrade);
+        // then the map comes back.
+        SceneManager.sceneLoaded += LayOutMap;
+        EngineHost.Wait(30f);
+        Assert.Equal(0, status.CurrentMissionReward);
+        Assert.Equal(GameEnums.eTrainIDs.NONE, status.TrainAwaitingPayoff);
+        Assert.Equal("MISSION_SELECTION", Flow.CurrentView.Key);
+        Assert.Null(Object.FindObjectOfType<CardEvolutionSceneView>());
+    }
+
+    // Lists of scene parts the payoff scene holds (renderers to fade, parts hidden per level...): a few of each.
+    static void FillLists(GameObject root)
+    {
+        Type serializer = typeof(GameObject).Assembly.GetType("UnityEngine.Serializer");
+        const System.Reflection.BindingFlags STATIC = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+        var serializedFields = serializer.GetMethod("SerializedFields", STATIC);
+        var fillPlain = serializer.GetMethod("FillPlain", STATIC);
+        foreach (var behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            foreach (System.Reflection.FieldInfo field in (System.Reflection.FieldInfo[])serializedFields.Invoke(null, new object[] { behaviour.GetType() }))
+            {
+                var list = field.GetValue(behaviour) as System.Collections.IList;
+                if (list == null || list.Count > 0 || !field.FieldType.IsGenericType) continue;
+                Type item = field.FieldType.GetGenericArguments()[0];
+                for (int i = 0; i < 8; i++)
+                {
+                    if (typeof(Component).IsAssignableFrom(item) && !item.IsAbstract)
+                    {
+                        var child = new GameObject(field.Name + i);
+                        child.transform.SetParent(behaviour.transform, false);
+                        list.Add(item == typeof(Transform) ? child.transform : child.AddComponent(item));
+                    }
+                    else if (item.IsClass && !typeof(Object).IsAssignableFrom(item) && item.IsDefined(typeof(SerializableAttribute), false) && item.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        object value = Activator.CreateInstance(item);
+                        fillPlain.Invoke(null, new object[] { value, behaviour, 0 });
+                        list.Add(value);
+                    }
+                }
+            }
+        }
+    }
+
+    static void LayOutPayoff(Scene scene, LoadSceneMode mode)
+    {
+        if (scene.name != "CardEvolutionSceneView") return;
+        FillDeeper(scene.GetRootGameObjects()[0]);
+        FillLists(scene.GetRootGameObjects()[0]);
+        FillDeeper(scene.GetRootGameObjects()[0]);
+        FillDeeper(scene.GetRootGameObjects()[0]);
+        LayOutCards(scene.GetRootGameObjects()[0]);
+        SceneManager.sceneLoaded -= LayOutPayoff;
+    }
+
     static void Tap(UIButton button)
     {
         button.OnButtonDown();
@@ -114,7 +184,10 @@ public class MissionMapTests : EngineTest
         {
             Set(Resources.Load<TrainVisual>(pair.Value), "m_TrainID", pair.Key);
         }
-        LayOutCards(Resources.Load<CharacterCard>("Prefabs/CharacterCard/CharacterCard").gameObject);
+        var cardPrefab = Resources.Load<CharacterCard>("Prefabs/CharacterCard/CharacterCard").gameObject;
+        LayOutCards(cardPrefab);
+        FillLists(cardPrefab);
+        FillDeeper(cardPrefab);
     }
 
     static void Set(object target, string field, object value)
