@@ -46,7 +46,7 @@ public class MissionSelectionView : View
 
         //Not playing main menu when we go back from Card Evolution
         bool shouldEvolveCard = m_Parameters.ContainsKey(SHOULD_EVOLVE_CARD_KEY) && (bool)m_Parameters[SHOULD_EVOLVE_CARD_KEY] == true;
-        if (FlowManager.Instance.LastActiveViewKey != "PLAYER_SELECTION" || !shouldEvolveCard)
+        if (FlowManager.Instance.LastActiveViewKey != "CARD_EVOLUTION" || !shouldEvolveCard)
         {
             //Playing main menu if we load the view again after touring for more character,
             //or it is already set to start from mission map

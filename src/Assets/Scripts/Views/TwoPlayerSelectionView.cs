@@ -296,7 +296,7 @@ public class TwoPlayerSelectionView : View
             m_P1Preview.gameObject.SetActive(true);
             m_P1Preview.LoadTrain(m_P1SelectScrollCtrl.TrainCard.TrainID);
         }
-        else
+        else if (m_P1Preview != null)
         {
             m_P1Preview.gameObject.SetActive(false);
         }
@@ -307,7 +307,7 @@ public class TwoPlayerSelectionView : View
             m_P2Preview.gameObject.SetActive(true);
             m_P2Preview.LoadTrain(m_P2SelectScrollCtrl.TrainCard.TrainID);
         }
-        else
+        else if (m_P2Preview != null)
         {
             m_P2Preview.gameObject.SetActive(false);
         }

@@ -429,13 +429,13 @@ public class CharacterCard : GGTScrollerElement
 		//Destroying dynamically instantiate game objects
 		if(m_AnimatedFaceIcon != null)
 		{
-			Destroy(m_AnimatedFaceIcon);
+			Destroy(m_AnimatedFaceIcon.gameObject);
 			m_AnimatedFaceIcon = null;
 		}
 
 		if(m_AnimatedBackground != null)
 		{
-			Destroy(m_AnimatedBackground);
+			Destroy(m_AnimatedBackground.gameObject);
 			m_AnimatedBackground = null;
 		}
 
@@ -775,9 +775,9 @@ public class CharacterCard : GGTScrollerElement
 					.OnStart(CardFlipVOAndSFX)
 			)
 			.Join(base.transform.DOLocalMove(base.transform.localPosition + new UnityEngine.Vector3(flipPosition.x, flipPosition.y, 0), CARD_ZOOM_DURATION))
-			.Append(base.transform.DOLocalRotate(base.transform.rotation.eulerAngles + new UnityEngine.Vector3(0, 180.0f, 0), CARD_FLIP_SPEED, RotateMode.Fast)).SetEase(Ease.InOutElastic)
-			.Append(base.transform.DOScale(new UnityEngine.Vector3(localScale.x, localScale.y, localScale.z), CARD_STAMP_DOWN_DURATION)).SetEase(Ease.OutQuad)
-			.Join(base.transform.DOLocalMove(unflipPosition, CARD_STAMP_DOWN_DURATION)).SetEase(Ease.OutQuad)
+			.Append(base.transform.DOLocalRotate(base.transform.rotation.eulerAngles + new UnityEngine.Vector3(0, 180.0f, 0), CARD_FLIP_SPEED, RotateMode.Fast).SetEase(Ease.InOutElastic))
+			.Append(base.transform.DOScale(new UnityEngine.Vector3(localScale.x, localScale.y, localScale.z), CARD_STAMP_DOWN_DURATION).SetEase(Ease.OutQuad))
+			.Join(base.transform.DOLocalMove(unflipPosition, CARD_STAMP_DOWN_DURATION).SetEase(Ease.OutQuad))
 			.OnComplete(
 				()=>
 				{
