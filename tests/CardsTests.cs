@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// What a scroller's scene holds and the filler can't give (shared references, lists, clipping points, row anchors),
+// laid out in code as the scene would hold it, as each scene is made and before its view is told it is loaded.
+static class ScrollerScene
+{
+    const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+    public static void LayOutEachScene()
+    {
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            // The services' scene data: the ramp texture of each card evolution.
+            var ramps = new List<CharactersService.CardEvolutionTextureMap>();
+            foreach (CharacterCard.eCharacterEvolution evolution in Enum.GetValues(typeof(CharacterCard.eCharacterEvolution)))
+            {
+                var ramp = new CharactersService.CardEvolutionTextureMap();
+                Set(ramp, "m_Evolution", evolution);
+                Set(ramp, "m_EvolutionRampTexturePath", "Textures/CardRamps/" + evolution);
+                ramps.Add(ramp);
+            }
+            if (!ApplicationServices.IsInstanceNull && ApplicationServices.Instance.CharactersService != null)
+            {
+                Set(ApplicationServices.Instance.CharactersService, "m_CardEvolutionTextureMap", ramps);
+            }
+            foreach (GameObject root in scene.GetRootGameObjects())
+            {
+                foreach (var scroller in root.GetComponentsInChildren<GGTBaseScrollController>(true)) LayOut(scroller);
+            }
+        };
+    }
+
+    public static object Get(object target, string field)
+    {
+        return Field(target, field).GetValue(target);
+    }
+
+    public static void Set(object target, string field, object value)
+    {
+        Field(target, field).SetValue(target, value);
+    }
+
+    static FieldInfo Field(object target, string field)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var info = type.GetField(field, Any);
+            if (info != null) return info;
+        }
+        throw new ArgumentException(field);
+    }
+
+    static void LayOut(GGTBaseScrollController scroller)
+    {
+        var type = (GGTBaseScrollController.eScrollerTypes)Get(scroller, "m_ScrollerType");
+        bool vertical = type == GGTBaseScrollController.eScrollerTypes.CARD_COLLECTION;
+        var items = (GGTScrollItemController)Get(scroller, "m_ScrollItemController");
+        var data = (ScrollData)Get(scroller, "m_ScrollData");
+        Set(items, "m_ScrollData", data);
+        Set(items, "m_IsVertical", vertical);
+        Set(items, "m_ScrollVelocity", 20f);
+        Set(items, "m_IsLoop", !vertical);
+        Vector3 axis = vertical ? Vector3.down : Vector3.right;
+        ((Transform)Get(items, "m_BeginClippingPoint")).position = -axis * 6f;
+        ((Transform)Get(items, "m_EndClippingPoint")).position = axis * 6f;
+        ((Transform)Get(items, "m_CenterPoint")).position = Vector3.zero;
+        var touch = (ScrollTouchController)Get(scroller, "m_ScrollTouchController");
+        Object.DestroyImmediate(((Component)Get(touch, "m_ScrollItemController")).gameObject);
+        Set(touch, "m_ScrollItemController", items);
+        touch.gameObject.AddComponent<BoxCollider>().size = new Vector3(12f, 12f, 0.1f);
+
+        // The row prefab: its own scroll item, its size, one anchor per card with the anchor's click button.
+        var row = (GGTScrollRow)Get(scroller, "m_ScrollRowPrefab");
+        var rowItem = row.gameObject.AddComponent<GGTScrollDataItem>();
+        rowItem.m_GGTScrollRow = row;
+        Object.DestroyImmediate(row.m_scrollDataItem.gameObject);
+        row.m_scrollDataItem = rowItem;
+        var rowCollider = (BoxCollider)Get(scroller, "m_ScrollRowCollider");
+        rowCollider.size = new Vector3(vertical ? 12f : 4f, vertical ? 4f : 12f, 0.1f);
+        row.gameObject.AddComponent<BoxCollider>().size = rowCollider.size;
+        var anchors = (List<GGTScrollRowItemAnchor>)Get(row, "m_Anchors");
+        int perRow = (int)Get(scroller, "m_ItemsPerRow");
+        for (int i = 0; i < perRow; i++)
+        {
+            var anchor = new GameObject("Anchor" + i);
+            anchor.transform.SetParent(row.transform, false);
+            anchor.transform.localPosition = new Vector3((i - (perRow - 1) / 2f) * 4f, 0f, 0f);
+            var button = new GameObject("m_ItemClickButton").AddComponent<UIButton>();
+            button.transform.SetParent(anchor.transform, false);
+            var anchorComponent = anchor.AddComponent<GGTScrollRowItemAnchor>();
+            Set(anchorComponent, "m_ItemClickButton", button);
+            anchors.Add(anchorComponent);
+        }
+        if (Get(row, "m_ChrCardPrefab") != null)
+        {
+            var card = Resources.Load<CharacterCard>("Prefabs/CharacterCard/CharacterCard");
+            foreach (string stat in new[] { "m_StartingSpeedCogStats", "m_AccelerationCogStats", "m_BoostCogStats" })
+            {
+                var cogs = (List<CharacterCard.CogStat>)Get(card, stat);
+                for (int i = cogs.Count; i < 5; i++)
+                {
+                    var cog = new CharacterCard.CogStat();
+                    foreach (string part in new[] { "m_EmptyCog", "m_StatCog" })
+                    {
+                        var renderer = new GameObject(stat + i + part).AddComponent<MeshRenderer>();
+                        renderer.transform.SetParent(card.transform, false);
+                        Set(cog, part, renderer);
+                    }
+                    cogs.Add(cog);
+                }
+            }
+            Set(row, "m_ChrCardPrefab", card);
+        }
+        row.gameObject.SetActive(false);
+    }
+}
+
+// The card collection, the character card, the train preview with its stat panel, and the roster, from the flow.
+public class CardsTests : EngineTest
+{
+    static FlowManager Flow { get { return FlowManager.Instance; } }
+
+    static CardCollectionView OpenCardCollection(string boughtPack = null)
+    {
+        // The boot scene holds the flow's launcher and the main camera.
+        EngineHost.Boot("Boot", () =>
+        {
+            var camera = new GameObject("MainCamera");
+            camera.SetActive(false);
+            camera.AddComponent<Camera>();
+            camera.AddComponent<ManagedCamera>().m_CameraName = "MainCamera";
+            camera.SetActive(true);
+            new GameObject("FlowLauncher").AddComponent<FlowLauncher>();
+        });
+        ScrollerScene.LayOutEachScene();
+        for (int i = 0; i < 40 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MAIN_MENU"); i++)
+        {
+            EngineHost.Wait(0.5f);
+        }
+        EngineHost.Wait(3f);
+        if (boughtPack != null)
+        {
+            UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchaseForTests();
+            TelraTia.StoreFront.StoreFrontUnityIAPUtility.Instance.Purchase(boughtPack);
+        }
+        var cards = Object.FindObjectOfType<MainMenuView>().GetComponentsInChildren<UIButton>().First(b => b.name == "m_CardsCollectionButton");
+        cards.OnButtonFire();
+        EngineHost.Wait(1.5f);
+        Assert.Equal("CARD_COLLECTION", Flow.CurrentView.Key);
+        return Object.FindObjectOfType<CardCollectionView>();
+    }
+
+    static bool BackShown(GGTScrollRowItemAnchor anchor)
+    {
+        return (bool)ScrollerScene.Get(anchor.Card, "m_BackShown");
+    }
+
+    [Fact]
+    public void CardCollectionShowsTheRosterLockedCardsGoToTheStoreAndANewCardFlipsOnce()
+    {
+        // James's pack is bought (through the billing stand-in's own test call): his card is new.
+        var view = OpenCardCollection(GameConstants.TRAIN_ID_TO_SINGLE_TRAIN_PACK[GameEnums.eTrainIDs.JAMES]);
+        var roster = ApplicationServices.Instance.GameStatusService.TrainCollection.m_Trains;
+        var anchors = view.GetComponentsInChildren<GGTScrollRowItemAnchor>(true).Where(a => a.Card != null).ToList();
+
+        // One card a train, unlocked ones first; locked cards and cards not yet flipped show their backs.
+        Assert.Equal(roster.Count, anchors.Count);
+        Assert.Equal(roster.OrderByDescending(t => t.Unlocked).Select(t => t.TrainID), anchors.Select(a => a.Card.ID));
+        var locked = anchors.First(a => !((GGTTrainDataItem)a.DataItem).Unlocked);
+        var toFlip = anchors.Single(a => ((GGTTrainDataItem)a.DataItem).CanFlip);
+        Assert.Equal(GameEnums.eTrainIDs.JAMES, toFlip.Card.ID);
+        Assert.True(BackShown(locked));
+        Assert.True(BackShown(toFlip));
+        Assert.False(BackShown(anchors.First(a => a.Card.ID == GameEnums.eTrainIDs.LORVOLIA)));
+
+        // Tapping the new card flips it face up, and it stays flipped.
+        ((UIButton)ScrollerScene.Get(toFlip, "m_ItemClickButton")).OnButtonFire();
+        EngineHost.Wait(4f);
+        Assert.False(BackShown(toFlip));
+        Assert.False(((GGTTrainDataItem)toFlip.DataItem).CanFlip);
+        Assert.Empty(Debug.Errors);
+
+        // Tapping a locked card opens the store at that train's pack.
+        ((UIButton)ScrollerScene.Get(locked, "m_ItemClickButton")).OnButtonFire();
+        EngineHost.Wait(1f);
+        Assert.Equal("STORE", Flow.CurrentView.Key);
+        Assert.Equal(GameConstants.TRAIN_ID_TO_SINGLE_TRAIN_PACK[locked.Card.ID], ((System.Collections.Generic.Dictionary<string, object>)ScrollerScene.Get(Flow.CurrentView, "m_Parameters"))["SnapToPack"]);
+    }
+}
