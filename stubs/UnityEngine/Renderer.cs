@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Renderer and MeshRenderer (the Unity engine is not part of this project).
 // Nothing is drawn: a renderer holds its material, and its bounds are the world box of what it shows
-// (the laid-out text of a TextMesh on its object; otherwise an empty box at its position).
+// (the laid-out text of a TextMesh on its object, or the mesh of its MeshFilter; otherwise an empty box at its position).
 // Scene data would give every renderer a material: here a renderer starts with a blank one.
 namespace UnityEngine
 {
@@ -37,7 +37,8 @@ namespace UnityEngine
             get
             {
                 var text = GetComponent<TextMesh>();
-                var local = text != null ? text.LocalBounds() : new Bounds(Vector3.zero, Vector3.zero);
+                var filter = GetComponent<MeshFilter>();
+                var local = text != null ? text.LocalBounds() : filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero);
                 var toWorld = transform.localToWorldMatrix;
                 var world = new Bounds(toWorld.MultiplyPoint3x4(local.min), Vector3.zero);
                 for (int i = 1; i < 8; i++)
