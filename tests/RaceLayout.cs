@@ -208,4 +208,18 @@ public static class RaceLayout
         Set(train, "m_TrainCameraAnchorController", null);
         return train;
     }
+    // The race scene's services as the track scene holds them once the race scene test has laid them out: the
+    // lists and renderers the filler leaves empty, the tachometer's needle turning with its dial.
+    public static void FillRaceSceneServices(GameSceneServices services)
+    {
+        GiveRenderers(services.gameObject);
+        foreach (Tachometer tachometer in services.GetComponentsInChildren<Tachometer>(true))
+        {
+            Transform needle = Get<Transform>(Get<DialController>(tachometer, "m_NeedleDial"), "m_NeedleAnchor");
+            Set(tachometer, "m_NeedleAnchor", needle);
+            Transform tip = Get<Transform>(tachometer, "m_NeedlePointAnchor");
+            tip.SetParent(needle, false);
+            tip.localPosition = new Vector3(-1f, 0f, 0f);
+        }
+    }
 }

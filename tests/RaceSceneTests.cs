@@ -10,10 +10,10 @@ using Xunit;
 public class RaceSceneTests : EngineTest
 {
 
-    static FlowManager Flow { get { return FlowManager.Instance; } }
+    internal static FlowManager Flow { get { return FlowManager.Instance; } }
 
     // Boots the game as the player does, up to the application services.
-    static void Boot()
+    internal static void Boot()
     {
         // The boot scene's cameras, kept across scenes.
         var main = new GameObject("MainCamera");
@@ -97,7 +97,9 @@ public class RaceSceneTests : EngineTest
     // at its beginning.
     static RaceLane Lane(GameObject track, string name, float z)
     {
+        // Built inactive, as a scene loads: the paths wake with their ids set.
         var lane = new GameObject(name);
+        lane.SetActive(false);
         lane.transform.SetParent(track.transform, false);
         lane.transform.localPosition = new Vector3(0f, 0f, z);
         var a = Path(lane, name + "A", Anchor(lane, "A0", Vector3.zero, Vector3.left), Anchor(lane, "A1", new Vector3(100f, 0f, 0f), Vector3.right), name + "B");
@@ -109,6 +111,7 @@ public class RaceSceneTests : EngineTest
         var raceLane = lane.AddComponent<RaceLane>();
         SetField(raceLane, "m_StartTrackPath", a);
         SetField(raceLane, "m_SecondTrackPath", b);
+        lane.SetActive(true);
         return raceLane;
     }
 
@@ -181,7 +184,7 @@ public class RaceSceneTests : EngineTest
     }
 
     // The VS loading screen prefab's seven rival stars.
-    static GGTLoadingScreenRivalStars LoadingScreenStars()
+    internal static GGTLoadingScreenRivalStars LoadingScreenStars()
     {
         var loading = Resources.Load<GGTLoadingScreen>("Prefabs/Loading/GGTLoading");
         var stars = (GGTLoadingScreenRivalStars)typeof(GGTLoadingScreen).GetField("m_RightStars", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loading);
@@ -209,7 +212,7 @@ public class RaceSceneTests : EngineTest
     }
 
     // A single-player race against a level-5 rival for two cogs, picked from the menus.
-    static void PickRace()
+    internal static void PickRace()
     {
         var status = ApplicationServices.Instance.GameStatusService;
         status.GameMode = GameEnums.eGameModes.SINGLE_PLAYER;
@@ -222,16 +225,16 @@ public class RaceSceneTests : EngineTest
         TrainVisualPrefab(GameEnums.eTrainIDs.NIA);
         SceneManager.sceneLoaded += LayOutTrack;
 
-        // The train prefab's parts point at its own vehicle.
+        // The train prefab's parts point at its own vehicle (the prefab's vehicle field: Vehicle is set on Awake).
         var train = Resources.Load<TrainController>("Prefabs/Trains/BasicTrain");
         foreach (var anchors in train.GetComponentsInChildren<TrainCameraAnchorController>(true))
         {
-            SetField(anchors, "m_VehicleBase", train.Vehicle);
+            SetField(anchors, "m_VehicleBase", RaceLayout.Get<GGTVehicleBase>(train, "m_TrainVehicle"));
         }
     }
 
     // As the track selection does: the loading screen, and once it has shown, the race scene.
-    static void ShowLoadingScreenThenRace()
+    internal static void ShowLoadingScreenThenRace()
     {
         Action onShown = null;
         onShown = () =>

@@ -1,0 +1,119 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static RaceLayout;
+
+// The race run from the flow on the small level RaceSceneTests lays out (two lanes, a lap line half-way along the
+// first path, two laps): its phases, the end, the card payoff, pause on focus loss.
+public class RaceRunTests : EngineTest
+{
+    static RaceController Race { get { return GameSceneServices.Instance.RaceController; } }
+
+    static string Phase
+    {
+        get
+        {
+            if (GameSceneServices.IsInstanceNull || Race.RaceContext.CurrentRaceState == null) return null;
+            return Race.RaceContext.CurrentRaceState.m_RaceStateId;
+        }
+    }
+
+    // A single-player race picked from the menus, the human on the left lane, up to the race scene.
+    static GameSceneLoadingManager EnterRace(int reward)
+    {
+        RaceSceneTests.Boot();
+        RaceSceneTests.PickRace();
+        RaceSceneTests.LoadingScreenStars();
+        ApplicationServices.Instance.GameStatusService.CurrentMissionReward = reward;
+        // Scene data: no random swap of sides here, and the train's vehicle fires the track's events.
+        Set(ApplicationServices.Instance, "m_DisableTrackRandomization", true);
+        Set(Get<GGTVehicleBase>(Resources.Load<TrainController>("Prefabs/Trains/BasicTrain"), "m_TrainVehicle"), "m_TriggerTrackAttachedEvents", true);
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (scene.name == "FunnelTunnel") FillRaceSceneServices(UnityEngine.Object.FindObjectOfType<GameSceneServices>());
+        };
+        RaceSceneTests.ShowLoadingScreenThenRace();
+        GameSceneLoadingManager loading = null;
+        for (int i = 0; i < 900 && (loading == null || loading.TrainControllerTwo == null); i++)
+        {
+            EngineHost.Frame();
+            loading = UnityEngine.Object.FindObjectOfType<GameSceneLoadingManager>();
+        }
+        return loading;
+    }
+
+    // The player taps twice a second until the condition holds (at most a minute).
+    static void TapUntil(TrainController train, Func<bool> condition)
+    {
+        for (int i = 0; i < 120 && !condition(); i++)
+        {
+            if (Phase == "RACING")
+            {
+                UIButton tap = Get<UIButton>(train.PlayerRaceUI.PlayerControls, "m_TapButton");
+                tap.OnButtonDown();
+                tap.OnButtonFire();
+                tap.OnButtonUp();
+            }
+            EngineHost.Wait(0.5f);
+        }
+        Assert.True(condition());
+    }
+
+    [Fact]
+    public void TheRaceGoesThroughItsPhasesAndTheHumanWinnerGetsTheCardPayoff()
+    {
+        GameSceneLoadingManager loading = EnterRace(2);
+        TrainController player = loading.TrainControllerOne;
+        int cogs = ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA).CogPiecesCollected;
+
+        // After the loading delay: init (done in its first frame), the preview fly-by, the countdown, then the race.
+        var phases = new System.Collections.Generic.List<string>();
+        for (int i = 0; i < 900 && Phase != "RACING"; i++)
+        {
+            EngineHost.Frame();
+            if (Phase != null && (phases.Count == 0 || phases[phases.Count - 1] != Phase)) phases.Add(Phase);
+        }
+        Assert.Equal(new[] { "PREVIEW", "START", "RACING" }, phases.FindAll(p => p != "NONE"));
+        Assert.Equal(0f, player.TotalDistance);
+        Assert.True(player.IsHuman);
+        Assert.False(loading.TrainControllerTwo.IsHuman);
+
+        // Two laps: the lap line is crossed once a lap; the first to cross it twice wins, and the finish slows time.
+        TapUntil(player, () => Race.Winner != null);
+        Assert.Same(player, Race.Winner);
+        Assert.Equal("END", Phase);
+        Assert.Equal(2, Get<System.Collections.Generic.Dictionary<VehicleBase, int>>(Race, "m_LapCompleted")[player.Vehicle]);
+        Assert.True(player.TotalDistance > 270f && player.TotalDistance < 490f, "two crossings of the lap line, at " + player.TotalDistance);
+        float slowest = 1f;
+        for (int i = 0; i < 90; i++) { EngineHost.Frame(); slowest = Mathf.Min(slowest, Time.timeScale); }
+        Assert.Equal(0.2f, slowest, 2);
+
+        // Then time runs again, the winner's cogs are saved, and the human winner with a reward goes to the card payoff.
+        TapUntil(player, () => FlowManager.Instance.CurrentView == null || FlowManager.Instance.CurrentView.Key != "GAME_SCENE");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(cogs + 2, ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA).CogPiecesCollected);
+        Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, ApplicationServices.Instance.GameStatusService.TrainAwaitingPayoff);
+        for (int i = 0; i < 300 && FlowManager.Instance.CurrentView == null; i++) EngineHost.Frame();
+        Assert.Equal("CARD_EVOLUTION", FlowManager.Instance.CurrentView.Key);
+    }
+
+    [Fact]
+    public void LosingFocusPausesTheRaceAndShowsThePauseMenu()
+    {
+        GameSceneLoadingManager loading = EnterRace(2);
+        TrainController player = loading.TrainControllerOne;
+        TapUntil(player, () => player.TotalDistance > 50f);
+
+        // Focus lost: the pause menu, and everything stands still until the player resumes.
+        EngineHost.SendFocus(false);
+        EngineHost.Frame();
+        Assert.True(PauseManager.Instance.IsPaused);
+        PauseMenuController pauseMenu = GameSceneServices.Instance.GameUIService.PauseMenuController;
+        Assert.True(pauseMenu.IsPauseUIActive);
+        float distance = player.TotalDistance, rival = loading.TrainControllerTwo.TotalDistance;
+        EngineHost.Wait(2f);
+        Assert.Equal(distance, player.TotalDistance);
+        Assert.Equal(rival, loading.TrainControllerTwo.TotalDistance);
+    }
+}
