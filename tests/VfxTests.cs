@@ -115,4 +115,126 @@ public class VfxTests : EngineTest
         EngineHost.Frame();
         Assert.False(smoke.isPlaying);
     }
+
+    // A child of a prefab, holding the component the prefab's list names.
+    static T PrefabPart<T>(Component prefab, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(prefab.transform, false);
+        return go.AddComponent<T>();
+    }
+
+    static ParticleSystem Particles(Component prefab, string name)
+    {
+        var particles = PrefabPart<ParticleSystem>(prefab, name);
+        Set(particles, "m_PlayOnAwake", false);
+        return particles;
+    }
+
+    [Fact]
+    public void EachBoostIsLoadedForItsTrainPlaysAndStopsCleanly()
+    {
+        StartServices(true);
+        UnityEngine.Object.Instantiate(Resources.Load<GameSceneServices>("GameSceneServices"));
+
+        // Shooting star (its prefab is the second version, ShootingStarVFX_V2): trails and two particle systems;
+        // the train wears a rainbow copy of its material while it lasts.
+        var starPrefab = Resources.Load<TrainBoostVFX>("Prefabs/Trains/Boosts/ShootingStarVFX_V2");
+        var trail = PrefabPart<TrailRenderer>(starPrefab, "Trail");
+        trail.sharedMaterial.SetColor("_TintColor", new Color(1f, 1f, 1f, 0.8f));
+        Set(starPrefab, "m_ShootingStarTrailRenderers", new List<TrailRenderer> { trail });
+        Set(starPrefab, "m_SparklesParticleSystem", Particles(starPrefab, "Sparkles"));
+        Set(starPrefab, "m_StarsParticleSystem", Particles(starPrefab, "Stars"));
+
+        var train = MakeTrain(GameEnums.eBoostTypes.SHOOTING_STAR, out _);
+        var vfx = train.TrainVisual.TrainVFXController;
+        var star = Assert.IsType<ShootingStarVFX>(vfx.CurrentBoostVFX);
+        var body = new GameObject("Body").AddComponent<MeshRenderer>();
+        Get<List<Renderer>>(train.TrainVisual, "m_TrainRenderers").Add(body);
+        var ownMaterial = train.TrainVisual.TrainRenderersSharedMaterial;
+        var starTrail = Get<List<TrailRenderer>>(star, "m_ShootingStarTrailRenderers")[0];
+        var stars = Get<ParticleSystem>(star, "m_StarsParticleSystem");
+        Assert.False(starTrail.gameObject.activeSelf);
+
+        vfx.PlayBoostAnimation(3f);
+        Assert.True(star.IsActive);
+        Assert.True(stars.isPlaying);
+        Assert.True(starTrail.gameObject.activeSelf);
+        Assert.NotSame(ownMaterial, body.sharedMaterial);
+        EngineHost.Wait(0.6f);
+        Assert.Equal(0.8f, starTrail.sharedMaterial.GetColor("_TintColor").a, 3);
+
+        // The boost ends: the particles stop, the train is itself again and the trail fades out, then hides. The race
+        // over, the train's visual goes and its boost is cleaned up with it.
+        vfx.CancelBoostAnimation();
+        Assert.False(star.IsActive);
+        Assert.False(stars.isPlaying);
+        Assert.Same(ownMaterial, body.sharedMaterial);
+        EngineHost.Wait(0.6f);
+        Assert.Equal(0f, starTrail.sharedMaterial.GetColor("_TintColor").a, 3);
+        Assert.False(starTrail.gameObject.activeSelf);
+        UnityEngine.Object.Destroy(train.TrainVisual.gameObject);
+        EngineHost.Frame();
+        Assert.Null(vfx.CurrentBoostVFX);
+
+        // Whirly wind: clouds and wind streaks; the train squashes, stretches and spins, then lands back to its shape.
+        var windPrefab = Resources.Load<TrainBoostVFX>("Prefabs/Trains/Boosts/WhirlyWindVFX");
+        var streak = PrefabPart<TrailRenderer>(windPrefab, "Streak");
+        Set(windPrefab, "m_WindStreakTrailRenderers", new List<TrailRenderer> { streak });
+        Set(windPrefab, "m_CloudParticleSystems", new List<ParticleSystem> { Particles(windPrefab, "Clouds") });
+
+        train = MakeTrain(GameEnums.eBoostTypes.WHIRLY_WIND, out _);
+        vfx = train.TrainVisual.TrainVFXController;
+        var wind = Assert.IsType<WhirlyWindVFX>(vfx.CurrentBoostVFX);
+        var clouds = Get<List<ParticleSystem>>(wind, "m_CloudParticleSystems")[0];
+        var windStreak = Get<List<TrailRenderer>>(wind, "m_WindStreakTrailRenderers")[0];
+        var bodyAnchor = train.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
+        var groundAnchor = train.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.FRONT_GROUND_ANCHOR];
+
+        vfx.PlayBoostAnimation(1.5f);
+        Assert.True(wind.IsActive);
+        Assert.True(clouds.isPlaying);
+        Assert.True(windStreak.gameObject.activeSelf);
+        Assert.Same(groundAnchor, bodyAnchor.parent);
+        EngineHost.Wait(0.1f);
+        Assert.True(groundAnchor.localScale.x > 1.1f && groundAnchor.localScale.y < 0.9f, "squashed to " + groundAnchor.localScale);
+        EngineHost.Wait(0.6f);
+        Assert.True(Mathf.Abs(Mathf.DeltaAngle(0f, bodyAnchor.localEulerAngles.z)) > 1f || groundAnchor.localScale != Vector3.one, "the train never moved");
+        Assert.True(windStreak.sharedMaterial.GetColor("_TintColor").a > 0.5f);
+
+        vfx.CancelBoostAnimation();
+        Assert.False(wind.IsActive);
+        Assert.False(clouds.isPlaying);
+        EngineHost.Wait(1f);
+        Assert.Equal(Vector3.one, groundAnchor.localScale);
+        Assert.Equal(0f, windStreak.sharedMaterial.GetColor("_TintColor").a, 3);
+        Assert.Equal(0f, Mathf.DeltaAngle(0f, bodyAnchor.localEulerAngles.z), 1);
+        UnityEngine.Object.Destroy(train.TrainVisual.gameObject);
+        EngineHost.Frame();
+        Assert.Null(vfx.CurrentBoostVFX);
+
+        // Fire: flames at both wheels, moved onto the train's wheel anchors.
+        var firePrefab = Resources.Load<TrainBoostVFX>("Prefabs/Trains/Boosts/FireBoostVFX");
+        Set(firePrefab, "m_FireParticles", new List<ParticleSystem> { Particles(firePrefab, "LeftFlames"), Particles(firePrefab, "RightFlames") });
+
+        train = MakeTrain(GameEnums.eBoostTypes.FLASH_FIRE, out _);
+        vfx = train.TrainVisual.TrainVFXController;
+        var fire = Assert.IsType<FireBoostVFX>(vfx.CurrentBoostVFX);
+        var flames = Get<List<ParticleSystem>>(fire, "m_FireParticles");
+        var leftWheels = Get<Transform>(fire, "m_LeftWheelGroup");
+        Assert.Same(train.TrainVisual.BoostAnchorsDictionary[GameEnums.eBoostTypes.FLASH_FIRE][TrainBoostVFX.eBoostAnchor.FIRE_BOOST_LEFT_WHEEL], leftWheels.parent);
+
+        vfx.PlayBoostAnimation(2f);
+        Assert.True(fire.IsActive);
+        Assert.All(flames, f => Assert.True(f.isPlaying));
+        vfx.OnPause();
+        Assert.All(flames, f => Assert.True(f.isPaused));
+        vfx.OnResume();
+        vfx.CancelBoostAnimation();
+        Assert.False(fire.IsActive);
+        Assert.All(flames, f => Assert.False(f.isPlaying));
+        vfx.CleanUp();
+        Assert.Same(Get<Transform>(fire, "m_VFXContainer"), leftWheels.parent);
+        Assert.DoesNotContain(Debug.Errors, e => e.Contains("Exception"));
+    }
 }

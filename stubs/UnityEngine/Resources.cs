@@ -2,7 +2,7 @@
 // Data is read from the Resources folder beside the program: text at <path>.xml|.json|.txt|.bytes|.csv
 // is a TextAsset, and a ScriptableObject's fields are read from <path>.json. A component or GameObject
 // path gives a prefab template (filled as scene data would fill it; it holds the game's class named after the
-// path's last part when that class is of the type asked for) that Instantiate copies. Any other
+// path's last part, or before its last '_', when that class is of the type asked for) that Instantiate copies. Any other
 // asset is a blank placeholder.
 using System;
 using System.Collections.Generic;
@@ -87,6 +87,8 @@ namespace UnityEngine
                 var template = new GameObject(name, true);
                 // A prefab whose name is a class of the game (of the type asked for) holds that class, as a scene's root does.
                 Type prefabType = typeof(Component).IsAssignableFrom(type) ? Serializer.FindGameType(name) : null;
+                // A prefab named <Class>_<suffix> (a variant, e.g. ShootingStarVFX_V2) holds <Class> the same way.
+                if ((prefabType == null || !type.IsAssignableFrom(prefabType)) && typeof(Component).IsAssignableFrom(type) && name.Contains('_')) prefabType = Serializer.FindGameType(name.Substring(0, name.LastIndexOf('_')));
                 if (prefabType == null || !type.IsAssignableFrom(prefabType)) prefabType = type;
                 Component component = type == typeof(GameObject) || type == typeof(Object) ? null : template.AddComponent(prefabType);
                 Serializer.FillObject(template, 0);
