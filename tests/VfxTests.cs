@@ -237,4 +237,99 @@ public class VfxTests : EngineTest
         Assert.Same(Get<Transform>(fire, "m_VFXContainer"), leftWheels.parent);
         Assert.DoesNotContain(Debug.Errors, e => e.Contains("Exception"));
     }
+
+    class TrackEffects
+    {
+        public TrackVFXHandler Handler;
+        public ParticleSystem Waterfall;
+        public Transform Bunting, Bird;
+        public OptionalEventTrackAttachedComponent Event;
+    }
+
+    // A track scene's optional effects, all cut on a LOW tier: a waterfall's spray, a bird flying its loop, bunting
+    // shown in single player only, and a track event whose component is loaded only when the tier allows.
+    static TrackEffects MakeTrackEffects()
+    {
+        var effects = new TrackEffects();
+        var track = new GameObject("TrackVFX");
+        track.SetActive(false);
+        effects.Handler = track.AddComponent<TrackVFXHandler>();
+
+        var spray = PrefabPart<OptionalParticleVFX>(track.transform, "Spray");
+        effects.Waterfall = Particles(spray, "Waterfall");
+        Set(spray, "m_OptionalParticleSystems", new List<ParticleSystem> { effects.Waterfall });
+        Set(spray, "m_CutVFXBelowTier", TierService.eDeviceTier.LOW);
+
+        var aerial = PrefabPart<OptionalAerialVFX>(track.transform, "Birds");
+        var follower = PrefabPart<AerialPathFollower>(aerial, "Bird");
+        effects.Bird = new GameObject("Flyer").transform;
+        effects.Bird.SetParent(follower.transform, false);
+        Set(follower, "m_Flyer", effects.Bird);
+        var points = new List<Transform>();
+        foreach (var point in new[] { new Vector3(0f, 20f, 0f), new Vector3(40f, 20f, 0f), new Vector3(40f, 20f, 40f), new Vector3(0f, 20f, 40f) })
+        {
+            var waypoint = new GameObject("Waypoint").transform;
+            waypoint.position = point;
+            points.Add(waypoint);
+        }
+        Set(follower, "m_Paths", points);
+        Set(aerial, "m_AerialObjects", new List<AerialPathFollower> { follower });
+        Set(aerial, "m_CutVFXBelowTier", TierService.eDeviceTier.LOW);
+
+        var decoration = PrefabPart<OpitonalMeshVFX>(track.transform, "Decoration");
+        effects.Bunting = new GameObject("Bunting").transform;
+        effects.Bunting.SetParent(decoration.transform, false);
+        Set(decoration, "m_OptionalMeshes", new List<Transform> { effects.Bunting });
+        Set(decoration, "m_CutVFXBelowTier", TierService.eDeviceTier.LOW);
+        Set(decoration, "m_SinglePlayerOnly", true);
+
+        Set(effects.Handler, "m_OptionalVFX", new List<OptionalVFX> { spray, aerial, decoration });
+        effects.Event = new GameObject("TrackEvent").AddComponent<OptionalEventTrackAttachedComponent>();
+        Set(effects.Event, "m_TrackAttachedComponentPath", "Prefabs/TrackEvents/VignetteTrackAttachedEventComponent");
+        Set(effects.Event, "m_TrackAttachedComponentSpawnAnchor", null);
+        Set(effects.Event, "m_CutVFXBelowTier", TierService.eDeviceTier.LOW);
+        track.SetActive(true);
+        return effects;
+    }
+
+    [Fact]
+    public void OnAHighTierTheOptionalTrackEffectsShowAndSinglePlayerOnesHideInTwoPlayer()
+    {
+        var services = StartServices(true);
+        var effects = MakeTrackEffects();
+        effects.Handler.Initialize();
+        effects.Event.Load();
+
+        Assert.True(effects.Waterfall.isPlaying);
+        Assert.True(effects.Bunting.gameObject.activeSelf);
+        Assert.NotNull(effects.Event.GetComponentInChildren<VignetteTrackAttachedEventComponent>());
+
+        // The bird flies its loop: a quarter of the way round after a quarter of its ten seconds.
+        EngineHost.Wait(2.5f);
+        Assert.True(effects.Bird.gameObject.activeInHierarchy);
+        Assert.True(Vector3.Distance(effects.Bird.position, new Vector3(0f, 20f, 0f)) > 10f, "the bird is at " + effects.Bird.position);
+        Vector3 seen = effects.Bird.position;
+        EngineHost.Wait(2.5f);
+        Assert.True(Vector3.Distance(seen, effects.Bird.position) > 10f, "the bird stays at " + effects.Bird.position);
+
+        // The next race is for two players: the bunting is single-player only.
+        services.GameStatusService.GameMode = GameEnums.eGameModes.TWO_PLAYERS;
+        effects.Handler.Initialize();
+        Assert.False(effects.Bunting.gameObject.activeSelf);
+        Assert.True(effects.Waterfall.isPlaying);
+    }
+
+    [Fact]
+    public void OnALowTierTheOptionalTrackEffectsAreHidden()
+    {
+        StartServices(false);
+        var effects = MakeTrackEffects();
+        effects.Handler.Initialize();
+        effects.Event.Load();
+
+        Assert.False(effects.Waterfall.isPlaying);
+        Assert.False(effects.Bunting.gameObject.activeSelf);
+        Assert.False(effects.Bird.gameObject.activeInHierarchy);
+        Assert.Null(effects.Event.GetComponentInChildren<VignetteTrackAttachedEventComponent>());
+    }
 }
