@@ -52,7 +52,8 @@ public class RaceCameraTests : EngineTest
         public PlayerCamerasController PlayerCameras;
         public Camera Camera;
         public Animator Animator;
-        public CinemachineVirtualCamera Free, Final, Shot;
+        public CinemachineVirtualCamera Free, Final, Shot, Preview;
+        public Transform PreviewLookAt;
         public CinemachineFollowZoom Zoom;
         public Renderer Vignette;
     }
@@ -99,8 +100,22 @@ public class RaceCameraTests : EngineTest
         trackedDolly.m_Path = dolly;
         trackedDolly.m_PositionUnits = CinemachinePathBase.PositionUnits.Distance;
         rig.Shot = Child(stateDrivenObject, "BRIDGE_SHOT", new Vector3(-20f, 30f, 0f), layer).AddComponent<CinemachineVirtualCamera>();
+        // PREVIEW_SEGMENT_ONE flies 60 units along the track before the start, looking at a target of its own.
+        rig.Preview = Child(stateDrivenObject, "PREVIEW_SEGMENT_ONE", Vector3.zero, layer).AddComponent<CinemachineVirtualCamera>();
+        var previewPath = Child(root, "PreviewDollyPath", Vector3.zero).AddComponent<CinemachinePath>();
+        previewPath.m_Waypoints = new[]
+        {
+            new CinemachinePath.Waypoint { position = new Vector3(0f, 10f, 0f) },
+            new CinemachinePath.Waypoint { position = new Vector3(0f, 10f, 60f) }
+        };
+        var previewDolly = rig.Preview.gameObject.AddComponent<CinemachineTrackedDolly>();
+        previewDolly.m_Path = previewPath;
+        previewDolly.m_PositionUnits = CinemachinePathBase.PositionUnits.Distance;
+        rig.PreviewLookAt = Child(root, "PreviewLookAt", Vector3.zero).transform;
+        rig.Preview.LookAt = rig.PreviewLookAt;
         stateDriven.m_Instructions = new[]
         {
+            new CinemachineStateDrivenCamera.Instruction { m_FullHash = Animator.StringToHash("PREVIEW_SEGMENT_ONE"), m_VirtualCamera = rig.Preview },
             new CinemachineStateDrivenCamera.Instruction { m_FullHash = Animator.StringToHash("INIT"), m_VirtualCamera = init },
             new CinemachineStateDrivenCamera.Instruction { m_FullHash = Animator.StringToHash("FREE"), m_VirtualCamera = rig.Free },
             new CinemachineStateDrivenCamera.Instruction { m_FullHash = Animator.StringToHash("FINAL"), m_VirtualCamera = rig.Final },
@@ -330,5 +345,88 @@ public class RaceCameraTests : EngineTest
         Assert.Equal(new Rect(0f, 0f, 1f, 1f), race.Right.Camera.rect);
         Assert.Equal(0f, race.Left.Camera.rect.width);
         Assert.False(race.Left.Camera.enabled);
+    }
+
+    // The race scene's white screen (its renderer on the GUI) and the race's left train, as the race makes them.
+    static WhiteScreenController MakeWhiteScreenAndRace(Race race)
+    {
+        var ui = new GameObject("GameUI").AddComponent<GameUIService>();
+        var white = new GameObject("WhiteScreen");
+        var whiteScreen = white.AddComponent<WhiteScreenController>();
+        Set(whiteScreen, "m_Renderer", Child(white, "WhiteRenderer", Vector3.zero).AddComponent<MeshRenderer>());
+        whiteScreen.Init();
+        Set(ui, "m_WhiteScreenController", whiteScreen);
+        var raceController = new GameObject("RaceController").AddComponent<RaceController>();
+        var trainController = race.TrainOne.gameObject.AddComponent<TrainController>();
+        trainController.enabled = false;
+        Set(trainController, "m_Vehicle", race.TrainOne);
+        Set(raceController, "m_TrainControllerLeft", trainController);
+        Set(GameSceneServices.Instance, "m_GameUIService", ui);
+        Set(GameSceneServices.Instance, "m_RaceController", raceController);
+        return whiteScreen;
+    }
+
+    [Fact]
+    public void ThePreviewFliesAlongTheTrackOverItsDurationAndSkipEndsItBehindAWhiteFlash()
+    {
+        var race = MakeRace(GameEnums.eGameModes.SINGLE_PLAYER);
+        var whiteScreen = MakeWhiteScreenAndRace(race);
+
+        // One segment of the fly-by: the camera rolls along its dolly in 3 s while its look-at target slides along
+        // a path of its own (20 units beside the dolly).
+        var segmentObject = new GameObject("PreviewSegmentOne");
+        var dolly = segmentObject.AddComponent<TimeBasedDollyCameraController>();
+        Set(dolly, "m_CinemachineVirtualCamera", race.Left.Preview);
+        Set(dolly, "m_Duration", 3f);
+        Set(dolly, "m_EaseType", Ease.Linear);
+        Set(dolly, "m_EndDuration", 0f);
+        var targetPath = segmentObject.AddComponent<CinemachinePath>();
+        targetPath.m_Waypoints = new[]
+        {
+            new CinemachinePath.Waypoint { position = new Vector3(20f, 0f, 0f) },
+            new CinemachinePath.Waypoint { position = new Vector3(20f, 0f, 60f) }
+        };
+        var segment = segmentObject.AddComponent<RacePreviewCameraSegment>();
+        Set(segment, "m_TimeBasedDollyCameraController", dolly);
+        Set(segment, "m_TargetCinemachinePath", targetPath);
+        Set(segment, "m_Target", race.Left.PreviewLookAt);
+        int completed = 0;
+
+        segment.Init();
+        segment.m_OnCompleted = () => completed++;
+        segment.Play();
+        EngineHost.Frame();
+        Near(new Vector3(0f, 10f, 0f), race.Left.Camera.transform.position, 1f);
+        EngineHost.Wait(1.5f);
+        Near(new Vector3(0f, 10f, 30f), race.Left.Camera.transform.position, 1f);
+        Near(new Vector3(20f, 0f, 30f), race.Left.PreviewLookAt.position, 1f);
+        Assert.True(Vector3.Dot(race.Left.Camera.transform.forward, (race.Left.PreviewLookAt.position - race.Left.Camera.transform.position).normalized) > 0.99f);
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.HIDDEN, whiteScreen.CurrentStatus);
+        Assert.Equal(0, completed);
+
+        // At the end of the track the screen flashes white; once white, the segment is done and the white fades.
+        EngineHost.Wait(1.6f);
+        Near(new Vector3(0f, 10f, 60f), race.Left.Camera.transform.position);
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.SHOWING, whiteScreen.CurrentStatus);
+        EngineHost.Wait(0.3f);
+        Assert.Equal(1, completed);
+        EngineHost.Wait(0.3f);
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.HIDDEN, whiteScreen.CurrentStatus);
+
+        // Played again and skipped a second in: the white flash comes at once, the flight stops where it is and the
+        // segment is done without flying the rest.
+        segment.Init();
+        segment.Play();
+        EngineHost.Wait(1f);
+        segment.Skip();
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.SHOWING, whiteScreen.CurrentStatus);
+        EngineHost.Wait(0.3f);
+        Assert.Equal(2, completed);
+        float stoppedAt = race.Left.Camera.transform.position.z;
+        Assert.InRange(stoppedAt, 20f, 30f);
+        EngineHost.Wait(2f);
+        Assert.Equal(stoppedAt, race.Left.Camera.transform.position.z, 3);
+        Assert.Equal(2, completed);
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.HIDDEN, whiteScreen.CurrentStatus);
     }
 }
