@@ -429,4 +429,55 @@ public class RaceCameraTests : EngineTest
         Assert.Equal(2, completed);
         Assert.Equal(WhiteScreenController.eWhiteScreenStatus.HIDDEN, whiteScreen.CurrentStatus);
     }
+
+    [Fact]
+    public void AfterAWinTheTrainDrivesOutBehindAWhiteFlashAndTheCogsSpinUntilThePayoffIsReady()
+    {
+        StartServices(GameEnums.eGameModes.SINGLE_PLAYER);
+        var winnerVisual = UnityEngine.Object.Instantiate(Resources.Load<TrainVisual>("Prefabs/Trains/TrainVisual"));
+
+        // The race's end loads the payoff camera, hands it the winner's train and starts its exit.
+        var payoff = UnityEngine.Object.Instantiate(Resources.Load<PayoffTrainCamera>(PayoffTrainCamera.PAYOFF_TRAIN_CAMERA_PREFAB_PATH));
+        var end = Get<Transform>(payoff, "m_MovementEndAnchor");
+        end.position = new Vector3(30f, 0f, 0f);
+        var cog = Get<Transform>(payoff, "m_SpinningCog1");
+        var cogs = Get<Transform>(payoff, "m_SpinningCogsContainer");
+        payoff.Init(winnerVisual);
+        Assert.Same(payoff.TrainVisualAnchor, winnerVisual.transform.parent);
+        Assert.Equal(GameConstants.LayerRelated.PAYOFF_TRAIN_LAYER, winnerVisual.gameObject.layer);
+        bool out_ = false;
+        payoff.StartInitialMovement(() => out_ = true);
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.SHOWN, payoff.WhiteScreenController.CurrentStatus);
+
+        // The train drives out in three quarters of a second, turning as it goes; the cogs spin meanwhile.
+        EngineHost.Wait(0.4f);
+        Assert.InRange(payoff.TrainVisualAnchor.position.x, 15f, 29.9f);
+        Assert.False(out_);
+        EngineHost.Wait(0.4f);
+        Assert.True(out_);
+        Near(new Vector3(30f, 0f, 0f), payoff.TrainVisualAnchor.position);
+        Assert.Equal(135f, payoff.TrainVisualAnchor.localEulerAngles.y, 1);
+        float angle = cog.localEulerAngles.z;
+        EngineHost.Wait(1f);
+        Assert.NotEqual(angle, cog.localEulerAngles.z);
+        Assert.True(cogs.gameObject.activeSelf);
+
+        // The card payoff is ready: the white fades in a second, and the cogs stop and hide.
+        payoff.OnCardPayoffReady();
+        Assert.False(cogs.gameObject.activeSelf);
+        angle = cog.localEulerAngles.z;
+        EngineHost.Wait(1.1f);
+        Assert.Equal(angle, cog.localEulerAngles.z);
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.HIDDEN, payoff.WhiteScreenController.CurrentStatus);
+    }
+
+    static T Get<T>(object target, string field)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (info != null) return (T)info.GetValue(target);
+        }
+        throw new ArgumentException(field);
+    }
 }
