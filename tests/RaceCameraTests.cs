@@ -480,4 +480,69 @@ public class RaceCameraTests : EngineTest
         }
         throw new ArgumentException(field);
     }
+
+    [Fact]
+    public void TheManualDollyFollowsTheTrainsProgressBetweenItsTwoEvents()
+    {
+        var race = MakeRace(GameEnums.eGameModes.SINGLE_PLAYER);
+        race.Cameras.PlayAnimatorState(race.TrainOne, Animator.StringToHash("FREE"));
+
+        // A 100-unit straight rail under player one's train, a start event at 20% of it and an end event at 60%; the
+        // start event's dolly shot (the rig's 60-unit dolly camera) is cut to between them.
+        var rail = new GameObject("Rail");
+        rail.SetActive(false);
+        var startAnchor = Child(rail, "Start", new Vector3(-3f, 0f, 0f)).AddComponent<TrackAnchor>();
+        startAnchor.transform.rotation = Quaternion.LookRotation(Vector3.back);
+        startAnchor.m_AnchorPosition = startAnchor.transform;
+        var endAnchor = Child(rail, "End", new Vector3(-3f, 0f, 100f)).AddComponent<TrackAnchor>();
+        endAnchor.transform.rotation = Quaternion.LookRotation(Vector3.forward);
+        endAnchor.m_AnchorPosition = endAnchor.transform;
+        var path = Child(rail, "PathA", Vector3.zero).AddComponent<TrackPath>();
+        path.m_Id = "A";
+        path.m_StartAnchor = startAnchor;
+        path.m_EndAnchor = endAnchor;
+
+        var endEvent = Child(rail, "DollyEnd", new Vector3(-3f, 0f, 60f)).AddComponent<TrackAttachedEvent>();
+        endEvent.m_TrackPath = path;
+        endEvent.m_RatioOnPath = 0.6f;
+        var startObject = Child(rail, "DollyStart", new Vector3(-3f, 0f, 20f));
+        var dolly = startObject.AddComponent<ManualDollyCameraTrackAttachedComponent>();
+        Set(dolly, "m_AnimatorStateName", "PREVIEW_SEGMENT_ONE");
+        Set(dolly, "m_EndAnimatorStateName", "FREE");
+        Set(dolly, "m_CinemachineVirtualCamera", race.Left.Preview);
+        var startEvent = startObject.AddComponent<TrackAttachedEvent>();
+        startEvent.m_TrackPath = path;
+        startEvent.m_RatioOnPath = 0.2f;
+        Set(startEvent, "m_EndTrackAttachedEvent", endEvent);
+        startEvent.TrackAttachedEventComponents.Add(dolly);
+        rail.SetActive(true);
+        startEvent.Init();
+        endEvent.Init();
+
+        var train = race.TrainOne;
+        train.InitPosition(path, new Vector3(-3f, 0f, 0f));
+        train.MoveBy(20f);
+        startEvent.Trigger(train);
+        EngineHost.Frame();
+        Near(new Vector3(0f, 10f, 0f), race.Left.Camera.transform.position);
+
+        // Half-way between the events, the camera is half-way along its dolly; at the end event, at its end.
+        train.MoveBy(20f);
+        EngineHost.Frame();
+        Near(new Vector3(0f, 10f, 30f), race.Left.Camera.transform.position);
+        train.MoveBy(20f);
+        EngineHost.Frame();
+        Near(new Vector3(0f, 10f, 60f), race.Left.Camera.transform.position);
+
+        // Past the end event: back behind the train, and the dolly goes back to its start after its delay.
+        endEvent.Trigger(train);
+        train.MoveBy(10f);
+        EngineHost.Frame();
+        Near(new Vector3(-3f, 6f, 60f), race.Left.Camera.transform.position);
+        var trackedDolly = race.Left.Preview.GetCinemachineComponent<CinemachineTrackedDolly>();
+        Assert.Equal(60f, trackedDolly.m_PathPosition, 2);
+        EngineHost.Wait(0.6f);
+        Assert.Equal(0f, trackedDolly.m_PathPosition);
+        Assert.DoesNotContain(Debug.Errors, e => e.Contains("Exception"));
+    }
 }
