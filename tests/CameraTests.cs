@@ -42,7 +42,7 @@ public class CameraTests : EngineTest
     }
 
     [Fact]
-    public void MapCameraDragPansWithinBoundsWithInertiaAndPinchZoomsOut()
+    public void MapCameraDragPansWithinBoundsWithInertiaAndPinchZoomsOutAndBackIn()
     {
         // The rig: the camera (registered as the main camera, so touches are cast through it), the manager, and the
         // context with its states. The drag state's collider is the ground the fingers touch; the boundaries box
@@ -72,6 +72,12 @@ public class CameraTests : EngineTest
         var zoomOut = State<ZoomOutState>(context.gameObject, "ZoomOut", eStateId.ZOOM_OUT_STATE);
         Set(zoomOut, "m_ZoomOutPosition", Child(rig, "Overview", new Vector3(0f, 150f, -100f)));
         Set(zoomOut, "m_ZoomOutLookAtTarget", Child(rig, "OverviewCentre", new Vector3(0f, 0f, -20f)));
+        // Pinched back in, the camera follows the player's train marker, 60 units back along a 45-degree look.
+        var follow = State<FollowState>(context.gameObject, "Follow", eStateId.FOLLOW_STATE);
+        var marker = Child(rig, "TrainMarker", new Vector3(10f, 0f, 10f));
+        follow.Target = marker;
+        Set(follow, "m_FollowRotation", new Vector3(45f, 0f, 0f));
+        Set(follow, "m_FollowDistance", 60f);
         rig.SetActive(true);
         EngineHost.Frame();
 
@@ -136,6 +142,32 @@ public class CameraTests : EngineTest
         Assert.True(Vector3.Distance(camera.transform.position, new Vector3(0f, 150f, -100f)) < 0.01f, "camera at " + camera.transform.position);
         Vector3 toCentre = (new Vector3(0f, 0f, -20f) - camera.transform.position).normalized;
         Assert.True(Vector3.Dot(camera.transform.forward, toCentre) > 0.999f, "camera faces " + camera.transform.forward);
+
+        // Two fingers spread apart: the camera zooms back in on the train, and the game hears of it.
+        events.Clear();
+        GameEvents.OnGameEvent += listener;
+        try
+        {
+            Touch(TouchPhase.Began, new Vector2(412f, 384f), new Vector2(612f, 384f));
+            Touch(TouchPhase.Moved, new Vector2(312f, 384f), new Vector2(712f, 384f));
+            Touch(TouchPhase.Ended, new Vector2(312f, 384f), new Vector2(712f, 384f));
+        }
+        finally
+        {
+            GameEvents.OnGameEvent -= listener;
+        }
+        Assert.Same(follow, context.CurrentState);
+        Assert.Contains(GameEvent.OnZoomIn, events);
+        EngineHost.Wait(10f);
+        Vector3 followPosition = new Vector3(10f, 0f, 10f) - Quaternion.Euler(45f, 0f, 0f) * Vector3.forward * 60f;
+        Assert.True(Vector3.Distance(camera.transform.position, followPosition) < 0.01f, "camera at " + camera.transform.position);
+        Vector3 toMarker = (marker.transform.position - camera.transform.position).normalized;
+        Assert.True(Vector3.Dot(camera.transform.forward, toMarker) > 0.999f, "camera faces " + camera.transform.forward);
+
+        // The train moves on the map: the camera goes with it.
+        marker.transform.position += new Vector3(20f, 0f, 0f);
+        EngineHost.Wait(5f);
+        Assert.True(Vector3.Distance(camera.transform.position, followPosition + new Vector3(20f, 0f, 0f)) < 0.01f, "camera at " + camera.transform.position);
     }
 
     [Fact]
