@@ -171,7 +171,7 @@ public class CameraTests : EngineTest
     }
 
     [Fact]
-    public void GuiAnchoredToScreenEdgesStaysThereAndScalesByDeviceRatio()
+    public void GuiAnchoredToScreenEdgesStaysThereScalesByDeviceRatioAndCanvasesGoToTheGuiCamera()
     {
         // The GUI camera shows 768 GUI units high, however wide the screen is.
         var guiCamera = new GameObject("GUICamera");
@@ -211,6 +211,16 @@ public class CameraTests : EngineTest
         Assert.Equal(Vector3.one * 0.8f, ScaledPanel().localScale);
         Screen.SetResolution(2048, 1536, true);
         Assert.Equal(Vector3.one * 1.2f, ScaledPanel().localScale);
+
+        // A UI canvas set up for the GUI camera is drawn by it, in the camera's space.
+        var canvasObject = new GameObject("HUDCanvas");
+        canvasObject.SetActive(false);
+        var setup = canvasObject.AddComponent<RalvoRo.BelnoTraCanvasSetup>();
+        Set(setup, "m_CameraToAttachTo", eCameraTypes.GUI);
+        canvasObject.SetActive(true);
+        var canvas = canvasObject.GetComponent<Canvas>();
+        Assert.Equal(RenderMode.ScreenSpaceCamera, canvas.renderMode);
+        Assert.Same(guiCamera.GetComponent<Camera>(), canvas.worldCamera);
     }
 
     // A panel whose Inspector lists a scale of 1.2 for iPads and 0.8 for the iPhone X, made as its scene loads.
