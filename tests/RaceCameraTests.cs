@@ -52,7 +52,8 @@ public class RaceCameraTests : EngineTest
         public PlayerCamerasController PlayerCameras;
         public Camera Camera;
         public Animator Animator;
-        public CinemachineVirtualCamera Free, Final, Shot;
+        public CinemachineVirtualCamera Free, Final, Shot, Preview;
+        public Transform PreviewLookAt;
         public CinemachineFollowZoom Zoom;
         public Renderer Vignette;
     }
@@ -99,8 +100,22 @@ public class RaceCameraTests : EngineTest
         trackedDolly.m_Path = dolly;
         trackedDolly.m_PositionUnits = CinemachinePathBase.PositionUnits.Distance;
         rig.Shot = Child(stateDrivenObject, "BRIDGE_SHOT", new Vector3(-20f, 30f, 0f), layer).AddComponent<CinemachineVirtualCamera>();
+        // PREVIEW_SEGMENT_ONE flies 60 units along the track before the start, looking at a target of its own.
+        rig.Preview = Child(stateDrivenObject, "PREVIEW_SEGMENT_ONE", Vector3.zero, layer).AddComponent<CinemachineVirtualCamera>();
+        var previewPath = Child(root, "PreviewDollyPath", Vector3.zero).AddComponent<CinemachinePath>();
+        previewPath.m_Waypoints = new[]
+        {
+            new CinemachinePath.Waypoint { position = new Vector3(0f, 10f, 0f) },
+            new CinemachinePath.Waypoint { position = new Vector3(0f, 10f, 60f) }
+        };
+        var previewDolly = rig.Preview.gameObject.AddComponent<CinemachineTrackedDolly>();
+        previewDolly.m_Path = previewPath;
+        previewDolly.m_PositionUnits = CinemachinePathBase.PositionUnits.Distance;
+        rig.PreviewLookAt = Child(root, "PreviewLookAt", Vector3.zero).transform;
+        rig.Preview.LookAt = rig.PreviewLookAt;
         stateDriven.m_Instructions = new[]
         {
+            new CinemachineStateDrivenCamera.Instruction { m_FullHash = Animator.StringToHash("PREVIEW_SEGMENT_ONE"), m_VirtualCamera = rig.Preview },
             new CinemachineStateDrivenCamera.Instruction { m_FullHash = Animator.StringToHash("INIT"), m_VirtualCamera = init },
             new CinemachineStateDrivenCamera.Instruction { m_FullHash = Animator.StringToHash("FREE"), m_VirtualCamera = rig.Free },
             new CinemachineStateDrivenCamera.Instruction { m_FullHash = Animator.StringToHash("FINAL"), m_VirtualCamera = rig.Final },
@@ -330,5 +345,204 @@ public class RaceCameraTests : EngineTest
         Assert.Equal(new Rect(0f, 0f, 1f, 1f), race.Right.Camera.rect);
         Assert.Equal(0f, race.Left.Camera.rect.width);
         Assert.False(race.Left.Camera.enabled);
+    }
+
+    // The race scene's white screen (its renderer on the GUI) and the race's left train, as the race makes them.
+    static WhiteScreenController MakeWhiteScreenAndRace(Race race)
+    {
+        var ui = new GameObject("GameUI").AddComponent<GameUIService>();
+        var white = new GameObject("WhiteScreen");
+        var whiteScreen = white.AddComponent<WhiteScreenController>();
+        Set(whiteScreen, "m_Renderer", Child(white, "WhiteRenderer", Vector3.zero).AddComponent<MeshRenderer>());
+        whiteScreen.Init();
+        Set(ui, "m_WhiteScreenController", whiteScreen);
+        var raceController = new GameObject("RaceController").AddComponent<RaceController>();
+        var trainController = race.TrainOne.gameObject.AddComponent<TrainController>();
+        trainController.enabled = false;
+        Set(trainController, "m_Vehicle", race.TrainOne);
+        Set(raceController, "m_TrainControllerLeft", trainController);
+        Set(GameSceneServices.Instance, "m_GameUIService", ui);
+        Set(GameSceneServices.Instance, "m_RaceController", raceController);
+        return whiteScreen;
+    }
+
+    [Fact]
+    public void ThePreviewFliesAlongTheTrackOverItsDurationAndSkipEndsItBehindAWhiteFlash()
+    {
+        var race = MakeRace(GameEnums.eGameModes.SINGLE_PLAYER);
+        var whiteScreen = MakeWhiteScreenAndRace(race);
+
+        // One segment of the fly-by: the camera rolls along its dolly in 3 s while its look-at target slides along
+        // a path of its own (20 units beside the dolly).
+        var segmentObject = new GameObject("PreviewSegmentOne");
+        var dolly = segmentObject.AddComponent<TimeBasedDollyCameraController>();
+        Set(dolly, "m_CinemachineVirtualCamera", race.Left.Preview);
+        Set(dolly, "m_Duration", 3f);
+        Set(dolly, "m_EaseType", Ease.Linear);
+        Set(dolly, "m_EndDuration", 0f);
+        var targetPath = segmentObject.AddComponent<CinemachinePath>();
+        targetPath.m_Waypoints = new[]
+        {
+            new CinemachinePath.Waypoint { position = new Vector3(20f, 0f, 0f) },
+            new CinemachinePath.Waypoint { position = new Vector3(20f, 0f, 60f) }
+        };
+        var segment = segmentObject.AddComponent<RacePreviewCameraSegment>();
+        Set(segment, "m_TimeBasedDollyCameraController", dolly);
+        Set(segment, "m_TargetCinemachinePath", targetPath);
+        Set(segment, "m_Target", race.Left.PreviewLookAt);
+        int completed = 0;
+
+        segment.Init();
+        segment.m_OnCompleted = () => completed++;
+        segment.Play();
+        EngineHost.Frame();
+        Near(new Vector3(0f, 10f, 0f), race.Left.Camera.transform.position, 1f);
+        EngineHost.Wait(1.5f);
+        Near(new Vector3(0f, 10f, 30f), race.Left.Camera.transform.position, 1f);
+        Near(new Vector3(20f, 0f, 30f), race.Left.PreviewLookAt.position, 1f);
+        Assert.True(Vector3.Dot(race.Left.Camera.transform.forward, (race.Left.PreviewLookAt.position - race.Left.Camera.transform.position).normalized) > 0.99f);
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.HIDDEN, whiteScreen.CurrentStatus);
+        Assert.Equal(0, completed);
+
+        // At the end of the track the screen flashes white; once white, the segment is done and the white fades.
+        EngineHost.Wait(1.6f);
+        Near(new Vector3(0f, 10f, 60f), race.Left.Camera.transform.position);
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.SHOWING, whiteScreen.CurrentStatus);
+        EngineHost.Wait(0.3f);
+        Assert.Equal(1, completed);
+        EngineHost.Wait(0.3f);
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.HIDDEN, whiteScreen.CurrentStatus);
+
+        // Played again and skipped a second in: the white flash comes at once, the flight stops where it is and the
+        // segment is done without flying the rest.
+        segment.Init();
+        segment.Play();
+        EngineHost.Wait(1f);
+        segment.Skip();
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.SHOWING, whiteScreen.CurrentStatus);
+        EngineHost.Wait(0.3f);
+        Assert.Equal(2, completed);
+        float stoppedAt = race.Left.Camera.transform.position.z;
+        Assert.InRange(stoppedAt, 20f, 30f);
+        EngineHost.Wait(2f);
+        Assert.Equal(stoppedAt, race.Left.Camera.transform.position.z, 3);
+        Assert.Equal(2, completed);
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.HIDDEN, whiteScreen.CurrentStatus);
+    }
+
+    [Fact]
+    public void AfterAWinTheTrainDrivesOutBehindAWhiteFlashAndTheCogsSpinUntilThePayoffIsReady()
+    {
+        StartServices(GameEnums.eGameModes.SINGLE_PLAYER);
+        var winnerVisual = UnityEngine.Object.Instantiate(Resources.Load<TrainVisual>("Prefabs/Trains/TrainVisual"));
+
+        // The race's end loads the payoff camera, hands it the winner's train and starts its exit.
+        var payoff = UnityEngine.Object.Instantiate(Resources.Load<PayoffTrainCamera>(PayoffTrainCamera.PAYOFF_TRAIN_CAMERA_PREFAB_PATH));
+        var end = Get<Transform>(payoff, "m_MovementEndAnchor");
+        end.position = new Vector3(30f, 0f, 0f);
+        var cog = Get<Transform>(payoff, "m_SpinningCog1");
+        var cogs = Get<Transform>(payoff, "m_SpinningCogsContainer");
+        payoff.Init(winnerVisual);
+        Assert.Same(payoff.TrainVisualAnchor, winnerVisual.transform.parent);
+        Assert.Equal(GameConstants.LayerRelated.PAYOFF_TRAIN_LAYER, winnerVisual.gameObject.layer);
+        bool out_ = false;
+        payoff.StartInitialMovement(() => out_ = true);
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.SHOWN, payoff.WhiteScreenController.CurrentStatus);
+
+        // The train drives out in three quarters of a second, turning as it goes; the cogs spin meanwhile.
+        EngineHost.Wait(0.4f);
+        Assert.InRange(payoff.TrainVisualAnchor.position.x, 15f, 29.9f);
+        Assert.False(out_);
+        EngineHost.Wait(0.4f);
+        Assert.True(out_);
+        Near(new Vector3(30f, 0f, 0f), payoff.TrainVisualAnchor.position);
+        Assert.Equal(135f, payoff.TrainVisualAnchor.localEulerAngles.y, 1);
+        float angle = cog.localEulerAngles.z;
+        EngineHost.Wait(1f);
+        Assert.NotEqual(angle, cog.localEulerAngles.z);
+        Assert.True(cogs.gameObject.activeSelf);
+
+        // The card payoff is ready: the white fades in a second, and the cogs stop and hide.
+        payoff.OnCardPayoffReady();
+        Assert.False(cogs.gameObject.activeSelf);
+        angle = cog.localEulerAngles.z;
+        EngineHost.Wait(1.1f);
+        Assert.Equal(angle, cog.localEulerAngles.z);
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.HIDDEN, payoff.WhiteScreenController.CurrentStatus);
+    }
+
+    static T Get<T>(object target, string field)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (info != null) return (T)info.GetValue(target);
+        }
+        throw new ArgumentException(field);
+    }
+
+    [Fact]
+    public void TheManualDollyFollowsTheTrainsProgressBetweenItsTwoEvents()
+    {
+        var race = MakeRace(GameEnums.eGameModes.SINGLE_PLAYER);
+        race.Cameras.PlayAnimatorState(race.TrainOne, Animator.StringToHash("FREE"));
+
+        // A 100-unit straight rail under player one's train, a start event at 20% of it and an end event at 60%; the
+        // start event's dolly shot (the rig's 60-unit dolly camera) is cut to between them.
+        var rail = new GameObject("Rail");
+        rail.SetActive(false);
+        var startAnchor = Child(rail, "Start", new Vector3(-3f, 0f, 0f)).AddComponent<TrackAnchor>();
+        startAnchor.transform.rotation = Quaternion.LookRotation(Vector3.back);
+        startAnchor.m_AnchorPosition = startAnchor.transform;
+        var endAnchor = Child(rail, "End", new Vector3(-3f, 0f, 100f)).AddComponent<TrackAnchor>();
+        endAnchor.transform.rotation = Quaternion.LookRotation(Vector3.forward);
+        endAnchor.m_AnchorPosition = endAnchor.transform;
+        var path = Child(rail, "PathA", Vector3.zero).AddComponent<TrackPath>();
+        path.m_Id = "A";
+        path.m_StartAnchor = startAnchor;
+        path.m_EndAnchor = endAnchor;
+
+        var endEvent = Child(rail, "DollyEnd", new Vector3(-3f, 0f, 60f)).AddComponent<TrackAttachedEvent>();
+        endEvent.m_TrackPath = path;
+        endEvent.m_RatioOnPath = 0.6f;
+        var startObject = Child(rail, "DollyStart", new Vector3(-3f, 0f, 20f));
+        var dolly = startObject.AddComponent<ManualDollyCameraTrackAttachedComponent>();
+        Set(dolly, "m_AnimatorStateName", "PREVIEW_SEGMENT_ONE");
+        Set(dolly, "m_EndAnimatorStateName", "FREE");
+        Set(dolly, "m_CinemachineVirtualCamera", race.Left.Preview);
+        var startEvent = startObject.AddComponent<TrackAttachedEvent>();
+        startEvent.m_TrackPath = path;
+        startEvent.m_RatioOnPath = 0.2f;
+        Set(startEvent, "m_EndTrackAttachedEvent", endEvent);
+        startEvent.TrackAttachedEventComponents.Add(dolly);
+        rail.SetActive(true);
+        startEvent.Init();
+        endEvent.Init();
+
+        var train = race.TrainOne;
+        train.InitPosition(path, new Vector3(-3f, 0f, 0f));
+        train.MoveBy(20f);
+        startEvent.Trigger(train);
+        EngineHost.Frame();
+        Near(new Vector3(0f, 10f, 0f), race.Left.Camera.transform.position);
+
+        // Half-way between the events, the camera is half-way along its dolly; at the end event, at its end.
+        train.MoveBy(20f);
+        EngineHost.Frame();
+        Near(new Vector3(0f, 10f, 30f), race.Left.Camera.transform.position);
+        train.MoveBy(20f);
+        EngineHost.Frame();
+        Near(new Vector3(0f, 10f, 60f), race.Left.Camera.transform.position);
+
+        // Past the end event: back behind the train, and the dolly goes back to its start after its delay.
+        endEvent.Trigger(train);
+        train.MoveBy(10f);
+        EngineHost.Frame();
+        Near(new Vector3(-3f, 6f, 60f), race.Left.Camera.transform.position);
+        var trackedDolly = race.Left.Preview.GetCinemachineComponent<CinemachineTrackedDolly>();
+        Assert.Equal(60f, trackedDolly.m_PathPosition, 2);
+        EngineHost.Wait(0.6f);
+        Assert.Equal(0f, trackedDolly.m_PathPosition);
+        Assert.DoesNotContain(Debug.Errors, e => e.Contains("Exception"));
     }
 }
