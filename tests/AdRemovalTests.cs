@@ -21,11 +21,6 @@ public class AdRemovalTests : EngineTest
 
     public AdRemovalTests()
     {
-        // The ad system's static state is new in each run of the program.
-        foreach (Type type in new[] { typeof(AdvertisementHelper), typeof(AdvertisementStatusHandler), typeof(AdvertisementService), typeof(AdServiceInfo), typeof(ChartboostAdHandler), typeof(CBWrapper) })
-        {
-            type.TypeInitializer?.Invoke(null, null);
-        }
     }
 
     public override void Dispose()

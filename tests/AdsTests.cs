@@ -36,11 +36,6 @@ public class AdsTests : EngineTest
 
     public AdsTests()
     {
-        // The ad system's static state is new in each run of the program.
-        foreach (Type type in new[] { typeof(AdvertisementHelper), typeof(AdvertisementStatusHandler), typeof(AdvertisementService), typeof(AdServiceInfo), typeof(ChartboostAdHandler), typeof(CBWrapper) })
-        {
-            type.TypeInitializer?.Invoke(null, null);
-        }
         Console.SetOut(m_Log);
     }
 

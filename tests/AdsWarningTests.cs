@@ -17,11 +17,6 @@ public class AdsWarningTests : EngineTest
 
     public AdsWarningTests()
     {
-        // The ad system's static state is new in each run of the program.
-        foreach (Type type in new[] { typeof(AdvertisementHelper), typeof(AdvertisementStatusHandler), typeof(AdvertisementService) })
-        {
-            type.TypeInitializer?.Invoke(null, null);
-        }
     }
 
     // The remote configuration: the warning on, answered by an age gate.

@@ -15,6 +15,7 @@ public abstract class EngineTest : IDisposable
     {
         EngineHost.Reset(DataPath);
         ResetPlainSingletons();
+        ResetAdvertisementStatics();
         Debug.Errors.Clear();
         EngineHost.Boot();
     }
@@ -33,6 +34,21 @@ public abstract class EngineTest : IDisposable
                     break;
                 }
             }
+        }
+    }
+
+    // The ad system keeps its state in static fields: they are new in each run of the program.
+    static void ResetAdvertisementStatics()
+    {
+        foreach (Type type in typeof(Singleton<>).Assembly.GetTypes())
+        {
+            if (type.Namespace == null || type.ContainsGenericParameters) continue;
+            if (!type.Namespace.StartsWith("Landano.Advertisements") && !type.Namespace.StartsWith("Landano.Chartboost")) continue;
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!field.IsLiteral && !field.IsInitOnly && field.FieldType.IsValueType) field.SetValue(null, Activator.CreateInstance(field.FieldType));
+            }
+            type.TypeInitializer?.Invoke(null, null);
         }
     }
 
