@@ -98,6 +98,14 @@ static class ScrollerScene
             Set(anchorComponent, "m_ItemClickButton", button);
             anchors.Add(anchorComponent);
         }
+        var trackCard = (TrackCard)Get(row, "m_TrackCard");
+        if (type != GGTBaseScrollController.eScrollerTypes.TRACK_COLLECTION)
+        {
+            // A row of character cards holds no track card.
+            Set(trackCard, "m_TrackImage", trackCard.gameObject.AddComponent<MeshRenderer>());
+            Object.DestroyImmediate(trackCard.gameObject);
+            Set(row, "m_TrackCard", null);
+        }
         if (Get(row, "m_ChrCardPrefab") != null)
         {
             var card = Resources.Load<CharacterCard>("Prefabs/CharacterCard/CharacterCard");

@@ -9,7 +9,7 @@ using UnityEngine;
 /// The item containers are the slots of the list in their order on screen: SelectedIndex is the slot at the
 /// center point, and ScrollItemReferenceIndex tells which item of the ScrollData each slot holds.
 /// Touches reach the ScrollBehaviour through a ScrollTouchController. Observers are notified with
-/// eNotifyState.ITEM_SNAPPED each time a scroll comes to rest on an item.
+/// eNotifyState.ITEM_SNAPPED each time a scroll comes to rest on an item or an item is snapped to.
 /// </summary>
 public class ScrollItemController : Subject
 {
@@ -201,12 +201,13 @@ public class ScrollItemController : Subject
     }
 
     /// <summary>
-    /// Puts the item at index at the center point at once.
+    /// Puts the item at index at the center point at once, and tells the observers it is there.
     /// </summary>
     public virtual void SnapToItem(int index)
     {
         CancelScroll();
         m_ScrollBehaviour.Scroll(-ScrollDirection * (GetItemPosition(GetListIndex(index)) - GetCenterPosition()));
+        NotifyObservers(eNotifyState.ITEM_SNAPPED);
     }
 
     public void SnapToItem(string itemId)
