@@ -55,6 +55,13 @@ public class SelectionTests : EngineTest
         return root.GetComponentsInChildren<UIButton>(true).First(b => b.name == name);
     }
 
+    // The remote configuration a test set is the file's again for the next run.
+    public override void Dispose()
+    {
+        ABTestConfiguration.TWO_PLAYERS_LOCK_DUPLICATE_TRAIN = false;
+        base.Dispose();
+    }
+
     static Dictionary<string, object> Parameters(View view)
     {
         return (Dictionary<string, object>)ScrollerScene.Get(view, "m_Parameters");
@@ -117,5 +124,65 @@ public class SelectionTests : EngineTest
         EngineHost.Wait(2f);
         Assert.Equal("MISSION_SELECTION", Flow.CurrentView.Key);
         Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, ApplicationServices.Instance.GameStatusService.TrainData1.TrainID);
+    }
+
+    [Fact]
+    public void TwoPlayersPickTheirTrainsNotTheSameOneWhenTheConfigurationLocksItWithATrialTrainThenGoToTrackSelect()
+    {
+        // The second player's scroller is the right-hand one, as the scene holds it.
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            foreach (var two in scene.GetRootGameObjects().SelectMany(r => r.GetComponentsInChildren<TwoPlayerSelectionView>(true)))
+            {
+                ScrollerScene.Set(ScrollerScene.Get(two, "m_P2SelectScrollCtrl_iPhone"), "m_IsPlayerOne", false);
+                ScrollerScene.Set(ScrollerScene.Get(two, "m_P2SelectScrollCtrl_iPad"), "m_IsPlayerOne", false);
+            }
+        };
+        // A bought train frees two players; the remote configuration locks a train picked twice.
+        StartToMainMenu(GameConstants.TRAIN_ID_TO_SINGLE_TRAIN_PACK[GameEnums.eTrainIDs.JAMES]);
+        ABTestConfiguration.TWO_PLAYERS_LOCK_DUPLICATE_TRAIN = true;
+        Press(Button(Object.FindObjectOfType<MainMenuView>(), "m_TwoPlayerButton"));
+        EngineHost.Wait(3f);
+        Assert.Equal("TWO_PLAYER_SELECTION", Flow.CurrentView.Key);
+        var view = Object.FindObjectOfType<TwoPlayerSelectionView>();
+        var one = (GGTCharacterScrollController)ScrollerScene.Get(view, "m_P1SelectScrollCtrl");
+        var two = (GGTCharacterScrollController)ScrollerScene.Get(view, "m_P2SelectScrollCtrl");
+        var status = ApplicationServices.Instance.GameStatusService;
+
+        // Player one starts on the first unlocked train; player two, offered trials, on the first trial train.
+        Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, one.TrainCard.TrainID);
+        var trial = two.TrainCard.TrainID;
+        Assert.False(two.TrainCard.Unlocked);
+        Assert.True(ABTestConfiguration.IsTrainAvailableForTrial(trial));
+
+        // Player one confirms; player two can't take the same train.
+        Press((UIButton)ScrollerScene.Get(one, "m_ProceedButton"));
+        Assert.True(one.IsPlayerConfirmed);
+        for (int i = 0; i < 5 && two.TrainCard.TrainID != GameEnums.eTrainIDs.LORVOLIA; i++)
+        {
+            Press((UIButton)ScrollerScene.Get(two, "m_UpArrowButton"));
+            EngineHost.Wait(1f);
+        }
+        Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, two.TrainCard.TrainID);
+        Assert.False(((UIButton)ScrollerScene.Get(two, "m_ProceedButton")).gameObject.activeSelf);
+        two.SelectedItemClicked(two.GetComponentsInChildren<GGTScrollRowItemAnchor>().First(a => a.Card != null && a.Card.ID == GameEnums.eTrainIDs.LORVOLIA));
+        Assert.False(two.IsPlayerConfirmed);
+
+        // Player two picks the trial train: it is the trial in use; both confirmed, track select opens 1.5 s later.
+        for (int i = 0; i < 5 && two.TrainCard.TrainID != trial; i++)
+        {
+            Press((UIButton)ScrollerScene.Get(two, "m_DownArrowButton"));
+            EngineHost.Wait(1f);
+        }
+        Press((UIButton)ScrollerScene.Get(two, "m_ProceedButton"));
+        Assert.True(two.IsPlayerConfirmed);
+        Assert.Equal(trial, status.TrialTrainInUse);
+        Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, status.TrainData1.TrainID);
+        Assert.Equal(trial, status.TrainData2.TrainID);
+        Assert.Empty(Debug.Errors);
+        EngineHost.Wait(1f);
+        Assert.Equal("TWO_PLAYER_SELECTION", Flow.CurrentView.Key);
+        EngineHost.Wait(2f);
+        Assert.Equal("TRACK_SELECTION", Flow.CurrentView.Key);
     }
 }
