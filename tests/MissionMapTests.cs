@@ -98,6 +98,56 @@ public class MissionMapTests : EngineTest
         Assert.Null(Object.FindObjectOfType<CardEvolutionSceneView>());
     }
 
+    [Fact]
+    public void AForcedUpgradeLetsTheNewCogRaiseAStatThenSavesItAndPlaysUpgraded()
+    {
+        Boot();
+        OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+        var status = ApplicationServices.Instance.GameStatusService;
+        status.TrainAwaitingPayoff = GameEnums.eTrainIDs.LORVOLIA;
+        status.TrackData = status.TrackCollection.FindByType(GameEnums.eTrackTypes.FUNNEL_TUNNEL);
+        var data = ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA);
+        int startingSpeed = data.CurrentStartingSpeedStat;
+
+        SceneManager.sceneLoaded += LayOutPayoff;
+        Flow.TriggerAction("GO_TO_CARD_EVOLUTION", new Dictionary<string, object> { { CardEvolutionSceneView.FORCE_UPGRADE_KEY, true } });
+        EngineHost.Frames(5);
+        Assert.Equal(6, status.CurrentMissionReward);
+
+        // The full wheel flies out and the new cog waits to be placed; a tap on a stat takes it there.
+        var sequence = Object.FindObjectOfType<CogUpgradeSequence>();
+        var proceed = Get<UIButton>(sequence, "m_ProceedButton");
+        EngineHost.Wait(25f);
+        Assert.True(Get<DraggableCog>(sequence, "m_DraggableCog").VisualContainer.gameObject.activeInHierarchy);
+        Assert.False(proceed.gameObject.activeSelf);
+        Tap(Get<UIButton>(sequence, "m_StartingSpeedButton"));
+        Assert.Equal(startingSpeed + 1, data.CurrentStartingSpeedStat);
+        Assert.True(proceed.gameObject.activeSelf);
+
+        // Proceed saves the stat and the cogs, then "UPGRADED" plays and the map comes back.
+        SceneManager.sceneLoaded += LayOutMap;
+        Tap(proceed);
+        var saved = new CharacterDatas.CharacterData(GameEnums.eTrainIDs.LORVOLIA);
+        saved.LoadAll();
+        Assert.Equal(startingSpeed + 1, saved.CurrentStartingSpeedStat);
+        Assert.Equal(6, saved.CogPiecesCollected);
+        Assert.Equal(0, saved.CogWheelProgression);
+        Assert.Equal((int)GameEnums.eTrackTypes.FUNNEL_TUNNEL, SaveManager.Instance.Load(MissionMap.GetFormattedSaveKey(GameEnums.eTrainIDs.LORVOLIA, "_RecentlyDefeatedTrack"), 0));
+        EngineHost.Wait(2f);
+        Assert.True(Get<GameObject>(sequence, "m_SpecialUITextContainer").activeSelf);
+        Assert.StartsWith("UPGRADED_ _", Get<AlriLix>(sequence, "m_TrainSpecialStatusTextSprite").CurrentSprite);
+        Assert.Equal("TXT_STARTING_SPEED_UP", Get<LocalizedText>(sequence, "m_UpgradedText").m_LocalizedKey);
+        EngineHost.Wait(10f);
+        Assert.Equal("MISSION_SELECTION", Flow.CurrentView.Key);
+        Assert.False((bool)((Dictionary<string, object>)typeof(View).GetField("m_Parameters", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Flow.CurrentView))[MissionSelectionView.SHOULD_EVOLVE_CARD_KEY]);
+        Assert.Empty(Debug.Errors);
+    }
+
+    static T Get<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+    }
+
     // Lists of scene parts the payoff scene holds (renderers to fade, parts hidden per level...): a few of each.
     static void FillLists(GameObject root)
     {
@@ -139,6 +189,9 @@ public class MissionMapTests : EngineTest
         FillDeeper(scene.GetRootGameObjects()[0]);
         FillDeeper(scene.GetRootGameObjects()[0]);
         LayOutCards(scene.GetRootGameObjects()[0]);
+        // The tap hint pulses on the proceed (checkmark) button, shown and hidden with it.
+        var sequence = scene.GetRootGameObjects()[0].GetComponentInChildren<CogUpgradeSequence>(true);
+        Get<TapPulseHint>(sequence, "m_TapPulseHint").transform.SetParent(Get<UIButton>(sequence, "m_ProceedButton").transform, false);
         SceneManager.sceneLoaded -= LayOutPayoff;
     }
 
