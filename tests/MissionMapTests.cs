@@ -103,10 +103,76 @@ public class MissionMapTests : EngineTest
     {
         Boot();
         OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+        var sequence = UpgradeStartingSpeedAfterAWin(0);
+        var saved = new CharacterDatas.CharacterData(GameEnums.eTrainIDs.LORVOLIA);
+        saved.LoadAll();
+        Assert.Equal(ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA).CurrentStartingSpeedStat, saved.CurrentStartingSpeedStat);
+        Assert.Equal(6, saved.CogPiecesCollected);
+        Assert.Equal(0, saved.CogWheelProgression);
+        Assert.Equal((int)GameEnums.eTrackTypes.FUNNEL_TUNNEL, SaveManager.Instance.Load(MissionMap.GetFormattedSaveKey(GameEnums.eTrainIDs.LORVOLIA, "_RecentlyDefeatedTrack"), 0));
+
+        // "UPGRADED" plays for the stat, then the map comes back (no evolution: still copper).
+        EngineHost.Wait(2f);
+        Assert.True(Get<GameObject>(sequence, "m_SpecialUITextContainer").activeSelf);
+        Assert.StartsWith("UPGRADED_ _", Get<AlriLix>(sequence, "m_TrainSpecialStatusTextSprite").CurrentSprite);
+        Assert.Equal("TXT_STARTING_SPEED_UP", Get<LocalizedText>(sequence, "m_UpgradedText").m_LocalizedKey);
+        EngineHost.Wait(10f);
+        Assert.Equal("MISSION_SELECTION", Flow.CurrentView.Key);
+        Assert.False((bool)Parameters(Flow.CurrentView)[MissionSelectionView.SHOULD_EVOLVE_CARD_KEY]);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void EnoughCogsEvolveTheCardOnTheMapThenTheMainMenuComes()
+    {
+        Boot();
+        OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+        UpgradeStartingSpeedAfterAWin(6);
+
+        // 12 cogs: the map opens to evolve the card to silver; the card flashes, evolves, the voice lines play.
+        EngineHost.Wait(10f);
+        Assert.Equal("MISSION_SELECTION", Flow.CurrentView.Key);
+        Assert.True((bool)Parameters(Flow.CurrentView)[MissionSelectionView.SHOULD_EVOLVE_CARD_KEY]);
+        var evolution = Object.FindObjectOfType<CardEvolutionSequence>();
+        var heard = new List<string>();
+        for (int i = 0; i < 900 && Flow.LastUsedActionKey != "GO_TO_MAIN_MENU"; i++)
+        {
+            EngineHost.Frame();
+            var card = evolution != null ? Get<CharacterCard>(evolution, "m_Card") : null;
+            if (card != null && card.CurrentEvolution == CharacterCard.eCharacterEvolution.SILVER && !heard.Contains("evolved"))
+            {
+                heard.Add("evolved");
+            }
+            object voice = Get<object>(TelraTia.Voiceovers.VoiceoverManager.Instance, "m_Current");
+            string name = voice != null ? Get<Object>(voice, "m_Resource").name : null;
+            if (name != null && !heard.Contains(name))
+            {
+                heard.Add(name);
+            }
+        }
+        Assert.Equal(new[] { "evolved", "CARD_EVOLUTION_SILVER_1", "CARD_EVOLUTION_SILVER_2", "CARD_EVOLUTION_SILVER_3" }, heard);
+        Assert.Equal("GO_TO_MAIN_MENU", Flow.LastUsedActionKey);
+        var saved = new CharacterDatas.CharacterData(GameEnums.eTrainIDs.LORVOLIA);
+        saved.LoadAll();
+        Assert.Equal(CharacterCard.eCharacterEvolution.SILVER, saved.GetCurrentCharacterEvolution());
+        Assert.False(SaveManager.Instance.ContainsKey("FOIL_UPSELL_CHARACTER_NAME"));
+        Assert.Empty(Debug.Errors);
+    }
+
+    static Dictionary<string, object> Parameters(View view)
+    {
+        return (Dictionary<string, object>)typeof(View).GetField("m_Parameters", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
+    }
+
+    // After a won race on the funnel tunnel, a forced upgrade: the cog goes on the starting speed, then Proceed.
+    static CogUpgradeSequence UpgradeStartingSpeedAfterAWin(int cogPiecesCollected)
+    {
         var status = ApplicationServices.Instance.GameStatusService;
         status.TrainAwaitingPayoff = GameEnums.eTrainIDs.LORVOLIA;
         status.TrackData = status.TrackCollection.FindByType(GameEnums.eTrackTypes.FUNNEL_TUNNEL);
         var data = ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA);
+        data.CogPiecesCollected = cogPiecesCollected;
+        data.SaveAll();
         int startingSpeed = data.CurrentStartingSpeedStat;
 
         SceneManager.sceneLoaded += LayOutPayoff;
@@ -124,23 +190,10 @@ public class MissionMapTests : EngineTest
         Assert.Equal(startingSpeed + 1, data.CurrentStartingSpeedStat);
         Assert.True(proceed.gameObject.activeSelf);
 
-        // Proceed saves the stat and the cogs, then "UPGRADED" plays and the map comes back.
+        // Proceed saves the stat and the cogs.
         SceneManager.sceneLoaded += LayOutMap;
         Tap(proceed);
-        var saved = new CharacterDatas.CharacterData(GameEnums.eTrainIDs.LORVOLIA);
-        saved.LoadAll();
-        Assert.Equal(startingSpeed + 1, saved.CurrentStartingSpeedStat);
-        Assert.Equal(6, saved.CogPiecesCollected);
-        Assert.Equal(0, saved.CogWheelProgression);
-        Assert.Equal((int)GameEnums.eTrackTypes.FUNNEL_TUNNEL, SaveManager.Instance.Load(MissionMap.GetFormattedSaveKey(GameEnums.eTrainIDs.LORVOLIA, "_RecentlyDefeatedTrack"), 0));
-        EngineHost.Wait(2f);
-        Assert.True(Get<GameObject>(sequence, "m_SpecialUITextContainer").activeSelf);
-        Assert.StartsWith("UPGRADED_ _", Get<AlriLix>(sequence, "m_TrainSpecialStatusTextSprite").CurrentSprite);
-        Assert.Equal("TXT_STARTING_SPEED_UP", Get<LocalizedText>(sequence, "m_UpgradedText").m_LocalizedKey);
-        EngineHost.Wait(10f);
-        Assert.Equal("MISSION_SELECTION", Flow.CurrentView.Key);
-        Assert.False((bool)((Dictionary<string, object>)typeof(View).GetField("m_Parameters", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Flow.CurrentView))[MissionSelectionView.SHOULD_EVOLVE_CARD_KEY]);
-        Assert.Empty(Debug.Errors);
+        return sequence;
     }
 
     static T Get<T>(object target, string field)
@@ -323,6 +376,7 @@ public class MissionMapTests : EngineTest
             });
         }
         Set(map, "m_SerializedMissionAnchors", anchors);
+        Set(Get<CardEvolutionSequence>(map, "m_CardEvolutionSequence"), "m_MissionMap", map);
         FillDeeper(scene.GetRootGameObjects()[0]);
         LayOutCards(scene.GetRootGameObjects()[0]);
         SceneManager.sceneLoaded -= LayOutMap;

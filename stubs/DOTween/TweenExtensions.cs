@@ -70,7 +70,7 @@ namespace DG.Tweening
 
         public static void Kill(this Tween t, bool complete = false)
         {
-            if (!t.m_Active || t.m_Parent != null) return;
+            if (t == null || !t.m_Active || t.m_Parent != null) return;
             if (complete) t.Complete();
             if (!t.m_Active) return;
             t.Deactivate();

@@ -406,6 +406,7 @@ public class CardEvolutionSequence : MonoBehaviour
 		const float moveToCardTime = 2f;
 
 		m_Card.DoShake(cardShakerIntensity);
+		m_Sequence = DOTween.Sequence();
 		m_Sequence.Append
 		(
 			m_SmallCardAnchor.DOScale(-0.15f, smallCardShakerIntensity)
