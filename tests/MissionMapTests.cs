@@ -159,6 +159,43 @@ public class MissionMapTests : EngineTest
         Assert.Empty(Debug.Errors);
     }
 
+    [Fact]
+    public void TheMapShowsAnInterstitialOnlyAfterAPayoffThatLeftTheCardAsItWas()
+    {
+        var log = new System.IO.StringWriter();
+        var output = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            Boot();
+            // From character select: no ad on the map.
+            OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+            EngineHost.Wait(5f);
+            Assert.DoesNotContain("RacePayoff", log.ToString());
+
+            // Back from a payoff that only added cogs: the ad comes a few seconds after the map.
+            var status = ApplicationServices.Instance.GameStatusService;
+            status.TrainAwaitingPayoff = GameEnums.eTrainIDs.LORVOLIA;
+            status.CurrentMissionReward = 2;
+            SceneManager.sceneLoaded += LayOutPayoff;
+            Flow.TriggerAction("GO_TO_CARD_EVOLUTION");
+            EngineHost.Frames(5);
+            Assert.Equal("CARD_EVOLUTION", Flow.CurrentView.Key);
+            SceneManager.sceneLoaded += LayOutMap;
+            for (int i = 0; i < 1200 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MISSION_SELECTION"); i++)
+            {
+                EngineHost.Frame();
+            }
+            Assert.DoesNotContain("RacePayoff", log.ToString());
+            EngineHost.Wait(5f);
+            Assert.Contains("ADIMPRESSION.OVERLAY.RacePayoff", log.ToString());
+        }
+        finally
+        {
+            Console.SetOut(output);
+        }
+    }
+
     static Dictionary<string, object> Parameters(View view)
     {
         return (Dictionary<string, object>)typeof(View).GetField("m_Parameters", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
