@@ -98,6 +98,152 @@ public class MissionMapTests : EngineTest
         Assert.Null(Object.FindObjectOfType<CardEvolutionSceneView>());
     }
 
+    [Fact]
+    public void AForcedUpgradeLetsTheNewCogRaiseAStatThenSavesItAndPlaysUpgraded()
+    {
+        Boot();
+        OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+        var sequence = UpgradeStartingSpeedAfterAWin(0);
+        var saved = new CharacterDatas.CharacterData(GameEnums.eTrainIDs.LORVOLIA);
+        saved.LoadAll();
+        Assert.Equal(ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA).CurrentStartingSpeedStat, saved.CurrentStartingSpeedStat);
+        Assert.Equal(6, saved.CogPiecesCollected);
+        Assert.Equal(0, saved.CogWheelProgression);
+        Assert.Equal((int)GameEnums.eTrackTypes.FUNNEL_TUNNEL, SaveManager.Instance.Load(MissionMap.GetFormattedSaveKey(GameEnums.eTrainIDs.LORVOLIA, "_RecentlyDefeatedTrack"), 0));
+
+        // "UPGRADED" plays for the stat, then the map comes back (no evolution: still copper).
+        EngineHost.Wait(2f);
+        Assert.True(Get<GameObject>(sequence, "m_SpecialUITextContainer").activeSelf);
+        Assert.StartsWith("UPGRADED_ _", Get<AlriLix>(sequence, "m_TrainSpecialStatusTextSprite").CurrentSprite);
+        Assert.Equal("TXT_STARTING_SPEED_UP", Get<LocalizedText>(sequence, "m_UpgradedText").m_LocalizedKey);
+        EngineHost.Wait(10f);
+        Assert.Equal("MISSION_SELECTION", Flow.CurrentView.Key);
+        Assert.False((bool)Parameters(Flow.CurrentView)[MissionSelectionView.SHOULD_EVOLVE_CARD_KEY]);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void EnoughCogsEvolveTheCardOnTheMapThenTheMainMenuComes()
+    {
+        Boot();
+        OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+        UpgradeStartingSpeedAfterAWin(6);
+
+        // 12 cogs: the map opens to evolve the card to silver; the card flashes, evolves, the voice lines play.
+        EngineHost.Wait(10f);
+        Assert.Equal("MISSION_SELECTION", Flow.CurrentView.Key);
+        Assert.True((bool)Parameters(Flow.CurrentView)[MissionSelectionView.SHOULD_EVOLVE_CARD_KEY]);
+        var evolution = Object.FindObjectOfType<CardEvolutionSequence>();
+        var heard = new List<string>();
+        for (int i = 0; i < 900 && Flow.LastUsedActionKey != "GO_TO_MAIN_MENU"; i++)
+        {
+            EngineHost.Frame();
+            var card = evolution != null ? Get<CharacterCard>(evolution, "m_Card") : null;
+            if (card != null && card.CurrentEvolution == CharacterCard.eCharacterEvolution.SILVER && !heard.Contains("evolved"))
+            {
+                heard.Add("evolved");
+            }
+            object voice = Get<object>(TelraTia.Voiceovers.VoiceoverManager.Instance, "m_Current");
+            string name = voice != null ? Get<Object>(voice, "m_Resource").name : null;
+            if (name != null && !heard.Contains(name))
+            {
+                heard.Add(name);
+            }
+        }
+        Assert.Equal(new[] { "evolved", "CARD_EVOLUTION_SILVER_1", "CARD_EVOLUTION_SILVER_2", "CARD_EVOLUTION_SILVER_3" }, heard);
+        Assert.Equal("GO_TO_MAIN_MENU", Flow.LastUsedActionKey);
+        var saved = new CharacterDatas.CharacterData(GameEnums.eTrainIDs.LORVOLIA);
+        saved.LoadAll();
+        Assert.Equal(CharacterCard.eCharacterEvolution.SILVER, saved.GetCurrentCharacterEvolution());
+        Assert.False(SaveManager.Instance.ContainsKey("FOIL_UPSELL_CHARACTER_NAME"));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void TheMapShowsAnInterstitialOnlyAfterAPayoffThatLeftTheCardAsItWas()
+    {
+        // The ad system's static state is new in each run of the program.
+        var adTypes = new[] { "AdvertisementHelper", "AdvertisementStatusHandler", "AdvertisementService", "AdServiceInfo", "ChartboostAdHandler", "CBWrapper" };
+        foreach (Type type in typeof(ApplicationServices).Assembly.GetTypes().Where(t => adTypes.Contains(t.Name) && t.Namespace != null && t.Namespace.StartsWith("Landano")))
+        {
+            type.TypeInitializer?.Invoke(null, null);
+        }
+        var log = new System.IO.StringWriter();
+        var output = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            Boot();
+            // From character select: no ad on the map.
+            OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+            EngineHost.Wait(5f);
+            Assert.DoesNotContain("RacePayoff", log.ToString());
+
+            // Back from a payoff that only added cogs: the ad comes a few seconds after the map.
+            var status = ApplicationServices.Instance.GameStatusService;
+            status.TrainAwaitingPayoff = GameEnums.eTrainIDs.LORVOLIA;
+            status.CurrentMissionReward = 2;
+            SceneManager.sceneLoaded += LayOutPayoff;
+            Flow.TriggerAction("GO_TO_CARD_EVOLUTION");
+            EngineHost.Frames(5);
+            Assert.Equal("CARD_EVOLUTION", Flow.CurrentView.Key);
+            SceneManager.sceneLoaded += LayOutMap;
+            for (int i = 0; i < 1200 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MISSION_SELECTION"); i++)
+            {
+                EngineHost.Frame();
+            }
+            Assert.DoesNotContain("RacePayoff", log.ToString());
+            EngineHost.Wait(5f);
+            Assert.Contains("ADIMPRESSION.OVERLAY.RacePayoff", log.ToString());
+        }
+        finally
+        {
+            Console.SetOut(output);
+        }
+    }
+
+    static Dictionary<string, object> Parameters(View view)
+    {
+        return (Dictionary<string, object>)typeof(View).GetField("m_Parameters", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
+    }
+
+    // After a won race on the funnel tunnel, a forced upgrade: the cog goes on the starting speed, then Proceed.
+    static CogUpgradeSequence UpgradeStartingSpeedAfterAWin(int cogPiecesCollected)
+    {
+        var status = ApplicationServices.Instance.GameStatusService;
+        status.TrainAwaitingPayoff = GameEnums.eTrainIDs.LORVOLIA;
+        status.TrackData = status.TrackCollection.FindByType(GameEnums.eTrackTypes.FUNNEL_TUNNEL);
+        var data = ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA);
+        data.CogPiecesCollected = cogPiecesCollected;
+        data.SaveAll();
+        int startingSpeed = data.CurrentStartingSpeedStat;
+
+        SceneManager.sceneLoaded += LayOutPayoff;
+        Flow.TriggerAction("GO_TO_CARD_EVOLUTION", new Dictionary<string, object> { { CardEvolutionSceneView.FORCE_UPGRADE_KEY, true } });
+        EngineHost.Frames(5);
+        Assert.Equal(6, status.CurrentMissionReward);
+
+        // The full wheel flies out and the new cog waits to be placed; a tap on a stat takes it there.
+        var sequence = Object.FindObjectOfType<CogUpgradeSequence>();
+        var proceed = Get<UIButton>(sequence, "m_ProceedButton");
+        EngineHost.Wait(25f);
+        Assert.True(Get<DraggableCog>(sequence, "m_DraggableCog").VisualContainer.gameObject.activeInHierarchy);
+        Assert.False(proceed.gameObject.activeSelf);
+        Tap(Get<UIButton>(sequence, "m_StartingSpeedButton"));
+        Assert.Equal(startingSpeed + 1, data.CurrentStartingSpeedStat);
+        Assert.True(proceed.gameObject.activeSelf);
+
+        // Proceed saves the stat and the cogs.
+        SceneManager.sceneLoaded += LayOutMap;
+        Tap(proceed);
+        return sequence;
+    }
+
+    static T Get<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+    }
+
     // Lists of scene parts the payoff scene holds (renderers to fade, parts hidden per level...): a few of each.
     static void FillLists(GameObject root)
     {
@@ -139,6 +285,9 @@ public class MissionMapTests : EngineTest
         FillDeeper(scene.GetRootGameObjects()[0]);
         FillDeeper(scene.GetRootGameObjects()[0]);
         LayOutCards(scene.GetRootGameObjects()[0]);
+        // The tap hint pulses on the proceed (checkmark) button, shown and hidden with it.
+        var sequence = scene.GetRootGameObjects()[0].GetComponentInChildren<CogUpgradeSequence>(true);
+        Get<TapPulseHint>(sequence, "m_TapPulseHint").transform.SetParent(Get<UIButton>(sequence, "m_ProceedButton").transform, false);
         SceneManager.sceneLoaded -= LayOutPayoff;
     }
 
@@ -270,6 +419,7 @@ public class MissionMapTests : EngineTest
             });
         }
         Set(map, "m_SerializedMissionAnchors", anchors);
+        Set(Get<CardEvolutionSequence>(map, "m_CardEvolutionSequence"), "m_MissionMap", map);
         FillDeeper(scene.GetRootGameObjects()[0]);
         LayOutCards(scene.GetRootGameObjects()[0]);
         SceneManager.sceneLoaded -= LayOutMap;
