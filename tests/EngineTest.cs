@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -15,7 +18,7 @@ public abstract class EngineTest : IDisposable
     {
         EngineHost.Reset(DataPath);
         ResetPlainSingletons();
-        ResetAdvertisementStatics();
+        RestoreStatics();
         Debug.Errors.Clear();
         EngineHost.Boot();
     }
@@ -37,19 +40,58 @@ public abstract class EngineTest : IDisposable
         }
     }
 
-    // The ad system keeps its state in static fields: they are new in each run of the program.
-    static void ResetAdvertisementStatics()
+    const BindingFlags Statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+    static Dictionary<FieldInfo, object> s_InitialStatics;
+
+    // The ad system, the delayed calls, the voice-over timers and the update runner's events keep their state in
+    // static fields: each test starts from them as a new run of the program has them.
+    static void RestoreStatics()
     {
+        if (s_InitialStatics == null)
+        {
+            s_InitialStatics = new Dictionary<FieldInfo, object>();
+            foreach (Type type in StatefulTypes()) RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+            foreach (Type type in StatefulTypes())
+            {
+                foreach (FieldInfo field in type.GetFields(Statics))
+                {
+                    if (!field.IsLiteral && !field.IsInitOnly) s_InitialStatics[field] = Copy(field.GetValue(null));
+                }
+            }
+        }
+        foreach (KeyValuePair<FieldInfo, object> pair in s_InitialStatics) pair.Key.SetValue(null, Copy(pair.Value));
+    }
+
+    static IEnumerable<Type> StatefulTypes()
+    {
+        yield return typeof(UpdateRunner);
+        yield return typeof(DelayCall);
+        yield return typeof(VOController);
         foreach (Type type in typeof(Singleton<>).Assembly.GetTypes())
         {
             if (type.Namespace == null || type.ContainsGenericParameters) continue;
-            if (!type.Namespace.StartsWith("Landano.Advertisements") && !type.Namespace.StartsWith("Landano.Chartboost")) continue;
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!field.IsLiteral && !field.IsInitOnly && field.FieldType.IsValueType) field.SetValue(null, Activator.CreateInstance(field.FieldType));
-            }
-            type.TypeInitializer?.Invoke(null, null);
+            if (type.Namespace.StartsWith("Landano.Advertisements") || type.Namespace.StartsWith("Landano.Chartboost")) yield return type;
         }
+    }
+
+    static object Copy(object value)
+    {
+        var list = value as IList;
+        if (list != null && !value.GetType().IsArray)
+        {
+            var copy = (IList)Activator.CreateInstance(value.GetType());
+            foreach (object item in list) copy.Add(item);
+            return copy;
+        }
+        var dictionary = value as IDictionary;
+        if (dictionary != null)
+        {
+            var copy = (IDictionary)Activator.CreateInstance(value.GetType());
+            foreach (DictionaryEntry entry in dictionary) copy.Add(entry.Key, entry.Value);
+            return copy;
+        }
+        return value;
     }
 
     public virtual void Dispose()

@@ -162,12 +162,6 @@ public class MissionMapTests : EngineTest
     [Fact]
     public void TheMapShowsAnInterstitialOnlyAfterAPayoffThatLeftTheCardAsItWas()
     {
-        // The ad system's static state is new in each run of the program.
-        var adTypes = new[] { "AdvertisementHelper", "AdvertisementStatusHandler", "AdvertisementService", "AdServiceInfo", "ChartboostAdHandler", "CBWrapper" };
-        foreach (Type type in typeof(ApplicationServices).Assembly.GetTypes().Where(t => adTypes.Contains(t.Name) && t.Namespace != null && t.Namespace.StartsWith("Landano")))
-        {
-            type.TypeInitializer?.Invoke(null, null);
-        }
         var log = new System.IO.StringWriter();
         var output = Console.Out;
         Console.SetOut(log);
