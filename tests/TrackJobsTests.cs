@@ -134,4 +134,72 @@ public class TrackJobsTests : EngineTest
         }
         Assert.Equal(new[] { "Event1", "Event2", "Event0", "Event1" }, fired);
     }
+
+    // A lane of the reversed track: its paths and its start event marked reversed, as the editor bakes them.
+    static RaceLane ReversedLane(RaceUtilities utilities, string name, Vector3 origin, float side)
+    {
+        RaceLane lane = Lane(utilities.transform, name, origin, side, out List<TrackPath> paths);
+        Set(lane, "m_IsReversed", true);
+        foreach (TrackAttachedEvent trackEvent in paths[0].GetComponentsInChildren<TrackAttachedEvent>()) Set(trackEvent, "m_IsReversed", true);
+        Get<List<RaceLane>>(utilities, "m_ReversedRaceLanes").Add(lane);
+        return lane;
+    }
+
+    [Fact]
+    public void RaceUtilitiesPrepareTheLanesOfTheTrackOrOfTheReversedTrack()
+    {
+        ApplicationServices services = StartApplicationServices();
+        GameStatusService status = services.GameStatusService;
+        status.LapCount = 3;
+
+        foreach (bool reversed in new[] { true, false })
+        {
+            status.IsReversed = reversed;
+            RaceUtilities utilities = Track(100f, out List<TrackPath> left, out List<TrackPath> right);
+            RaceLane reversedLane = ReversedLane(utilities, "RL", new Vector3(200f, 0f, 0f), 50f);
+            ReversedLane(utilities, "RR", new Vector3(300f, 0f, 0f), 60f);
+            var reverseOnly = new GameObject("ReverseOnly");
+            reverseOnly.transform.SetParent(utilities.transform, false);
+            Get<List<GameObject>>(utilities, "m_ReverseOnlyObjects").Add(reverseOnly);
+            Transform gateAnchor = Get<Transform>(utilities, "m_ReversedRaceGateAnchor");
+            gateAnchor.position = new Vector3(5f, 0f, 7f);
+            gateAnchor.eulerAngles = new Vector3(0f, 180f, 0f);
+            Vector3 gatePosition = utilities.RaceGate.transform.position;
+            utilities.UpdateInfos();
+
+            utilities.Initialize();
+            utilities.Load();
+
+            // The lanes of the track, or of the reversed track, are the race's, their events on.
+            RaceLane lane = utilities.GetRaceLane(0);
+            Assert.Equal(reversed, lane.IsReversed);
+            TrackAttachedEvent start = (TrackAttachedEvent)lane.AllTrackEvents[0];
+            Assert.True(start.IsEventActive);
+            Assert.Same(start.GetTrackAttachedEventComponent<StartTrackAttachedEventComponent>(), lane.StartEventComponent);
+            Assert.Equal(reversed ? 200f : 400f, lane.LapDistance, 1);
+            Assert.Equal(lane.LapDistance * 1.5f / (lane.LapDistance * 3f), utilities.GetTrainRatioOnRace(lane.LapDistance * 1.5f, lane), 4);
+            Assert.True(float.IsNaN(utilities.GetTrainRatioOnRace(10f, reversed ? utilities.GetComponentsInChildren<RaceLane>()[0] : reversedLane)));
+
+            // The reverse-only objects show only on the reversed track, where the gate stands at its reversed place.
+            Assert.Equal(reversed, reverseOnly.activeSelf);
+            if (reversed)
+            {
+                Assert.Equal(gateAnchor.position, utilities.RaceGate.transform.position);
+                Assert.Equal(180f, utilities.RaceGate.transform.eulerAngles.y, 2);
+            }
+            else
+            {
+                Assert.Equal(gatePosition, utilities.RaceGate.transform.position);
+            }
+
+            // A restart turns the events back on; the clean-up takes the track away.
+            start.IsEventActive = false;
+            utilities.Reset();
+            Assert.True(start.IsEventActive);
+            utilities.CleanUp();
+            EngineHost.Frame();
+            Assert.True(RaceUtilities.IsInstanceNull);
+            Assert.False(utilities);
+        }
+    }
 }
