@@ -20,7 +20,7 @@ public abstract class EngineTest : IDisposable
     }
 
     // The game's plain singletons (Singleton<T>) are made again on first use, as in a new run of the program.
-    static void ResetPlainSingletons()
+    protected static void ResetPlainSingletons()
     {
         foreach (Type type in typeof(Singleton<>).Assembly.GetTypes())
         {
