@@ -33,7 +33,7 @@ public class TrainRaceJobsTests : EngineTest
     }
 
     // The race at the countdown, as the race states put it: both trains on their lanes' start markers.
-    static Race StartRace()
+    static Race StartRace(System.Action<List<TrackPath>> moreEvents = null)
     {
         // As the character selection leaves it: one player, against Percy.
         GameStatusService status = ApplicationServices.Instance.GameStatusService;
@@ -44,6 +44,7 @@ public class TrainRaceJobsTests : EngineTest
         race.Track = Track(400f, out List<TrackPath> left, out List<TrackPath> right);
         Ramp(left[0], 0.4f, 0.9f);
         Ramp(right[0], 0.4f, 0.9f);
+        if (moreEvents != null) moreEvents(left);
         race.Track.UpdateInfos();
         // The train visuals' prefabs list the stunts they may play.
         foreach (GameEnums.eTrainIDs id in new[] { GameEnums.eTrainIDs.LORVOLIA, GameEnums.eTrainIDs.PERCY })
@@ -157,5 +158,82 @@ public class TrainRaceJobsTests : EngineTest
             Assert.True(race.Player.TotalDistance < race.Computer.TotalDistance);
         }
         Assert.True(distances[1] > distances[0] * 1.1f, "level 7 " + distances[1] + " against level 1 " + distances[0]);
+    }
+
+    // A part of a track event's prop, as the scene holds it.
+    static T Child<T>(Component owner, string name) where T : Component
+    {
+        var child = new GameObject(name);
+        child.transform.SetParent(owner.transform, false);
+        return typeof(T) == typeof(Transform) ? (T)(Component)child.transform : child.AddComponent<T>();
+    }
+
+    [Fact]
+    public void AtARestartTheRoadCrossingAndTheAnimatorActOnceAsAtTheFirstStart()
+    {
+        StartApplicationServices();
+        RoadCrossingTrackAttachedEventComponent crossing = null;
+        AnimatorTrackAttachedEventComponent animated = null;
+        Race race = StartRace(left =>
+        {
+            // A road crossing from a fifth of the first path to a third of the next, and an animated prop before it.
+            TrackAttachedEvent end = Event(left[1], 0.3f, "CrossingEnd");
+            TrackAttachedEvent start = Event(left[0], 0.2f, "Crossing", typeof(RoadCrossingTrackAttachedEventComponent));
+            Set(start, "m_EndTrackAttachedEvent", end);
+            crossing = (RoadCrossingTrackAttachedEventComponent)start.TrackAttachedEventComponents[0];
+            Set(crossing, "m_GateAnchor", Child<Transform>(crossing, "Gate"));
+            Set(crossing, "m_LeftLight", Child<MeshRenderer>(crossing, "LeftLight"));
+            Set(crossing, "m_RightLight", Child<MeshRenderer>(crossing, "RightLight"));
+            Set(crossing, "m_RaisedGateRotation", new Vector3(0f, 0f, 80f));
+            Set(crossing, "m_RedLightOn", Color.red);
+            Set(crossing, "m_GreenLightOn", Color.green);
+            Set(crossing, "m_LightOff", Color.black);
+            TrackAttachedEvent prop = Event(left[0], 0.15f, "Prop", typeof(AnimatorTrackAttachedEventComponent));
+            animated = (AnimatorTrackAttachedEventComponent)prop.TrackAttachedEventComponents[0];
+            Set(animated, "m_Animator", Child<Animator>(animated, "Animator"));
+            Set(animated, "m_AnimationName", "Open");
+            Set(animated, "m_MultiplySpeedWithTrainVelocity", true);
+            Set(animated, "m_AnimationMultiplyerAtNormalVelocity", 2f);
+            Set(animated, "m_TrainVelocityUsedToSetDefaultMultiplier", 8f);
+        });
+        // The race restarts: the track's events are prepared again.
+        race.Track.Reset();
+        race.Track.Initialize();
+
+        EngineHost.Wait(4f);
+        Go(race);
+        UIButton tapButton = Get<UIButton>(race.Player.PlayerRaceUI.PlayerControls, "m_TapButton");
+        Transform gate = Get<Transform>(crossing, "m_GateAnchor");
+        Material leftLight = Get<Renderer>(crossing, "m_LeftLight").sharedMaterial;
+        Animator animator = Get<Animator>(animated, "m_Animator");
+        int open = Animator.StringToHash("Open");
+
+        // The train reaches the prop: it plays at the train's speed (×1 at the normal velocity, however many starts).
+        for (int i = 0; i < 300 && animator.GetCurrentAnimatorStateInfo(0).shortNameHash != open; i++) { Tap(tapButton); EngineHost.Frame(); }
+        Assert.Equal(open, animator.GetCurrentAnimatorStateInfo(0).shortNameHash);
+        float multiplier = Get<Dictionary<int, float>>(animator, "m_Floats")[Animator.StringToHash("SpeedMultiplier")];
+        Assert.InRange(multiplier / (race.Player.CurrentVelocity / 4f), 0.9f, 1.1f);
+
+        // Then the crossing: its lights blink, one change each fifth of a second, while the gate rises.
+        for (int i = 0; i < 300 && !Get<bool>(crossing, "m_IsBlinking"); i++) EngineHost.Frame();
+        Assert.True(Get<bool>(crossing, "m_IsBlinking"));
+        var changes = 0;
+        Color last = leftLight.GetColor("_Color");
+        for (int i = 0; i < 18; i++)
+        {
+            EngineHost.Frame();
+            if (leftLight.GetColor("_Color") != last) { changes++; last = leftLight.GetColor("_Color"); }
+        }
+        Assert.InRange(changes, 2, 3);
+        Assert.InRange(gate.localEulerAngles.z, 1f, 80f);
+
+        // Raised, green; once the train is past the end of the crossing, down again and red.
+        for (int i = 0; i < 60 && leftLight.GetColor("_Color") != Color.green; i++) EngineHost.Frame();
+        Assert.Equal(80f, gate.localEulerAngles.z, 1);
+        Assert.Equal(Color.green, leftLight.GetColor("_Color"));
+        while (race.Player.TotalDistance < 360f + 120f + 1f) { Tap(tapButton); EngineHost.Frame(); }
+        EngineHost.Wait(1.1f);
+        Assert.Equal(0f, gate.localEulerAngles.z, 1);
+        Assert.Equal(Color.red, leftLight.GetColor("_Color"));
     }
 }

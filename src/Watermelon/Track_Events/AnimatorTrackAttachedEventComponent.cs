@@ -88,6 +88,7 @@ public class AnimatorTrackAttachedEventComponent : TrackAttachedEventComponent
 
         // Reset the initial speed multiplier based on the default train velocity
         m_AnimationMultiplyerAtNormalVelocity *= 4f / m_TrainVelocityUsedToSetDefaultMultiplier;
+        m_TrainVelocityUsedToSetDefaultMultiplier = 4f;
 
         if (m_Animator != null)
         {

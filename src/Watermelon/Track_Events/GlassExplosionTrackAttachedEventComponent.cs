@@ -234,7 +234,7 @@ public class GlassExplosionTrackAttachedEventComponent : TrackAttachedEventCompo
             else
             {
                 xForce += forceReduction * Time.deltaTime;
-                xForce = Mathf.Clamp(xForce, 0f, -xForce);
+                xForce = Mathf.Clamp(xForce, xForce, 0f);
             }
 
             float zForce = m_CurrentGlassPieceForces[i].z;
@@ -246,7 +246,7 @@ public class GlassExplosionTrackAttachedEventComponent : TrackAttachedEventCompo
             else
             {
                 zForce += forceReduction * Time.deltaTime;
-                zForce = Mathf.Clamp(zForce, 0f, -zForce);
+                zForce = Mathf.Clamp(zForce, zForce, 0f);
             }
 
             m_CurrentGlassPieceForces[i] = new Vector3(xForce, m_CurrentGlassPieceForces[i].y + GRAVITY * GRAVITY_MULTIPLIER * Time.deltaTime, zForce);

@@ -73,14 +73,19 @@ public class RoadCrossingTrackAttachedEventComponent : TrackAttachedEventCompone
 	public override void Init(TrackAttachedEvent trackAttachedEvent)
 	{
 		base.Init(trackAttachedEvent);
-		m_LeftLightMaterialCopy = new Material(m_LeftLight.sharedMaterial);
-		m_LeftLight.material = m_LeftLightMaterialCopy;
-		m_RightLightMaterialCopy = new Material(m_RightLight.sharedMaterial);
-		m_RightLight.material = m_RightLightMaterialCopy;
+		if (m_LeftLightMaterialCopy == null)
+		{
+			m_LeftLightMaterialCopy = new Material(m_LeftLight.sharedMaterial);
+			m_LeftLight.material = m_LeftLightMaterialCopy;
+			m_RightLightMaterialCopy = new Material(m_RightLight.sharedMaterial);
+			m_RightLight.material = m_RightLightMaterialCopy;
+		}
 		m_LeftLightMaterialCopy.SetColor("_Color", m_RedLightOn);
 		m_RightLightMaterialCopy.SetColor("_Color", m_RedLightOn);
 		m_RaiseGateTimer.IsHandlingPauseManager = true;
+		m_RaiseGateTimer.m_OnUpdate -= OnRaiseGateTimerUpdate;
 		m_RaiseGateTimer.m_OnUpdate += OnRaiseGateTimerUpdate;
+		m_RaiseGateTimer.m_OnDone -= OnRaiseGateTimerDone;
 		m_RaiseGateTimer.m_OnDone += OnRaiseGateTimerDone;
 		m_GateAnchor.localEulerAngles = m_DefaultGateRotation;
 	}

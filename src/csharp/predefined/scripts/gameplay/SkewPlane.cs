@@ -57,7 +57,7 @@ public class SkewPlane : MonoBehaviour
         int startIndex = 0;
         for (int i = 0; i <= (int)m_PlaneDimensions.y; i++)
         {
-            startIndex = i * ((int)m_PlaneDimensions.y + 1);
+            startIndex = i * ((int)m_PlaneDimensions.x + 1);
             m_ControlPoints[i].Initialize(this, startIndex, startIndex + (int)m_PlaneDimensions.x);
         }
 
