@@ -44,8 +44,8 @@ public abstract class EngineTest : IDisposable
 
     static Dictionary<FieldInfo, object> s_InitialStatics;
 
-    // The ad system, the delayed calls, the voice-over timers and the update runner's events keep their state in
-    // static fields: each test starts from them as a new run of the program has them.
+    // The game keeps state in static fields (the ad system, delayed calls, voice-over timers, the update runner's
+    // events, configurations read once): each test starts from them as a new run of the program has them.
     static void RestoreStatics()
     {
         if (s_InitialStatics == null)
@@ -65,13 +65,9 @@ public abstract class EngineTest : IDisposable
 
     static IEnumerable<Type> StatefulTypes()
     {
-        yield return typeof(UpdateRunner);
-        yield return typeof(DelayCall);
-        yield return typeof(VOController);
         foreach (Type type in typeof(Singleton<>).Assembly.GetTypes())
         {
-            if (type.Namespace == null || type.ContainsGenericParameters) continue;
-            if (type.Namespace.StartsWith("Landano.Advertisements") || type.Namespace.StartsWith("Landano.Chartboost")) yield return type;
+            if (!type.ContainsGenericParameters) yield return type;
         }
     }
 
