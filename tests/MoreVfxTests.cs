@@ -1,0 +1,132 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using static RaceLayout;
+
+// More of the train's effects and the small visuals, laid out in code as their prefabs and scenes hold them.
+public class MoreVfxTests : EngineTest
+{
+    static T Part<T>(Component parent, string name, Vector3 localPosition) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.transform.localPosition = localPosition;
+        return go.AddComponent<T>();
+    }
+
+    // The water boost's prefab: three wagons trailing behind the train on the rails, and the water plane (a 2×2-cell
+    // skew plane, one row of its mesh a wagon: each row's control point holds the row's three vertices).
+    static void LayOutWaterBoostPrefab()
+    {
+        var prefab = Resources.Load<TrainBoostVFX>("Prefabs/Trains/Boosts/WaterBoostVFX");
+        var wagons = new List<Wagon>();
+        for (int i = 0; i < 3; i++)
+        {
+            wagons.Add(Part<Wagon>(prefab, "Wagon" + i, new Vector3(0f, 0f, -6f * i)));
+        }
+        Set(prefab, "m_Wagons", wagons);
+
+        var plane = Part<SkewPlane>(prefab, "WaterPlane", Vector3.zero);
+        var filter = plane.gameObject.AddComponent<MeshFilter>();
+        var vertices = new List<Vector3>();
+        var points = new List<SkewPlaneControlPoint>();
+        for (int row = 0; row < 3; row++)
+        {
+            var point = Part<SkewPlaneControlPoint>(plane, "Row" + row, new Vector3(0f, 0f, -6f * row));
+            var subPoints = new List<Transform>();
+            for (int column = 0; column < 3; column++)
+            {
+                subPoints.Add(Part<Transform>(point, "Vertex" + column, new Vector3(column - 1f, 0f, 0f)));
+                vertices.Add(new Vector3(column - 1f, 0f, -6f * row));
+            }
+            Set(point, "m_SubControlPoints", subPoints);
+            points.Add(point);
+        }
+        filter.sharedMesh = new Mesh { vertices = vertices.ToArray() };
+        Set(plane, "m_PlaneDimensions", new Vector2(2f, 2f));
+        Set(plane, "m_MeshFilter", filter);
+        Set(plane, "m_ControlPoints", points);
+        Set(prefab, "m_WaterPlane", plane);
+        Set(prefab, "m_WaterPlaneRenderer", plane.gameObject.AddComponent<MeshRenderer>());
+
+        var wave = Part<ParticleSystem>(prefab, "WaveFront", Vector3.zero);
+        Set(wave, "m_PlayOnAwake", false);
+        Set(prefab, "m_WaveFrontParticles", new List<ParticleSystem> { wave });
+    }
+
+    [Fact]
+    public void TheWaterBoostRaisesTheTrainOnAWaveCarriedByItsWagonsAndCleansUp()
+    {
+        StartApplicationServices();
+        LayOutWaterBoostPrefab();
+        List<TrackPath> left, right;
+        RaceUtilities track = Track(4000f, out left, out right);
+        // Gordon's visual prefab names its train, whose boost is the water.
+        Set(Resources.Load<TrainVisual>(GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH[GameEnums.eTrainIDs.GORDON]), "m_TrainID", GameEnums.eTrainIDs.GORDON);
+        // The train's visual rides on its vehicle, as in the train's prefab.
+        var trainPrefab = Resources.Load<TrainController>("Prefabs/Trains/BasicTrain");
+        trainPrefab.TrainVisualAnchor.SetParent(Get<GGTVehicleBase>(trainPrefab, "m_TrainVehicle").transform, false);
+        TrainController train = Train(GameEnums.eTrainIDs.GORDON);
+        TrainController rival = Train(GameEnums.eTrainIDs.PERCY);
+        StartGameSceneServices(train, rival);
+        track.Load();
+        track.Initialize();
+        train.RaceLane = track.GetRaceLane(0);
+        TrackAttachedEvent start = train.RaceLane.StartEventComponent.TrackAttachedEvent;
+        train.SetState(eTrainStateID.INIT);
+        train.InitPosition(start.TrackPath, start.transform);
+
+        // Placed with the train, its wagons are on the rails behind it, the water hidden.
+        TrainVFXController vfx = train.TrainVisual.TrainVFXController;
+        var water = Assert.IsType<WaterBoostVFX>(vfx.CurrentBoostVFX);
+        var wagons = Get<List<Wagon>>(water, "m_Wagons");
+        var plane = Get<SkewPlane>(water, "m_WaterPlane");
+        var wave = Get<List<ParticleSystem>>(water, "m_WaveFrontParticles")[0];
+        Material waterMaterial = Get<Renderer>(water, "m_WaterPlaneRenderer").sharedMaterial;
+        Transform body = train.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
+        Assert.All(wagons, w => Assert.Same(left[0], w.CurrentTrackPath));
+        Assert.False(plane.gameObject.activeSelf);
+
+        // Off the line, the train boosts: the wave rises over the wagons (its clip opens fully), the front plays and
+        // the train rides up.
+        train.SetState(eTrainStateID.RACE_START);
+        train.SetState(eTrainStateID.BOOST);
+        Assert.True(water.IsActive);
+        Assert.True(plane.gameObject.activeSelf);
+        Assert.True(wave.isPlaying);
+        Assert.Equal(1f, waterMaterial.GetFloat("_OverallTransparency"));
+        EngineHost.Wait(1.2f);
+        Assert.Equal(-1f, waterMaterial.GetFloat("_ClipValue"), 3);
+        Assert.Equal(2f, body.localPosition.y, 2);
+        float travelled = train.TotalDistance;
+        Assert.True(travelled > 1f, "the train stays put");
+
+        // The wagons go along the rails with the train, the water's rows 3 units over them.
+        for (int i = 0; i < wagons.Count; i++)
+        {
+            Assert.True(Vector3.Distance(wagons[i].transform.position + new Vector3(0f, 3f, 0f), plane.ControlPoints[i].transform.position) < 0.01f);
+        }
+        float wagonTravelled = wagons[0].TraveledDistance;
+        EngineHost.Wait(0.5f);
+        Assert.Equal(train.TotalDistance - travelled, wagons[0].TraveledDistance - wagonTravelled, 1);
+
+        // The boost ends (the train back to tapping): the front stops, the water sinks and fades out, then hides; the
+        // train comes down.
+        while (train.TrainMovementContext.CurrentState == train.TrainMovementContext.GetState(eTrainStateID.BOOST)) EngineHost.Frame();
+        Assert.False(water.IsActive);
+        Assert.False(wave.isPlaying);
+        EngineHost.Wait(1f);
+        Assert.False(plane.gameObject.activeSelf);
+        Assert.Equal(0f, waterMaterial.GetFloat("_OverallTransparency"), 3);
+        Assert.Equal(0f, body.localPosition.y, 2);
+
+        // Cleaned up with the race: the train's moves no longer drive the wagons along the rails.
+        vfx.CleanUp();
+        wagonTravelled = wagons[0].TraveledDistance;
+        travelled = train.TotalDistance;
+        EngineHost.Wait(0.5f);
+        Assert.True(train.TotalDistance > travelled);
+        Assert.Equal(wagonTravelled, wagons[0].TraveledDistance);
+        Assert.DoesNotContain(Debug.Errors, e => e.Contains("Exception"));
+    }
+}
