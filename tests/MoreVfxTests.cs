@@ -129,4 +129,102 @@ public class MoreVfxTests : EngineTest
         Assert.Equal(wagonTravelled, wagons[0].TraveledDistance);
         Assert.DoesNotContain(Debug.Errors, e => e.Contains("Exception"));
     }
+
+    // One flight of the map's birds: its bird, the centre it circles and its waypoints (a square at 20 units high).
+    static MapAerialObjectsController.AerialData Flight(MapAerialObject.eAerialObjects bird, bool infinite, Vector3 centre)
+    {
+        var data = new MapAerialObjectsController.AerialData();
+        var centrePoint = new GameObject(bird + "Centre").transform;
+        centrePoint.position = centre;
+        var waypoints = new List<Transform>();
+        foreach (var corner in new[] { new Vector3(-30f, 20f, -30f), new Vector3(30f, 20f, -30f), new Vector3(30f, 20f, 30f), new Vector3(-30f, 20f, 30f) })
+        {
+            var waypoint = new GameObject("Waypoint").transform;
+            waypoint.position = centre + corner;
+            waypoints.Add(waypoint);
+        }
+        Set(data, "m_AerialObject", bird);
+        Set(data, "m_ParentCenterPoint", centrePoint);
+        Set(data, "m_CreateClosedLoop", true);
+        Set(data, "m_IsInfintiePath", infinite);
+        Set(data, "m_RandomizeRotation", false);
+        Set(data, "m_Waypoints", waypoints);
+        return data;
+    }
+
+    // A bird's prefab: its root is the container shown while it flies; the duration of one flight.
+    static void LayOutBirdPrefab(string path, float duration)
+    {
+        var prefab = Resources.Load<MapAerialObject>(path);
+        Set(prefab, "m_BaseContainer", prefab.transform);
+        Set(prefab, "m_Duration", duration);
+    }
+
+    [Fact]
+    public void MapBirdsSpawnFromTheirPrefabsOnTheTimerAndFlyTheirRoutes()
+    {
+        StartApplicationServices();
+        LayOutBirdPrefab("Prefabs/Aerials/Seagull", 10f);
+        LayOutBirdPrefab("Prefabs/Aerials/Sterna", 6f);
+        LayOutBirdPrefab("Prefabs/Aerials/Albatross", 10f);
+
+        // The map's controller: the first birds after 2 s, then every 5 s, no more than two in the air. The seagull
+        // circles for ever, the sterna and the albatross fly their route once.
+        var map = new GameObject("MapAerials");
+        map.SetActive(false);
+        var controller = map.AddComponent<MapAerialObjectsController>();
+        Set(controller, "FIRST_TIME_WAIT_TIME", 2f);
+        Set(controller, "DEFAULT_WAIT_TIME", 5f);
+        Set(controller, "MAX_CONCURENT_FLYING_OBJECTS", 2);
+        Set(controller, "m_AerialData", new List<MapAerialObjectsController.AerialData>
+        {
+            Flight(MapAerialObject.eAerialObjects.SEAGULL, true, new Vector3(0f, 0f, 0f)),
+            Flight(MapAerialObject.eAerialObjects.STERNA, false, new Vector3(200f, 0f, 0f)),
+            Flight(MapAerialObject.eAerialObjects.ALBATROSS, false, new Vector3(-200f, 0f, 0f)),
+        });
+        map.SetActive(true);
+        var birds = new List<MapAerialObject>(map.GetComponentsInChildren<MapAerialObject>(true));
+        Assert.Equal(3, birds.Count);
+        Assert.All(birds, b => Assert.False(b.gameObject.activeSelf));
+
+        EngineHost.Wait(1.5f);
+        Assert.All(birds, b => Assert.False(b.IsPlayingSequence));
+
+        // On the timer the first two take off, each from a corner of its route, and fly round it at its height.
+        EngineHost.Wait(0.6f);
+        Assert.True(controller.IsActive);
+        MapAerialObject seagull = birds[0], sterna = birds[1], albatross = birds[2];
+        Assert.True(seagull.IsPlayingSequence && seagull.gameObject.activeSelf);
+        Assert.True(sterna.IsPlayingSequence && sterna.gameObject.activeSelf);
+        Assert.False(albatross.IsPlayingSequence);
+        Transform flyer = Get<Transform>(sterna, "m_AerialObjectTransform");
+        var route = new List<Vector3>();
+        for (int i = 0; i < 12; i++)
+        {
+            route.Add(flyer.position);
+            EngineHost.Wait(0.5f);
+        }
+        Assert.All(route, p => Assert.Equal(20f, p.y, 1));
+        foreach (var corner in new[] { new Vector3(170f, 20f, -30f), new Vector3(230f, 20f, -30f), new Vector3(230f, 20f, 30f), new Vector3(170f, 20f, 30f) })
+        {
+            Assert.Contains(route, p => Vector3.Distance(p, corner) < 12f);
+        }
+
+        // Its flight over, the sterna lands; at the next tick it flies again (the seagull still circling), the
+        // albatross waiting for a free place in the sky.
+        EngineHost.Wait(0.5f);
+        Assert.False(sterna.IsPlayingSequence);
+        Assert.True(seagull.IsPlayingSequence);
+        EngineHost.Wait(5f);
+        Assert.True(sterna.IsPlayingSequence);
+        Assert.False(albatross.IsPlayingSequence);
+
+        // Leaving the map stops them all.
+        controller.StopAllAerialObjects();
+        Assert.False(controller.IsActive);
+        Assert.All(birds, b => Assert.False(b.IsPlayingSequence || b.gameObject.activeSelf));
+        EngineHost.Wait(6f);
+        Assert.All(birds, b => Assert.False(b.IsPlayingSequence));
+        Assert.DoesNotContain(Debug.Errors, e => e.Contains("Exception"));
+    }
 }
