@@ -227,4 +227,82 @@ public class MoreVfxTests : EngineTest
         Assert.All(birds, b => Assert.False(b.IsPlayingSequence));
         Assert.DoesNotContain(Debug.Errors, e => e.Contains("Exception"));
     }
+
+    [Fact]
+    public void TheWorldMaskTheRotatingPanelAndTheCullingGroupFollowWhatTheyWatch()
+    {
+        StartApplicationServices();
+
+        // The world mask: its materials' clip centre and size follow the anchor each frame.
+        var maskObject = new GameObject("Mask");
+        maskObject.SetActive(false);
+        var mask = maskObject.AddComponent<WorldMaskClipPositionUpdater>();
+        var anchor = Part<Transform>(mask, "WorldAnchor", Vector3.zero);
+        Set(mask, "m_WorldAnchor", anchor);
+        Set(mask, "m_ULRenderer", new Material());
+        Set(mask, "m_OLRenderer", new Material());
+        maskObject.SetActive(true);
+        anchor.position = new Vector3(3f, 4f, 5f);
+        anchor.localScale = new Vector3(2f, 6f, 1f);
+        EngineHost.Frame();
+        foreach (var material in new[] { Get<Material>(mask, "m_ULRenderer"), Get<Material>(mask, "m_OLRenderer") })
+        {
+            Assert.Equal(new Vector4(3f, 4f, 0f, 0f), material.GetVector("_MaskCenter"));
+            Assert.Equal(new Vector4(2f, 6f, 0f, 0f), material.GetVector("_MaskSize"));
+        }
+        anchor.position = new Vector3(-1f, 7f, 0f);
+        EngineHost.Frame();
+        Assert.Equal(new Vector4(-1f, 7f, 0f, 0f), Get<Material>(mask, "m_OLRenderer").GetVector("_MaskCenter"));
+
+        // The rotating panel turns away by its hidden angle and back to where it stood, telling when it is done.
+        var panelObject = new GameObject("Panel");
+        panelObject.SetActive(false);
+        panelObject.transform.localEulerAngles = new Vector3(0f, 0f, 10f);
+        var panel = panelObject.AddComponent<RotatingUIPanel>();
+        Set(panel, "m_HiddenPositionDiff", new Vector3(0f, 0f, 80f));
+        Set(panel, "m_EaseType", DG.Tweening.Ease.Linear);
+        panelObject.SetActive(true);
+        var done = new List<bool>();
+        panel.OnCompleteCallback = (hidden, p) => done.Add(hidden);
+        panel.Hide(0.5f);
+        EngineHost.Wait(0.25f);
+        Assert.Equal(EliteUIPanel.ePanelStatus.HIDING, panel.CurrentStatus);
+        Assert.InRange(panelObject.transform.localEulerAngles.z, 30f, 70f);
+        EngineHost.Wait(0.35f);
+        Assert.Equal(EliteUIPanel.ePanelStatus.HIDDEN, panel.CurrentStatus);
+        Assert.Equal(90f, panelObject.transform.localEulerAngles.z, 1);
+        Assert.Equal(Vector3.zero, panelObject.transform.localPosition);
+        panel.Show(0.5f);
+        EngineHost.Wait(0.6f);
+        Assert.Equal(EliteUIPanel.ePanelStatus.SHOWN, panel.CurrentStatus);
+        Assert.Equal(10f, panelObject.transform.localEulerAngles.z, 1);
+        Assert.Equal(new List<bool> { true, false }, done);
+
+        // The culling group: a prop 50 units ahead of the player's camera is drawn; the camera turned away, it is not,
+        // and turned back, it is again.
+        // (The race's loading has found the track's utilities by then.)
+        UnityEngine.Object.Instantiate(Resources.Load<RaceUtilities>("Track"));
+        Camera camera = RaceUtilities.Instance.LeftCameraStateMachineController.PlayerCamera;
+        camera.transform.position = Vector3.zero;
+        camera.transform.rotation = Quaternion.identity;
+        var propObject = new GameObject("Prop");
+        propObject.SetActive(false);
+        propObject.transform.position = new Vector3(0f, 0f, 50f);
+        var culling = propObject.AddComponent<LandanoCullingGroup>();
+        var sphere = propObject.AddComponent<SphereCollider>();
+        sphere.radius = 2f;
+        var prop = propObject.AddComponent<MeshRenderer>();
+        Set(culling, "m_SphereColliders", new List<SphereCollider> { sphere });
+        Set(culling, "m_Renderers", new List<Renderer> { prop });
+        propObject.SetActive(true);
+        EngineHost.Frame();
+        Assert.False(sphere.enabled);
+        Assert.True(prop.enabled);
+        camera.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+        EngineHost.Frame();
+        Assert.False(prop.enabled);
+        camera.transform.rotation = Quaternion.Euler(0f, 20f, 0f);
+        EngineHost.Frame();
+        Assert.True(prop.enabled);
+    }
 }
