@@ -305,4 +305,77 @@ public class MoreVfxTests : EngineTest
         EngineHost.Frame();
         Assert.True(prop.enabled);
     }
+
+    // A two-player race on a device whose benchmark scored it HIGH or LOW: the race scene's services with both trains,
+    // and a track's prop groups, one loader a tier.
+    static Dictionary<PropGroupController.ePropTier, PropGroupLoader> TwoPlayerRaceWithProps(bool highTier, out GameSceneServices scene)
+    {
+        TelraTia.GoGoLorvolia.Benchmarks.BenchmarkStatistics.RenderScore = highTier ? 20 : 1;
+        TelraTia.GoGoLorvolia.Benchmarks.BenchmarkStatistics.LoadScore = 100;
+        StartApplicationServices().GameStatusService.GameMode = GameEnums.eGameModes.TWO_PLAYERS;
+        // The UI's camera, registered by its managed camera as the scene holds it.
+        var guiCamera = new GameObject("GUICamera");
+        guiCamera.SetActive(false);
+        guiCamera.AddComponent<Camera>().orthographic = true;
+        guiCamera.GetComponent<Camera>().orthographicSize = 3.84f;
+        guiCamera.AddComponent<ManagedCamera>().m_CameraName = "GUICamera";
+        guiCamera.SetActive(true);
+        scene = StartGameSceneServices(Train(GameEnums.eTrainIDs.GORDON), Train(GameEnums.eTrainIDs.PERCY));
+
+        var loaders = new Dictionary<PropGroupController.ePropTier, PropGroupLoader>();
+        var props = new GameObject("Props");
+        props.SetActive(false);
+        foreach (PropGroupController.ePropTier tier in System.Enum.GetValues(typeof(PropGroupController.ePropTier)))
+        {
+            var loader = Part<PropGroupLoader>(props.transform, "Props" + tier, Vector3.zero);
+            Set(loader, "m_PropGroupPath", "Props/Station_" + tier);
+            Set(loader, "m_PropTier", tier);
+            loaders[tier] = loader;
+        }
+        props.SetActive(true);
+        return loaders;
+    }
+
+    static Transform SpeedLines(GameSceneServices scene, string field)
+    {
+        return Get<ParticleSystem>(Get<UISpeedLinesVFX>(scene.GameUIService, field), "m_ParticleSystem").transform;
+    }
+
+    [Fact]
+    public void OnAHighTierEachPlayersSpeedLinesFillHisHalfAndThePropsOfEveryTierButSinglePlayersLoad()
+    {
+        var loaders = TwoPlayerRaceWithProps(true, out GameSceneServices scene);
+        var loaded = new List<bool>();
+        foreach (var loader in loaders.Values) loader.m_OnPropGroupLoaded = ok => loaded.Add(ok);
+
+        // The speed lines: each side's cover its half of the screen (the GUI camera's view), centred on it.
+        Camera gui = CameraManager.Instance.GUICamera;
+        float width = gui.orthographicSize * 2f * gui.aspect, height = gui.orthographicSize * 2f;
+        Transform left = SpeedLines(scene, "m_LeftPlayerSpeedLinesUI"), right = SpeedLines(scene, "m_RightPlayerSpeedLinesUI");
+        Assert.Equal(new Vector3(width / 2f, 0f, height), left.localScale);
+        Assert.Equal(new Vector3(-width / 4f, 0f, -0.5f), left.position);
+        Assert.Equal(new Vector3(width / 4f, 0f, -0.5f), right.position);
+
+        // The props: all but the single-player-only tier load, each reporting its time.
+        EngineHost.Frames(3);
+        Assert.NotNull(loaders[PropGroupController.ePropTier.Required].PropGroup);
+        Assert.NotNull(loaders[PropGroupController.ePropTier.Tier1].PropGroup);
+        Assert.NotNull(loaders[PropGroupController.ePropTier.Tier2].PropGroup);
+        Assert.Null(loaders[PropGroupController.ePropTier.Tier3].PropGroup);
+        Assert.Same(loaders[PropGroupController.ePropTier.Tier2].transform, loaders[PropGroupController.ePropTier.Tier2].PropGroup.transform.parent);
+        Assert.All(loaders.Values, l => Assert.True(l.LoadTime >= 0));
+        Assert.Equal(new List<bool> { true, true, true }, loaded);
+    }
+
+    [Fact]
+    public void OnALowTierTheSpeedLinesAreLeftAloneAndOnlyTheRequiredPropsLoadInTwoPlayer()
+    {
+        var loaders = TwoPlayerRaceWithProps(false, out GameSceneServices scene);
+        Assert.Equal(Vector3.one, SpeedLines(scene, "m_LeftPlayerSpeedLinesUI").localScale);
+        EngineHost.Frames(3);
+        Assert.NotNull(loaders[PropGroupController.ePropTier.Required].PropGroup);
+        Assert.Null(loaders[PropGroupController.ePropTier.Tier1].PropGroup);
+        Assert.Null(loaders[PropGroupController.ePropTier.Tier2].PropGroup);
+        Assert.Null(loaders[PropGroupController.ePropTier.Tier3].PropGroup);
+    }
 }
