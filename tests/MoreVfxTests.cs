@@ -378,4 +378,81 @@ public class MoreVfxTests : EngineTest
         Assert.Null(loaders[PropGroupController.ePropTier.Tier2].PropGroup);
         Assert.Null(loaders[PropGroupController.ePropTier.Tier3].PropGroup);
     }
+
+    // The race scene's services as their scene holds them, cameras and race phases included, and the track's dolly
+    // cameras (as RaceSceneTests lays them out for a track scene).
+    static void LayOutGameSceneServicesPrefab()
+    {
+        var servicesPrefab = Resources.Load<GameSceneServices>("GameSceneServices");
+        var context = servicesPrefab.RaceController.RaceContext.gameObject;
+        foreach (var state in new[] { System.Tuple.Create("NONE", typeof(RaceNoneState), ""), System.Tuple.Create("INIT", typeof(RaceInitState), "PREVIEW"),
+            System.Tuple.Create("PREVIEW", typeof(RacePreviewState), "START"), System.Tuple.Create("START", typeof(RaceStartState), "RACING"),
+            System.Tuple.Create("RACING", typeof(RaceRacingState), ""), System.Tuple.Create("END", typeof(RaceEndState), "") })
+        {
+            var raceState = (RaceBaseState)Part<Transform>(context.transform, state.Item1, Vector3.zero).gameObject.AddComponent(state.Item2);
+            raceState.m_RaceStateId = state.Item1;
+            raceState.m_NextRaceStateId = state.Item3;
+        }
+        var fill = typeof(GameObject).Assembly.GetType("UnityEngine.Serializer").GetMethod("FillObject", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+        for (int pass = 0; pass < 2; pass++)
+        {
+            foreach (var t in servicesPrefab.GetComponentsInChildren<Transform>(true)) fill.Invoke(null, new object[] { t.gameObject, 1 });
+        }
+        var cameras = Get<List<PlayerCamerasController>>(servicesPrefab.GameCamerasController, "m_PlayerCamerasControllers");
+        foreach (string side in new[] { "Left", "Right" })
+        {
+            var playerCameras = Resources.Load<PlayerCamerasController>("Cameras/" + side + "/PlayerCamerasController");
+            playerCameras.transform.SetParent(servicesPrefab.GameCamerasController.transform, false);
+            cameras.Add(playerCameras);
+        }
+        FillRaceSceneServices(servicesPrefab);
+
+        // The track's final cameras run along a dolly track.
+        foreach (var dolly in Resources.Load<RaceUtilities>("Track").GetComponentsInChildren<TimeBasedDollyCameraController>(true))
+        {
+            var virtualCamera = dolly.gameObject.AddComponent<Cinemachine.CinemachineVirtualCamera>();
+            Set(dolly, "m_CinemachineVirtualCamera", virtualCamera);
+            virtualCamera.gameObject.AddComponent<Cinemachine.CinemachineTrackedDolly>().m_Path = virtualCamera.gameObject.AddComponent<Cinemachine.CinemachinePath>();
+        }
+    }
+
+    [Fact]
+    public void TheDevTestSceneStartsTheRaceServicesAndDrivesBothPlayersAlongTheirLanes()
+    {
+        StartApplicationServices();
+        LayOutGameSceneServicesPrefab();
+
+        // The dev scene: the race's services, a small level, and two players on their vehicles, each given the start
+        // path of its lane.
+        TestSceneView view = null;
+        GameSceneServices services = null;
+        List<TrackPath> left = null, right = null;
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (scene.name != "TestSceneView") return;
+            view = scene.GetRootGameObjects()[0].GetComponent<TestSceneView>();
+            services = UnityEngine.Object.Instantiate(Resources.Load<GameSceneServices>("GameSceneServices"));
+            services.transform.SetParent(view.transform, false);
+            Track(400f, out left, out right).transform.SetParent(view.transform, false);
+            Set(view, "m_PlayerOneStartTrackPath", left[0]);
+            Set(view, "m_PlayerTwoStartTrackPath", right[0]);
+            Get<Player>(view, "m_PlayerOne").Vehicle.transform.position = new Vector3(0f, 0f, 10f);
+            Get<Player>(view, "m_PlayerTwo").Vehicle.transform.position = new Vector3(-20f, 0f, 0f);
+        };
+        UnityEngine.SceneManagement.SceneManager.LoadScene("TestSceneView");
+        EngineHost.Frames(2);
+        Assert.NotNull(view);
+        Player one = Get<Player>(view, "m_PlayerOne"), two = Get<Player>(view, "m_PlayerTwo");
+
+        // Started: the race's services are up (the race waits in its first phase) and both players speed along.
+        Assert.NotNull(services.RaceController.RaceContext.CurrentRaceState);
+        Assert.Same(left[0], one.Vehicle.CurrentTrackPath);
+        Assert.Same(right[0], two.Vehicle.CurrentTrackPath);
+        EngineHost.Wait(2f);
+        Assert.True(one.CurrentVelocity > 0f && two.CurrentVelocity > 0f);
+        Assert.True(one.Vehicle.transform.position.z > 20f, "player one at " + one.Vehicle.transform.position);
+        Assert.True(two.Vehicle.transform.position.z > 10f, "player two at " + two.Vehicle.transform.position);
+        Assert.Equal(0f, one.Vehicle.transform.position.x, 2);
+        Assert.DoesNotContain(Debug.Errors, e => e.Contains("Exception"));
+    }
 }
