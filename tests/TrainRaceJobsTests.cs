@@ -7,7 +7,7 @@ using static RaceLayout;
 // jump ramp (an autopilot zone holding the event button, ended by a landing event) on each lane.
 public class TrainRaceJobsTests : EngineTest
 {
-    static void Tap(UIButton button)
+    internal static void Tap(UIButton button)
     {
         button.OnButtonDown();
         button.OnButtonFire();
@@ -25,7 +25,7 @@ public class TrainRaceJobsTests : EngineTest
         return ramp;
     }
 
-    sealed class Race
+    internal sealed class Race
     {
         public RaceUtilities Track;
         public TrainController Player, Computer;
@@ -33,7 +33,7 @@ public class TrainRaceJobsTests : EngineTest
     }
 
     // The race at the countdown, as the race states put it: both trains on their lanes' start markers.
-    static Race StartRace(System.Action<List<TrackPath>> moreEvents = null)
+    internal static Race StartRace(System.Action<List<TrackPath>> moreEvents = null)
     {
         // As the character selection leaves it: one player, against Percy.
         GameStatusService status = ApplicationServices.Instance.GameStatusService;
@@ -75,7 +75,7 @@ public class TrainRaceJobsTests : EngineTest
         return race;
     }
 
-    static void Go(Race race)
+    internal static void Go(Race race)
     {
         race.Player.SetState(eTrainStateID.INITIAL_BOOST);
         race.Computer.SetState(eTrainStateID.INITIAL_BOOST);
@@ -161,7 +161,7 @@ public class TrainRaceJobsTests : EngineTest
     }
 
     // A part of a track event's prop, as the scene holds it.
-    static T Child<T>(Component owner, string name) where T : Component
+    internal static T Child<T>(Component owner, string name) where T : Component
     {
         var child = new GameObject(name);
         child.transform.SetParent(owner.transform, false);
