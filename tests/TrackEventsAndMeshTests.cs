@@ -60,4 +60,120 @@ public class TrackEventsAndMeshTests : EngineTest
         Assert.Same(loserPlace.TrackPath, race.Player.Vehicle.CurrentTrackPath);
         Assert.True(Vector3.Distance(loserPlace.transform.position, race.Player.Vehicle.transform.position) < 0.1f, "the loser is at " + race.Player.Vehicle.transform.position);
     }
+
+    [Fact]
+    public void TheEventsTheTrainCrossesActOnItAndTheirPropsUntilItPassesTheirEnd()
+    {
+        StartApplicationServices();
+        TrackAttachedEvent trackEvent = null;
+        ParticleSystem sparks = null, dust = null, glassDust = null;
+        GameObject mound = null, glass = null, brokenGlass = null;
+        Transform arm = null;
+        var pieces = new List<Transform>();
+        Race race = StartRace(left =>
+        {
+            // One event from a fifth of the first path to its third, holding a component of each kind.
+            TrackAttachedEvent end = Event(left[0], 0.3f, "End");
+            trackEvent = Event(left[0], 0.2f, "Props", typeof(TimeScaleTrackAttachedEventComponent), typeof(TrainVFXTrackAttachedEventComponent),
+                typeof(ParticleTrackAttachedEventComponent), typeof(BreakableObstacleTrackAttachedComponent),
+                typeof(CrankyTrackAttachedEventComponent), typeof(GlassExplosionTrackAttachedEventComponent));
+            Set(trackEvent, "m_EndTrackAttachedEvent", end);
+
+            // The jump (the ramp from 0.4 to 0.9): airborne from half the path to four fifths of it.
+            Set(Event(left[0], 0.5f, "Airborne", typeof(TrainAirBorneAttachedEventComponent)), "m_EndTrackAttachedEvent", Event(left[0], 0.8f, "Landed"));
+
+            var particles = Part<ParticleTrackAttachedEventComponent>(trackEvent);
+            sparks = Particles(particles, "Sparks");
+            Set(particles, "m_ParticleSystems", new List<ParticleSystem> { sparks });
+
+            var obstacle = Part<BreakableObstacleTrackAttachedComponent>(trackEvent);
+            mound = Child<Transform>(obstacle, "Mound").gameObject;
+            dust = Particles(obstacle, "Dust");
+            Set(obstacle, "m_Mound", mound);
+            Set(obstacle, "m_ParticleSystems", new List<ParticleSystem> { dust });
+
+            var crane = Part<CrankyTrackAttachedEventComponent>(trackEvent);
+            arm = Child<Transform>(crane, "Arm");
+            Set(crane, "m_ArmRotationAnchor", arm);
+            Set(crane, "m_ArmInactiveAnchor", Child<Transform>(crane, "Down"));
+            Transform up = Child<Transform>(crane, "Up");
+            up.localEulerAngles = new Vector3(0f, 0f, 60f);
+            Set(crane, "m_ArmActiveAnchor", up);
+
+            // A pane of four pieces, hit on its left.
+            var explosion = Part<GlassExplosionTrackAttachedEventComponent>(trackEvent);
+            glass = Child<Transform>(explosion, "Glass").gameObject;
+            brokenGlass = Child<Transform>(explosion, "Broken").gameObject;
+            glassDust = Particles(explosion, "GlassDust");
+            var anchors = new List<Transform>();
+            foreach (Vector3 place in new[] { new Vector3(-2f, -2f, 0f), new Vector3(2f, -2f, 0f), new Vector3(-2f, 2f, 0f), new Vector3(2f, 2f, 0f) })
+            {
+                Transform piece = Child<Transform>(brokenGlass.GetComponent<Transform>(), "Piece");
+                piece.localPosition = place;
+                pieces.Add(piece);
+                anchors.Add(Child<Transform>(piece, "Rotation"));
+            }
+            Set(explosion, "m_GlassPieceContainers", pieces);
+            Set(explosion, "m_GlassPieceRotationAnchors", anchors);
+            Set(explosion, "m_CompleteGlassObject", glass);
+            Set(explosion, "m_CompleteBrokenGlassObject", brokenGlass);
+            Set(explosion, "m_SmallGlassParticles", glassDust);
+            Set(explosion, "m_LeftImpactAnchor", Child<Transform>(explosion, "LeftImpact"));
+            Set(explosion, "m_RightImpactAnchor", Child<Transform>(explosion, "RightImpact"));
+        });
+        EngineHost.Wait(4f);
+        Go(race);
+        Assert.True(mound.activeSelf);
+        Assert.False(brokenGlass.activeSelf);
+        Assert.All(pieces, p => Assert.False(p.gameObject.activeInHierarchy));
+        GameObject sound = race.Player.TrainMovementContext.TrainMovementSFXController.gameObject;
+
+        // The train reaches the event.
+        DriveUntil(race, () => !mound.activeSelf);
+        float velocity = race.Player.CurrentVelocity;
+        // Time slows down, the more the faster the train goes (0.3 at 3 m/s down to 0.1 at 7.5).
+        float slowed = 0.3f + Mathf.Clamp01((velocity - 3f) / 4.5f) * (0.1f - 0.3f);
+        Assert.InRange(Time.timeScale, slowed - 0.01f, slowed + 0.01f);
+        Assert.True(sparks.isPlaying);
+        Assert.True(dust.isPlaying);
+        Assert.False(glass.activeSelf);
+        Assert.True(brokenGlass.activeSelf);
+        Assert.True(glassDust.isPlaying);
+        var start = new List<Vector3>();
+        foreach (Transform piece in pieces) start.Add(piece.localPosition);
+
+        // The pieces fly away from the impact (those left of it to -x too) and forward; the arm rises.
+        EngineHost.Wait(0.5f);
+        for (int i = 0; i < pieces.Count; i++)
+        {
+            Vector3 moved = pieces[i].localPosition - start[i];
+            Assert.True(moved.z > 1f, "piece " + i + " moved " + moved);
+            Assert.True(Mathf.Sign(moved.x) == Mathf.Sign(start[i].x) && Mathf.Abs(moved.x) > 0.5f, "piece " + i + " moved " + moved);
+        }
+        Assert.InRange(arm.localEulerAngles.z, 1f, 60f);
+
+        // Past the end: time runs again, the particles stop, the mound is back; the pieces are gone.
+        DriveUntil(race, () => mound.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(sparks.isPlaying);
+        Assert.False(dust.isPlaying);
+        Assert.True(AudioManager.Instance.IsLooping3DSFXPlaying("GGT2_IG_TrainNormalSpeed", sound));
+        DriveUntil(race, () => !pieces.Exists(p => p.gameObject.activeInHierarchy));
+
+        // In the air (on the jump) the train's rolling sound is off; landed, its rolling sound and the wind are back.
+        DriveUntil(race, () => race.Player.TotalDistance > (0.5f - 0.1f) * 400f + 1f);
+        Assert.False(AudioManager.Instance.IsLooping3DSFXPlaying("GGT2_IG_TrainNormalSpeed", sound));
+        DriveUntil(race, () => race.Player.TotalDistance > (0.8f - 0.1f) * 400f + 1f);
+        Assert.True(AudioManager.Instance.IsLooping3DSFXPlaying("GGT2_IG_TrainNormalSpeed", sound));
+        Assert.True(AudioManager.Instance.IsLooping3DSFXPlaying("GGT2_IG_NormalWind_LOOP", sound));
+
+        // By then the crane's arm is down again.
+        Assert.Equal(0f, arm.localEulerAngles.z, 1);
+
+        // A restart puts the pane back whole.
+        race.Track.Reset();
+        Assert.True(glass.activeSelf);
+        Assert.False(brokenGlass.activeSelf);
+        Assert.Equal(start[0], pieces[0].localPosition);
+    }
 }
