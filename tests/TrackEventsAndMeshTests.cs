@@ -66,18 +66,28 @@ public class TrackEventsAndMeshTests : EngineTest
     {
         StartApplicationServices();
         TrackAttachedEvent trackEvent = null;
-        ParticleSystem sparks = null, dust = null, glassDust = null;
+        ParticleSystem speedLinesPrefab = null, sparks = null, dust = null, glassDust = null;
         GameObject mound = null, glass = null, brokenGlass = null;
         Transform arm = null;
         var pieces = new List<Transform>();
         Race race = StartRace(left =>
         {
-            // One event from a fifth of the first path to its third, holding a component of each kind.
+            // One event from a fifth of the first path to its third, holding a component of each kind (the train's effect: its speed lines).
             TrackAttachedEvent end = Event(left[0], 0.3f, "End");
             trackEvent = Event(left[0], 0.2f, "Props", typeof(TimeScaleTrackAttachedEventComponent), typeof(TrainVFXTrackAttachedEventComponent),
                 typeof(ParticleTrackAttachedEventComponent), typeof(BreakableObstacleTrackAttachedComponent),
                 typeof(CrankyTrackAttachedEventComponent), typeof(GlassExplosionTrackAttachedEventComponent));
             Set(trackEvent, "m_EndTrackAttachedEvent", end);
+            Set(Part<TrainVFXTrackAttachedEventComponent>(trackEvent), "m_TrainVFX", TrainVFXController.eTrainVFX.SPEED_LINES);
+
+            // The player's train visual, as its prefab holds it, has speed lines among its effects.
+            TrainVisual visual = Resources.Load<TrainVisual>(GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH[GameEnums.eTrainIDs.LORVOLIA]);
+            var speedLines = Child<ParticleSystemVFX>(visual, "SpeedLines");
+            speedLinesPrefab = Particles(speedLines, "Lines");
+            Set(speedLines, "m_ParticleSystems", new List<ParticleSystem> { speedLinesPrefab });
+            Set(speedLines, "m_TrainVFX", TrainVFXController.eTrainVFX.SPEED_LINES);
+            Set(speedLines, "m_CutVFXBelowTier", TierService.eDeviceTier.LOW);
+            Set(visual.TrainVFXController, "m_TrainVFXList", new List<TrainVFX> { speedLines });
 
             // The jump (the ramp from 0.4 to 0.9): airborne from half the path to four fifths of it.
             Set(Event(left[0], 0.5f, "Airborne", typeof(TrainAirBorneAttachedEventComponent)), "m_EndTrackAttachedEvent", Event(left[0], 0.8f, "Landed"));
@@ -126,6 +136,9 @@ public class TrackEventsAndMeshTests : EngineTest
         Assert.True(mound.activeSelf);
         Assert.False(brokenGlass.activeSelf);
         Assert.All(pieces, p => Assert.False(p.gameObject.activeInHierarchy));
+        ParticleSystem speedLines = Get<List<ParticleSystem>>(race.Player.TrainVisual.GetComponentInChildren<ParticleSystemVFX>(), "m_ParticleSystems")[0];
+        Assert.NotSame(speedLinesPrefab, speedLines);
+        Assert.False(speedLines.isPlaying);
         GameObject sound = race.Player.TrainMovementContext.TrainMovementSFXController.gameObject;
 
         // The train reaches the event.
@@ -134,6 +147,7 @@ public class TrackEventsAndMeshTests : EngineTest
         // Time slows down, the more the faster the train goes (0.3 at 3 m/s down to 0.1 at 7.5).
         float slowed = 0.3f + Mathf.Clamp01((velocity - 3f) / 4.5f) * (0.1f - 0.3f);
         Assert.InRange(Time.timeScale, slowed - 0.01f, slowed + 0.01f);
+        Assert.True(speedLines.isPlaying);
         Assert.True(sparks.isPlaying);
         Assert.True(dust.isPlaying);
         Assert.False(glass.activeSelf);
@@ -152,9 +166,10 @@ public class TrackEventsAndMeshTests : EngineTest
         }
         Assert.InRange(arm.localEulerAngles.z, 1f, 60f);
 
-        // Past the end: time runs again, the particles stop, the mound is back; the pieces are gone.
+        // Past the end: time runs again, the speed lines and the particles stop, the mound is back; the pieces are gone.
         DriveUntil(race, () => mound.activeSelf);
         Assert.Equal(1f, Time.timeScale);
+        Assert.False(speedLines.isPlaying);
         Assert.False(sparks.isPlaying);
         Assert.False(dust.isPlaying);
         Assert.True(AudioManager.Instance.IsLooping3DSFXPlaying("GGT2_IG_TrainNormalSpeed", sound));
