@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -190,5 +191,197 @@ public class TrackEventsAndMeshTests : EngineTest
         Assert.True(glass.activeSelf);
         Assert.False(brokenGlass.activeSelf);
         Assert.Equal(start[0], pieces[0].localPosition);
+    }
+
+    // A path on its own, between two anchors, as a track scene holds it.
+    static TrackPath LonePath(Vector3 end, Vector3 endOutward)
+    {
+        var track = new GameObject("Track");
+        track.SetActive(false);
+        TrackPath path = Path(track.transform, "A", Anchor(track.transform, "S", Vector3.zero, Vector3.back), Anchor(track.transform, "E", end, endOutward));
+        track.SetActive(true);
+        return path;
+    }
+
+    [Fact]
+    public void ATrackPathsMeshIsExtrudedAlongItsCurve()
+    {
+        // A path turning a quarter right, and the rail's silhouette: a 2 x 1 rectangle standing on it.
+        TrackPath path = LonePath(new Vector3(10f, 0f, 10f), Vector3.right);
+        var shape = new Mesh();
+        shape.vertices = new[] { new Vector3(-1f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(1f, 1f, 0f), new Vector3(-1f, 1f, 0f) };
+        shape.triangles = new[] { 0, 1, 2, 0, 2, 3 };
+        var rail = new GameObject("Rail");
+        rail.SetActive(false);
+        MeshFilter filter = rail.AddComponent<MeshFilter>();
+        rail.AddComponent<MeshRenderer>();
+        var extrusion = rail.AddComponent<MeshExtrusionRenderer>();
+        extrusion.m_SilhouetteShape = shape;
+        extrusion.SetPath(path);
+        rail.SetActive(true);
+        // The silhouette's outline is read as the editor reads it when it bakes the track.
+        Call(extrusion, "ProcessSilhouetteShape");
+        extrusion.UpdateMesh();
+
+        // One section of the outline every two units (the run-time definition), each across the path at its point.
+        Mesh mesh = filter.sharedMesh;
+        Assert.Same(extrusion.Mesh, mesh);
+        int quads = Mathf.CeilToInt(path.Length * 0.5f);
+        Assert.True(quads >= 8, "the path is " + path.Length + " long");
+        Vector3[] vertices = mesh.vertices;
+        Assert.Equal((quads + 1) * 4, vertices.Length);
+        Assert.Equal(quads * 4 * 6, mesh.triangles.Length);
+        for (int i = 0; i <= quads; i++)
+        {
+            float ratio = (float)i / quads;
+            Vector3 center = (vertices[i * 4] + vertices[i * 4 + 1] + vertices[i * 4 + 2] + vertices[i * 4 + 3]) / 4f;
+            Assert.True(Vector3.Distance(path.GetPointOnPath(ratio, Space.World) + Vector3.up * 0.5f, center) < 0.01f, "section " + i + " is at " + center);
+            Vector3 across = vertices[i * 4 + 1] - vertices[i * 4];
+            Assert.Equal(2f, across.magnitude, 3);
+            Assert.Equal(0f, Vector3.Dot(across, path.GetLocalForward(ratio).normalized), 2);
+        }
+        // It starts going +z and ends going +x: the first section lies along x, the last along z.
+        Assert.InRange(Mathf.Abs((vertices[1] - vertices[0]).x), 1.8f, 2f);
+        Assert.InRange(Mathf.Abs((vertices[quads * 4 + 1] - vertices[quads * 4]).z), 1.8f, 2f);
+    }
+
+    [Fact]
+    public void OnAHighTierTheTrackLoadsItsHDMeshAndOtherwiseKeepsTheBakedOne()
+    {
+        // The HD mesh the build's Resources folder holds for a rail of the track.
+        const string hdPath = "Meshes/Tracks/FunnelTunnel/HD/Rail7";
+        foreach (bool high in new[] { true, false })
+        {
+            var hd = new Mesh { name = "Rail7" };
+            var assets = (Dictionary<string, Object>)typeof(Resources).GetField("s_Loaded", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+            assets["UnityEngine.Object:" + hdPath] = hd;
+            TelraTia.GoGoLorvolia.Benchmarks.BenchmarkStatistics.RenderScore = high ? 20 : 1;
+            TelraTia.GoGoLorvolia.Benchmarks.BenchmarkStatistics.LoadScore = 100;
+            ApplicationServices services = StartApplicationServices();
+            var rail = new GameObject("Rail");
+            rail.SetActive(false);
+            MeshFilter filter = rail.AddComponent<MeshFilter>();
+            rail.AddComponent<MeshRenderer>();
+            var extrusion = rail.AddComponent<GGTMeshExtrusionRenderer>();
+            var baked = new Mesh();
+            filter.sharedMesh = baked;
+            Set(extrusion, "m_MeshName", "Rail7");
+            Set(extrusion, "m_TrackName", "FunnelTunnel");
+            rail.SetActive(true);
+            EngineHost.Frame();
+
+            if (high)
+            {
+                Assert.Same(hd, filter.sharedMesh);
+            }
+            else
+            {
+                Assert.Same(baked, filter.sharedMesh);
+            }
+            Object.DestroyImmediate(services.gameObject);
+            Object.DestroyImmediate(rail);
+        }
+    }
+
+    [Fact]
+    public void TheSkewPlaneFollowsItsControlPoints()
+    {
+        // A plane of 2 x 1 quads (two rows of three vertices), one control point per row holding a point per vertex.
+        var planeObject = new GameObject("Plane");
+        planeObject.SetActive(false);
+        planeObject.transform.position = new Vector3(5f, 0f, 0f);
+        MeshFilter filter = planeObject.AddComponent<MeshFilter>();
+        var grid = new Mesh();
+        var corners = new List<Vector3>();
+        for (int row = 0; row < 2; row++) for (int column = 0; column < 3; column++) corners.Add(new Vector3(column, 0f, row));
+        grid.vertices = corners.ToArray();
+        grid.triangles = new[] { 0, 3, 1, 1, 3, 4, 1, 4, 2, 2, 4, 5 };
+        filter.sharedMesh = grid;
+        var plane = planeObject.AddComponent<SkewPlane>();
+        var rows = new List<SkewPlaneControlPoint>();
+        for (int row = 0; row < 2; row++)
+        {
+            var controlPoint = Child<SkewPlaneControlPoint>(plane, "Row" + row);
+            controlPoint.transform.localPosition = new Vector3(0f, 0f, row);
+            var points = new List<Transform>();
+            for (int column = 0; column < 3; column++)
+            {
+                Transform point = Child<Transform>(controlPoint, "Point" + column);
+                point.localPosition = new Vector3(column, 0f, 0f);
+                points.Add(point);
+            }
+            Set(controlPoint, "m_SubControlPoints", points);
+            rows.Add(controlPoint);
+        }
+        Set(plane, "m_MeshFilter", filter);
+        Set(plane, "m_ControlPoints", rows);
+        Set(plane, "m_PlaneDimensions", new Vector2(2f, 1f));
+        Set(plane, "m_InitializeOnAwake", true);
+        planeObject.SetActive(true);
+
+        // The far row is raised and a point of the near row pulled aside: the plane's vertices follow.
+        rows[1].transform.localPosition += Vector3.up * 2f;
+        rows[0].transform.GetChild(2).localPosition = new Vector3(3f, 0f, -1f);
+        EngineHost.Frame();
+        Vector3[] vertices = filter.mesh.vertices;
+        Assert.Equal(new Vector3(0f, 0f, 0f), vertices[0]);
+        Assert.Equal(new Vector3(1f, 0f, 0f), vertices[1]);
+        Assert.Equal(new Vector3(3f, 0f, -1f), vertices[2]);
+        for (int column = 0; column < 3; column++) Assert.Equal(new Vector3(column, 2f, 1f), vertices[3 + column]);
+
+        // Reset puts the rows back; the plane lies flat again.
+        plane.Reset();
+        EngineHost.Frame();
+        Assert.Equal(new Vector3(1f, 0f, 1f), filter.mesh.vertices[4]);
+    }
+
+    // A prop of the given length as its prefab holds it: its two length anchors and a mesh.
+    static TrackProp PropPrefab(string name, float length)
+    {
+        var propObject = new GameObject(name);
+        propObject.SetActive(false);
+        var prop = propObject.AddComponent<TrackProp>();
+        Set(prop, "m_LenghtAnchorA", Child<Transform>(prop, "A"));
+        Transform b = Child<Transform>(prop, "B");
+        b.localPosition = new Vector3(0f, 0f, length);
+        Set(prop, "m_LenghtAnchorB", b);
+        Child<MeshFilter>(prop, "Mesh").gameObject.AddComponent<MeshRenderer>();
+        propObject.SetActive(true);
+        return prop;
+    }
+
+    [Fact]
+    public void TheTrackMeshBakesThePropsOfEveryTypeAtTheirPlaces()
+    {
+        // A straight path 20 long going +z; sleepers (1 long, 1 apart) and posts (1 long, 3 apart, 1.5 to the right).
+        TrackPath path = LonePath(new Vector3(0f, 0f, 20f), Vector3.forward);
+        var meshObject = new GameObject("TrackMesh");
+        var trackMesh = meshObject.AddComponent<DynamicTrackMesh>();
+        trackMesh.SetPath(path);
+        Set(trackMesh, "m_CombineProps", false);
+        Get<List<DynamicTrackMesh.TrackPropsData>>(trackMesh, "m_TrackProps").AddRange(new[]
+        {
+            new DynamicTrackMesh.TrackPropsData { m_PropsPrefab = PropPrefab("Sleeper", 1f), m_SpacingOnTrack = 1f },
+            new DynamicTrackMesh.TrackPropsData { m_PropsPrefab = PropPrefab("Post", 1f), m_SpacingOnTrack = 3f, m_TrackOffset = new Vector3(1.5f, 0f, 0f) },
+        });
+
+        // The previous path left half a unit of the sleepers' spacing over: the first sleeper comes that much sooner.
+        var leftovers = trackMesh.BakeProps(new Dictionary<string, float> { { "Sleeper", 0.5f } });
+
+        var sleepers = new List<Vector3>();
+        var posts = new List<Vector3>();
+        foreach (TrackProp prop in meshObject.GetComponentsInChildren<TrackProp>(true))
+        {
+            (prop.name.StartsWith("Sleeper") ? sleepers : posts).Add(prop.transform.position);
+        }
+        Assert.Equal(10, sleepers.Count);
+        for (int i = 0; i < sleepers.Count; i++) Assert.True(Vector3.Distance(new Vector3(0f, 0f, 1.5f + 2f * i), sleepers[i]) < 0.05f, "sleeper " + i + " at " + sleepers[i]);
+        Assert.Equal(4, posts.Count);
+        for (int i = 0; i < posts.Count; i++) Assert.True(Vector3.Distance(new Vector3(1.5f, 0f, 4f + 4f * i), posts[i]) < 0.05f, "post " + i + " at " + posts[i]);
+        Assert.Equal(new[] { "Post", "Sleeper" }, new List<string>(leftovers.Keys).ToArray().OrderBy(k => k));
+
+        // Baked again, the props are replaced, not added to.
+        trackMesh.BakeProps(new Dictionary<string, float>());
+        Assert.Equal(9 + 4, meshObject.GetComponentsInChildren<TrackProp>(true).Length);
     }
 }
