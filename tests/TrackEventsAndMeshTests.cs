@@ -1,5 +1,5 @@
-using System.Linq;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static RaceLayout;
@@ -378,7 +378,7 @@ public class TrackEventsAndMeshTests : EngineTest
         for (int i = 0; i < sleepers.Count; i++) Assert.True(Vector3.Distance(new Vector3(0f, 0f, 1.5f + 2f * i), sleepers[i]) < 0.05f, "sleeper " + i + " at " + sleepers[i]);
         Assert.Equal(4, posts.Count);
         for (int i = 0; i < posts.Count; i++) Assert.True(Vector3.Distance(new Vector3(1.5f, 0f, 4f + 4f * i), posts[i]) < 0.05f, "post " + i + " at " + posts[i]);
-        Assert.Equal(new[] { "Post", "Sleeper" }, new List<string>(leftovers.Keys).ToArray().OrderBy(k => k));
+        Assert.Equal(new[] { "Post", "Sleeper" }, leftovers.Keys.OrderBy(k => k));
 
         // Baked again, the props are replaced, not added to.
         trackMesh.BakeProps(new Dictionary<string, float>());
