@@ -59,6 +59,11 @@ static class ScrollerScene
 
     static void LayOut(GGTBaseScrollController scroller)
     {
+        if (scroller is GGTTrackScrollController)
+        {
+            // The track select scene's scroller is set up as a track collection.
+            Set(scroller, "m_ScrollerType", GGTBaseScrollController.eScrollerTypes.TRACK_COLLECTION);
+        }
         var type = (GGTBaseScrollController.eScrollerTypes)Get(scroller, "m_ScrollerType");
         bool vertical = type == GGTBaseScrollController.eScrollerTypes.CARD_COLLECTION;
         var items = (GGTScrollItemController)Get(scroller, "m_ScrollItemController");
@@ -105,6 +110,35 @@ static class ScrollerScene
             Set(trackCard, "m_TrackImage", trackCard.gameObject.AddComponent<MeshRenderer>());
             Object.DestroyImmediate(trackCard.gameObject);
             Set(row, "m_TrackCard", null);
+        }
+        else
+        {
+            // A row of track cards holds no character card; the track card's image, title and name renderers.
+            Set(row, "m_ChrCardPrefab", null);
+            foreach (string part in new[] { "m_TrackImage", "m_TitleRenderer", "m_TrackNameRenderer" })
+            {
+                var renderer = new GameObject(part).AddComponent<MeshRenderer>();
+                renderer.transform.SetParent(trackCard.transform, false);
+                Set(trackCard, part, renderer);
+            }
+            foreach (string part in new[] { "m_BorderMaterial", "m_TitleMaterial", "m_MetalMaterial" })
+            {
+                Set(trackCard, part, new Material());
+            }
+            var video = new GameObject("m_TrackSelectionVideoController").AddComponent<TrackSelectionVideoController>();
+            video.transform.SetParent(trackCard.transform, false);
+            var videoRenderer = new GameObject("m_VideoRenderer").AddComponent<MeshRenderer>();
+            videoRenderer.transform.SetParent(video.transform, false);
+            Set(video, "m_VideoRenderer", videoRenderer);
+            Set(video, "m_VideoRendererGameObject", videoRenderer.gameObject);
+            Set(trackCard, "m_TrackSelectionVideoController", video);
+            var reversed = new GameObject("m_ReversedUIButton").AddComponent<UIToggleButton>();
+            reversed.transform.SetParent(trackCard.transform, false);
+            Set(trackCard, "m_ReversedUIButton", reversed);
+            var icon = new GameObject("m_ReversedIcon");
+            icon.transform.SetParent(reversed.transform, false);
+            icon.AddComponent<MeshRenderer>();
+            Set(trackCard, "m_ReversedIcon", icon.AddComponent<AlriLix>());
         }
         if (Get(row, "m_ChrCardPrefab") != null)
         {

@@ -1,0 +1,148 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Track select, the character card and the train preview overlay, as the player reaches them.
+public class CardsAndTrackSelectTests : EngineTest
+{
+    static FlowManager Flow { get { return FlowManager.Instance; } }
+
+    // The boot scene holds the flow's launcher and the main and GUI cameras, kept across scenes; the boot runs to the main menu and its intro.
+    static void StartToMainMenu()
+    {
+        EngineHost.Boot("Boot", () =>
+        {
+            var camera = new GameObject("MainCamera");
+            camera.SetActive(false);
+            camera.AddComponent<Camera>();
+            camera.AddComponent<ManagedCamera>().m_CameraName = "MainCamera";
+            Object.DontDestroyOnLoad(camera);
+            camera.SetActive(true);
+            var gui = new GameObject("GUICamera");
+            gui.SetActive(false);
+            var guiCamera = gui.AddComponent<Camera>();
+            guiCamera.orthographic = true;
+            guiCamera.orthographicSize = 384f;
+            gui.AddComponent<ManagedCamera>().m_CameraName = "GUICamera";
+            Object.DontDestroyOnLoad(gui);
+            gui.SetActive(true);
+            new GameObject("FlowLauncher").AddComponent<FlowLauncher>();
+        });
+        ScrollerScene.LayOutEachScene();
+        // The train prefabs' ids and stunts, as the prefabs hold them.
+        foreach (var pair in GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH)
+        {
+            var visual = Resources.Load<TrainVisual>(pair.Value);
+            ScrollerScene.Set(visual, "m_TrainID", pair.Key);
+            foreach (var body in visual.GetComponentsInChildren<TrainBodyAnimationController>(true))
+            {
+                ScrollerScene.Set(body, "m_PossibleStunts", new List<TrainBodyAnimationController.eStuntType> { TrainBodyAnimationController.eStuntType.FRONT_FLIP });
+            }
+        }
+        for (int i = 0; i < 40 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MAIN_MENU"); i++)
+        {
+            EngineHost.Wait(0.5f);
+        }
+        EngineHost.Wait(3f);
+    }
+
+    static void Press(UIButton button)
+    {
+        button.OnButtonDown();
+        button.OnButtonUp();
+        button.OnButtonFire();
+    }
+
+    static Dictionary<string, object> Parameters(View view)
+    {
+        return (Dictionary<string, object>)ScrollerScene.Get(view, "m_Parameters");
+    }
+
+    static UIButton Button(Component root, string name)
+    {
+        return root.GetComponentsInChildren<UIButton>(true).First(b => b.name == name);
+    }
+
+    // Two players pick their trains (the second one the trial train offered first) and reach track select.
+    static TrackSelectionView StartToTrackSelect()
+    {
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            foreach (var two in scene.GetRootGameObjects().SelectMany(r => r.GetComponentsInChildren<TwoPlayerSelectionView>(true)))
+            {
+                ScrollerScene.Set(ScrollerScene.Get(two, "m_P2SelectScrollCtrl_iPhone"), "m_IsPlayerOne", false);
+                ScrollerScene.Set(ScrollerScene.Get(two, "m_P2SelectScrollCtrl_iPad"), "m_IsPlayerOne", false);
+            }
+        };
+        StartToMainMenu();
+        UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchaseForTests();
+        TelraTia.StoreFront.StoreFrontUnityIAPUtility.Instance.Purchase(GameConstants.TRAIN_ID_TO_SINGLE_TRAIN_PACK[GameEnums.eTrainIDs.JAMES]);
+        Press(Button(Object.FindObjectOfType<MainMenuView>(), "m_TwoPlayerButton"));
+        EngineHost.Wait(3f);
+        var two = Object.FindObjectOfType<TwoPlayerSelectionView>();
+        Press((UIButton)ScrollerScene.Get(ScrollerScene.Get(two, "m_P1SelectScrollCtrl"), "m_ProceedButton"));
+        Press((UIButton)ScrollerScene.Get(ScrollerScene.Get(two, "m_P2SelectScrollCtrl"), "m_ProceedButton"));
+        EngineHost.Wait(4f);
+        Assert.Equal("TRACK_SELECTION", Flow.CurrentView.Key);
+        return Object.FindObjectOfType<TrackSelectionView>();
+    }
+
+    [Fact]
+    public void TrackSelectLockedTrackGoesToTheStoreAndProceedRacesTheChosenDirectionThroughTheLoadingScreen()
+    {
+        var view = StartToTrackSelect();
+        var scroller = (GGTTrackScrollController)ScrollerScene.Get(view, "m_TrackSelectScrollCtrl");
+        var proceed = (UIButton)ScrollerScene.Get(view, "m_ProceedButton");
+        var store = (UIButton)ScrollerScene.Get(view, "m_StoreButton");
+
+        // The carousel scrolls in to the free track: Proceed shows.
+        Assert.Equal(GameEnums.eTrackTypes.FUNNEL_TUNNEL, scroller.Track.TrackTypeID);
+        Assert.True(proceed.gameObject.activeSelf);
+        Assert.False(store.gameObject.activeSelf);
+
+        // The next track is sold in its pack: Store shows in its place and opens the store at that pack.
+        Press((UIButton)ScrollerScene.Get(scroller, "m_RightArrowButton"));
+        EngineHost.Wait(1f);
+        var locked = scroller.Track;
+        Assert.False(locked.Unlocked);
+        Assert.False(proceed.gameObject.activeSelf);
+        Assert.True(store.gameObject.activeSelf);
+        Assert.Empty(Debug.Errors);
+        Press(store);
+        EngineHost.Wait(1.5f);
+        Assert.Equal("STORE", Flow.CurrentView.Key);
+        Assert.Equal(GameConstants.TRACK_ID_TO_TRACK_PACK[locked.TrackTypeID], Parameters(Flow.CurrentView)["SnapToPack"]);
+        // The store's scene data are not laid out here (they are for the store's own tests): what it reports is not ours.
+        Debug.Errors.Clear();
+
+        // Back at track select, the free track's card is turned to its reversed direction, and Proceed races it.
+        Flow.OnBackButtonPressed();
+        EngineHost.Wait(3f);
+        Assert.Equal("TRACK_SELECTION", Flow.CurrentView.Key);
+        view = Object.FindObjectOfType<TrackSelectionView>();
+        scroller = (GGTTrackScrollController)ScrollerScene.Get(view, "m_TrackSelectScrollCtrl");
+        Assert.Equal(GameEnums.eTrackTypes.FUNNEL_TUNNEL, scroller.Track.TrackTypeID);
+        var card = view.GetComponentsInChildren<GGTScrollRowItemAnchor>().Single(a => a.DataItem == scroller.Track).GetComponentInChildren<TrackCard>();
+        var reversed = (UIToggleButton)ScrollerScene.Get(card, "m_ReversedUIButton");
+        Assert.True(reversed.gameObject.activeSelf);
+        Assert.False(scroller.Track.IsReversed);
+        Press(reversed);
+        Assert.True(scroller.Track.IsReversed);
+        Press((UIButton)ScrollerScene.Get(view, "m_ProceedButton"));
+        var status = ApplicationServices.Instance.GameStatusService;
+        Assert.Equal(GameEnums.eTrackTypes.FUNNEL_TUNNEL, status.TrackData.TrackTypeID);
+        Assert.True(status.IsReversed);
+        Assert.Empty(Debug.Errors);
+        Assert.True(FlowManager.Instance.IsLoading);
+        Assert.NotNull(Object.FindObjectOfType<GGTLoadingScreen>());
+        for (int i = 0; i < 40 && (Flow.CurrentView == null || Flow.CurrentView.Key != "GAME_SCENE"); i++)
+        {
+            EngineHost.Wait(0.5f);
+        }
+        // The race scene's content is laid out by the race tests, not here: only that the flow gets there with this track.
+        Assert.Equal("GAME_SCENE", Flow.CurrentView.Key);
+        Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName(GameConstants.TRACK_IDS_TO_SCENE_NAME[GameEnums.eTrackTypes.FUNNEL_TUNNEL]).isLoaded);
+    }
+}
