@@ -145,4 +145,106 @@ public class CardsAndTrackSelectTests : EngineTest
         Assert.Equal("GAME_SCENE", Flow.CurrentView.Key);
         Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName(GameConstants.TRACK_IDS_TO_SCENE_NAME[GameEnums.eTrackTypes.FUNNEL_TUNNEL]).isLoaded);
     }
+
+    static string CurrentVoiceLine()
+    {
+        object voice = ScrollerScene.Get(TelraTia.Voiceovers.VoiceoverManager.Instance, "m_Current");
+        return voice != null ? ((Object)ScrollerScene.Get(voice, "m_Resource")).name : null;
+    }
+
+    // The stat panel's prefab as it is made: its parts, and on its card a row of empty and full cogs per stat, as
+    // many as a stat can hold.
+    static void LayOutStatPanelPrefab()
+    {
+        var panel = Resources.Load<CharacterStatsEditablePanel>("Prefabs/UI/CharacterStatsEditablePanel");
+        MissionMapTests.FillDeeper(panel.gameObject);
+        MissionMapTests.FillDeeper(panel.gameObject);
+        var card = (CogUpgradePanel)ScrollerScene.Get(panel, "m_CogUpgradePanel");
+        foreach (string stat in new[] { "m_StartingSpeedCogStats", "m_AccelerationCogStats", "m_BoostCogStats" })
+        {
+            var cogs = new List<CharacterCard.CogStat>();
+            for (int i = 0; i < 8; i++)
+            {
+                var cog = new CharacterCard.CogStat();
+                foreach (string part in new[] { "m_EmptyCog", "m_StatCog" })
+                {
+                    var renderer = new GameObject(stat + i + part).AddComponent<MeshRenderer>();
+                    renderer.transform.SetParent(card.transform, false);
+                    ScrollerScene.Set(cog, part, renderer);
+                }
+                cogs.Add(cog);
+            }
+            ScrollerScene.Set(card, stat, cogs);
+        }
+    }
+
+    [Fact]
+    public void TheTrainPreviewShowsTheTrainWithItsVoiceLineAndItsStatPanelMovesCogsUpToTheMaximaAndSavesThem()
+    {
+        // Lorvolia has won cogs: her starting speed is at its maximum, one cog is on acceleration.
+        StartToMainMenu();
+        var data = ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA);
+        int maximum = ApplicationServices.Instance.CharactersService.CharacterScriptableObject.GetData(GameEnums.eTrainIDs.LORVOLIA).MaximumStartingSpeedStat;
+        data.CurrentStartingSpeedStat = maximum;
+        data.CurrentAccelerationStat = 1;
+        data.CurrentBoostStat = 0;
+        data.SaveAll();
+        Press(Button(Object.FindObjectOfType<MainMenuView>(), "m_CardsCollectionButton"));
+        EngineHost.Wait(2.5f);
+        Assert.Equal("CARD_COLLECTION", Flow.CurrentView.Key);
+        var view = Object.FindObjectOfType<CardCollectionView>();
+        var overlay = view.TrainPreviewOverlay;
+        Assert.False(overlay.gameObject.activeSelf);
+
+        // Tapping her face-up card opens the preview: her train, her voice line a second later, the edit-stats button.
+        var anchor = view.GetComponentsInChildren<GGTScrollRowItemAnchor>(true).First(a => a.Card != null && a.Card.ID == GameEnums.eTrainIDs.LORVOLIA);
+        ((UIButton)ScrollerScene.Get(anchor, "m_ItemClickButton")).OnButtonFire();
+        EngineHost.Wait(1.2f);
+        Assert.True(overlay.gameObject.activeSelf);
+        Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, overlay.PreviewTrain.TrainID);
+        string line;
+        Assert.True(GameConstants.TRAIN_IDS_TO_STORE_VO.TryGetValue(GameEnums.eTrainIDs.LORVOLIA, out line) || VOUtilities.TRAIN_IDS_TO_VO_NAME.TryGetValue(GameEnums.eTrainIDs.LORVOLIA, out line));
+        Assert.Equal(line, CurrentVoiceLine());
+        var editStats = (UIButton)ScrollerScene.Get(overlay, "m_EditStatsButton");
+        Assert.True(editStats.gameObject.activeSelf);
+        Assert.Empty(Debug.Errors);
+
+        // Edit stats closes the preview and opens the stat panel.
+        LayOutStatPanelPrefab();
+        Press(editStats);
+        EngineHost.Wait(1f);
+        Assert.False(overlay.gameObject.activeSelf);
+        var panel = Object.FindObjectOfType<CharacterStatsEditablePanel>();
+        var proceed = (UIButton)ScrollerScene.Get(panel, "m_ProceedButton");
+        Assert.True(proceed.gameObject.activeSelf);
+
+        // A tap on acceleration takes its cog off; the maxed starting speed won't take it; boost does.
+        Press((UIButton)ScrollerScene.Get(panel, "m_AccelerationButton"));
+        Assert.Equal(0, data.CurrentAccelerationStat);
+        Assert.False(proceed.gameObject.activeSelf);
+        Press((UIButton)ScrollerScene.Get(panel, "m_StartingSpeedButton"));
+        Assert.Equal(maximum, data.CurrentStartingSpeedStat);
+        Assert.False(proceed.gameObject.activeSelf);
+        Press((UIButton)ScrollerScene.Get(panel, "m_BoostButton"));
+        Assert.Equal(1, data.CurrentBoostStat);
+        Assert.True(proceed.gameObject.activeSelf);
+        Assert.Empty(Debug.Errors);
+
+        // Proceed saves the stats and the panel goes.
+        Press(proceed);
+        EngineHost.Frames(3);
+        var saved = new CharacterDatas.CharacterData(GameEnums.eTrainIDs.LORVOLIA);
+        saved.LoadAll();
+        Assert.Equal(maximum, saved.CurrentStartingSpeedStat);
+        Assert.Equal(0, saved.CurrentAccelerationStat);
+        Assert.Equal(1, saved.CurrentBoostStat);
+        Assert.True(panel == null);
+
+        // Her card in the collection shows the moved cog.
+        var cardCogs = (List<CharacterCard.CogStat>)ScrollerScene.Get(anchor.Card, "m_AccelerationCogStats");
+        var boostCogs = (List<CharacterCard.CogStat>)ScrollerScene.Get(anchor.Card, "m_BoostCogStats");
+        Assert.False(cardCogs[0].StatCog.gameObject.activeSelf);
+        Assert.True(boostCogs[0].StatCog.gameObject.activeSelf);
+        Assert.Empty(Debug.Errors);
+    }
 }
