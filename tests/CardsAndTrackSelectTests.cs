@@ -247,4 +247,53 @@ public class CardsAndTrackSelectTests : EngineTest
         Assert.True(boostCogs[0].StatCog.gameObject.activeSelf);
         Assert.Empty(Debug.Errors);
     }
+
+    [Fact]
+    public void ACharacterCardEvolvesBehindAWhiteFlashAndRaisesOrLowersAStatOnlyWithinItsRange()
+    {
+        // Lorvolia's starting speed is one short of its maximum, her acceleration empty.
+        StartToMainMenu();
+        var data = ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA);
+        int maximum = ApplicationServices.Instance.CharactersService.CharacterScriptableObject.GetData(GameEnums.eTrainIDs.LORVOLIA).MaximumStartingSpeedStat;
+        data.CurrentStartingSpeedStat = maximum - 1;
+        data.CurrentAccelerationStat = 0;
+        data.SaveAll();
+        Press(Button(Object.FindObjectOfType<MainMenuView>(), "m_CardsCollectionButton"));
+        EngineHost.Wait(2.5f);
+        var card = Object.FindObjectOfType<CardCollectionView>().GetComponentsInChildren<GGTScrollRowItemAnchor>(true).First(a => a.Card != null && a.Card.ID == GameEnums.eTrainIDs.LORVOLIA).Card;
+        Assert.Equal(CharacterCard.eCharacterEvolution.COPPER, card.CurrentEvolution);
+        var materials = (List<Material>)ScrollerScene.Get(card, "m_CachedMaterials");
+        Assert.NotEmpty(materials);
+
+        // Enough cogs for silver: as the evolution sequence does, the card fades to white, evolves behind the
+        // flash, and fades back.
+        data.CogPiecesCollected = 12;
+        card.OnWhiteFlashComplete += () =>
+        {
+            card.Evolve();
+            card.StartWhiteFlash(false, 1f);
+        };
+        card.StartWhiteFlash(true, 1f);
+        EngineHost.Wait(0.5f);
+        Assert.InRange(materials[0].GetFloat("_ColorOverrideAlpha"), 0.2f, 0.8f);
+        Assert.Equal(CharacterCard.eCharacterEvolution.COPPER, card.CurrentEvolution);
+        EngineHost.Wait(0.6f);
+        Assert.Equal(CharacterCard.eCharacterEvolution.SILVER, card.CurrentEvolution);
+        Assert.True(materials[0].GetFloat("_ColorOverrideAlpha") > 0.8f);
+        EngineHost.Wait(1.2f);
+        Assert.Equal(0f, materials[0].GetFloat("_ColorOverrideAlpha"));
+
+        // A stat rises to its maximum and no further, and falls no lower than empty.
+        var startingSpeed = (List<CharacterCard.CogStat>)ScrollerScene.Get(card, "m_StartingSpeedCogStats");
+        Assert.Same(startingSpeed[maximum - 1].StatCog.transform, card.IncreaseStat(CharacterCard.eCharacterStat.STARTING_SPEED));
+        Assert.True(startingSpeed[maximum - 1].StatCog.gameObject.activeSelf);
+        Assert.Null(card.IncreaseStat(CharacterCard.eCharacterStat.STARTING_SPEED));
+        Assert.Equal(maximum, data.CurrentStartingSpeedStat);
+        Assert.Same(startingSpeed[maximum - 1].StatCog.transform, card.DecreaseStat(CharacterCard.eCharacterStat.STARTING_SPEED));
+        Assert.False(startingSpeed[maximum - 1].StatCog.gameObject.activeSelf);
+        Assert.Equal(maximum - 1, data.CurrentStartingSpeedStat);
+        Assert.Null(card.DecreaseStat(CharacterCard.eCharacterStat.ACCELERATION));
+        Assert.Equal(0, data.CurrentAccelerationStat);
+        Assert.Empty(Debug.Errors);
+    }
 }

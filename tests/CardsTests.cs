@@ -143,10 +143,11 @@ static class ScrollerScene
         if (Get(row, "m_ChrCardPrefab") != null)
         {
             var card = Resources.Load<CharacterCard>("Prefabs/CharacterCard/CharacterCard");
+            // A row of empty and full cogs per stat, as many as a stat can hold.
             foreach (string stat in new[] { "m_StartingSpeedCogStats", "m_AccelerationCogStats", "m_BoostCogStats" })
             {
                 var cogs = (List<CharacterCard.CogStat>)Get(card, stat);
-                for (int i = cogs.Count; i < 5; i++)
+                for (int i = cogs.Count; i < 8; i++)
                 {
                     var cog = new CharacterCard.CogStat();
                     foreach (string part in new[] { "m_EmptyCog", "m_StatCog" })
