@@ -81,18 +81,29 @@ public class CardsAndTrackSelectTests : EngineTest
         TelraTia.StoreFront.StoreFrontUnityIAPUtility.Instance.Purchase(GameConstants.TRAIN_ID_TO_SINGLE_TRAIN_PACK[GameEnums.eTrainIDs.JAMES]);
         Press(Button(Object.FindObjectOfType<MainMenuView>(), "m_TwoPlayerButton"));
         EngineHost.Wait(3f);
+        BothPlayersConfirm();
+        return Object.FindObjectOfType<TrackSelectionView>();
+    }
+
+    static void BothPlayersConfirm()
+    {
         var two = Object.FindObjectOfType<TwoPlayerSelectionView>();
         Press((UIButton)ScrollerScene.Get(ScrollerScene.Get(two, "m_P1SelectScrollCtrl"), "m_ProceedButton"));
         Press((UIButton)ScrollerScene.Get(ScrollerScene.Get(two, "m_P2SelectScrollCtrl"), "m_ProceedButton"));
         EngineHost.Wait(4f);
         Assert.Equal("TRACK_SELECTION", Flow.CurrentView.Key);
-        return Object.FindObjectOfType<TrackSelectionView>();
     }
 
     [Fact]
-    public void TrackSelectLockedTrackGoesToTheStoreAndProceedRacesTheChosenDirectionThroughTheLoadingScreen()
+    public void TrackSelectGoesBackALockedTrackToTheStoreAndProceedRacesTheChosenDirectionThroughTheLoadingScreen()
     {
+        // Back returns to the two players' select; they pick again.
         var view = StartToTrackSelect();
+        Press((UIButton)ScrollerScene.Get(view, "m_BackButton"));
+        EngineHost.Wait(3f);
+        Assert.Equal("TWO_PLAYER_SELECTION", Flow.CurrentView.Key);
+        BothPlayersConfirm();
+        view = Object.FindObjectOfType<TrackSelectionView>();
         var scroller = (GGTTrackScrollController)ScrollerScene.Get(view, "m_TrackSelectScrollCtrl");
         var proceed = (UIButton)ScrollerScene.Get(view, "m_ProceedButton");
         var store = (UIButton)ScrollerScene.Get(view, "m_StoreButton");
