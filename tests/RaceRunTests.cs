@@ -8,9 +8,9 @@ using static RaceLayout;
 // first path, two laps): its phases, the end, the card payoff, pause on focus loss.
 public class RaceRunTests : EngineTest
 {
-    static RaceController Race { get { return GameSceneServices.Instance.RaceController; } }
+    internal static RaceController Race { get { return GameSceneServices.Instance.RaceController; } }
 
-    static string Phase
+    internal static string Phase
     {
         get
         {
@@ -20,12 +20,13 @@ public class RaceRunTests : EngineTest
     }
 
     // A single-player race picked from the menus, the human on the left lane, up to the race scene.
-    static GameSceneLoadingManager EnterRace(int reward)
+    internal static GameSceneLoadingManager EnterRace(int reward, int rivalLevel = 5)
     {
         RaceSceneTests.Boot();
         RaceSceneTests.PickRace();
         RaceSceneTests.LoadingScreenStars();
         ApplicationServices.Instance.GameStatusService.CurrentMissionReward = reward;
+        ApplicationServices.Instance.GameStatusService.RivalLevel = rivalLevel;
         // Scene data: no random swap of sides here, and the train's vehicle fires the track's events.
         Set(ApplicationServices.Instance, "m_DisableTrackRandomization", true);
         Set(Get<GGTVehicleBase>(Resources.Load<TrainController>("Prefabs/Trains/BasicTrain"), "m_TrainVehicle"), "m_TriggerTrackAttachedEvents", true);
@@ -43,10 +44,10 @@ public class RaceRunTests : EngineTest
         return loading;
     }
 
-    // The player taps twice a second until the condition holds (at most a minute).
-    static void TapUntil(TrainController train, Func<bool> condition)
+    // The player taps ten times a second until the condition holds (at most a minute).
+    internal static void TapUntil(TrainController train, Func<bool> condition)
     {
-        for (int i = 0; i < 120 && !condition(); i++)
+        for (int i = 0; i < 600 && !condition(); i++)
         {
             if (Phase == "RACING")
             {
@@ -55,7 +56,7 @@ public class RaceRunTests : EngineTest
                 tap.OnButtonFire();
                 tap.OnButtonUp();
             }
-            EngineHost.Wait(0.5f);
+            EngineHost.Wait(0.1f);
         }
         Assert.True(condition());
     }
@@ -63,7 +64,8 @@ public class RaceRunTests : EngineTest
     [Fact]
     public void TheRaceGoesThroughItsPhasesAndTheHumanWinnerGetsTheCardPayoff()
     {
-        GameSceneLoadingManager loading = EnterRace(2);
+        // Against the slowest rival.
+        GameSceneLoadingManager loading = EnterRace(2, 1);
         TrainController player = loading.TrainControllerOne;
         int cogs = ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA).CogPiecesCollected;
 

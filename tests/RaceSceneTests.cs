@@ -93,7 +93,8 @@ public class RaceSceneTests : EngineTest
         }
     }
 
-    // One lane: a closed lap of four paths (two 100-unit straights joined by two turns), the start and the lap line
+    // One lane: a closed lap of four paths (two 100-unit straights joined by two 40-unit turns, longer than a fast
+    // train goes in a frame: the next path is looked up from where the train stood), the start and the lap line
     // at its beginning.
     static RaceLane Lane(GameObject track, string name, float z)
     {
@@ -103,9 +104,9 @@ public class RaceSceneTests : EngineTest
         lane.transform.SetParent(track.transform, false);
         lane.transform.localPosition = new Vector3(0f, 0f, z);
         var a = Path(lane, name + "A", Anchor(lane, "A0", Vector3.zero, Vector3.left), Anchor(lane, "A1", new Vector3(100f, 0f, 0f), Vector3.right), name + "B");
-        var b = Path(lane, name + "B", Anchor(lane, "B0", new Vector3(100f, 0f, 0f), Vector3.left), Anchor(lane, "B1", new Vector3(100f, 0f, 10f), Vector3.left), name + "C");
-        Path(lane, name + "C", Anchor(lane, "C0", new Vector3(100f, 0f, 10f), Vector3.right), Anchor(lane, "C1", new Vector3(0f, 0f, 10f), Vector3.left), name + "D");
-        Path(lane, name + "D", Anchor(lane, "D0", new Vector3(0f, 0f, 10f), Vector3.right), Anchor(lane, "D1", Vector3.zero, Vector3.right), name + "A");
+        var b = Path(lane, name + "B", Anchor(lane, "B0", new Vector3(100f, 0f, 0f), Vector3.left), Anchor(lane, "B1", new Vector3(100f, 0f, 40f), Vector3.left), name + "C");
+        Path(lane, name + "C", Anchor(lane, "C0", new Vector3(100f, 0f, 40f), Vector3.right), Anchor(lane, "C1", new Vector3(0f, 0f, 40f), Vector3.left), name + "D");
+        Path(lane, name + "D", Anchor(lane, "D0", new Vector3(0f, 0f, 40f), Vector3.right), Anchor(lane, "D1", Vector3.zero, Vector3.right), name + "A");
         Event(lane, "Start", a, 0f, typeof(StartTrackAttachedEventComponent));
         Event(lane, "Lap", a, 0.5f, typeof(LapTrackAttachedEventComponent));
         var raceLane = lane.AddComponent<RaceLane>();
@@ -178,7 +179,7 @@ public class RaceSceneTests : EngineTest
         }
         var utilities = UnityEngine.Object.Instantiate(utilitiesPrefab);
         utilities.transform.SetParent(root.transform, false);
-        var lanes = new System.Collections.Generic.List<RaceLane> { Lane(utilities.gameObject, "Left", 0f), Lane(utilities.gameObject, "Right", 30f) };
+        var lanes = new System.Collections.Generic.List<RaceLane> { Lane(utilities.gameObject, "Left", 0f), Lane(utilities.gameObject, "Right", 60f) };
         SetField(utilities, "m_RaceLanes", lanes);
         utilities.UpdateInfos();
     }
