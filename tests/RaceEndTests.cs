@@ -1,0 +1,152 @@
+using System;
+using UnityEngine;
+using Xunit;
+using static RaceLayout;
+
+// The end of a race and the pause menu, on the small level RaceSceneTests lays out, the race entered from the flow.
+public class RaceEndTests : EngineTest
+{
+    static RaceController Race { get { return RaceRunTests.Race; } }
+    static string Phase { get { return RaceRunTests.Phase; } }
+    static GameUIService UI { get { return GameSceneServices.Instance.GameUIService; } }
+    static string View { get { return FlowManager.Instance.CurrentView == null ? null : FlowManager.Instance.CurrentView.Key; } }
+    static GameStatusService Status { get { return ApplicationServices.Instance.GameStatusService; } }
+
+    static void Press(UIButton button)
+    {
+        button.OnButtonDown();
+        button.OnButtonFire();
+        button.OnButtonUp();
+    }
+
+    static bool EndMenuShown
+    {
+        get { return !GameSceneServices.IsInstanceNull && Get<UIButton>(UI, "m_EndRaceRestartButton").gameObject.activeInHierarchy; }
+    }
+
+    static void WaitForView(string key)
+    {
+        for (int i = 0; i < 900 && View != key; i++) EngineHost.Frame();
+        Assert.Equal(key, View);
+    }
+
+    // Console output (the ad service's impressions) while the action runs.
+    static string Log(Action action)
+    {
+        var log = new System.IO.StringWriter();
+        var output = Console.Out;
+        Console.SetOut(log);
+        try { action(); }
+        finally { Console.SetOut(output); }
+        return log.ToString();
+    }
+
+    [Fact]
+    public void TheComputerWinsTheEndMenuOffersTheMapAfterTheInterstitialAndALowEndDeviceGoesThroughTheBuffer()
+    {
+        GameSceneLoadingManager loading = RaceRunTests.EnterRace(2);
+        TrainController player = loading.TrainControllerOne;
+
+        // The level-5 rival laps first; the race ends once the player is home too.
+        string log = Log(() => RaceRunTests.TapUntil(player, () => EndMenuShown));
+        Assert.False(Race.Winner.IsHuman);
+        Assert.Same(player, Race.Loser);
+        Assert.True(UI.WinnerUITextContainer.activeSelf);
+        Assert.False(Race.WillTriggerCardPayoff);
+        Assert.Equal(GameEnums.eTrainIDs.NONE, Status.TrainAwaitingPayoff);
+        Assert.Equal("GAME_SCENE", View);
+        Assert.Equal("Map_Up", Get<UIButton>(UI, "m_EndRaceQuitOrMapSelectionButton").m_ButtonUpSpriteName);
+        Assert.Contains("Showing Overlay EndRaceMenu", log);
+        Assert.True(SaveManager.Instance.Load("LAST_MISSION_FAILED", false));
+
+        // The map button on a low-end device: the buffer scene first, then the mission map.
+        Set(ApplicationServices.Instance.TierService, "m_CurrentDeviceTier", TierService.eDeviceTier.LOW);
+        var views = new System.Collections.Generic.List<string>();
+        Press(Get<UIButton>(UI, "m_EndRaceQuitOrMapSelectionButton"));
+        for (int i = 0; i < 900 && View != "MISSION_SELECTION"; i++)
+        {
+            EngineHost.Frame();
+            if (View != null && (views.Count == 0 || views[views.Count - 1] != View)) views.Add(View);
+        }
+        Assert.Equal(new[] { "BUFFER", "MISSION_SELECTION" }, views.FindAll(v => v != "GAME_SCENE"));
+    }
+
+    [Fact]
+    public void TheCardPayoffComesOnlyForAHumanWinnerInSinglePlayerWithARewardBelowFoil()
+    {
+        // A win with no reward: the end menu, no payoff and no interstitial; Home goes to the main menu.
+        GameSceneLoadingManager loading = RaceRunTests.EnterRace(0, 1);
+        TrainController player = loading.TrainControllerOne;
+        string log = Log(() => RaceRunTests.TapUntil(player, () => EndMenuShown));
+        Assert.Same(player, Race.Winner);
+        Assert.False(Race.WillTriggerCardPayoff);
+        Assert.Equal(GameEnums.eTrainIDs.NONE, Status.TrainAwaitingPayoff);
+        Assert.Equal("Home_Up", Get<UIButton>(UI, "m_EndRaceQuitOrMapSelectionButton").m_ButtonUpSpriteName);
+        Assert.DoesNotContain("EndRaceMenu", log);
+
+        // The same winner with a reward would get it; not with a FOIL card, nor in a two-player race.
+        Status.CurrentMissionReward = 2;
+        Assert.True(Race.WillTriggerCardPayoff);
+        var card = ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(player.TrainId);
+        int cogs = card.CogPiecesCollected;
+        card.CogPiecesCollected = 1000;
+        Assert.Equal(CharacterCard.eCharacterEvolution.FOIL, card.GetCurrentCharacterEvolution());
+        Assert.False(Race.WillTriggerCardPayoff);
+        card.CogPiecesCollected = cogs;
+        Status.GameMode = GameEnums.eGameModes.TWO_PLAYERS;
+        Assert.False(Race.WillTriggerCardPayoff);
+        Status.GameMode = GameEnums.eGameModes.SINGLE_PLAYER;
+
+        Press(Get<UIButton>(UI, "m_EndRaceQuitOrMapSelectionButton"));
+        WaitForView("MAIN_MENU");
+    }
+
+    [Fact]
+    public void ThePauseMenuResumesAfterACountdownRestartsBehindAWhiteFlashAndGoesBackToCharacterSelect()
+    {
+        GameSceneLoadingManager loading = RaceRunTests.EnterRace(2);
+        TrainController player = loading.TrainControllerOne, rival = loading.TrainControllerTwo;
+        RaceRunTests.TapUntil(player, () => player.TotalDistance > 30f);
+        PauseMenuController menu = UI.PauseMenuController;
+        UIButton pause = Get<UIButton>(UI, "m_PauseButton");
+
+        // Pause: the menu, and the race stands still.
+        Press(pause);
+        EngineHost.Frame();
+        Assert.True(PauseManager.Instance.IsPaused);
+        Assert.True(menu.IsPauseUIActive);
+        float distance = rival.TotalDistance;
+
+        // Resume: the menu goes, a 3-2-1 countdown, then the race runs on.
+        Press(menu.PauseResumeButtonSP);
+        EngineHost.Wait(2f);
+        Assert.False(menu.IsPauseUIActive);
+        Assert.True(PauseManager.Instance.IsPaused);
+        Assert.Equal(distance, rival.TotalDistance);
+        EngineHost.Wait(2f);
+        Assert.False(PauseManager.Instance.IsPaused);
+        Assert.True(rival.TotalDistance > distance);
+
+        // Restart: the white screen comes over the race, which starts again from the line.
+        Press(pause);
+        EngineHost.Frame();
+        Press(menu.PauseRestartButtonSP);
+        EngineHost.Wait(0.1f);
+        Assert.Equal(WhiteScreenController.eWhiteScreenStatus.SHOWING, UI.WhiteScreenController.CurrentStatus);
+        EngineHost.Wait(0.3f);
+        Assert.False(PauseManager.Instance.IsPaused);
+        Assert.False(menu.IsPauseUIActive);
+        Assert.Equal(0f, player.TotalDistance);
+        Assert.Equal(0f, rival.TotalDistance);
+        Assert.Null(Race.Winner);
+        for (int i = 0; i < 900 && Phase != "RACING"; i++) EngineHost.Frame();
+        Assert.Equal("RACING", Phase);
+
+        // Character select: out of the race to the solo character select.
+        Press(pause);
+        EngineHost.Frame();
+        Press(menu.PauseCharacterSelectButtonSP);
+        WaitForView("PLAYER_SELECTION");
+        Assert.False(PauseManager.Instance.IsPaused);
+    }
+}
