@@ -149,4 +149,34 @@ public class RaceEndTests : EngineTest
         WaitForView("PLAYER_SELECTION");
         Assert.False(PauseManager.Instance.IsPaused);
     }
+
+    [Fact]
+    public void ATwoPlayerRaceHasTheTwoPlayerPauseSetAndItsWinnerGoesBackToTwoPlayerSelect()
+    {
+        GameSceneLoadingManager loading = RaceRunTests.EnterRace(2, 5, GameEnums.eGameModes.TWO_PLAYERS);
+        TrainController one = loading.TrainControllerOne, two = loading.TrainControllerTwo;
+        Assert.True(one.IsHuman);
+        Assert.True(two.IsHuman);
+        PauseMenuController menu = UI.PauseMenuController;
+        RaceRunTests.TapUntil(one, () => one.TotalDistance > 30f);
+
+        // The pause menu shows its two-player set.
+        Press(Get<UIButton>(UI, "m_PauseButton"));
+        EngineHost.Frame();
+        Assert.True(menu.IsPauseUIActive);
+        Assert.True(Get<GameObject>(menu, "m_MultiplayerContainer").activeInHierarchy);
+        Assert.False(Get<GameObject>(menu, "m_SingleplayerContainer").activeInHierarchy);
+        Press(Get<UIButton>(menu, "m_PauseResumeButtonMP"));
+        EngineHost.Wait(4f);
+        Assert.False(PauseManager.Instance.IsPaused);
+
+        // Player one taps, player two doesn't: player one wins, with no card payoff; the interstitial, then two-player select.
+        RaceRunTests.TapUntil(one, () => Race.Winner != null);
+        Assert.Same(one, Race.Winner);
+        Assert.False(Race.WillTriggerCardPayoff);
+        string log = Log(() => RaceRunTests.TapUntil(one, () => View != "GAME_SCENE"));
+        Assert.Equal(GameEnums.eTrainIDs.NONE, Status.TrainAwaitingPayoff);
+        Assert.Contains("Showing Overlay EndRaceMenu", log);
+        WaitForView("TWO_PLAYER_SELECTION");
+    }
 }

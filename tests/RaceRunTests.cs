@@ -19,11 +19,11 @@ public class RaceRunTests : EngineTest
         }
     }
 
-    // A single-player race picked from the menus, the human on the left lane, up to the race scene.
-    internal static GameSceneLoadingManager EnterRace(int reward, int rivalLevel = 5)
+    // A race picked from the menus (single-player: the human on the left lane), up to the race scene.
+    internal static GameSceneLoadingManager EnterRace(int reward, int rivalLevel = 5, GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER)
     {
         RaceSceneTests.Boot();
-        RaceSceneTests.PickRace();
+        RaceSceneTests.PickRace(mode);
         RaceSceneTests.LoadingScreenStars();
         ApplicationServices.Instance.GameStatusService.CurrentMissionReward = reward;
         ApplicationServices.Instance.GameStatusService.RivalLevel = rivalLevel;

@@ -212,11 +212,12 @@ public class RaceSceneTests : EngineTest
         return stars;
     }
 
-    // A single-player race against a level-5 rival for two cogs, picked from the menus.
-    internal static void PickRace()
+    // A single-player race against a level-5 rival for two cogs (or a two-player race), picked from the menus.
+    internal static void PickRace(GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER)
     {
         var status = ApplicationServices.Instance.GameStatusService;
-        status.GameMode = GameEnums.eGameModes.SINGLE_PLAYER;
+        // The mode first: choosing it clears the trains and track picked.
+        status.GameMode = mode;
         status.TrainData1 = status.TrainCollection.FindById(GameEnums.eTrainIDs.LORVOLIA);
         status.TrainData2 = status.TrainCollection.FindById(GameEnums.eTrainIDs.NIA);
         status.TrackData = status.TrackCollection.FindByType(GameEnums.eTrackTypes.FUNNEL_TUNNEL);
