@@ -106,4 +106,77 @@ public class TrainGaugesTests : EngineTest
         }
         Assert.True(tops[1] > tops[0] + 0.2f, "acceleration 3 tops at " + tops[1] + ", 0 at " + tops[0]);
     }
+
+    // The go button's dial as the scene holds it: the needle turning from its first zone's start, each zone ending
+    // 22° further round.
+    static void LayOutGoDial(GameSceneServices services)
+    {
+        foreach (AccelerationButton button in services.GetComponentsInChildren<AccelerationButton>(true))
+        {
+            Transform needle = Get<Transform>(Get<DialController>(button, "m_Dial"), "m_NeedleAnchor");
+            var zones = Get<System.Collections.IList>(button, "m_GoMeterZones");
+            Get<Transform>(zones[0], "ZoneStartAnchor").position = needle.position + Vector3.left;
+            for (int i = 0; i < zones.Count; i++)
+            {
+                float angle = (i + 1) * 22f * Mathf.Deg2Rad;
+                Get<Transform>(zones[i], "ZoneEndAnchor").position = needle.position + new Vector3(-Mathf.Cos(angle), Mathf.Sin(angle), 0f);
+            }
+        }
+    }
+
+    [Fact]
+    public void TheGoDialAndTheBoostButtonFollowTheTrainsState()
+    {
+        SaveStats(GameEnums.eTrainIDs.LORVOLIA, 1, 2, 0);
+        StartApplicationServices();
+        Race race = StartRace(sceneData: LayOutGoDial);
+        PlayerControls controls = race.Player.PlayerRaceUI.PlayerControls;
+        Transform needle = Get<Transform>(Get<DialController>(controls.GoButton, "m_Dial"), "m_NeedleAnchor");
+        BoostSequenceManager boost = controls.BoostSequenceManager;
+        Animation button = Get<Animation>(boost, "m_BoostButtonVisualAnimator");
+        AlriLix icon = Get<AlriLix>(boost, "m_BoostButtonIcon");
+        Material screenLight = Get<Material>(boost, "m_ScreenLightCachedMaterial");
+        // The button of the boost stat's level.
+        Assert.Equal("LV_2", Get<string>(button, "m_CurrentClip"));
+
+        // Go: the cooldown before the first boost fills the screen in blue; the dial's needle turns with the speed,
+        // up to the end of the zone the acceleration stat opens (the second: 44°).
+        EngineHost.Wait(4f);
+        race.Player.SetState(eTrainStateID.INITIAL_BOOST);
+        for (int i = 0; i < 60; i++) { if (i % 6 == 0) Tap(race.TapButton); EngineHost.Frame(); }
+        Assert.True(In(race.Player, eTrainStateID.TAP));
+        float velocity = race.Player.CurrentVelocity;
+        Assert.Equal(-44f * Mathf.Min(1.1f * velocity / race.Player.EngineRacingStats.TapMaxVelocity, 1f), Mathf.DeltaAngle(0f, needle.localEulerAngles.z), 1);
+        Assert.InRange(Mathf.DeltaAngle(0f, needle.localEulerAngles.z), -43f, -5f);
+        Assert.False(controls.IsBoostReady);
+        Assert.Equal(new Color(0.31f, 0.76f, 1f), screenLight.GetColor("_Color"));
+        float filling = screenLight.GetFloat("_PositionTop");
+        Assert.InRange(filling, 0.2f, 0.8f);
+        EngineHost.Wait(0.25f);
+        Assert.True(screenLight.GetFloat("_PositionTop") > filling, "fills");
+
+        // Ready: the button comes up and glows.
+        for (int i = 0; i < 600 && !controls.IsBoostReady; i++) { if (i % 6 == 0) Tap(race.TapButton); EngineHost.Frame(); }
+        Assert.True(controls.IsBoostReady);
+        Assert.Equal("LV_2_ON", Get<string>(button, "m_CurrentClip"));
+        var sprites = new HashSet<string>();
+        for (int i = 0; i < 90; i++) { EngineHost.Frame(); sprites.Add(icon.CurrentSprite); }
+        Assert.Contains("BoostButton_Up", sprites);
+        Assert.Contains("BoostButton_Glow_01", sprites);
+
+        // Boost: the button goes down and the screen drains in red over the boost; then the cooldown again.
+        Tap(Get<UIButton>(controls, "m_BoostButton"));
+        Assert.Equal("LV_2_OFF", Get<string>(button, "m_CurrentClip"));
+        EngineHost.Wait(1f);
+        Assert.True(In(race.Player, eTrainStateID.BOOST));
+        Assert.Equal("BoostButton_Down", icon.CurrentSprite);
+        Assert.Equal(new Color(1f, 0.16f, 0.2f), screenLight.GetColor("_Color"));
+        float draining = screenLight.GetFloat("_PositionTop");
+        EngineHost.Wait(0.5f);
+        Assert.True(screenLight.GetFloat("_PositionTop") < draining, "drains");
+        for (int i = 0; i < 600 && !In(race.Player, eTrainStateID.TAP); i++) EngineHost.Frame();
+        EngineHost.Wait(1f);
+        Assert.False(controls.IsBoostReady);
+        Assert.Equal(new Color(0.31f, 0.76f, 1f), screenLight.GetColor("_Color"));
+    }
 }
