@@ -23,7 +23,8 @@ public class TrainGaugesTests : EngineTest
         public UIButton TapButton { get { return Get<UIButton>(Player.PlayerRaceUI.PlayerControls, "m_TapButton"); } }
     }
 
-    // The race at the countdown (both trains on their start markers, in RACE_START). `beforeInit` lays out what the
+    // The race at the countdown, as the race's init state puts it (both trains on their start markers and sides, in
+    // RACE_START). `beforeInit` lays out what the
     // scene or the loading manager gives the trains before the race controller starts them.
     static Race StartRace(System.Action<Race> moreEvents = null, System.Action<Race> beforeInit = null, System.Action<GameSceneServices> sceneData = null)
     {
@@ -50,6 +51,7 @@ public class TrainGaugesTests : EngineTest
         {
             TrainController train = i == 0 ? race.Player : race.Computer;
             train.RaceLane = race.Track.GetRaceLane(i);
+            train.RaceLane.TrackSide = i == 0 ? RaceLane.eTrackSide.LEFT : RaceLane.eTrackSide.RIGHT;
             TrackAttachedEvent start = train.RaceLane.StartEventComponent.TrackAttachedEvent;
             train.SetState(eTrainStateID.INIT);
             train.InitPosition(start.TrackPath, start.transform);
@@ -178,5 +180,100 @@ public class TrainGaugesTests : EngineTest
         EngineHost.Wait(1f);
         Assert.False(controls.IsBoostReady);
         Assert.Equal(new Color(0.31f, 0.76f, 1f), screenLight.GetColor("_Color"));
+    }
+
+    // The circles of a tap hint that start a pulse within a number of frames.
+    static HashSet<PulseHintCircle> Pulses(TapPulseHint hint, int frames)
+    {
+        var seen = new HashSet<PulseHintCircle>();
+        foreach (PulseHintCircle circle in Get<List<PulseHintCircle>>(hint, "m_PulseHintCircles")) Get<Transform>(circle, "m_PulseAnimationAnchor").gameObject.SetActive(false);
+        for (int i = 0; i < frames; i++)
+        {
+            EngineHost.Frame();
+            seen.UnionWith(Get<List<PulseHintCircle>>(hint, "m_PulseHintCircles").FindAll(c => Get<Transform>(c, "m_PulseAnimationAnchor").gameObject.activeSelf));
+        }
+        return seen;
+    }
+
+    [Fact]
+    public void TheTapHintPulsesAtTheCountdownUntilATapAndOnTheJumpRampUntilTheLanding()
+    {
+        StartApplicationServices();
+        Race race = StartRace(moreEvents: r =>
+        {
+            // A jump ramp (an autopilot zone holding the event button, ended by a landing event) on the player's lane.
+            TrackAttachedEvent landing = Event(r.Left[0], 0.9f, "Landing");
+            TrackAttachedEvent ramp = Event(r.Left[0], 0.4f, "Ramp", typeof(AutopilotStateTrackAttachedEventComponent), typeof(JumpButtonTrackAttachedEventComponent));
+            Set(ramp.TrackAttachedEventComponents[0], "m_MinVelocity", 2f);
+            Set(ramp.TrackAttachedEventComponents[0], "m_MaxVelocity", 3f);
+            Set(ramp, "m_EndTrackAttachedEvent", landing);
+        });
+        TapPulseHint hint = race.Player.PlayerRaceUI.PlayerControls.TapPulseHint;
+
+        // The countdown: the circles pulse one after the other, again and again, until the player taps.
+        Assert.True(Pulses(hint, 150).Count > 1);
+        Tap(race.TapButton);
+        EngineHost.Wait(1.1f);
+        Assert.Empty(Pulses(hint, 120));
+
+        // Going: none up to the ramp.
+        race.Player.SetState(eTrainStateID.INITIAL_BOOST);
+        var before = new HashSet<PulseHintCircle>();
+        for (int i = 0; i < 1800 && !In(race.Player, eTrainStateID.AUTOPILOT); i++)
+        {
+            if (i % 6 == 0) Tap(race.TapButton);
+            HashSet<PulseHintCircle> pulses = Pulses(hint, 1);
+            if (!In(race.Player, eTrainStateID.AUTOPILOT)) before.UnionWith(pulses);
+        }
+        Assert.True(In(race.Player, eTrainStateID.AUTOPILOT));
+        Assert.Empty(before);
+
+        // On the ramp they pulse; landed, they stop.
+        Assert.True(Pulses(hint, 60).Count > 1);
+        for (int i = 0; i < 600 && In(race.Player, eTrainStateID.AUTOPILOT); i++) EngineHost.Frame();
+        Assert.False(In(race.Player, eTrainStateID.AUTOPILOT));
+        EngineHost.Wait(1.1f);
+        Assert.Empty(Pulses(hint, 180));
+    }
+
+    [Fact]
+    public void TheRaceMeterMovesEachIconByItsShareOfTheRaceAndSwapsFirstAndSecondOnAnOvertake()
+    {
+        StartApplicationServices();
+        Race race = StartRace();
+        RaceMeter meter = race.Services.GameUIService.RaceMeter;
+        // The meter as the scene holds it: from 0 to 10 units high.
+        Get<Transform>(meter, "m_MeterEndAnchor").localPosition = new Vector3(0f, 10f, 0f);
+        Transform left = Get<AlriLix>(meter, "m_LeftFaceSprite").transform;
+        Transform right = Get<AlriLix>(meter, "m_RightFaceSprite").transform;
+        LocalizedSprite position = Get<LocalizedSprite>(meter, "m_LeftTrainPositionTextLocalizedSprite");
+        var leaders = new List<RaceLane.eTrackSide>();
+        meter.m_OnRaceLeaderChange += side => leaders.Add(side);
+        // The race is on (its racing phase).
+        var racing = new GameObject("Racing").AddComponent<RaceBaseState>();
+        racing.StateId = eRaceStateId.RACING;
+        Set(race.Services.RaceController.RaceContext, "m_CurrentState", racing);
+        race.Services.GameUIService.StartRaceCountdown();
+        EngineHost.Wait(4f);
+
+        // The player goes first (the computer is held on the line): the left icon climbs by the player's share.
+        race.Player.SetState(eTrainStateID.INITIAL_BOOST);
+        for (int i = 0; i < 90; i++) { if (i % 6 == 0) Tap(race.TapButton); EngineHost.Frame(); }
+        float share = race.Track.GetTrainRatioOnRace(race.Player.TotalDistance, race.Player.RaceLane);
+        Assert.InRange(share, 0.01f, 0.5f);
+        // (each frame the icon takes the share the train had before it moves)
+        EngineHost.Frame();
+        Assert.Equal(10f * share, left.localPosition.y, 2);
+        Assert.Equal(10f * race.Track.GetTrainRatioOnRace(race.Computer.TotalDistance, race.Computer.RaceLane), right.localPosition.y, 2);
+        Assert.Equal(new[] { RaceLane.eTrackSide.LEFT }, leaders);
+        Assert.Equal("RaceTrack_Position_1_", position.m_SpriteBaseName);
+
+        // The computer starts and the player stops tapping: the computer overtakes; the player is second.
+        race.Computer.SetState(eTrainStateID.INITIAL_BOOST);
+        for (int i = 0; i < 60 * 40 && race.Track.GetTrainRatioOnRace(race.Computer.TotalDistance, race.Computer.RaceLane) <= race.Track.GetTrainRatioOnRace(race.Player.TotalDistance, race.Player.RaceLane) + 0.02f; i++) EngineHost.Frame();
+        EngineHost.Wait(0.5f);
+        Assert.True(right.localPosition.y > left.localPosition.y);
+        Assert.Equal(new[] { RaceLane.eTrackSide.LEFT, RaceLane.eTrackSide.RIGHT }, leaders);
+        Assert.Equal("RaceTrack_Position_2_", position.m_SpriteBaseName);
     }
 }
