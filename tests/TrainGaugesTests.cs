@@ -276,4 +276,69 @@ public class TrainGaugesTests : EngineTest
         Assert.Equal(new[] { RaceLane.eTrackSide.LEFT, RaceLane.eTrackSide.RIGHT }, leaders);
         Assert.Equal("RaceTrack_Position_2_", position.m_SpriteBaseName);
     }
+
+    // A wheel animator in a visual prefab's wheel controller, as the prefab holds it.
+    static void GiveWheels(string visualPath)
+    {
+        TrainVisual prefab = Resources.Load<TrainVisual>(visualPath);
+        var wheels = new GameObject("Wheels");
+        wheels.transform.SetParent(prefab.transform, false);
+        Get<List<Animator>>(prefab.TrainAnimationController.WheelController, "m_WheelAnimators").Add(wheels.AddComponent<Animator>());
+    }
+
+    static float WheelSpeed(TrainVisual visual)
+    {
+        Animator wheels = visual.TrainAnimationController.WheelController.WheelAnimatorList[0];
+        Assert.Equal(Animator.StringToHash("WheelAnimation"), wheels.GetCurrentAnimatorStateInfo(0).shortNameHash);
+        return Get<Dictionary<int, float>>(wheels, "m_Floats")[Animator.StringToHash("SpeedMultiplier")];
+    }
+
+    [Fact]
+    public void ATrainCarriesItsWagonOnTheRailsAndTheirWheelsTurnWithItsSpeed()
+    {
+        StartApplicationServices();
+        // The train's visual is 6 units long behind its anchor, the wagon's 6 units ahead of its own.
+        const string wagonPath = "Prefabs/Wagons/Visuals/Tender";
+        string trainPath = GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH[GameEnums.eTrainIDs.LORVOLIA];
+        GiveWheels(trainPath);
+        GiveWheels(wagonPath);
+        Get<Transform>(Resources.Load<TrainVisual>(trainPath), "m_BackAnchor").localPosition = new Vector3(0f, 0f, -6f);
+        // The train prefab carries its visual on its vehicle.
+        TrainController basicTrain = Resources.Load<TrainController>("Prefabs/Trains/BasicTrain");
+        basicTrain.TrainVisualAnchor.SetParent(Get<GGTVehicleBase>(basicTrain, "m_TrainVehicle").transform, false);
+        Get<Transform>(Resources.Load<TrainVisual>(wagonPath), "m_FrontAnchor").localPosition = new Vector3(0f, 0f, 6f);
+        Wagon wagon = null;
+        Race race = StartRace(beforeInit: r =>
+        {
+            // As the loading manager spawns a train's wagons.
+            wagon = Object.Instantiate(Resources.Load<Wagon>("Prefabs/Wagons/BasicWagon"));
+            TrainVisual visual = Object.Instantiate(Resources.Load<TrainVisual>(wagonPath));
+            visual.transform.parent = wagon.TrainVisualAnchor;
+            visual.transform.localPosition = Vector3.zero;
+            visual.transform.localEulerAngles = Vector3.zero;
+            wagon.TrainVisual = visual;
+            wagon.TrainController = r.Player;
+            r.Player.AddWagon(wagon);
+        });
+
+        // On the line the wagon stands on the rails right behind the train; the wheels are still.
+        Assert.Equal(new Vector3(0f, 0f, 40f), race.Player.Vehicle.transform.position);
+        Assert.Equal(new Vector3(0f, 0f, 28f), wagon.transform.position);
+        Assert.Equal(0f, WheelSpeed(race.Player.TrainVisual));
+        Assert.Equal(0f, WheelSpeed(wagon.TrainVisual));
+
+        // Going round the corner, the wagon follows 12 units behind along the rails; the wheels turn with the speed.
+        EngineHost.Wait(4f);
+        race.Player.SetState(eTrainStateID.INITIAL_BOOST);
+        while (race.Player.TotalDistance < 360f + 30f) { Tap(race.TapButton); EngineHost.Wait(0.1f); }
+        Assert.Same(race.Left[1], wagon.CurrentTrackPath);
+        Assert.Equal(race.Player.Vehicle.transform.position.x - 12f, wagon.transform.position.x, 1);
+        Assert.Equal(400f, wagon.transform.position.z, 1);
+        EngineHost.Frame();
+        float velocity = race.Player.CurrentVelocity;
+        EngineHost.Frame();
+        Assert.True(velocity > 1f);
+        Assert.Equal(velocity, WheelSpeed(race.Player.TrainVisual), 3);
+        Assert.Equal(velocity, WheelSpeed(wagon.TrainVisual), 3);
+    }
 }
