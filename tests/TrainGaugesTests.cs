@@ -341,4 +341,36 @@ public class TrainGaugesTests : EngineTest
         Assert.Equal(velocity, WheelSpeed(race.Player.TrainVisual), 3);
         Assert.Equal(velocity, WheelSpeed(wagon.TrainVisual), 3);
     }
+
+    [Fact]
+    public void TheTrainsRunningSoundsPitchFollowsItsSpeed()
+    {
+        StartApplicationServices();
+        Race race = StartRace();
+        TrainMovementSFXController sfx = race.Player.TrainMovementContext.TrainMovementSFXController;
+        EngineHost.Wait(4f);
+        race.Player.SetState(eTrainStateID.INITIAL_BOOST);
+        System.Func<float, float> pitch = v => v >= 1f ? Mathf.Clamp(0.9f + v / 10f, 1f, 1.5f) : v;
+
+        // Running: the engine and wind loops play under the train, pitched by its speed (slow, then fast).
+        var pitches = new List<float>();
+        foreach (int tapEvery in new[] { 12, 3 })
+        {
+            for (int i = 0; i < 240; i++) { if (i % tapEvery == 0) Tap(race.TapButton); EngineHost.Frame(); }
+            float velocity = race.Player.CurrentVelocity;
+            Assert.True(AudioManager.Instance.IsLooping3DSFXPlaying("GGT2_IG_TrainNormalSpeed", sfx.gameObject));
+            Assert.True(AudioManager.Instance.IsLooping3DSFXPlaying("GGT2_IG_NormalWind_LOOP", sfx.gameObject));
+            LoopingSFX3DHandler[] loops = sfx.GetComponentsInChildren<LoopingSFX3DHandler>();
+            Assert.Equal(2, loops.Length);
+            foreach (LoopingSFX3DHandler loop in loops) Assert.Equal(pitch(velocity), loop.LoopingAudioSource.pitch, 3);
+            pitches.Add(loops[0].LoopingAudioSource.pitch);
+        }
+        Assert.True(pitches[1] > pitches[0] + 0.1f, "fast " + pitches[1] + ", slow " + pitches[0]);
+
+        // Stopped by the drag, the loops stop.
+        for (int i = 0; i < 60 * 30 && race.Player.CurrentVelocity > 0f; i++) EngineHost.Frame();
+        EngineHost.Frame();
+        Assert.False(AudioManager.Instance.IsLooping3DSFXPlaying("GGT2_IG_TrainNormalSpeed", sfx.gameObject));
+        Assert.False(AudioManager.Instance.IsLooping3DSFXPlaying("GGT2_IG_NormalWind_LOOP", sfx.gameObject));
+    }
 }
