@@ -373,4 +373,43 @@ public class TrainGaugesTests : EngineTest
         Assert.False(AudioManager.Instance.IsLooping3DSFXPlaying("GGT2_IG_TrainNormalSpeed", sfx.gameObject));
         Assert.False(AudioManager.Instance.IsLooping3DSFXPlaying("GGT2_IG_NormalWind_LOOP", sfx.gameObject));
     }
+
+    [Fact]
+    public void InATunnelTheTrainIsLoweredAndRaisedBackAtItsEnd()
+    {
+        StartApplicationServices();
+        // The train's visual follows an anchor 20 units up.
+        TrainVisual prefab = Resources.Load<TrainVisual>(GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH[GameEnums.eTrainIDs.LORVOLIA]);
+        Get<Transform>(prefab.TrainHeightController, "m_TrainFollowTargetAnchor").localPosition = new Vector3(0f, 20f, 0f);
+        Race race = StartRace(moreEvents: r =>
+        {
+            // A tunnel from a third to two thirds of the first path, 8 units high, entered in half a second.
+            TrackAttachedEvent end = Event(r.Left[0], 0.66f, "TunnelEnd");
+            TrackAttachedEvent tunnel = Event(r.Left[0], 0.33f, "Tunnel", typeof(TunnelTrackAttachedEventComponent));
+            Set(tunnel.TrackAttachedEventComponents[0], "m_MaxTrainHeightInTunnel", 8f);
+            Set(tunnel.TrackAttachedEventComponents[0], "m_Duration", 0.5f);
+            Set(tunnel, "m_EndTrackAttachedEvent", end);
+        });
+        Transform anchor = Get<Transform>(race.Player.TrainVisual.TrainHeightController, "m_TrainFollowTargetAnchor");
+        EngineHost.Wait(4f);
+        race.Player.SetState(eTrainStateID.INITIAL_BOOST);
+
+        System.Func<System.Func<bool>, float> tapUntil = condition =>
+        {
+            for (int i = 0; i < 60 * 30 && !condition(); i++) { if (i % 6 == 0) Tap(race.TapButton); EngineHost.Frame(); }
+            Assert.True(condition());
+            return race.Player.TotalDistance;
+        };
+        tapUntil(() => race.Player.TotalDistance > 50f);
+        Assert.Equal(20f, anchor.localPosition.y);
+        // In (at the tunnel's start, a third of the way, 92 units from the line): down to its height, eased.
+        Assert.InRange(tapUntil(() => anchor.localPosition.y < 20f), 132f - 40f - 15f, 132f - 40f + 5f);
+        Assert.InRange(anchor.localPosition.y, 8.01f, 19.99f);
+        EngineHost.Wait(0.5f);
+        Assert.Equal(8f, anchor.localPosition.y, 3);
+        // Out at its end: back up.
+        Assert.InRange(tapUntil(() => anchor.localPosition.y > 8.001f), 264f - 40f - 15f, 264f - 40f + 5f);
+        EngineHost.Wait(0.6f);
+        Assert.Equal(20f, anchor.localPosition.y, 3);
+    }
 }
