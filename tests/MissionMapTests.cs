@@ -239,7 +239,7 @@ public class MissionMapTests : EngineTest
     }
 
     // Lists of scene parts the payoff scene holds (renderers to fade, parts hidden per level...): a few of each.
-    static void FillLists(GameObject root)
+    internal static void FillLists(GameObject root)
     {
         Type serializer = typeof(GameObject).Assembly.GetType("UnityEngine.Serializer");
         const System.Reflection.BindingFlags STATIC = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
@@ -285,7 +285,7 @@ public class MissionMapTests : EngineTest
         SceneManager.sceneLoaded -= LayOutPayoff;
     }
 
-    static void Tap(UIButton button)
+    internal static void Tap(UIButton button)
     {
         button.OnButtonDown();
         button.OnButtonUp();
@@ -381,7 +381,7 @@ public class MissionMapTests : EngineTest
         }
     }
 
-    static void OpenMap(GameEnums.eTrainIDs trainId, Dictionary<string, object> parameters = null)
+    internal static void OpenMap(GameEnums.eTrainIDs trainId, Dictionary<string, object> parameters = null)
     {
         var status = ApplicationServices.Instance.GameStatusService;
         status.GameMode = GameEnums.eGameModes.SINGLE_PLAYER;

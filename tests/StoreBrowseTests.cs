@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using TelraTia.Videos.VideoResources;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.Video;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// The store screen as the flow opens it: its packs scroll in the store's priority order, one centred at a time.
+public class StoreBrowseTests : EngineTest
+{
+    const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+    static FlowManager Flow { get { return FlowManager.Instance; } }
+
+    [Fact]
+    public void TheStoreOpensCentredOnTheNamedPackWhichPresentsItsTrainsAndVideo()
+    {
+        MissionMapTests.Boot();
+        OpenStore("PercyPack");
+        Assert.Equal("STORE", Flow.CurrentView.Key);
+
+        // Every pack is unowned: they scroll in the store's priority order.
+        var controller = Object.FindObjectOfType<LorvoliaStoreScrollItemController>();
+        var ids = controller.ScrollData.ComponentList.Select(c => c.ItemId).ToList();
+        Assert.Equal(GameConstants.STORE_PRIORITY_PACK_ORDER, ids);
+
+        // The named pack comes to the centre; it shows its trains' tracks and plays its video.
+        var presentation = ((LorvoliaStoreScrollDataItem)controller.ScrollData.GetScrollDataItemItemByItemId("PercyPack")).StorePackPresentationController;
+        var player = presentation.StoreVideoController.transform.Find("m_LandanoVideoPlayer/m_Player").GetComponent<VideoPlayer>();
+        bool played = false;
+        for (int i = 0; i < 240; i++)
+        {
+            EngineHost.Frame();
+            played |= player.isPlaying;
+        }
+        Assert.True(Get<bool>(presentation, "m_IsActive"));
+        Assert.True(played);
+        Assert.Equal("PercyPack", Centred(controller).ItemId);
+
+        // A scroll to the next pack stops the presentation and starts that pack's.
+        controller.ScrollToNext();
+        EngineHost.Wait(3f);
+        Assert.Equal("JamesPack", Centred(controller).ItemId);
+        Assert.False(Get<bool>(presentation, "m_IsActive"));
+        Assert.True(Get<bool>(Centred(controller).StorePackPresentationController, "m_IsActive"));
+        // (The train visuals hold no possible stunts here: their empty stunt bags' complaint is left out.)
+        Assert.Empty(Debug.Errors.Where(e => !e.StartsWith("There are no elements added to the Probability Shuffle Bag")));
+    }
+
+    static LorvoliaStoreScrollDataItem Centred(ScrollItemController controller)
+    {
+        return (LorvoliaStoreScrollDataItem)controller.ScrollData.ComponentList[controller.ScrollItemReferenceIndex[controller.SelectedIndex]];
+    }
+
+    internal static void OpenStore(string packName)
+    {
+        // The store pack prefab: its preview tracks, cards and box as the prefab holds them.
+        var pack = Resources.Load<LorvoliaStoreScrollDataItem>("Prefabs/Store/StorePack").gameObject;
+        // Its collider sets the packs' spacing in the scroll.
+        pack.AddComponent<BoxCollider>().size = new Vector3(400f, 300f, 1f);
+        // A preview track per train of the biggest pack (the unlock-all one).
+        MissionMapTests.FillDeeper(pack);
+        var presentation = pack.GetComponent<LorvoliaStoreScrollDataItem>().StorePackPresentationController;
+        for (int i = 0; i < GameConstants.TRAIN_PACK_ITEM_NAME_TO_TRAIN_IDS.Count; i++)
+        {
+            var track = new GameObject("m_StoreCharacterPreviewTrackController" + i);
+            track.transform.SetParent(presentation.transform, false);
+            presentation.StoreCharacterPreviewTrackControllers.Add(track.AddComponent<StoreCharacterPreviewTrackController>());
+        }
+        MissionMapTests.FillLists(pack);
+        MissionMapTests.FillDeeper(pack);
+        MissionMapTests.FillLists(pack);
+        MissionMapTests.FillDeeper(pack);
+        // A card anchor for a single train's pack.
+        Get<List<Transform>>(presentation.StorePackCardsController, "m_CardAnchors").RemoveRange(1, 7);
+        // Each preview track runs its rail pieces, 10 long, from its start anchor to its end anchor 60 further.
+        foreach (var piece in pack.GetComponentsInChildren<CharacterPreviewTrack>(true))
+        {
+            Get<Transform>(piece, "m_EndAnchor").localPosition = new Vector3(10f, 0f, 0f);
+        }
+        foreach (var track in pack.GetComponentsInChildren<StoreCharacterPreviewTrackController>(true))
+        {
+            Get<List<CharacterPreviewTrack>>(track, "m_Tracks").RemoveRange(2, 6);
+            Get<Transform>(track, "m_StartAnchor").localPosition = new Vector3(-30f, 0f, 0f);
+            Get<Transform>(track, "m_EndAnchor").localPosition = new Vector3(30f, 0f, 0f);
+        }
+        // The Percy pack's data holds its video.
+        var data = Resources.Load<StorePackScriptableObject>("ScriptableObjects/StorePackScriptableObject").GetStorePackData("PercyPack");
+        var video = ScriptableObject.CreateInstance<VideoResource>();
+        video.Clip = Resources.Load<VideoClip>("Videos/ChillyCastlePack");
+        typeof(StorePackScriptableObject.StorePackData).GetField("m_VideoResource", FIELDS).SetValue(data, video);
+
+        SceneManager.sceneLoaded += LayOutStore;
+        Flow.TriggerAction("GO_TO_STORE", new Dictionary<string, object> { { LorvoliaStoreView.SNAP_TO_PACK_KEY, packName } });
+        EngineHost.Frames(5);
+    }
+
+    static T Get<T>(object target, string field)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var info = type.GetField(field, FIELDS | BindingFlags.DeclaredOnly);
+            if (info != null) return (T)info.GetValue(target);
+        }
+        throw new System.MissingFieldException(target.GetType().Name, field);
+    }
+
+    // The store scene: its scroll controller is the store's own, over the view's scroll data.
+    static void LayOutStore(Scene scene, LoadSceneMode mode)
+    {
+        if (scene.name != "LorvoliaStoreView") return;
+        SceneManager.sceneLoaded -= LayOutStore;
+        var root = scene.GetRootGameObjects()[0];
+        var view = root.GetComponent<LorvoliaStoreView>();
+        var scrollData = Get<LorvoliaStoreScrollData>(view, "m_ScrollData");
+        var plain = Get<ScrollItemController>(view, "m_ScrollItemController");
+        var controller = plain.gameObject.AddComponent<LorvoliaStoreScrollItemController>();
+        Object.DestroyImmediate(plain);
+        typeof(LorvoliaStoreView).GetField("m_ScrollItemController", FIELDS).SetValue(view, controller);
+        MissionMapTests.FillDeeper(root);
+        typeof(ScrollItemController).GetField("m_ScrollData", FIELDS).SetValue(controller, scrollData);
+        foreach (var behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            for (var type = behaviour.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                var field = type.GetField("m_ScrollData", FIELDS | BindingFlags.DeclaredOnly);
+                if (field != null && field.FieldType == typeof(ScrollData)) field.SetValue(behaviour, scrollData);
+            }
+        }
+    }
+}
