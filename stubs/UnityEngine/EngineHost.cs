@@ -40,7 +40,7 @@ namespace UnityEngine
             }
         }
 
-        // Starts again from nothing: no objects, scenes, time, prefs, input or loaded resources.
+        // Starts again from nothing: no objects, scenes, time, prefs, input or loaded resources; Random from one seed, so runs repeat.
         public static void Reset(string persistentDataPath = null)
         {
             foreach (var go in AllGameObjects().ToArray()) MarkDestroyed(go);
@@ -54,6 +54,7 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             Physics.Reset();
+            Random.InitState(0);
             Resources.Reset();
             Application.Reset(persistentDataPath);
             PlayerPrefs.Reset();
