@@ -13,6 +13,21 @@ static class ScrollerScene
 {
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
+    // The boot scene holds the flow's launcher and the main camera; each scene loaded after it is laid out.
+    public static void BootToTheFlow()
+    {
+        EngineHost.Boot("Boot", () =>
+        {
+            var camera = new GameObject("MainCamera");
+            camera.SetActive(false);
+            camera.AddComponent<Camera>();
+            camera.AddComponent<ManagedCamera>().m_CameraName = "MainCamera";
+            camera.SetActive(true);
+            new GameObject("FlowLauncher").AddComponent<FlowLauncher>();
+        });
+        LayOutEachScene();
+    }
+
     public static void LayOutEachScene()
     {
         SceneManager.sceneLoaded += (scene, mode) =>
@@ -172,17 +187,7 @@ public class CardsTests : EngineTest
 
     static CardCollectionView OpenCardCollection(string boughtPack = null)
     {
-        // The boot scene holds the flow's launcher and the main camera.
-        EngineHost.Boot("Boot", () =>
-        {
-            var camera = new GameObject("MainCamera");
-            camera.SetActive(false);
-            camera.AddComponent<Camera>();
-            camera.AddComponent<ManagedCamera>().m_CameraName = "MainCamera";
-            camera.SetActive(true);
-            new GameObject("FlowLauncher").AddComponent<FlowLauncher>();
-        });
-        ScrollerScene.LayOutEachScene();
+        ScrollerScene.BootToTheFlow();
         for (int i = 0; i < 40 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MAIN_MENU"); i++)
         {
             EngineHost.Wait(0.5f);

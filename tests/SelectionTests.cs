@@ -12,16 +12,7 @@ public class SelectionTests : EngineTest
     // The boot scene holds the flow's launcher and the main camera; the boot runs to the main menu and its intro.
     static void StartToMainMenu(string boughtPack = null)
     {
-        EngineHost.Boot("Boot", () =>
-        {
-            var camera = new GameObject("MainCamera");
-            camera.SetActive(false);
-            camera.AddComponent<Camera>();
-            camera.AddComponent<ManagedCamera>().m_CameraName = "MainCamera";
-            camera.SetActive(true);
-            new GameObject("FlowLauncher").AddComponent<FlowLauncher>();
-        });
-        ScrollerScene.LayOutEachScene();
+        ScrollerScene.BootToTheFlow();
         // The train prefabs' stunts, as the prefabs hold them.
         foreach (string path in GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH.Values)
         {
