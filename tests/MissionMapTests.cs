@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -70,6 +71,45 @@ public class MissionMapTests : EngineTest
         Input.ReleaseKey(KeyCode.Escape);
         EngineHost.Frames(5);
         Assert.Equal("GO_TO_PLAYER_SELECTION", Flow.LastUsedActionKey);
+    }
+
+    [Fact]
+    public void TheBarShowsTheCharactersProgressAndABoughtTrackUnlocksItsRivalOnce()
+    {
+        Boot();
+        SaveManager.Instance.Save(MissionMap.FTUX_COMPLETED_KEY, true);
+        // Lorvolia's 3 cog pieces are 1 rival beaten of the 6 races to its next evolution.
+        var data = ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA);
+        data.CogPiecesCollected = 3;
+        data.SaveAll();
+        OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+
+        // 1 of 6: the bar fills a sixth of the way up, from its bottom anchor to its top anchor 60 above.
+        var ui = Object.FindObjectOfType<MissionMap>().MissionMapUI;
+        Assert.Equal("1", ui.DefeatedRivalText.m_Text.text);
+        Assert.Equal(10f, Get<Renderer>(ui, "m_ProgressBarRenderer").sharedMaterial.GetFloat("_PositionTopVertical"), 3);
+
+        // A bought track (then back to character select, which is not laid out here, and on to the map again):
+        // its zone's rival plays the unlock animation a second after the map opens...
+        UnityPurchasing.ApproveNextPurchaseForTests();
+        TelraTia.StoreFront.StoreFrontUnityIAPUtility.Instance.Purchase("DaringDocksPack");
+        Flow.TriggerAction("GO_TO_PLAYER_SELECTION");
+        EngineHost.Frames(5);
+        OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+        var unlocking = Object.FindObjectsOfType<RivalMissionIcon>().Single(i => i.MissionAnchor.m_TrackType == GameEnums.eTrackTypes.DARING_DOCKS);
+        var lockedPiece = Get<Transform>(unlocking, "m_LockedPiece").gameObject;
+        Assert.False(lockedPiece.activeSelf);
+        EngineHost.Wait(1.5f);
+        Assert.True(lockedPiece.activeSelf);
+        Assert.True(Get<Animation>(unlocking, "m_UnlockedAnimation").gameObject.activeSelf);
+
+        // ...once: on the next visit the zone is simply open.
+        Flow.TriggerAction("GO_TO_PLAYER_SELECTION");
+        EngineHost.Frames(5);
+        OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+        var open = Object.FindObjectsOfType<RivalMissionIcon>().Single(i => i.MissionAnchor.m_TrackType == GameEnums.eTrackTypes.DARING_DOCKS);
+        EngineHost.Wait(1.5f);
+        Assert.False(Get<Animation>(open, "m_UnlockedAnimation").gameObject.activeSelf);
     }
 
     [Fact]
@@ -415,6 +455,8 @@ public class MissionMapTests : EngineTest
         Set(map, "m_SerializedMissionAnchors", anchors);
         Set(Get<CardEvolutionSequence>(map, "m_CardEvolutionSequence"), "m_MissionMap", map);
         FillDeeper(scene.GetRootGameObjects()[0]);
+        // The progress bar runs from its bottom anchor to its top anchor, 60 above.
+        Get<Transform>(map.MissionMapUI, "m_ProgressBarTopAnchor").localPosition = new Vector3(0f, 60f, 0f);
         LayOutCards(scene.GetRootGameObjects()[0]);
         SceneManager.sceneLoaded -= LayOutMap;
     }
