@@ -200,6 +200,23 @@ public class MissionMapTests : EngineTest
     }
 
     [Fact]
+    public void AFoilEvolutionSavesItsCharacterForCharacterSelectsUpsell()
+    {
+        Boot();
+        OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+        UpgradeStartingSpeedAfterAWin(66);
+
+        // 72 cogs: the card evolves to foil on the map; character select is then to upsell Lorvolia.
+        for (int i = 0; i < 1200 && Flow.LastUsedActionKey != "GO_TO_MAIN_MENU"; i++)
+        {
+            EngineHost.Frame();
+        }
+        Assert.Equal("GO_TO_MAIN_MENU", Flow.LastUsedActionKey);
+        Assert.Equal(CharacterCard.eCharacterEvolution.FOIL, Get<CharacterCard>(Object.FindObjectOfType<CardEvolutionSequence>(), "m_Card").CurrentEvolution);
+        Assert.Equal("Lorvolia", CharactersService.GetFoilUpSellCharacterName());
+    }
+
+    [Fact]
     public void TheMapShowsAnInterstitialOnlyAfterAPayoffThatLeftTheCardAsItWas()
     {
         var log = new System.IO.StringWriter();
