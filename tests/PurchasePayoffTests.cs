@@ -7,7 +7,8 @@ using UnityEngine.Purchasing;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The purchase payoff: a test-approved buy of a single pack on the store screen plays the pack's cards, its train leaves and the payoff ends.
+// The purchase payoff: a test-approved buy of a single pack on the store screen plays the pack's cards, its train leaves,
+// the payoff ends and the store closes.
 public class PurchasePayoffTests : EngineTest
 {
     [Fact]
@@ -61,5 +62,8 @@ public class PurchasePayoffTests : EngineTest
         EngineHost.Frames(5);
         Assert.True(shown);
         Assert.True(done);
+        // The payoff done, the store closes back to where it was opened from.
+        Assert.Equal("SETTINGS", FlowManager.Instance.CurrentView.Key);
+        Assert.Null(Object.FindObjectOfType<LorvoliaStoreView>());
     }
 }

@@ -43,16 +43,9 @@ public class View : Subject
 	}
 
 	/**
-	* The key of the view the flow came from
+	* The key of the view the flow came from to load this view (kept when the view later regains focus)
 	*/
-	public string FromViewKey
-	{
-		get
-		{
-			object from = null;
-			return m_Parameters != null && m_Parameters.TryGetValue(FROM_PARAMETER_KEY, out from) ? from as string : null;
-		}
-	}
+	public string FromViewKey { get; private set; }
 
 	protected virtual void Awake()
 	{
@@ -72,6 +65,8 @@ public class View : Subject
 	public virtual void OnViewLoaded(Dictionary<string, object> parameters)
 	{
 		m_Parameters = parameters ?? new Dictionary<string, object>();
+		object from = null;
+		FromViewKey = m_Parameters.TryGetValue(FROM_PARAMETER_KEY, out from) ? from as string : null;
 		SetState(eStateId.LOADED);
 	}
 
