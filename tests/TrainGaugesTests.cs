@@ -412,4 +412,52 @@ public class TrainGaugesTests : EngineTest
         EngineHost.Wait(0.6f);
         Assert.Equal(20f, anchor.localPosition.y, 3);
     }
+
+    [Fact]
+    public void ThroughACurveTheTrainTiltsWithWheelSparksAndStraightensAfterIt()
+    {
+        // A train fast enough to tilt (its acceleration stat at the top).
+        SaveStats(GameEnums.eTrainIDs.LORVOLIA, 5, 0, 0);
+        StartApplicationServices();
+        // The train prefab's vehicle is its root: the curvature notifier reads where the train controller stands.
+        TrainController basicTrain = Resources.Load<TrainController>("Prefabs/Trains/BasicTrain");
+        Object.DestroyImmediate(Get<GGTVehicleBase>(basicTrain, "m_TrainVehicle").gameObject);
+        Set(basicTrain, "m_TrainVehicle", basicTrain.gameObject.AddComponent<GGTVehicleBase>());
+        // The visual's effects hold its tilt, with a spark emitter (idle until played) at each side's wheels.
+        TrainVisual prefab = Resources.Load<TrainVisual>(GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH[GameEnums.eTrainIDs.LORVOLIA]);
+        TrainTiltVFX tiltPrefab = TrainRaceJobsTests.Child<TrainTiltVFX>(prefab.TrainVFXController, "TiltVFX");
+        foreach (string side in new[] { "m_LeftWheelGrindingSparks", "m_RightWheelGrindingSparks" })
+        {
+            ParticleSystem sparks = TrainRaceJobsTests.Child<ParticleSystem>(tiltPrefab, side);
+            Set(sparks, "m_PlayOnAwake", false);
+            Set(tiltPrefab, side, sparks);
+        }
+        Get<List<TrainVFX>>(prefab.TrainVFXController, "m_TrainVFXList").Add(tiltPrefab);
+        Race race = StartRace();
+        TrainTiltVFX tilt = race.Player.TrainVisual.GetComponentInChildren<TrainTiltVFX>();
+        Transform body = race.Player.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
+        ParticleSystem left = Get<ParticleSystem>(tilt, "m_LeftWheelGrindingSparks"), right = Get<ParticleSystem>(tilt, "m_RightWheelGrindingSparks");
+        EngineHost.Wait(4f);
+        race.Player.SetState(eTrainStateID.INITIAL_BOOST);
+        System.Action<float> tapTo = distance =>
+        {
+            for (int i = 0; i < 60 * 30 && race.Player.TotalDistance < distance; i++) { Tap(race.TapButton); EngineHost.Frame(); }
+        };
+
+        // On the straight (the corner behind the start line long passed): upright, no sparks.
+        tapTo(250f);
+        Assert.Equal(0f, body.localEulerAngles.z);
+        Assert.False(left.isPlaying || right.isPlaying);
+
+        // Into the right-hand corner 360 units from the line: the body leans and the sparks fly at the wheels.
+        tapTo(380f);
+        Assert.InRange(body.localEulerAngles.z, 5f, 30f);
+        Assert.True(left.isPlaying);
+        Assert.False(right.isPlaying);
+
+        // Well past it: upright again, the sparks stopped.
+        tapTo(560f);
+        Assert.Equal(0f, body.localEulerAngles.z);
+        Assert.False(left.isPlaying || right.isPlaying);
+    }
 }
