@@ -20,10 +20,10 @@ public class RaceRunTests : EngineTest
     }
 
     // A race picked from the menus (single-player: the human on the left lane), up to the race scene.
-    internal static GameSceneLoadingManager EnterRace(int reward, int rivalLevel = 5, GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER)
+    internal static GameSceneLoadingManager EnterRace(int reward, int rivalLevel = 5, GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER, float straight = 100f)
     {
         RaceSceneTests.Boot();
-        RaceSceneTests.PickRace(mode);
+        RaceSceneTests.PickRace(mode, straight);
         RaceSceneTests.LoadingScreenStars();
         ApplicationServices.Instance.GameStatusService.CurrentMissionReward = reward;
         ApplicationServices.Instance.GameStatusService.RivalLevel = rivalLevel;
@@ -117,5 +117,26 @@ public class RaceRunTests : EngineTest
         EngineHost.Wait(2f);
         Assert.Equal(distance, player.TotalDistance);
         Assert.Equal(rival, loading.TrainControllerTwo.TotalDistance);
+    }
+
+    [Fact]
+    public void InATwoPlayerRaceTheTrailingPlayersBoostComesBackSooner()
+    {
+        // Two players on a long level (2000-unit straights): player one taps on, player two only boosts, once.
+        GameSceneLoadingManager loading = EnterRace(2, 5, GameEnums.eGameModes.TWO_PLAYERS, 2000f);
+        TrainController one = loading.TrainControllerOne, two = loading.TrainControllerTwo;
+        for (int i = 0; i < 900 && Phase != "RACING"; i++) EngineHost.Frame();
+        PlayerControls controls = two.PlayerRaceUI.PlayerControls;
+        TapUntil(one, () => controls.IsBoostReady);
+        TrainRaceJobsTests.Tap(Get<UIButton>(controls, "m_BoostButton"));
+        TapUntil(one, () => !controls.IsBoostReady);
+        float cooldownStart = Time.time;
+        Assert.Equal(12f, two.EngineRacingStats.BoostCooldown - two.EngineRacingStats.BoostStat * two.EngineRacingStats.BaseBoostCooldownDurationMultiplier);
+
+        // Far behind, player two gets the boost back in about half its 12-second cooldown (never under 6 s).
+        TapUntil(one, () => controls.IsBoostReady);
+        Assert.InRange(Time.time - cooldownStart, 6f, 8f);
+        Assert.True(one.TotalDistance > two.TotalDistance + 1000f);
+        Assert.Equal("RACING", Phase);
     }
 }

@@ -93,19 +93,19 @@ public class RaceSceneTests : EngineTest
         }
     }
 
-    // One lane: a closed lap of four paths (two 100-unit straights joined by two 40-unit turns, longer than a fast
-    // train goes in a frame: the next path is looked up from where the train stood), the start and the lap line
-    // at its beginning.
-    static RaceLane Lane(GameObject track, string name, float z)
+    // One lane: a closed lap of four paths (two straights, 100 units unless a test asks for longer, joined by two
+    // 40-unit turns, longer than a fast train goes in a frame: the next path is looked up from where the train
+    // stood), the start and the lap line at its beginning.
+    static RaceLane Lane(GameObject track, string name, float z, float straight)
     {
         // Built inactive, as a scene loads: the paths wake with their ids set.
         var lane = new GameObject(name);
         lane.SetActive(false);
         lane.transform.SetParent(track.transform, false);
         lane.transform.localPosition = new Vector3(0f, 0f, z);
-        var a = Path(lane, name + "A", Anchor(lane, "A0", Vector3.zero, Vector3.left), Anchor(lane, "A1", new Vector3(100f, 0f, 0f), Vector3.right), name + "B");
-        var b = Path(lane, name + "B", Anchor(lane, "B0", new Vector3(100f, 0f, 0f), Vector3.left), Anchor(lane, "B1", new Vector3(100f, 0f, 40f), Vector3.left), name + "C");
-        Path(lane, name + "C", Anchor(lane, "C0", new Vector3(100f, 0f, 40f), Vector3.right), Anchor(lane, "C1", new Vector3(0f, 0f, 40f), Vector3.left), name + "D");
+        var a = Path(lane, name + "A", Anchor(lane, "A0", Vector3.zero, Vector3.left), Anchor(lane, "A1", new Vector3(straight, 0f, 0f), Vector3.right), name + "B");
+        var b = Path(lane, name + "B", Anchor(lane, "B0", new Vector3(straight, 0f, 0f), Vector3.left), Anchor(lane, "B1", new Vector3(straight, 0f, 40f), Vector3.left), name + "C");
+        Path(lane, name + "C", Anchor(lane, "C0", new Vector3(straight, 0f, 40f), Vector3.right), Anchor(lane, "C1", new Vector3(0f, 0f, 40f), Vector3.left), name + "D");
         Path(lane, name + "D", Anchor(lane, "D0", new Vector3(0f, 0f, 40f), Vector3.right), Anchor(lane, "D1", Vector3.zero, Vector3.right), name + "A");
         Event(lane, "Start", a, 0f, typeof(StartTrackAttachedEventComponent));
         Event(lane, "Lap", a, 0.5f, typeof(LapTrackAttachedEventComponent));
@@ -130,7 +130,7 @@ public class RaceSceneTests : EngineTest
     }
 
     // The track scene as it would be saved: the race's services and the level (two lanes), baked as the editor bakes it.
-    static void LayOutTrack(Scene scene, LoadSceneMode mode)
+    static void LayOutTrack(Scene scene, float straight)
     {
         if (scene.name != "FunnelTunnel") return;
         GameObject root = scene.GetRootGameObjects()[0];
@@ -179,7 +179,7 @@ public class RaceSceneTests : EngineTest
         }
         var utilities = UnityEngine.Object.Instantiate(utilitiesPrefab);
         utilities.transform.SetParent(root.transform, false);
-        var lanes = new System.Collections.Generic.List<RaceLane> { Lane(utilities.gameObject, "Left", 0f), Lane(utilities.gameObject, "Right", 60f) };
+        var lanes = new System.Collections.Generic.List<RaceLane> { Lane(utilities.gameObject, "Left", 0f, straight), Lane(utilities.gameObject, "Right", 60f, straight) };
         SetField(utilities, "m_RaceLanes", lanes);
         utilities.UpdateInfos();
     }
@@ -213,7 +213,7 @@ public class RaceSceneTests : EngineTest
     }
 
     // A single-player race against a level-5 rival for two cogs (or a two-player race), picked from the menus.
-    internal static void PickRace(GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER)
+    internal static void PickRace(GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER, float straight = 100f)
     {
         var status = ApplicationServices.Instance.GameStatusService;
         // The mode first: choosing it clears the trains and track picked.
@@ -225,7 +225,7 @@ public class RaceSceneTests : EngineTest
         status.RivalLevel = 5;
         TrainVisualPrefab(GameEnums.eTrainIDs.LORVOLIA);
         TrainVisualPrefab(GameEnums.eTrainIDs.NIA);
-        SceneManager.sceneLoaded += LayOutTrack;
+        SceneManager.sceneLoaded += (scene, loadMode) => LayOutTrack(scene, straight);
 
         // The train prefab's parts point at its own vehicle (the prefab's vehicle field: Vehicle is set on Awake).
         var train = Resources.Load<TrainController>("Prefabs/Trains/BasicTrain");
