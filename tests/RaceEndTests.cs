@@ -179,4 +179,32 @@ public class RaceEndTests : EngineTest
         Assert.Contains("Showing Overlay EndRaceMenu", log);
         WaitForView("TWO_PLAYER_SELECTION");
     }
+
+    [Fact]
+    public void ThePauseMenusSwitchSidesButtonSwapsTheControlsAndSavesTheSidePreference()
+    {
+        GameSceneLoadingManager loading = RaceRunTests.EnterRace(2);
+        TrainController player = loading.TrainControllerOne;
+        RaceRunTests.TapUntil(player, () => player.TotalDistance > 30f);
+        PauseMenuController menu = UI.PauseMenuController;
+        // The scene holds the two sets of controls at the screen's sides; the player's are on the right by default.
+        Get<PlayerControls>(UI, "m_LeftPlayerControls").transform.position = new Vector3(-400f, -250f, 0f);
+        Get<PlayerControls>(UI, "m_RightPlayerControls").transform.position = new Vector3(400f, -250f, 0f);
+        Assert.Same(Get<PlayerControls>(UI, "m_RightPlayerControls"), player.PlayerRaceUI.PlayerControls);
+        Assert.False(GGTUserPreferences.SwitchPlayerSideEnabled);
+        Assert.Equal("Lefty_Up", menu.PauseSwitchControlsButtonSP.m_ButtonUpSpriteName);
+
+        // Switch sides from the pause menu: the player's controls go left, the pause button with them, and the
+        // preference the settings' switch row shows is saved; once the switch animation is over the button shows it.
+        Press(Get<UIButton>(UI, "m_PauseButton"));
+        EngineHost.Frame();
+        Press(menu.PauseSwitchControlsButtonSP);
+        Assert.Equal(new Vector3(-400f, -250f, 0f), player.PlayerRaceUI.PlayerControls.transform.position);
+        Assert.Equal(new Vector3(400f, -250f, 0f), Get<PlayerControls>(UI, "m_LeftPlayerControls").transform.position);
+        Assert.Same(Get<Transform>(UI, "m_SinglePlayerPausePanelSwitchAnchor"), Get<Transform>(UI, "m_PauseButtonPanelContainer").parent);
+        Assert.True(GGTUserPreferences.SwitchPlayerSideEnabled);
+        EngineHost.Wait(2f);
+        Assert.False(Get<Transform>(menu, "m_SwitchPanelContainer").gameObject.activeSelf);
+        Assert.Equal("Righty_Up", menu.PauseSwitchControlsButtonSP.m_ButtonUpSpriteName);
+    }
 }
