@@ -139,4 +139,64 @@ public class RaceRunTests : EngineTest
         Assert.True(one.TotalDistance > two.TotalDistance + 1000f);
         Assert.Equal("RACING", Phase);
     }
+
+    // The track scene's fly-by: two segments, each a 3-second dolly ride.
+    static void LayOutPreview()
+    {
+        RaceUtilities utilities = Resources.Load<RaceUtilities>("RaceUtilities");
+        var segments = Get<System.Collections.Generic.List<RacePreviewCameraSegment>>(utilities, "m_RacePreviewCameraSegments");
+        for (int i = 0; i < 2; i++)
+        {
+            var segmentObject = new GameObject("PreviewSegment" + i);
+            segmentObject.transform.SetParent(utilities.transform, false);
+            var dolly = segmentObject.AddComponent<TimeBasedDollyCameraController>();
+            Set(dolly, "m_Duration", 3f);
+            var segment = segmentObject.AddComponent<RacePreviewCameraSegment>();
+            Set(segment, "m_TimeBasedDollyCameraController", dolly);
+            segments.Add(segment);
+        }
+    }
+
+    // From the fly-by's start to the countdown: whether the skip button showed (pressed as soon as it shows), and
+    // the time it took.
+    static float WatchPreview(out bool skipShown)
+    {
+        for (int i = 0; i < 900 && Phase != "PREVIEW"; i++) EngineHost.Frame();
+        float start = Time.time;
+        skipShown = false;
+        GameUIService ui = GameSceneServices.Instance.GameUIService;
+        for (int i = 0; i < 900 && Phase == "PREVIEW"; i++)
+        {
+            EngineHost.Frame();
+            if (ui.SkipPanel.CurrentStatus == EliteUIPanel.ePanelStatus.SHOWN && !skipShown)
+            {
+                skipShown = true;
+                TrainRaceJobsTests.Tap(ui.SkipButton);
+            }
+        }
+        Assert.Equal("START", Phase);
+        return Time.time - start;
+    }
+
+    [Fact]
+    public void TheFlyByCanBeSkippedOnlyOnceItHasBeenSeen()
+    {
+        // First time on the track: the whole fly-by, with no skip button; then it counts as seen.
+        LayOutPreview();
+        EnterRace(2);
+        float watched = WatchPreview(out bool skipShown);
+        Assert.False(skipShown);
+        Assert.InRange(watched, 6f, 8f);
+        Assert.True(SaveManager.Instance.Load(GameConstants.TRACK_IDS_TO_PREVIEW_SEEN_SAVE_KEY[GameEnums.eTrackTypes.FUNNEL_TUNNEL], false));
+
+        // In the next run the skip button shows, and pressing it cuts the fly-by short.
+        EngineHost.Reset(DataPath);
+        ResetPlainSingletons();
+        EngineHost.Boot();
+        LayOutPreview();
+        EnterRace(2);
+        float skipped = WatchPreview(out skipShown);
+        Assert.True(skipShown);
+        Assert.True(skipped < 2f, "skipped after " + skipped + " s");
+    }
 }
