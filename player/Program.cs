@@ -15,7 +15,7 @@ public static class Program
     public static int Main(string[] args)
     {
         EngineHost.Reset(Path.Combine(AppContext.BaseDirectory, "data"));
-        EngineHost.Boot("Boot", () => new GameObject("FlowLauncher").AddComponent<FlowLauncher>());
+        EngineHost.Boot("Boot", BootScene.Build);
         EngineHost.Frames(BootFrames);
 
         bool anyCommand = false;

@@ -160,7 +160,7 @@ public class AdsTests : EngineTest
         Assert.Equal("MAIN_MENU", FlowManager.Instance.CurrentView.Key);
     }
 
-    static void AnswerBirthYear(AdvertisementAgeGate gate, int year)
+    internal static void AnswerBirthYear(TelraTia.AgeGates.Legacy.Views.BirthYearAgeGateView gate, int year)
     {
         foreach (char digit in year.ToString())
         {

@@ -44,28 +44,22 @@ public class AdsWarningTests : EngineTest
         Assert.Equal("MAIN_MENU", Flow.CurrentView.Key);
         Assert.Equal("ADVERTISEMENT_WARNING", Flow.CurrentView.FromViewKey);
 
-        // Due, with no birth year known: the age gate asks for it.
+        // Due, with no birth year known: the age gate pops up over the warning and asks for it; it closes with the
+        // adult's answer, which the warning saves before moving on.
         passed = false;
         WarningDue();
         OpenWarning();
         Assert.False(passed);
         Assert.Equal("AGE_GATE", Flow.CurrentView.Key);
-        var gate = UnityEngine.Object.FindObjectOfType<AdvertisementAgeGate>();
-        foreach (char digit in "1980")
-        {
-            var key = new GameObject("Key" + digit).AddComponent<UIButton>();
-            key.transform.SetParent(gate.transform);
-            key.m_ActionKey = digit.ToString();
-            key.RegisterObserver(gate);
-            key.OnButtonFire();
-        }
-        EngineHost.Frames(3);
+        AdsTests.AnswerBirthYear(UnityEngine.Object.FindObjectOfType<TelraTia.AgeGates.Legacy.Views.BirthYearAgeGateView>(), 1980);
+        EngineHost.Frames(5);
+        Assert.True(passed);
         Assert.True(SaveManager.Instance.Load(AdvertisementWarningView.PASSED_AGEGATE_KEY, false));
         Assert.Equal("MAIN_MENU", Flow.CurrentView.Key);
         Assert.False(EngineHost.QuitRequested);
 
-        // Due, with an adult's birth year saved: no gate again.
-        SaveManager.Instance.Save("BIRTHYEAR", 1980);
+        // Due again, the birth year the gate saved is known: no gate again.
+        passed = false;
         OpenWarning();
         Assert.True(passed);
         Assert.Equal("MAIN_MENU", Flow.CurrentView.Key);

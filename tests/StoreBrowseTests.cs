@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using TelraTia.PackDefinitionModule;
+using TelraTia.StoreFront;
 using TelraTia.Videos.VideoResources;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -48,6 +50,43 @@ public class StoreBrowseTests : EngineTest
         Assert.True(Get<bool>(Centred(controller).StorePackPresentationController, "m_IsActive"));
         // (The train visuals hold no possible stunts here: their empty stunt bags' complaint is left out.)
         Assert.Empty(Debug.Errors.Where(e => !e.StartsWith("There are no elements added to the Probability Shuffle Bag")));
+    }
+
+    [Fact]
+    public void FromTheMainMenuABuyAsksTheAgeGateWhoseAdultAnswerBuysUnpaidAndWhoseFailureClosesTheStore()
+    {
+        MissionMapTests.Boot();
+        for (int i = 0; i < 300 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MAIN_MENU"); i++) EngineHost.Frame();
+        // The store pack prefab's buy button buys through the pack's own controller.
+        var pack = Resources.Load<LorvoliaStoreScrollDataItem>("Prefabs/Store/StorePack");
+        MissionMapTests.FillDeeper(pack.gameObject);
+        typeof(StoreBuyButton).GetField("m_PackController", FIELDS).SetValue(pack.BuyButton, pack.StorePackController);
+        OpenStore("PercyPack");
+        EngineHost.Wait(3f);
+        var controller = Object.FindObjectOfType<LorvoliaStoreScrollItemController>();
+        var item = (LorvoliaStoreScrollDataItem)controller.ScrollData.GetScrollDataItemItemByItemId("PercyPack");
+        var button = item.BuyButton.transform.Find("m_Button").GetComponent<UIButton>();
+        var failed = new List<string>();
+        StoreFrontUnityIAPUtility.Instance.PurchaseFailed += id => failed.Add(id);
+
+        // An adult's birth year: the gate closes back to the store, which buys, and the store answers unpaid.
+        MissionMapTests.Tap(button);
+        EngineHost.Frames(3);
+        Assert.Equal("AGE_GATE", Flow.CurrentView.Key);
+        Assert.Empty(failed);
+        AdsTests.AnswerBirthYear(Object.FindObjectOfType<TelraTia.AgeGates.Legacy.Views.BirthYearAgeGateView>(), 1980);
+        EngineHost.Frames(5);
+        Assert.Equal("STORE", Flow.CurrentView.Key);
+        Assert.Equal(new[] { "PercyPack" }, failed);
+        Assert.False(PackStoreUtility.IsProductPurchased("PercyPack"));
+
+        // A child's: no purchase, and the store closes back to the main menu.
+        MissionMapTests.Tap(button);
+        EngineHost.Frames(3);
+        AdsTests.AnswerBirthYear(Object.FindObjectOfType<TelraTia.AgeGates.Legacy.Views.BirthYearAgeGateView>(), System.DateTime.Now.Year - 6);
+        EngineHost.Frames(5);
+        Assert.Equal(new[] { "PercyPack" }, failed);
+        Assert.Equal("MAIN_MENU", Flow.CurrentView.Key);
     }
 
     static LorvoliaStoreScrollDataItem Centred(ScrollItemController controller)

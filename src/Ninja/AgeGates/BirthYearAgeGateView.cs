@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using TelraTia.AgeGates.Utilities;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace TelraTia.AgeGates.Legacy.Views
 {
@@ -7,6 +10,7 @@ namespace TelraTia.AgeGates.Legacy.Views
 	/// The legacy age gate: the user types a birth year on the view's keypad (buttons whose action keys are the
 	/// digits 0 to 9). Once four digits are in, a year that makes the user at least m_MinimumAge passes the gate
 	/// (OnSuccess); any other answer fails it (OnFailed). There is one attempt.
+	/// Shown by an AgeGateBuilder, it closes with its RESULT and then reports it to the builder.
 	/// </summary>
 	public class BirthYearAgeGateView : View, IObserver
 	{
@@ -14,6 +18,8 @@ namespace TelraTia.AgeGates.Legacy.Views
 
 		private const int BIRTH_YEAR_LENGTH = 4;
 		private const int MAXIMUM_AGE = 120;
+		private const string RESULT_PARAMETER_KEY = "RESULT";
+		private const string BIRTH_YEAR_SAVE_KEY = "BIRTHYEAR";
 
 		#endregion
 
@@ -57,7 +63,8 @@ namespace TelraTia.AgeGates.Legacy.Views
 				m_IsAnswered = true;
 
 				int age = DateTime.Now.Year - int.Parse(m_EnteredYear);
-				if (age >= m_MinimumAge && age <= MAXIMUM_AGE)
+				bool passed = age >= m_MinimumAge && age <= MAXIMUM_AGE;
+				if (passed)
 				{
 					OnSuccess();
 				}
@@ -65,7 +72,26 @@ namespace TelraTia.AgeGates.Legacy.Views
 				{
 					OnFailed();
 				}
+				ReportToBuilder(passed ? AgeGate.eResult.SUCCESS : AgeGate.eResult.FAILED);
 			}
+		}
+
+		private void ReportToBuilder(AgeGate.eResult result)
+		{
+			object builderParameter = null;
+			AgeGateBuilder builder = m_Parameters.TryGetValue(AgeGateBuilder.BUILDER_PARAMETER_KEY, out builderParameter) ? builderParameter as AgeGateBuilder : null;
+			if (builder == null)
+			{
+				return;
+			}
+
+			if (builder.SaveBirthYear)
+			{
+				SaveManager.Instance.Save(BIRTH_YEAR_SAVE_KEY, int.Parse(m_EnteredYear));
+			}
+			Dictionary<string, object> parameters = new Dictionary<string, object>();
+			parameters.Add(RESULT_PARAMETER_KEY, result);
+			FlowManager.Instance.TriggerAction("CLOSE", parameters, () => builder.OnAgeGateClosed(result), LoadSceneMode.Additive);
 		}
 
 		protected virtual void OnFailed()

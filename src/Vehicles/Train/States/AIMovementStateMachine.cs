@@ -26,22 +26,8 @@ public class AIMovementStateMachine : TrainMovementContext
 
 	protected override void Awake()
 	{
-		SetStateID(m_InitState, eTrainStateID.INIT);
-		SetStateID(m_IdleState, eTrainStateID.IDLE);
-		SetStateID(m_RaceStartState, eTrainStateID.RACE_START);
-		SetStateID(m_InitialBoostState, eTrainStateID.INITIAL_BOOST);
-		SetStateID(m_TapState, eTrainStateID.TAP);
-		SetStateID(m_BoostState, eTrainStateID.BOOST);
-		SetStateID(m_AutopilotState, eTrainStateID.AUTOPILOT);
-		SetStateID(m_EndState, eTrainStateID.END);
-		SetStateID(m_EndAutopilotState, eTrainStateID.END_AUTOPILOT);
+		TrainMovementStateMachine.SetStateIDs(m_InitState, m_IdleState, m_RaceStartState, m_InitialBoostState, m_TapState, m_BoostState, m_AutopilotState, m_EndState, m_EndAutopilotState);
 
 		base.Awake();
-	}
-
-	protected static void SetStateID(BasicTrainState state, eTrainStateID stateID)
-	{
-		state.m_TrainStateID = stateID;
-		state.StateId = stateID;
 	}
 }

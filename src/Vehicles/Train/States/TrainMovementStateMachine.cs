@@ -26,22 +26,22 @@ public class TrainMovementStateMachine : TrainMovementContext
 
 	protected override void Awake()
 	{
-		SetStateID(m_InitState, eTrainStateID.INIT);
-		SetStateID(m_IdleState, eTrainStateID.IDLE);
-		SetStateID(m_RaceStartState, eTrainStateID.RACE_START);
-		SetStateID(m_InitialBoostState, eTrainStateID.INITIAL_BOOST);
-		SetStateID(m_TapState, eTrainStateID.TAP);
-		SetStateID(m_BoostState, eTrainStateID.BOOST);
-		SetStateID(m_AutopilotState, eTrainStateID.AUTOPILOT);
-		SetStateID(m_EndState, eTrainStateID.END);
-		SetStateID(m_EndAutopilotState, eTrainStateID.END_AUTOPILOT);
+		SetStateIDs(m_InitState, m_IdleState, m_RaceStartState, m_InitialBoostState, m_TapState, m_BoostState, m_AutopilotState, m_EndState, m_EndAutopilotState);
 
 		base.Awake();
 	}
 
-	protected static void SetStateID(BasicTrainState state, eTrainStateID stateID)
+	/// <summary>
+	/// Gives each state its id; the states come in the ids' order.
+	/// </summary>
+	internal static void SetStateIDs(params BasicTrainState[] states)
 	{
-		state.m_TrainStateID = stateID;
-		state.StateId = stateID;
+		eTrainStateID[] stateIDs = { eTrainStateID.INIT, eTrainStateID.IDLE, eTrainStateID.RACE_START, eTrainStateID.INITIAL_BOOST, eTrainStateID.TAP,
+			eTrainStateID.BOOST, eTrainStateID.AUTOPILOT, eTrainStateID.END, eTrainStateID.END_AUTOPILOT };
+		for (int i = 0; i < stateIDs.Length; i++)
+		{
+			states[i].m_TrainStateID = stateIDs[i];
+			states[i].StateId = stateIDs[i];
+		}
 	}
 }

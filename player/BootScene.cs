@@ -1,0 +1,27 @@
+// Scene 0, the boot scene, as the player builds it in place of the scene file: the flow's launcher and the
+// game's two managed cameras (the world's "MainCamera" and the orthographic "GUICamera", 768 GUI units high),
+// kept across the scenes the flow loads.
+using UnityEngine;
+
+public static class BootScene
+{
+    public static void Build()
+    {
+        ManagedCamera("MainCamera");
+        var guiCamera = ManagedCamera("GUICamera");
+        guiCamera.orthographic = true;
+        guiCamera.orthographicSize = 384f;
+        new GameObject("FlowLauncher").AddComponent<FlowLauncher>();
+    }
+
+    static Camera ManagedCamera(string name)
+    {
+        var cameraObject = new GameObject(name);
+        cameraObject.SetActive(false);
+        var camera = cameraObject.AddComponent<Camera>();
+        cameraObject.AddComponent<ManagedCamera>().m_CameraName = name;
+        Object.DontDestroyOnLoad(cameraObject);
+        cameraObject.SetActive(true);
+        return camera;
+    }
+}
