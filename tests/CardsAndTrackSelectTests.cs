@@ -10,13 +10,14 @@ public class CardsAndTrackSelectTests : EngineTest
     static FlowManager Flow { get { return FlowManager.Instance; } }
 
     // The boot scene holds the flow's launcher and the main and GUI cameras, kept across scenes; the boot runs to the main menu and its intro.
-    static void StartToMainMenu()
+    internal static void StartToMainMenu()
     {
         EngineHost.Boot("Boot", () =>
         {
             var camera = new GameObject("MainCamera");
             camera.SetActive(false);
             camera.AddComponent<Camera>();
+            camera.transform.position = new Vector3(0f, 0f, -10f);
             camera.AddComponent<ManagedCamera>().m_CameraName = "MainCamera";
             Object.DontDestroyOnLoad(camera);
             camera.SetActive(true);

@@ -79,6 +79,11 @@ static class ScrollerScene
             // The track select scene's scroller is set up as a track collection.
             Set(scroller, "m_ScrollerType", GGTBaseScrollController.eScrollerTypes.TRACK_COLLECTION);
         }
+        else if (scroller is GGTCardScrollController)
+        {
+            // The card collection scene's scroller is set up as a card collection, with its slider.
+            Set(scroller, "m_ScrollerType", GGTBaseScrollController.eScrollerTypes.CARD_COLLECTION);
+        }
         var type = (GGTBaseScrollController.eScrollerTypes)Get(scroller, "m_ScrollerType");
         bool vertical = type == GGTBaseScrollController.eScrollerTypes.CARD_COLLECTION;
         var items = (GGTScrollItemController)Get(scroller, "m_ScrollItemController");
@@ -95,6 +100,14 @@ static class ScrollerScene
         Object.DestroyImmediate(((Component)Get(touch, "m_ScrollItemController")).gameObject);
         Set(touch, "m_ScrollItemController", items);
         touch.gameObject.AddComponent<BoxCollider>().size = new Vector3(12f, 12f, 0.1f);
+        // The card collection's slider runs up and down at the right of the screen.
+        var slider = (CardCollectionUISlider)Get(scroller, "m_UISlider");
+        if (vertical && slider != null)
+        {
+            slider.m_IsHorizontal = false;
+            slider.transform.position = new Vector3(300f, 0f, 10f);
+            slider.GetComponent<BoxCollider>().size = new Vector3(40f, 600f, 1f);
+        }
 
         // The row prefab: its own scroll item, its size, one anchor per card with the anchor's click button.
         var row = (GGTScrollRow)Get(scroller, "m_ScrollRowPrefab");
@@ -240,5 +253,47 @@ public class CardsTests : EngineTest
         EngineHost.Wait(1f);
         Assert.Equal("STORE", Flow.CurrentView.Key);
         Assert.Equal(GameConstants.TRAIN_ID_TO_SINGLE_TRAIN_PACK[locked.Card.ID], ((System.Collections.Generic.Dictionary<string, object>)ScrollerScene.Get(Flow.CurrentView, "m_Parameters"))["SnapToPack"]);
+    }
+
+    [Fact]
+    public void DraggingTheSliderScrollsTheCardRowsAndDraggingTheRowsMovesTheSlider()
+    {
+        // The slider takes its finger through the GUI camera (slider laid out at the right of the screen, 600 high).
+        CardsAndTrackSelectTests.StartToMainMenu();
+        Object.FindObjectOfType<MainMenuView>().GetComponentsInChildren<UIButton>().First(b => b.name == "m_CardsCollectionButton").OnButtonFire();
+        EngineHost.Wait(3f);
+        var scroller = Object.FindObjectOfType<CardCollectionView>().GetComponentsInChildren<GGTCardScrollController>().Single();
+        var slider = (CardCollectionUISlider)ScrollerScene.Get(scroller, "m_UISlider");
+        Transform firstRow = ((GGTScrollDataItem)scroller.ScrollItemController.ScrollData.ComponentList[0]).m_GGTScrollRow.transform;
+        float top = firstRow.position.y;
+
+        // Down the slider from near its top to near its middle: the rows scroll up, further as the finger goes.
+        Vector2 finger = new Vector2(812f, 654f);
+        SelectionTests.Finger(finger, TouchPhase.Began, Vector2.zero);
+        Assert.Equal(0.95f, slider.CurrentValue, 3);
+        float near = firstRow.position.y;
+        Assert.True(near > top);
+        for (int i = 0; i < 5; i++)
+        {
+            finger.y -= 60f;
+            SelectionTests.Finger(finger, TouchPhase.Moved, new Vector2(0f, -60f));
+        }
+        SelectionTests.Finger(finger, TouchPhase.Ended, Vector2.zero);
+        Assert.Equal(0.45f, slider.CurrentValue, 3);
+        float scrolled = firstRow.position.y;
+        Assert.True(scrolled > near + 20f);
+
+        // A finger pulling the rows down brings the slider back up.
+        EngineHost.Wait(1f);
+        finger = new Vector2(512f, 384f);
+        SelectionTests.Finger(finger, TouchPhase.Began, Vector2.zero);
+        for (int i = 0; i < 3; i++)
+        {
+            finger.y -= 2f;
+            SelectionTests.Finger(finger, TouchPhase.Moved, new Vector2(0f, -2f));
+        }
+        Assert.True(firstRow.position.y < scrolled);
+        Assert.True(slider.CurrentValue > 0.5f);
+        Assert.Empty(Debug.Errors);
     }
 }

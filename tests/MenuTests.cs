@@ -75,4 +75,73 @@ public class MenuTests : EngineTest
         EngineHost.Wait(1f);
         Assert.Equal(view, Flow.CurrentView.Key);
     }
+
+    [Fact]
+    public void IdleOnTheMainMenuForFifteenSecondsPunchesTheOnePlayerIconThenTheTwoPlayerIcon()
+    {
+        var menu = StartToMainMenu();
+        Transform onePlayer = menu.transform.Find("m_PlayerOneHiddenAnchor/m_OnePlayerButton");
+        Transform twoPlayer = menu.transform.Find("m_PlayerTwoHiddenAnchor/m_TwoPlayerButton");
+        EngineHost.Wait(2.5f);
+        Vector3 rest = onePlayer.localScale;
+
+        // Still before the idle time: the icons rest; past it, the one-player icon punches, the two-player one after it.
+        EngineHost.Wait(12f);
+        Assert.Equal(rest, onePlayer.localScale);
+        for (int i = 0; i < 120 && onePlayer.localScale == rest; i++) EngineHost.Frame();
+        Assert.NotEqual(rest, onePlayer.localScale);
+        Assert.Equal(rest, twoPlayer.localScale);
+        for (int i = 0; i < 90 && twoPlayer.localScale == rest; i++) EngineHost.Frame();
+        Assert.NotEqual(rest, twoPlayer.localScale);
+        Assert.Equal(rest, onePlayer.localScale);
+        Assert.Equal("MAIN_MENU", Flow.CurrentView.Key);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AUserOfTheEarlierVersionGetsTheReturningUserPopupOnlyIfTheyPaid(bool paid)
+    {
+        // The earlier version left its next-opponent key in the saved data.
+        SaveManager.Instance.Save(MainMenuView.SaveManagerKeys.IS_RETURNING_USER_SINGLE_PLAYER_KEY, 2);
+        StartToMainMenu();
+        if (paid)
+        {
+            UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchaseForTests();
+            TelraTia.StoreFront.StoreFrontUnityIAPUtility.Instance.Purchase("DaringDocksPack");
+        }
+
+        // After the intro, a paid user's popup bounces in over the menu; no one else's does.
+        EngineHost.Wait(2.5f);
+        Assert.True(SaveManager.Instance.ContainsKey(MainMenuView.SaveManagerKeys.FIRST_LAUNCH_SINCE_UPDATE_2_0_KEY));
+        Assert.Equal(paid ? "RETURNING_USER_POPUP" : "MAIN_MENU", Flow.CurrentView.Key);
+        if (paid)
+        {
+            Transform visual = Object.FindObjectOfType<ReturningUsersPopupView>().transform.Find("m_Visual");
+            EngineHost.Wait(1f);
+            Assert.Equal(Vector3.one, visual.localScale);
+        }
+    }
+
+    [Fact]
+    public void OnALowEndDeviceTheMainMenuGoesThroughTheBufferToTheNextView()
+    {
+        // A device whose benchmark, run on an earlier start, scored low.
+        TelraTia.GoGoLorvolia.Benchmarks.BenchmarkStatistics.RenderScore = 2;
+        TelraTia.GoGoLorvolia.Benchmarks.BenchmarkStatistics.LoadScore = 100;
+        TelraTia.GoGoLorvolia.Benchmarks.BenchmarkStatistics.BenchmarkCount = 1;
+        CardsAndTrackSelectTests.StartToMainMenu();
+        Press(Object.FindObjectOfType<MainMenuView>(), "m_OnePlayerButton");
+
+        // The icons slide out; the menu's cameras go off, and the buffer view opens before the player selection.
+        var views = new List<string>();
+        for (int i = 0; i < 60; i++)
+        {
+            EngineHost.Frame();
+            if (Flow.CurrentView != null && !views.Contains(Flow.CurrentView.Key)) views.Add(Flow.CurrentView.Key);
+        }
+        Assert.Equal(new[] { "MAIN_MENU", "BUFFER", "PLAYER_SELECTION" }, views);
+        Assert.False(CameraManager.Instance.GUICamera.enabled);
+        Assert.Empty(Debug.Errors);
+    }
 }

@@ -176,4 +176,117 @@ public class SelectionTests : EngineTest
         EngineHost.Wait(2f);
         Assert.Equal("TRACK_SELECTION", Flow.CurrentView.Key);
     }
+
+    // A finger on the screen for one frame, carried by the engine's input to the touch manager.
+    internal static void Finger(Vector2 at, TouchPhase phase, Vector2 delta)
+    {
+        Input.AddTouch(0, at, phase, delta);
+        EngineHost.Frame();
+    }
+
+    static bool WhistlePlays(CharacterPreview preview)
+    {
+        var train = (TrainVisual)ScrollerScene.Get(preview, "m_ActiveTrain");
+        return Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip == train.TrainSFXWhistle);
+    }
+
+    static GGTCharacterScrollController OpenSoloSelect()
+    {
+        Press(Button(Object.FindObjectOfType<MainMenuView>(), "m_OnePlayerButton"));
+        EngineHost.Wait(3f);
+        return Object.FindObjectOfType<PlayerSelectionView>().GetComponentsInChildren<GGTCharacterScrollController>().Single();
+    }
+
+    [Fact]
+    public void SoloSelectTrainTurnsWhenDraggedWhistlesWhenTappedAndALockedTrainBringsTheLorvoliaHintUntilAPackIsBought()
+    {
+        CardsAndTrackSelectTests.StartToMainMenu();
+        var scroller = OpenSoloSelect();
+
+        // The preview's touch area, at the right of the screen as the scene holds it.
+        var preview = (CharacterPreview)ScrollerScene.Get(scroller, "m_ChrPreview");
+        var area = preview.gameObject.AddComponent<BoxCollider>();
+        area.center = new Vector3(300f, 0f, 10f);
+        area.size = new Vector3(300f, 300f, 1f);
+
+        // A drag to the right turns the train the other way from its slow spin; lifted away, it doesn't whistle.
+        Vector2 finger = new Vector2(812f, 384f);
+        float turn = preview.RotationAnchor.localEulerAngles.y;
+        Finger(finger, TouchPhase.Began, Vector2.zero);
+        for (int i = 0; i < 3; i++)
+        {
+            finger.x += 40f;
+            Finger(finger, TouchPhase.Moved, new Vector2(40f, 0f));
+        }
+        Finger(finger, TouchPhase.Ended, Vector2.zero);
+        Assert.InRange(turn - preview.RotationAnchor.localEulerAngles.y, 20f, 40f);
+        Assert.False(WhistlePlays(preview));
+
+        // A tap whistles.
+        Finger(finger, TouchPhase.Began, Vector2.zero);
+        Finger(finger, TouchPhase.Ended, Vector2.zero);
+        Assert.True(WhistlePlays(preview));
+
+        // On a locked train, 8 s on, a Lorvolia card wiggles in for a user who has not paid; tapping it scrolls to her.
+        var hint = (GGTCharacterSelectionLockedHint)ScrollerScene.Get(scroller, "m_CharacterSelectionLockedHint");
+        Press((UIButton)ScrollerScene.Get(scroller, "m_DownArrowButton"));
+        EngineHost.Wait(7.5f);
+        Assert.False(scroller.TrainCard.Unlocked);
+        Assert.False(hint.VisualAnchor.gameObject.activeSelf);
+        EngineHost.Wait(1.5f);
+        Assert.True(hint.VisualAnchor.gameObject.activeSelf);
+        Assert.True(hint.VisualAnchor.localPosition.x < -100f);
+        Press((UIButton)ScrollerScene.Get(hint, "m_UIButton"));
+        EngineHost.Wait(1.5f);
+        Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, scroller.TrainCard.TrainID);
+        Assert.False(hint.VisualAnchor.gameObject.activeSelf);
+        Assert.Empty(Debug.Errors);
+
+        // A user who bought a pack gets no hint.
+        UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchaseForTests();
+        TelraTia.StoreFront.StoreFrontUnityIAPUtility.Instance.Purchase("DaringDocksPack");
+        Press((UIButton)ScrollerScene.Get(Object.FindObjectOfType<PlayerSelectionView>(), "m_BackButton"));
+        EngineHost.Wait(4f);
+        scroller = OpenSoloSelect();
+        hint = (GGTCharacterSelectionLockedHint)ScrollerScene.Get(scroller, "m_CharacterSelectionLockedHint");
+        Press((UIButton)ScrollerScene.Get(scroller, "m_DownArrowButton"));
+        EngineHost.Wait(10f);
+        Assert.False(scroller.TrainCard.Unlocked);
+        Assert.False(hint.VisualAnchor.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TwoPlayerSelectWithTheTrialsUsedUpShowsTheUpsellWhoseButtonOpensTheStore()
+    {
+        // A track bought frees two players but no train; the remote configuration locks a train picked twice, and
+        // every trial train has had its race.
+        CardsAndTrackSelectTests.StartToMainMenu();
+        UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchaseForTests();
+        TelraTia.StoreFront.StoreFrontUnityIAPUtility.Instance.Purchase("DaringDocksPack");
+        ABTestConfiguration.TWO_PLAYERS_LOCK_DUPLICATE_TRAIN = true;
+        foreach (var train in new[] { GameEnums.eTrainIDs.GORDON, GameEnums.eTrainIDs.YONG_BAO, GameEnums.eTrainIDs.FLYNN, GameEnums.eTrainIDs.TOBY, GameEnums.eTrainIDs.ASHIMA })
+        {
+            ABTestConfiguration.SaveTrialUsed(train);
+        }
+
+        // The popup shows over the select with its video and the no-more-trials text; Close hides it.
+        Press(Button(Object.FindObjectOfType<MainMenuView>(), "m_TwoPlayerButton"));
+        EngineHost.Wait(3f);
+        Assert.Equal("TWO_PLAYER_SELECTION", Flow.CurrentView.Key);
+        var view = Object.FindObjectOfType<TwoPlayerSelectionView>();
+        var popup = (Transform)ScrollerScene.Get(view, "m_TrialContainer");
+        Assert.True(popup.gameObject.activeSelf);
+        Assert.Equal("MULTIPLAYER_NO_MORE_TRIALS", ((LocalizedText)ScrollerScene.Get(view, "m_TrialLocalizedText")).m_LocalizedKey);
+        var video = ScrollerScene.Get(view, "m_MultiplayerVideoController");
+        Assert.True(((GameObject)ScrollerScene.Get(video, "m_VideoRendererGameObject")).activeSelf);
+        Assert.True(((UnityEngine.Video.VideoPlayer)ScrollerScene.Get(video, "m_VideoPlayer")).frame > 0);
+        Press((UIButton)ScrollerScene.Get(view, "m_TrialCloseButton"));
+        Assert.False(popup.gameObject.activeSelf);
+        Assert.Empty(Debug.Errors);
+
+        // Its button opens the store.
+        Press((UIButton)ScrollerScene.Get(view, "m_TrialButton"));
+        EngineHost.Wait(1.5f);
+        Assert.Equal("STORE", Flow.CurrentView.Key);
+    }
 }
