@@ -1,13 +1,13 @@
 // Scene 0, the boot scene, as the player builds it in place of the scene file: the flow's launcher and the
-// game's two managed cameras (the world's "MainCamera" and the orthographic "GUICamera", 768 GUI units high),
-// kept across the scenes the flow loads.
+// game's two managed cameras (the world's "MainCamera", set back from the origin, and the orthographic "GUICamera",
+// 768 GUI units high), kept across the scenes the flow loads.
 using UnityEngine;
 
 public static class BootScene
 {
     public static void Build()
     {
-        ManagedCamera("MainCamera");
+        ManagedCamera("MainCamera").transform.position = new Vector3(0f, 0f, -10f);
         var guiCamera = ManagedCamera("GUICamera");
         guiCamera.orthographic = true;
         guiCamera.orthographicSize = 384f;

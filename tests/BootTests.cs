@@ -31,7 +31,7 @@ public class BootTests : EngineTest
     // The program's start, as the player does it: the boot scene holds the flow's launcher.
     static void StartProgram()
     {
-        EngineHost.Boot("Boot", () => new GameObject("FlowLauncher").AddComponent<FlowLauncher>());
+        EngineHost.Boot("Boot", BootScene.Build);
     }
 
     // Runs frames until the flow shows the view; false if it never does.

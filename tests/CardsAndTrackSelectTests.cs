@@ -12,25 +12,7 @@ public class CardsAndTrackSelectTests : EngineTest
     // The boot scene holds the flow's launcher and the main and GUI cameras, kept across scenes; the boot runs to the main menu and its intro.
     internal static void StartToMainMenu()
     {
-        EngineHost.Boot("Boot", () =>
-        {
-            var camera = new GameObject("MainCamera");
-            camera.SetActive(false);
-            camera.AddComponent<Camera>();
-            camera.transform.position = new Vector3(0f, 0f, -10f);
-            camera.AddComponent<ManagedCamera>().m_CameraName = "MainCamera";
-            Object.DontDestroyOnLoad(camera);
-            camera.SetActive(true);
-            var gui = new GameObject("GUICamera");
-            gui.SetActive(false);
-            var guiCamera = gui.AddComponent<Camera>();
-            guiCamera.orthographic = true;
-            guiCamera.orthographicSize = 384f;
-            gui.AddComponent<ManagedCamera>().m_CameraName = "GUICamera";
-            Object.DontDestroyOnLoad(gui);
-            gui.SetActive(true);
-            new GameObject("FlowLauncher").AddComponent<FlowLauncher>();
-        });
+        EngineHost.Boot("Boot", BootScene.Build);
         ScrollerScene.LayOutEachScene();
         // The train prefabs' ids and stunts, as the prefabs hold them.
         foreach (var pair in GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH)

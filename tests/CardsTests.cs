@@ -13,18 +13,10 @@ static class ScrollerScene
 {
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-    // The boot scene holds the flow's launcher and the main camera; each scene loaded after it is laid out.
+    // The boot scene as the player builds it; each scene loaded after it is laid out.
     public static void BootToTheFlow()
     {
-        EngineHost.Boot("Boot", () =>
-        {
-            var camera = new GameObject("MainCamera");
-            camera.SetActive(false);
-            camera.AddComponent<Camera>();
-            camera.AddComponent<ManagedCamera>().m_CameraName = "MainCamera";
-            camera.SetActive(true);
-            new GameObject("FlowLauncher").AddComponent<FlowLauncher>();
-        });
+        EngineHost.Boot("Boot", BootScene.Build);
         LayOutEachScene();
     }
 

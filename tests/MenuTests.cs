@@ -12,7 +12,7 @@ public class MenuTests : EngineTest
     // The boot scene holds the flow's launcher; the boot runs through the splash to the main menu.
     static MainMenuView StartToMainMenu()
     {
-        EngineHost.Boot("Boot", () => new GameObject("FlowLauncher").AddComponent<FlowLauncher>());
+        EngineHost.Boot("Boot", BootScene.Build);
         for (int i = 0; i < 40 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MAIN_MENU"); i++)
         {
             EngineHost.Wait(0.5f);

@@ -352,17 +352,7 @@ public class MissionMapTests : EngineTest
 
     internal static void Boot()
     {
-        // The GUI camera of the boot scene.
-        var guiCamera = new GameObject("GUICamera");
-        guiCamera.SetActive(false);
-        var camera = guiCamera.AddComponent<Camera>();
-        camera.orthographic = true;
-        camera.orthographicSize = 384f;
-        guiCamera.AddComponent<ManagedCamera>().m_CameraName = "GUICamera";
-        guiCamera.SetActive(true);
-
-        Flow.Initialize("XML/Flow", "GAME_RELATED_INITIALIZER");
-        Flow.Launch();
+        EngineHost.Boot("Boot", BootScene.Build);
         for (int i = 0; i < 600 && (Flow.CurrentView == null || Flow.CurrentView.Key == "GAME_RELATED_INITIALIZER"); i++)
         {
             EngineHost.Frame();

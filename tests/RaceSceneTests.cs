@@ -15,24 +15,7 @@ public class RaceSceneTests : EngineTest
     // Boots the game as the player does, up to the application services.
     internal static void Boot()
     {
-        // The boot scene's cameras, kept across scenes.
-        var main = new GameObject("MainCamera");
-        main.SetActive(false);
-        main.AddComponent<Camera>();
-        main.AddComponent<ManagedCamera>().m_CameraName = "MainCamera";
-        UnityEngine.Object.DontDestroyOnLoad(main);
-        main.SetActive(true);
-        var gui = new GameObject("GUICamera");
-        gui.SetActive(false);
-        var guiCamera = gui.AddComponent<Camera>();
-        guiCamera.orthographic = true;
-        guiCamera.orthographicSize = 384f;
-        gui.AddComponent<ManagedCamera>().m_CameraName = "GUICamera";
-        UnityEngine.Object.DontDestroyOnLoad(gui);
-        gui.SetActive(true);
-
-        Flow.Initialize("XML/Flow", "GAME_RELATED_INITIALIZER");
-        Flow.Launch();
+        EngineHost.Boot("Boot", BootScene.Build);
         for (int i = 0; i < 3000 && ApplicationServices.IsInstanceNull; i++) EngineHost.Frame();
         Assert.False(ApplicationServices.IsInstanceNull);
         for (int i = 0; i < 3000 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MAIN_MENU"); i++) EngineHost.Frame();
