@@ -61,32 +61,15 @@ public class StoreBrowseTests : EngineTest
         var pack = Resources.Load<LorvoliaStoreScrollDataItem>("Prefabs/Store/StorePack").gameObject;
         // Its collider sets the packs' spacing in the scroll.
         pack.AddComponent<BoxCollider>().size = new Vector3(400f, 300f, 1f);
-        // A preview track per train of the biggest pack (the unlock-all one).
+        // A preview track for the train of a pack (the store's packs hold one train at most).
         MissionMapTests.FillDeeper(pack);
         var presentation = pack.GetComponent<LorvoliaStoreScrollDataItem>().StorePackPresentationController;
-        for (int i = 0; i < GameConstants.TRAIN_PACK_ITEM_NAME_TO_TRAIN_IDS.Count; i++)
-        {
-            var track = new GameObject("m_StoreCharacterPreviewTrackController" + i);
-            track.transform.SetParent(presentation.transform, false);
-            presentation.StoreCharacterPreviewTrackControllers.Add(track.AddComponent<StoreCharacterPreviewTrackController>());
-        }
-        MissionMapTests.FillLists(pack);
-        MissionMapTests.FillDeeper(pack);
-        MissionMapTests.FillLists(pack);
-        MissionMapTests.FillDeeper(pack);
+        var track = new GameObject("m_StoreCharacterPreviewTrackController0");
+        track.transform.SetParent(presentation.transform, false);
+        presentation.StoreCharacterPreviewTrackControllers.Add(track.AddComponent<StoreCharacterPreviewTrackController>());
+        LayOutPreviewTracks(pack);
         // A card anchor for a single train's pack.
         Get<List<Transform>>(presentation.StorePackCardsController, "m_CardAnchors").RemoveRange(1, 7);
-        // Each preview track runs its rail pieces, 10 long, from its start anchor to its end anchor 60 further.
-        foreach (var piece in pack.GetComponentsInChildren<CharacterPreviewTrack>(true))
-        {
-            Get<Transform>(piece, "m_EndAnchor").localPosition = new Vector3(10f, 0f, 0f);
-        }
-        foreach (var track in pack.GetComponentsInChildren<StoreCharacterPreviewTrackController>(true))
-        {
-            Get<List<CharacterPreviewTrack>>(track, "m_Tracks").RemoveRange(2, 6);
-            Get<Transform>(track, "m_StartAnchor").localPosition = new Vector3(-30f, 0f, 0f);
-            Get<Transform>(track, "m_EndAnchor").localPosition = new Vector3(30f, 0f, 0f);
-        }
         // The Percy pack's data holds its video.
         var data = Resources.Load<StorePackScriptableObject>("ScriptableObjects/StorePackScriptableObject").GetStorePackData("PercyPack");
         var video = ScriptableObject.CreateInstance<VideoResource>();
@@ -96,6 +79,26 @@ public class StoreBrowseTests : EngineTest
         SceneManager.sceneLoaded += LayOutStore;
         Flow.TriggerAction("GO_TO_STORE", new Dictionary<string, object> { { LorvoliaStoreView.SNAP_TO_PACK_KEY, packName } });
         EngineHost.Frames(5);
+    }
+
+    // The preview tracks under root (and the lists of parts they hold): each runs its rail pieces, 10 long,
+    // from its start anchor to its end anchor 60 further.
+    internal static void LayOutPreviewTracks(GameObject root)
+    {
+        MissionMapTests.FillLists(root);
+        MissionMapTests.FillDeeper(root);
+        MissionMapTests.FillLists(root);
+        MissionMapTests.FillDeeper(root);
+        foreach (var piece in root.GetComponentsInChildren<CharacterPreviewTrack>(true))
+        {
+            Get<Transform>(piece, "m_EndAnchor").localPosition = new Vector3(10f, 0f, 0f);
+        }
+        foreach (var track in root.GetComponentsInChildren<StoreCharacterPreviewTrackController>(true))
+        {
+            Get<List<CharacterPreviewTrack>>(track, "m_Tracks").RemoveRange(2, 6);
+            Get<Transform>(track, "m_StartAnchor").localPosition = new Vector3(-30f, 0f, 0f);
+            Get<Transform>(track, "m_EndAnchor").localPosition = new Vector3(30f, 0f, 0f);
+        }
     }
 
     static T Get<T>(object target, string field)

@@ -383,10 +383,9 @@ public static class GameConstants
 		{ GameEnums.eTrackTypes.ROARING_FALLS, "RoaringFallsPack" },
 	};
 
-	// The store's packs, in the order the store shows them.
+	// The store's packs, in the order the store shows them (the unlock-all pack is offered beside them, not among them).
 	public static readonly List<string> STORE_PRIORITY_PACK_ORDER = new List<string>
 	{
-		ULTIMATE_BUNDLE,
 		"DaringDocksPack",
 		"ChillyCastlePack",
 		"RoaringFallsPack",
