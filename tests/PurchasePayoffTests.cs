@@ -16,10 +16,6 @@ public class PurchasePayoffTests : EngineTest
     [Fact]
     public void AnApprovedBuyOfAPackFliesItsCardsToTheCollectionAndEndsThePayoff()
     {
-        // The store pack prefab's buy button buys through the pack's own controller.
-        var pack = Resources.Load<LorvoliaStoreScrollDataItem>("Prefabs/Store/StorePack");
-        MissionMapTests.FillDeeper(pack.gameObject);
-        RaceLayout.Set(pack.BuyButton, "m_PackController", pack.StorePackController);
         OpenStoreFromSettings("PercyPack");
         var controller = Object.FindObjectOfType<LorvoliaStoreScrollItemController>();
         var item = (LorvoliaStoreScrollDataItem)controller.ScrollData.GetScrollDataItemItemByItemId("PercyPack");

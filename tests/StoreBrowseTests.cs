@@ -57,10 +57,6 @@ public class StoreBrowseTests : EngineTest
     {
         MissionMapTests.Boot();
         for (int i = 0; i < 300 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MAIN_MENU"); i++) EngineHost.Frame();
-        // The store pack prefab's buy button buys through the pack's own controller.
-        var pack = Resources.Load<LorvoliaStoreScrollDataItem>("Prefabs/Store/StorePack");
-        MissionMapTests.FillDeeper(pack.gameObject);
-        typeof(StoreBuyButton).GetField("m_PackController", FIELDS).SetValue(pack.BuyButton, pack.StorePackController);
         OpenStore("PercyPack");
         EngineHost.Wait(3f);
         var controller = Object.FindObjectOfType<LorvoliaStoreScrollItemController>();
@@ -100,9 +96,11 @@ public class StoreBrowseTests : EngineTest
         var pack = Resources.Load<LorvoliaStoreScrollDataItem>("Prefabs/Store/StorePack").gameObject;
         // Its collider sets the packs' spacing in the scroll.
         pack.AddComponent<BoxCollider>().size = new Vector3(400f, 300f, 1f);
-        // A preview track for the train of a pack (the store's packs hold one train at most).
+        // A preview track for the train of a pack (the store's packs hold one train at most); its buy button buys
+        // through the pack's own controller.
         MissionMapTests.FillDeeper(pack);
         var presentation = pack.GetComponent<LorvoliaStoreScrollDataItem>().StorePackPresentationController;
+        RaceLayout.Set(pack.GetComponent<LorvoliaStoreScrollDataItem>().BuyButton, "m_PackController", pack.GetComponent<LorvoliaStoreScrollDataItem>().StorePackController);
         var track = new GameObject("m_StoreCharacterPreviewTrackController0");
         track.transform.SetParent(presentation.transform, false);
         presentation.StoreCharacterPreviewTrackControllers.Add(track.AddComponent<StoreCharacterPreviewTrackController>());
