@@ -9,17 +9,6 @@ using Xunit;
 // The mission map's touch camera and the GUI's fit to the screen, laid out in code as their scenes would hold them.
 public class CameraTests : EngineTest
 {
-    // Scene data: a serialized field, as the Inspector would have set it.
-    static void Set(object target, string field, object value)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null) { info.SetValue(target, value); return; }
-        }
-        throw new ArgumentException(field);
-    }
-
     static GameObject Child(GameObject parent, string name, Vector3 position)
     {
         var go = new GameObject(name);
@@ -54,8 +43,8 @@ public class CameraTests : EngineTest
         var camera = cameraObject.GetComponent<Camera>();
         var context = Child(rig, "Context", Vector3.zero).AddComponent<CameraContext>();
         var manager = rig.AddComponent<Camera3DManager>();
-        Set(manager, "m_Camera", camera);
-        Set(manager, "m_CameraContext", context);
+        RaceLayout.Set(manager, "m_Camera", camera);
+        RaceLayout.Set(manager, "m_CameraContext", context);
 
         var moveTo = State<MoveToState>(context.gameObject, "MoveTo", eStateId.MOVE_TO_STATE);
         moveTo.CameraTarget = new CameraTarget
@@ -68,16 +57,16 @@ public class CameraTests : EngineTest
         drag.gameObject.AddComponent<BoxCollider>().size = new Vector3(2000f, 1f, 2000f);
         var boundaries = Child(rig, "Boundaries", new Vector3(0f, 50f, -40f)).AddComponent<BoxCollider>();
         boundaries.size = new Vector3(60f, 1f, 40f);
-        Set(drag, "m_CameraBoundaries", boundaries);
+        RaceLayout.Set(drag, "m_CameraBoundaries", boundaries);
         var zoomOut = State<ZoomOutState>(context.gameObject, "ZoomOut", eStateId.ZOOM_OUT_STATE);
-        Set(zoomOut, "m_ZoomOutPosition", Child(rig, "Overview", new Vector3(0f, 150f, -100f)));
-        Set(zoomOut, "m_ZoomOutLookAtTarget", Child(rig, "OverviewCentre", new Vector3(0f, 0f, -20f)));
+        RaceLayout.Set(zoomOut, "m_ZoomOutPosition", Child(rig, "Overview", new Vector3(0f, 150f, -100f)));
+        RaceLayout.Set(zoomOut, "m_ZoomOutLookAtTarget", Child(rig, "OverviewCentre", new Vector3(0f, 0f, -20f)));
         // Pinched back in, the camera follows the player's train marker, 60 units back along a 45-degree look.
         var follow = State<FollowState>(context.gameObject, "Follow", eStateId.FOLLOW_STATE);
         var marker = Child(rig, "TrainMarker", new Vector3(10f, 0f, 10f));
         follow.Target = marker;
-        Set(follow, "m_FollowRotation", new Vector3(45f, 0f, 0f));
-        Set(follow, "m_FollowDistance", 60f);
+        RaceLayout.Set(follow, "m_FollowRotation", new Vector3(45f, 0f, 0f));
+        RaceLayout.Set(follow, "m_FollowDistance", 60f);
         rig.SetActive(true);
         EngineHost.Frame();
 
@@ -216,7 +205,7 @@ public class CameraTests : EngineTest
         var canvasObject = new GameObject("HUDCanvas");
         canvasObject.SetActive(false);
         var setup = canvasObject.AddComponent<RalvoRo.BelnoTraCanvasSetup>();
-        Set(setup, "m_CameraToAttachTo", eCameraTypes.GUI);
+        RaceLayout.Set(setup, "m_CameraToAttachTo", eCameraTypes.GUI);
         canvasObject.SetActive(true);
         var canvas = canvasObject.GetComponent<Canvas>();
         Assert.Equal(RenderMode.ScreenSpaceCamera, canvas.renderMode);
@@ -235,8 +224,8 @@ public class CameraTests : EngineTest
         foreach (var entry in new[] { (GameEnums.eScreenRatio.iPad_4_3, 1.2f), (GameEnums.eScreenRatio.iPhone_X, 0.8f) })
         {
             var item = Activator.CreateInstance(itemType);
-            Set(item, "ScreenRatio", entry.Item1);
-            Set(item, "Scale", entry.Item2);
+            RaceLayout.Set(item, "ScreenRatio", entry.Item1);
+            RaceLayout.Set(item, "Scale", entry.Item2);
             list.Add(item);
         }
         field.SetValue(scaler, list);

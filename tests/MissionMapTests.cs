@@ -87,7 +87,7 @@ public class MissionMapTests : EngineTest
         // 1 of 6: the bar fills a sixth of the way up, from its bottom anchor to its top anchor 60 above.
         var ui = Object.FindObjectOfType<MissionMap>().MissionMapUI;
         Assert.Equal("1", ui.DefeatedRivalText.m_Text.text);
-        Assert.Equal(10f, Get<Renderer>(ui, "m_ProgressBarRenderer").sharedMaterial.GetFloat("_PositionTopVertical"), 3);
+        Assert.Equal(10f, RaceLayout.Get<Renderer>(ui, "m_ProgressBarRenderer").sharedMaterial.GetFloat("_PositionTopVertical"), 3);
 
         // A bought track (then back to character select, which is not laid out here, and on to the map again):
         // its zone's rival plays the unlock animation a second after the map opens...
@@ -97,11 +97,11 @@ public class MissionMapTests : EngineTest
         EngineHost.Frames(5);
         OpenMap(GameEnums.eTrainIDs.LORVOLIA);
         var unlocking = Object.FindObjectsOfType<RivalMissionIcon>().Single(i => i.MissionAnchor.m_TrackType == GameEnums.eTrackTypes.DARING_DOCKS);
-        var lockedPiece = Get<Transform>(unlocking, "m_LockedPiece").gameObject;
+        var lockedPiece = RaceLayout.Get<Transform>(unlocking, "m_LockedPiece").gameObject;
         Assert.False(lockedPiece.activeSelf);
         EngineHost.Wait(1.5f);
         Assert.True(lockedPiece.activeSelf);
-        Assert.True(Get<Animation>(unlocking, "m_UnlockedAnimation").gameObject.activeSelf);
+        Assert.True(RaceLayout.Get<Animation>(unlocking, "m_UnlockedAnimation").gameObject.activeSelf);
 
         // ...once: on the next visit the zone is simply open.
         Flow.TriggerAction("GO_TO_PLAYER_SELECTION");
@@ -109,7 +109,7 @@ public class MissionMapTests : EngineTest
         OpenMap(GameEnums.eTrainIDs.LORVOLIA);
         var open = Object.FindObjectsOfType<RivalMissionIcon>().Single(i => i.MissionAnchor.m_TrackType == GameEnums.eTrackTypes.DARING_DOCKS);
         EngineHost.Wait(1.5f);
-        Assert.False(Get<Animation>(open, "m_UnlockedAnimation").gameObject.activeSelf);
+        Assert.False(RaceLayout.Get<Animation>(open, "m_UnlockedAnimation").gameObject.activeSelf);
     }
 
     [Fact]
@@ -153,9 +153,9 @@ public class MissionMapTests : EngineTest
 
         // "UPGRADED" plays for the stat, then the map comes back (no evolution: still copper).
         EngineHost.Wait(2f);
-        Assert.True(Get<GameObject>(sequence, "m_SpecialUITextContainer").activeSelf);
-        Assert.StartsWith("UPGRADED_ _", Get<AlriLix>(sequence, "m_TrainSpecialStatusTextSprite").CurrentSprite);
-        Assert.Equal("TXT_STARTING_SPEED_UP", Get<LocalizedText>(sequence, "m_UpgradedText").m_LocalizedKey);
+        Assert.True(RaceLayout.Get<GameObject>(sequence, "m_SpecialUITextContainer").activeSelf);
+        Assert.StartsWith("UPGRADED_ _", RaceLayout.Get<AlriLix>(sequence, "m_TrainSpecialStatusTextSprite").CurrentSprite);
+        Assert.Equal("TXT_STARTING_SPEED_UP", RaceLayout.Get<LocalizedText>(sequence, "m_UpgradedText").m_LocalizedKey);
         EngineHost.Wait(10f);
         Assert.Equal("MISSION_SELECTION", Flow.CurrentView.Key);
         Assert.False((bool)Parameters(Flow.CurrentView)[MissionSelectionView.SHOULD_EVOLVE_CARD_KEY]);
@@ -178,13 +178,13 @@ public class MissionMapTests : EngineTest
         for (int i = 0; i < 900 && Flow.LastUsedActionKey != "GO_TO_MAIN_MENU"; i++)
         {
             EngineHost.Frame();
-            var card = evolution != null ? Get<CharacterCard>(evolution, "m_Card") : null;
+            var card = evolution != null ? RaceLayout.Get<CharacterCard>(evolution, "m_Card") : null;
             if (card != null && card.CurrentEvolution == CharacterCard.eCharacterEvolution.SILVER && !heard.Contains("evolved"))
             {
                 heard.Add("evolved");
             }
-            object voice = Get<object>(TelraTia.Voiceovers.VoiceoverManager.Instance, "m_Current");
-            string name = voice != null ? Get<Object>(voice, "m_Resource").name : null;
+            object voice = RaceLayout.Get<object>(TelraTia.Voiceovers.VoiceoverManager.Instance, "m_Current");
+            string name = voice != null ? RaceLayout.Get<Object>(voice, "m_Resource").name : null;
             if (name != null && !heard.Contains(name))
             {
                 heard.Add(name);
@@ -212,7 +212,7 @@ public class MissionMapTests : EngineTest
             EngineHost.Frame();
         }
         Assert.Equal("GO_TO_MAIN_MENU", Flow.LastUsedActionKey);
-        Assert.Equal(CharacterCard.eCharacterEvolution.FOIL, Get<CharacterCard>(Object.FindObjectOfType<CardEvolutionSequence>(), "m_Card").CurrentEvolution);
+        Assert.Equal(CharacterCard.eCharacterEvolution.FOIL, RaceLayout.Get<CharacterCard>(Object.FindObjectOfType<CardEvolutionSequence>(), "m_Card").CurrentEvolution);
         Assert.Equal("Lorvolia", CharactersService.GetFoilUpSellCharacterName());
     }
 
@@ -276,11 +276,11 @@ public class MissionMapTests : EngineTest
 
         // The full wheel flies out and the new cog waits to be placed; a tap on a stat takes it there.
         var sequence = Object.FindObjectOfType<CogUpgradeSequence>();
-        var proceed = Get<UIButton>(sequence, "m_ProceedButton");
+        var proceed = RaceLayout.Get<UIButton>(sequence, "m_ProceedButton");
         EngineHost.Wait(25f);
-        Assert.True(Get<DraggableCog>(sequence, "m_DraggableCog").VisualContainer.gameObject.activeInHierarchy);
+        Assert.True(RaceLayout.Get<DraggableCog>(sequence, "m_DraggableCog").VisualContainer.gameObject.activeInHierarchy);
         Assert.False(proceed.gameObject.activeSelf);
-        Tap(Get<UIButton>(sequence, "m_StartingSpeedButton"));
+        Tap(RaceLayout.Get<UIButton>(sequence, "m_StartingSpeedButton"));
         Assert.Equal(startingSpeed + 1, data.CurrentStartingSpeedStat);
         Assert.True(proceed.gameObject.activeSelf);
 
@@ -288,11 +288,6 @@ public class MissionMapTests : EngineTest
         SceneManager.sceneLoaded += LayOutMap;
         Tap(proceed);
         return sequence;
-    }
-
-    static T Get<T>(object target, string field)
-    {
-        return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
     }
 
     // Lists of scene parts the payoff scene holds (renderers to fade, parts hidden per level...): a few of each.
@@ -338,7 +333,7 @@ public class MissionMapTests : EngineTest
         LayOutCards(scene.GetRootGameObjects()[0]);
         // The tap hint pulses on the proceed (checkmark) button, shown and hidden with it.
         var sequence = scene.GetRootGameObjects()[0].GetComponentInChildren<CogUpgradeSequence>(true);
-        Get<TapPulseHint>(sequence, "m_TapPulseHint").transform.SetParent(Get<UIButton>(sequence, "m_ProceedButton").transform, false);
+        RaceLayout.Get<TapPulseHint>(sequence, "m_TapPulseHint").transform.SetParent(RaceLayout.Get<UIButton>(sequence, "m_ProceedButton").transform, false);
         SceneManager.sceneLoaded -= LayOutPayoff;
     }
 
@@ -364,25 +359,20 @@ public class MissionMapTests : EngineTest
         foreach (CharacterCard.eCharacterEvolution evolution in Enum.GetValues(typeof(CharacterCard.eCharacterEvolution)))
         {
             var entry = new CharactersService.CardEvolutionTextureMap();
-            Set(entry, "m_Evolution", evolution);
-            Set(entry, "m_EvolutionRampTexturePath", "Textures/Cards/Ramp_" + evolution);
+            RaceLayout.Set(entry, "m_Evolution", evolution);
+            RaceLayout.Set(entry, "m_EvolutionRampTexturePath", "Textures/Cards/Ramp_" + evolution);
             maps.Add(entry);
         }
-        Set(ApplicationServices.Instance.CharactersService, "m_CardEvolutionTextureMap", maps);
+        RaceLayout.Set(ApplicationServices.Instance.CharactersService, "m_CardEvolutionTextureMap", maps);
         // The train visual prefabs, each with its train.
         foreach (var pair in GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH)
         {
-            Set(Resources.Load<TrainVisual>(pair.Value), "m_TrainID", pair.Key);
+            RaceLayout.Set(Resources.Load<TrainVisual>(pair.Value), "m_TrainID", pair.Key);
         }
         var cardPrefab = Resources.Load<CharacterCard>("Prefabs/CharacterCard/CharacterCard").gameObject;
         LayOutCards(cardPrefab);
         FillLists(cardPrefab);
         FillDeeper(cardPrefab);
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
     }
 
     // Scene data deeper than the stand-in's filler goes (the particle systems of the attractors, the text meshes
@@ -419,11 +409,11 @@ public class MissionMapTests : EngineTest
                 for (int i = 0; i < 6; i++)
                 {
                     var cog = new CharacterCard.CogStat();
-                    Set(cog, "m_EmptyCog", Child<MeshRenderer>(card.gameObject, stat + "Empty" + i));
-                    Set(cog, "m_StatCog", Child<MeshRenderer>(card.gameObject, stat + "Full" + i));
+                    RaceLayout.Set(cog, "m_EmptyCog", Child<MeshRenderer>(card.gameObject, stat + "Empty" + i));
+                    RaceLayout.Set(cog, "m_StatCog", Child<MeshRenderer>(card.gameObject, stat + "Full" + i));
                     cogs.Add(cog);
                 }
-                Set(card, stat, cogs);
+                RaceLayout.Set(card, stat, cogs);
             }
         }
     }
@@ -459,11 +449,11 @@ public class MissionMapTests : EngineTest
                 m_Button = Child<UIButton>(zone, "m_Button"),
             });
         }
-        Set(map, "m_SerializedMissionAnchors", anchors);
-        Set(Get<CardEvolutionSequence>(map, "m_CardEvolutionSequence"), "m_MissionMap", map);
+        RaceLayout.Set(map, "m_SerializedMissionAnchors", anchors);
+        RaceLayout.Set(RaceLayout.Get<CardEvolutionSequence>(map, "m_CardEvolutionSequence"), "m_MissionMap", map);
         FillDeeper(scene.GetRootGameObjects()[0]);
         // The progress bar runs from its bottom anchor to its top anchor, 60 above.
-        Get<Transform>(map.MissionMapUI, "m_ProgressBarTopAnchor").localPosition = new Vector3(0f, 60f, 0f);
+        RaceLayout.Get<Transform>(map.MissionMapUI, "m_ProgressBarTopAnchor").localPosition = new Vector3(0f, 60f, 0f);
         LayOutCards(scene.GetRootGameObjects()[0]);
         SceneManager.sceneLoaded -= LayOutMap;
     }

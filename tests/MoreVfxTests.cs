@@ -67,14 +67,7 @@ public class MoreVfxTests : EngineTest
         var trainPrefab = Resources.Load<TrainController>("Prefabs/Trains/BasicTrain");
         trainPrefab.TrainVisualAnchor.SetParent(Get<GGTVehicleBase>(trainPrefab, "m_TrainVehicle").transform, false);
         TrainController train = Train(GameEnums.eTrainIDs.GORDON);
-        TrainController rival = Train(GameEnums.eTrainIDs.PERCY);
-        StartGameSceneServices(train, rival);
-        track.Load();
-        track.Initialize();
-        train.RaceLane = track.GetRaceLane(0);
-        TrackAttachedEvent start = train.RaceLane.StartEventComponent.TrackAttachedEvent;
-        train.SetState(eTrainStateID.INIT);
-        train.InitPosition(start.TrackPath, start.transform);
+        PlaceOnStart(track, train);
 
         // Placed with the train, its wagons are on the rails behind it, the water hidden.
         TrainVFXController vfx = train.TrainVisual.TrainVFXController;

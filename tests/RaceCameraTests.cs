@@ -10,17 +10,6 @@ using Xunit;
 // vignettes), the race utilities that hand the rigs to the game cameras service, and the services of the game.
 public class RaceCameraTests : EngineTest
 {
-    // Scene data: a serialized field, as the Inspector would have set it.
-    static void Set(object target, string field, object value)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null) { info.SetValue(target, value); return; }
-        }
-        throw new ArgumentException(field);
-    }
-
     static GameObject Child(GameObject parent, string name, Vector3 position, int layer = 0)
     {
         var go = new GameObject(name);
@@ -123,31 +112,31 @@ public class RaceCameraTests : EngineTest
         };
 
         var finalDolly = Child(root, "FinalDolly", Vector3.zero).AddComponent<TimeBasedDollyCameraController>();
-        Set(finalDolly, "m_CinemachineVirtualCamera", rig.Final);
-        Set(finalDolly, "m_Duration", 2f);
-        Set(finalDolly, "m_EaseType", Ease.Linear);
-        Set(finalDolly, "m_EndDuration", 0.5f);
+        RaceLayout.Set(finalDolly, "m_CinemachineVirtualCamera", rig.Final);
+        RaceLayout.Set(finalDolly, "m_Duration", 2f);
+        RaceLayout.Set(finalDolly, "m_EaseType", Ease.Linear);
+        RaceLayout.Set(finalDolly, "m_EndDuration", 0.5f);
         var fov = Child(root, "Fov", Vector3.zero).AddComponent<CameraFovController>();
-        Set(fov, "m_CamerasFOV", new System.Collections.Generic.List<CinemachineFollowZoom> { rig.Zoom });
+        RaceLayout.Set(fov, "m_CamerasFOV", new System.Collections.Generic.List<CinemachineFollowZoom> { rig.Zoom });
 
-        Set(rig.StateMachine, "m_PlayerCamera", rig.Camera);
-        Set(rig.StateMachine, "m_CinemachineBrain", brain);
-        Set(rig.StateMachine, "m_CinemachineStateMachineAnimator", rig.Animator);
-        Set(rig.StateMachine, "m_StateDrivenCamera", stateDriven);
-        Set(rig.StateMachine, "m_TrainFollowTarget", followTarget);
-        Set(rig.StateMachine, "m_TrainLookAtTarget", lookAtTarget);
-        Set(rig.StateMachine, "m_FinalTimeBasedDollyCameraController", finalDolly);
-        Set(rig.StateMachine, "m_CameraFovController", fov);
+        RaceLayout.Set(rig.StateMachine, "m_PlayerCamera", rig.Camera);
+        RaceLayout.Set(rig.StateMachine, "m_CinemachineBrain", brain);
+        RaceLayout.Set(rig.StateMachine, "m_CinemachineStateMachineAnimator", rig.Animator);
+        RaceLayout.Set(rig.StateMachine, "m_StateDrivenCamera", stateDriven);
+        RaceLayout.Set(rig.StateMachine, "m_TrainFollowTarget", followTarget);
+        RaceLayout.Set(rig.StateMachine, "m_TrainLookAtTarget", lookAtTarget);
+        RaceLayout.Set(rig.StateMachine, "m_FinalTimeBasedDollyCameraController", finalDolly);
+        RaceLayout.Set(rig.StateMachine, "m_CameraFovController", fov);
 
         // The player's half of the screen effects: its FX camera and its vignette.
         var playerCamerasObject = Child(parent, name + "PlayerCameras", Vector3.zero);
         rig.PlayerCameras = playerCamerasObject.AddComponent<PlayerCamerasController>();
-        Set(rig.PlayerCameras, "m_ScreenFXCamera", Child(playerCamerasObject, "ScreenFXCamera", Vector3.zero).AddComponent<Camera>());
+        RaceLayout.Set(rig.PlayerCameras, "m_ScreenFXCamera", Child(playerCamerasObject, "ScreenFXCamera", Vector3.zero).AddComponent<Camera>());
         var vignetteObject = Child(playerCamerasObject, "Vignette", Vector3.zero);
         rig.Vignette = vignetteObject.AddComponent<MeshRenderer>();
         var vignette = vignetteObject.AddComponent<VignetteController>();
-        Set(vignette, "m_Renderer", rig.Vignette);
-        Set(rig.PlayerCameras, "m_VignetteController", vignette);
+        RaceLayout.Set(vignette, "m_Renderer", rig.Vignette);
+        RaceLayout.Set(rig.PlayerCameras, "m_VignetteController", vignette);
         return rig;
     }
 
@@ -169,15 +158,15 @@ public class RaceCameraTests : EngineTest
         race.Left = MakeRig(scene, "Left", 8);
         race.Right = MakeRig(scene, "Right", 9);
         var raceUtilities = Child(scene, "RaceUtilities", Vector3.zero).AddComponent<RaceUtilities>();
-        Set(raceUtilities, "m_LeftCameraStateMachineController", race.Left.StateMachine);
-        Set(raceUtilities, "m_RightCameraStateMachineController", race.Right.StateMachine);
+        RaceLayout.Set(raceUtilities, "m_LeftCameraStateMachineController", race.Left.StateMachine);
+        RaceLayout.Set(raceUtilities, "m_RightCameraStateMachineController", race.Right.StateMachine);
 
         var gameSceneServices = Child(scene, "GameSceneServices", Vector3.zero).AddComponent<GameSceneServices>();
         race.Cameras = Child(scene, "GameCameras", Vector3.zero).AddComponent<GameCamerasController>();
-        Set(race.Cameras, "m_ScreenDivisionController", Child(scene, "ScreenDivision", Vector3.zero).AddComponent<ScreenDivisionController>());
+        RaceLayout.Set(race.Cameras, "m_ScreenDivisionController", Child(scene, "ScreenDivision", Vector3.zero).AddComponent<ScreenDivisionController>());
         race.Cameras.GetType().GetField("m_PlayerCamerasControllers", BindingFlags.Instance | BindingFlags.NonPublic)
             .SetValue(race.Cameras, new System.Collections.Generic.List<PlayerCamerasController> { race.Left.PlayerCameras, race.Right.PlayerCameras });
-        Set(gameSceneServices, "m_GameCamerasController", race.Cameras);
+        RaceLayout.Set(gameSceneServices, "m_GameCamerasController", race.Cameras);
 
         race.TrainOne = MakeTrain(scene, "TrainOne", new Vector3(-3f, 0f, 0f));
         race.TrainTwo = MakeTrain(scene, "TrainTwo", new Vector3(3f, 0f, 0f));
@@ -201,7 +190,7 @@ public class RaceCameraTests : EngineTest
         var vehicle = train.AddComponent<VehicleBase>();
         Child(train, "FollowAnchor", position + new Vector3(0f, 2f, 0f));
         Child(train, "CameraTarget", position + new Vector3(0f, 1f, 5f)).AddComponent<VehicleCameraTarget>().enabled = false;
-        Set(train.AddComponent<TrainCameraAnchorController>(), "m_VehicleBase", vehicle);
+        RaceLayout.Set(train.AddComponent<TrainCameraAnchorController>(), "m_VehicleBase", vehicle);
         return vehicle;
     }
 
@@ -285,12 +274,12 @@ public class RaceCameraTests : EngineTest
         race.Cameras.PlayAnimatorState(race.TrainOne, Animator.StringToHash("FREE"));
         var events = new GameObject("TrackEvent");
         var cut = events.AddComponent<CameraTrackAttachedEventComponent>();
-        Set(cut, "m_AnimatorStateName", "BRIDGE_SHOT");
-        Set(cut, "m_EndAnimatorStateName", "FREE");
+        RaceLayout.Set(cut, "m_AnimatorStateName", "BRIDGE_SHOT");
+        RaceLayout.Set(cut, "m_EndAnimatorStateName", "FREE");
         var vignette = events.AddComponent<VignetteTrackAttachedEventComponent>();
-        Set(vignette, "m_Color", new Color(0f, 0f, 0f, 0.6f));
-        Set(vignette, "m_EaseDuration", 0.5f);
-        Set(vignette, "m_EndEaseDuration", 0.5f);
+        RaceLayout.Set(vignette, "m_Color", new Color(0f, 0f, 0f, 0.6f));
+        RaceLayout.Set(vignette, "m_EaseDuration", 0.5f);
+        RaceLayout.Set(vignette, "m_EndEaseDuration", 0.5f);
         EngineHost.Frame();
         var vignetteMaterial = race.Left.Vignette.material;
         Assert.False(race.Left.Vignette.enabled);
@@ -314,7 +303,7 @@ public class RaceCameraTests : EngineTest
         Assert.False(race.Left.Vignette.enabled);
 
         // A single-player shot is not cut to in a two-player race.
-        Set(cut, "m_IsForSinglePlayerOnly", true);
+        RaceLayout.Set(cut, "m_IsForSinglePlayerOnly", true);
         race.Services.GameStatusService.GameMode = GameEnums.eGameModes.TWO_PLAYERS;
         cut.Trigger(race.TrainOne);
         EngineHost.Frame();
@@ -353,16 +342,16 @@ public class RaceCameraTests : EngineTest
         var ui = new GameObject("GameUI").AddComponent<GameUIService>();
         var white = new GameObject("WhiteScreen");
         var whiteScreen = white.AddComponent<WhiteScreenController>();
-        Set(whiteScreen, "m_Renderer", Child(white, "WhiteRenderer", Vector3.zero).AddComponent<MeshRenderer>());
+        RaceLayout.Set(whiteScreen, "m_Renderer", Child(white, "WhiteRenderer", Vector3.zero).AddComponent<MeshRenderer>());
         whiteScreen.Init();
-        Set(ui, "m_WhiteScreenController", whiteScreen);
+        RaceLayout.Set(ui, "m_WhiteScreenController", whiteScreen);
         var raceController = new GameObject("RaceController").AddComponent<RaceController>();
         var trainController = race.TrainOne.gameObject.AddComponent<TrainController>();
         trainController.enabled = false;
-        Set(trainController, "m_Vehicle", race.TrainOne);
-        Set(raceController, "m_TrainControllerLeft", trainController);
-        Set(GameSceneServices.Instance, "m_GameUIService", ui);
-        Set(GameSceneServices.Instance, "m_RaceController", raceController);
+        RaceLayout.Set(trainController, "m_Vehicle", race.TrainOne);
+        RaceLayout.Set(raceController, "m_TrainControllerLeft", trainController);
+        RaceLayout.Set(GameSceneServices.Instance, "m_GameUIService", ui);
+        RaceLayout.Set(GameSceneServices.Instance, "m_RaceController", raceController);
         return whiteScreen;
     }
 
@@ -376,10 +365,10 @@ public class RaceCameraTests : EngineTest
         // a path of its own (20 units beside the dolly).
         var segmentObject = new GameObject("PreviewSegmentOne");
         var dolly = segmentObject.AddComponent<TimeBasedDollyCameraController>();
-        Set(dolly, "m_CinemachineVirtualCamera", race.Left.Preview);
-        Set(dolly, "m_Duration", 3f);
-        Set(dolly, "m_EaseType", Ease.Linear);
-        Set(dolly, "m_EndDuration", 0f);
+        RaceLayout.Set(dolly, "m_CinemachineVirtualCamera", race.Left.Preview);
+        RaceLayout.Set(dolly, "m_Duration", 3f);
+        RaceLayout.Set(dolly, "m_EaseType", Ease.Linear);
+        RaceLayout.Set(dolly, "m_EndDuration", 0f);
         var targetPath = segmentObject.AddComponent<CinemachinePath>();
         targetPath.m_Waypoints = new[]
         {
@@ -387,9 +376,9 @@ public class RaceCameraTests : EngineTest
             new CinemachinePath.Waypoint { position = new Vector3(20f, 0f, 60f) }
         };
         var segment = segmentObject.AddComponent<RacePreviewCameraSegment>();
-        Set(segment, "m_TimeBasedDollyCameraController", dolly);
-        Set(segment, "m_TargetCinemachinePath", targetPath);
-        Set(segment, "m_Target", race.Left.PreviewLookAt);
+        RaceLayout.Set(segment, "m_TimeBasedDollyCameraController", dolly);
+        RaceLayout.Set(segment, "m_TargetCinemachinePath", targetPath);
+        RaceLayout.Set(segment, "m_Target", race.Left.PreviewLookAt);
         int completed = 0;
 
         segment.Init();
@@ -438,10 +427,10 @@ public class RaceCameraTests : EngineTest
 
         // The race's end loads the payoff camera, hands it the winner's train and starts its exit.
         var payoff = UnityEngine.Object.Instantiate(Resources.Load<PayoffTrainCamera>(PayoffTrainCamera.PAYOFF_TRAIN_CAMERA_PREFAB_PATH));
-        var end = Get<Transform>(payoff, "m_MovementEndAnchor");
+        var end = RaceLayout.Get<Transform>(payoff, "m_MovementEndAnchor");
         end.position = new Vector3(30f, 0f, 0f);
-        var cog = Get<Transform>(payoff, "m_SpinningCog1");
-        var cogs = Get<Transform>(payoff, "m_SpinningCogsContainer");
+        var cog = RaceLayout.Get<Transform>(payoff, "m_SpinningCog1");
+        var cogs = RaceLayout.Get<Transform>(payoff, "m_SpinningCogsContainer");
         payoff.Init(winnerVisual);
         Assert.Same(payoff.TrainVisualAnchor, winnerVisual.transform.parent);
         Assert.Equal(GameConstants.LayerRelated.PAYOFF_TRAIN_LAYER, winnerVisual.gameObject.layer);
@@ -471,16 +460,6 @@ public class RaceCameraTests : EngineTest
         Assert.Equal(WhiteScreenController.eWhiteScreenStatus.HIDDEN, payoff.WhiteScreenController.CurrentStatus);
     }
 
-    static T Get<T>(object target, string field)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null) return (T)info.GetValue(target);
-        }
-        throw new ArgumentException(field);
-    }
-
     [Fact]
     public void TheManualDollyFollowsTheTrainsProgressBetweenItsTwoEvents()
     {
@@ -507,13 +486,13 @@ public class RaceCameraTests : EngineTest
         endEvent.m_RatioOnPath = 0.6f;
         var startObject = Child(rail, "DollyStart", new Vector3(-3f, 0f, 20f));
         var dolly = startObject.AddComponent<ManualDollyCameraTrackAttachedComponent>();
-        Set(dolly, "m_AnimatorStateName", "PREVIEW_SEGMENT_ONE");
-        Set(dolly, "m_EndAnimatorStateName", "FREE");
-        Set(dolly, "m_CinemachineVirtualCamera", race.Left.Preview);
+        RaceLayout.Set(dolly, "m_AnimatorStateName", "PREVIEW_SEGMENT_ONE");
+        RaceLayout.Set(dolly, "m_EndAnimatorStateName", "FREE");
+        RaceLayout.Set(dolly, "m_CinemachineVirtualCamera", race.Left.Preview);
         var startEvent = startObject.AddComponent<TrackAttachedEvent>();
         startEvent.m_TrackPath = path;
         startEvent.m_RatioOnPath = 0.2f;
-        Set(startEvent, "m_EndTrackAttachedEvent", endEvent);
+        RaceLayout.Set(startEvent, "m_EndTrackAttachedEvent", endEvent);
         startEvent.TrackAttachedEventComponents.Add(dolly);
         rail.SetActive(true);
         startEvent.Init();

@@ -89,6 +89,19 @@ public static class RaceLayout
         return services;
     }
 
+    // The race's services over the laid-out track with the train against Percy, the train placed as the race's init
+    // state places it: on its lane's start marker (lane 0).
+    public static void PlaceOnStart(RaceUtilities track, TrainController train)
+    {
+        StartGameSceneServices(train, Train(GameEnums.eTrainIDs.PERCY));
+        track.Load();
+        track.Initialize();
+        train.RaceLane = track.GetRaceLane(0);
+        TrackAttachedEvent start = train.RaceLane.StartEventComponent.TrackAttachedEvent;
+        train.SetState(eTrainStateID.INIT);
+        train.InitPosition(start.TrackPath, start.transform);
+    }
+
     // The race scene's services the trains work with, started as GameSceneServices.Init starts them (the cameras
     // and the race phases, which need the scene's camera rigs, are left out), with the two trains in the race.
     public static GameSceneServices StartGameSceneServices(TrainController left, TrainController right)

@@ -9,7 +9,6 @@ using Xunit;
 // their start and lap events, the cameras' dolly tracks) when it loads.
 public class RaceSceneTests : EngineTest
 {
-
     internal static FlowManager Flow { get { return FlowManager.Instance; } }
 
     // Boots the game as the player does, up to the application services.
@@ -23,43 +22,10 @@ public class RaceSceneTests : EngineTest
         Assert.False(ApplicationServices.IsInstanceNull, "application services kept across scenes");
     }
 
-    static void SetField(object target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(target, value); return; }
-        }
-        throw new ArgumentException(field);
-    }
-
     // A train's visual prefab holds the id of its train.
     static void TrainVisualPrefab(GameEnums.eTrainIDs id)
     {
-        SetField(Resources.Load<TrainVisual>(GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH[id]), "m_TrainID", id);
-    }
-
-    static TrackAnchor Anchor(GameObject piece, string name, Vector3 position, Vector3 outward)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(piece.transform, false);
-        go.transform.localPosition = position;
-        go.transform.localRotation = Quaternion.LookRotation(outward);
-        var anchor = go.AddComponent<TrackAnchor>();
-        anchor.m_AnchorPosition = go.transform;
-        return anchor;
-    }
-
-    static TrackPath Path(GameObject lane, string id, TrackAnchor start, TrackAnchor end, string next)
-    {
-        var go = new GameObject("Path" + id);
-        go.transform.SetParent(lane.transform, false);
-        var path = go.AddComponent<TrackPath>();
-        path.m_Id = id;
-        path.m_StartAnchor = start;
-        path.m_EndAnchor = end;
-        path.m_ConnectingPaths.Add(next);
-        return path;
+        RaceLayout.Set(Resources.Load<TrainVisual>(GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH[id]), "m_TrainID", id);
     }
 
     // A track event on a path, with the components it fires.
@@ -86,15 +52,15 @@ public class RaceSceneTests : EngineTest
         lane.SetActive(false);
         lane.transform.SetParent(track.transform, false);
         lane.transform.localPosition = new Vector3(0f, 0f, z);
-        var a = Path(lane, name + "A", Anchor(lane, "A0", Vector3.zero, Vector3.left), Anchor(lane, "A1", new Vector3(straight, 0f, 0f), Vector3.right), name + "B");
-        var b = Path(lane, name + "B", Anchor(lane, "B0", new Vector3(straight, 0f, 0f), Vector3.left), Anchor(lane, "B1", new Vector3(straight, 0f, 40f), Vector3.left), name + "C");
-        Path(lane, name + "C", Anchor(lane, "C0", new Vector3(straight, 0f, 40f), Vector3.right), Anchor(lane, "C1", new Vector3(0f, 0f, 40f), Vector3.left), name + "D");
-        Path(lane, name + "D", Anchor(lane, "D0", new Vector3(0f, 0f, 40f), Vector3.right), Anchor(lane, "D1", Vector3.zero, Vector3.right), name + "A");
+        var a = RaceLayout.Path(lane.transform, name + "A", RaceLayout.Anchor(lane.transform, "A0", Vector3.zero, Vector3.left), RaceLayout.Anchor(lane.transform, "A1", new Vector3(straight, 0f, 0f), Vector3.right), name + "B");
+        var b = RaceLayout.Path(lane.transform, name + "B", RaceLayout.Anchor(lane.transform, "B0", new Vector3(straight, 0f, 0f), Vector3.left), RaceLayout.Anchor(lane.transform, "B1", new Vector3(straight, 0f, 40f), Vector3.left), name + "C");
+        RaceLayout.Path(lane.transform, name + "C", RaceLayout.Anchor(lane.transform, "C0", new Vector3(straight, 0f, 40f), Vector3.right), RaceLayout.Anchor(lane.transform, "C1", new Vector3(0f, 0f, 40f), Vector3.left), name + "D");
+        RaceLayout.Path(lane.transform, name + "D", RaceLayout.Anchor(lane.transform, "D0", new Vector3(0f, 0f, 40f), Vector3.right), RaceLayout.Anchor(lane.transform, "D1", Vector3.zero, Vector3.right), name + "A");
         Event(lane, "Start", a, 0f, typeof(StartTrackAttachedEventComponent));
         Event(lane, "Lap", a, 0.5f, typeof(LapTrackAttachedEventComponent));
         var raceLane = lane.AddComponent<RaceLane>();
-        SetField(raceLane, "m_StartTrackPath", a);
-        SetField(raceLane, "m_SecondTrackPath", b);
+        RaceLayout.Set(raceLane, "m_StartTrackPath", a);
+        RaceLayout.Set(raceLane, "m_SecondTrackPath", b);
         lane.SetActive(true);
         return raceLane;
     }
@@ -163,7 +129,7 @@ public class RaceSceneTests : EngineTest
         var utilities = UnityEngine.Object.Instantiate(utilitiesPrefab);
         utilities.transform.SetParent(root.transform, false);
         var lanes = new System.Collections.Generic.List<RaceLane> { Lane(utilities.gameObject, "Left", 0f, straight), Lane(utilities.gameObject, "Right", 60f, straight) };
-        SetField(utilities, "m_RaceLanes", lanes);
+        RaceLayout.Set(utilities, "m_RaceLanes", lanes);
         utilities.UpdateInfos();
     }
 
@@ -214,7 +180,7 @@ public class RaceSceneTests : EngineTest
         var train = Resources.Load<TrainController>("Prefabs/Trains/BasicTrain");
         foreach (var anchors in train.GetComponentsInChildren<TrainCameraAnchorController>(true))
         {
-            SetField(anchors, "m_VehicleBase", RaceLayout.Get<GGTVehicleBase>(train, "m_TrainVehicle"));
+            RaceLayout.Set(anchors, "m_VehicleBase", RaceLayout.Get<GGTVehicleBase>(train, "m_TrainVehicle"));
         }
     }
 

@@ -19,17 +19,6 @@ public class ScrollTests : EngineTest
         }
     }
 
-    // Scene data: a serialized field, as the Inspector would have set it.
-    static void Set(object target, string field, object value)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null) { info.SetValue(target, value); return; }
-        }
-        throw new ArgumentException(field);
-    }
-
     static GameObject Child(GameObject parent, string name, Vector3 position)
     {
         var go = new GameObject(name);
@@ -57,16 +46,16 @@ public class ScrollTests : EngineTest
             items[i].AddComponent<BoxCollider>().size = new Vector3(4f, 2f, 0.1f);
             items[i].AddComponent<ScrollDataItem>().ItemId = "ABCDE".Substring(i, 1);
         }
-        Set(controller, "m_ScrollData", data);
-        Set(controller, "m_CenterPoint", Child(scroller, "Center", Vector3.zero).transform);
-        Set(controller, "m_BeginClippingPoint", Child(scroller, "Begin", new Vector3(0f, 3f, 0f)).transform);
-        Set(controller, "m_EndClippingPoint", Child(scroller, "End", new Vector3(0f, -3f, 0f)).transform);
-        Set(controller, "m_IsVertical", true);
-        Set(controller, "m_IsLoop", true);
-        Set(controller, "m_ScrollVelocity", 6f);
+        RaceLayout.Set(controller, "m_ScrollData", data);
+        RaceLayout.Set(controller, "m_CenterPoint", Child(scroller, "Center", Vector3.zero).transform);
+        RaceLayout.Set(controller, "m_BeginClippingPoint", Child(scroller, "Begin", new Vector3(0f, 3f, 0f)).transform);
+        RaceLayout.Set(controller, "m_EndClippingPoint", Child(scroller, "End", new Vector3(0f, -3f, 0f)).transform);
+        RaceLayout.Set(controller, "m_IsVertical", true);
+        RaceLayout.Set(controller, "m_IsLoop", true);
+        RaceLayout.Set(controller, "m_ScrollVelocity", 6f);
         var touchArea = Child(scroller, "TouchArea", new Vector3(0f, 0f, 1f));
         touchArea.AddComponent<BoxCollider>().size = new Vector3(6f, 6f, 0.1f);
-        Set(touchArea.AddComponent<ScrollTouchController>(), "m_ScrollItemController", controller);
+        RaceLayout.Set(touchArea.AddComponent<ScrollTouchController>(), "m_ScrollItemController", controller);
         var recorder = new SnapRecorder();
         controller.RegisterObserver(recorder);
 

@@ -38,7 +38,7 @@ public class StoreBrowseTests : EngineTest
             EngineHost.Frame();
             played |= player.isPlaying;
         }
-        Assert.True(Get<bool>(presentation, "m_IsActive"));
+        Assert.True(RaceLayout.Get<bool>(presentation, "m_IsActive"));
         Assert.True(played);
         Assert.Equal("PercyPack", Centred(controller).ItemId);
 
@@ -46,8 +46,8 @@ public class StoreBrowseTests : EngineTest
         controller.ScrollToNext();
         EngineHost.Wait(3f);
         Assert.Equal("JamesPack", Centred(controller).ItemId);
-        Assert.False(Get<bool>(presentation, "m_IsActive"));
-        Assert.True(Get<bool>(Centred(controller).StorePackPresentationController, "m_IsActive"));
+        Assert.False(RaceLayout.Get<bool>(presentation, "m_IsActive"));
+        Assert.True(RaceLayout.Get<bool>(Centred(controller).StorePackPresentationController, "m_IsActive"));
         // (The train visuals hold no possible stunts here: their empty stunt bags' complaint is left out.)
         Assert.Empty(Debug.Errors.Where(e => !e.StartsWith("There are no elements added to the Probability Shuffle Bag")));
     }
@@ -106,7 +106,7 @@ public class StoreBrowseTests : EngineTest
         presentation.StoreCharacterPreviewTrackControllers.Add(track.AddComponent<StoreCharacterPreviewTrackController>());
         LayOutPreviewTracks(pack);
         // A card anchor for a single train's pack.
-        Get<List<Transform>>(presentation.StorePackCardsController, "m_CardAnchors").RemoveRange(1, 7);
+        RaceLayout.Get<List<Transform>>(presentation.StorePackCardsController, "m_CardAnchors").RemoveRange(1, 7);
         // The Percy pack's data holds its video.
         var data = Resources.Load<StorePackScriptableObject>("ScriptableObjects/StorePackScriptableObject").GetStorePackData("PercyPack");
         var video = ScriptableObject.CreateInstance<VideoResource>();
@@ -128,24 +128,14 @@ public class StoreBrowseTests : EngineTest
         MissionMapTests.FillDeeper(root);
         foreach (var piece in root.GetComponentsInChildren<CharacterPreviewTrack>(true))
         {
-            Get<Transform>(piece, "m_EndAnchor").localPosition = new Vector3(10f, 0f, 0f);
+            RaceLayout.Get<Transform>(piece, "m_EndAnchor").localPosition = new Vector3(10f, 0f, 0f);
         }
         foreach (var track in root.GetComponentsInChildren<StoreCharacterPreviewTrackController>(true))
         {
-            Get<List<CharacterPreviewTrack>>(track, "m_Tracks").RemoveRange(2, 6);
-            Get<Transform>(track, "m_StartAnchor").localPosition = new Vector3(-30f, 0f, 0f);
-            Get<Transform>(track, "m_EndAnchor").localPosition = new Vector3(30f, 0f, 0f);
+            RaceLayout.Get<List<CharacterPreviewTrack>>(track, "m_Tracks").RemoveRange(2, 6);
+            RaceLayout.Get<Transform>(track, "m_StartAnchor").localPosition = new Vector3(-30f, 0f, 0f);
+            RaceLayout.Get<Transform>(track, "m_EndAnchor").localPosition = new Vector3(30f, 0f, 0f);
         }
-    }
-
-    static T Get<T>(object target, string field)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var info = type.GetField(field, FIELDS | BindingFlags.DeclaredOnly);
-            if (info != null) return (T)info.GetValue(target);
-        }
-        throw new System.MissingFieldException(target.GetType().Name, field);
     }
 
     // The store scene: its scroll controller is the store's own, over the view's scroll data.
@@ -155,8 +145,8 @@ public class StoreBrowseTests : EngineTest
         SceneManager.sceneLoaded -= LayOutStore;
         var root = scene.GetRootGameObjects()[0];
         var view = root.GetComponent<LorvoliaStoreView>();
-        var scrollData = Get<LorvoliaStoreScrollData>(view, "m_ScrollData");
-        var plain = Get<ScrollItemController>(view, "m_ScrollItemController");
+        var scrollData = RaceLayout.Get<LorvoliaStoreScrollData>(view, "m_ScrollData");
+        var plain = RaceLayout.Get<ScrollItemController>(view, "m_ScrollItemController");
         var controller = plain.gameObject.AddComponent<LorvoliaStoreScrollItemController>();
         Object.DestroyImmediate(plain);
         typeof(LorvoliaStoreView).GetField("m_ScrollItemController", FIELDS).SetValue(view, controller);

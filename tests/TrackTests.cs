@@ -9,30 +9,6 @@ public class TrackTests : EngineTest
     // The handle a path gives its tips (TrackPath.TIP_BEZIER_HANDLE_OFFSET) draws a quarter circle of this radius.
     const float CURVE_RADIUS = 1f / 0.5522847f;
 
-    // An anchor faces out of the path it ends.
-    static TrackAnchor Anchor(GameObject piece, string name, Vector3 position, Vector3 outward)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(piece.transform, false);
-        go.transform.localPosition = position;
-        go.transform.localRotation = Quaternion.LookRotation(outward);
-        var anchor = go.AddComponent<TrackAnchor>();
-        anchor.m_AnchorPosition = go.transform;
-        return anchor;
-    }
-
-    static TrackPath Path(GameObject piece, string id, TrackAnchor start, TrackAnchor end, params string[] connectingPaths)
-    {
-        var go = new GameObject("Path" + id);
-        go.transform.SetParent(piece.transform, false);
-        var path = go.AddComponent<TrackPath>();
-        path.m_Id = id;
-        path.m_StartAnchor = start;
-        path.m_EndAnchor = end;
-        path.m_ConnectingPaths.AddRange(connectingPaths);
-        return path;
-    }
-
     static GameObject Piece(GameObject track, string name)
     {
         var piece = new GameObject(name);
@@ -68,15 +44,15 @@ public class TrackTests : EngineTest
         track.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
 
         var straight = Piece(track, "Straight");
-        var a = Path(straight, "A",
-            Anchor(straight, "Start", Vector3.zero, Vector3.left),
-            Anchor(straight, "End", new Vector3(10f, 0f, 0f), Vector3.right),
+        var a = RaceLayout.Path(straight.transform, "A",
+            RaceLayout.Anchor(straight.transform, "Start", Vector3.zero, Vector3.left),
+            RaceLayout.Anchor(straight.transform, "End", new Vector3(10f, 0f, 0f), Vector3.right),
             "B", "C");
 
         var junction = Piece(track, "Junction");
-        var split = Anchor(junction, "Split", new Vector3(10f, 0f, 0f), Vector3.left);
-        var b = Path(junction, "B", split, Anchor(junction, "CurveEnd", new Vector3(10f + CURVE_RADIUS, 0f, CURVE_RADIUS), Vector3.forward), "A");
-        var c = Path(junction, "C", split, Anchor(junction, "StraightEnd", new Vector3(16f, 0f, 0f), Vector3.right), "A");
+        var split = RaceLayout.Anchor(junction.transform, "Split", new Vector3(10f, 0f, 0f), Vector3.left);
+        var b = RaceLayout.Path(junction.transform, "B", split, RaceLayout.Anchor(junction.transform, "CurveEnd", new Vector3(10f + CURVE_RADIUS, 0f, CURVE_RADIUS), Vector3.forward), "A");
+        var c = RaceLayout.Path(junction.transform, "C", split, RaceLayout.Anchor(junction.transform, "StraightEnd", new Vector3(16f, 0f, 0f), Vector3.right), "A");
         track.SetActive(true);
 
         Func<float, float, Vector3> world = (x, z) => track.transform.TransformPoint(new Vector3(x, 0f, z));

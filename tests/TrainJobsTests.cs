@@ -22,16 +22,9 @@ public class TrainJobsTests : EngineTest
         List<TrackPath> left, right;
         RaceUtilities track = Track(400f, out left, out right);
         TrainController train = Train(GameEnums.eTrainIDs.LORVOLIA);
-        TrainController rival = Train(GameEnums.eTrainIDs.PERCY);
-        StartGameSceneServices(train, rival);
-        track.Load();
-        track.Initialize();
 
         // As the race's init state: on the lane's start marker (a tenth of the first 400-unit path).
-        train.RaceLane = track.GetRaceLane(0);
-        TrackAttachedEvent start = train.RaceLane.StartEventComponent.TrackAttachedEvent;
-        train.SetState(eTrainStateID.INIT);
-        train.InitPosition(start.TrackPath, start.transform);
+        PlaceOnStart(track, train);
         Assert.Equal(new Vector3(0f, 0f, 40f), train.Vehicle.transform.position);
         Assert.Equal(1600f, train.RaceLane.LapDistance, 1);
 

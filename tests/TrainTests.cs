@@ -15,12 +15,6 @@ public class TrainTests : EngineTest
         }
     }
 
-    // Sets a serialized field, as the prefab's data would.
-    static void SetField(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
     [Fact]
     public void InATunnelTheTrainIsLoweredWithAnEaseAndRaisedBackAfter()
     {
@@ -30,7 +24,7 @@ public class TrainTests : EngineTest
         anchor.transform.SetParent(visual.transform, false);
         anchor.transform.localPosition = new Vector3(0f, 15f, 2f);
         var heightController = visual.AddComponent<TrainHeightController>();
-        SetField(heightController, "m_TrainFollowTargetAnchor", anchor.transform);
+        RaceLayout.Set(heightController, "m_TrainFollowTargetAnchor", anchor.transform);
         heightController.Init();
 
         // The tunnel's event lowers the train to 9 units over one second, easing out.

@@ -23,14 +23,7 @@ public class TrialTests : EngineTest
         List<TrackPath> left, right;
         RaceUtilities track = Track(400f, out left, out right);
         TrainController train = Train(GameEnums.eTrainIDs.GORDON);
-        TrainController rival = Train(GameEnums.eTrainIDs.PERCY);
-        StartGameSceneServices(train, rival);
-        track.Load();
-        track.Initialize();
-        train.RaceLane = track.GetRaceLane(0);
-        TrackAttachedEvent start = train.RaceLane.StartEventComponent.TrackAttachedEvent;
-        train.SetState(eTrainStateID.INIT);
-        train.InitPosition(start.TrackPath, start.transform);
+        PlaceOnStart(track, train);
 
         // The countdown: the trial is not used yet.
         train.SetState(eTrainStateID.RACE_START);

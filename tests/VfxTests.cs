@@ -8,26 +8,6 @@ using Xunit;
 // The train's effects and the map's birds, laid out in code as their prefabs and scenes hold them.
 public class VfxTests : EngineTest
 {
-    static void Set(object target, string field, object value)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null) { info.SetValue(target, value); return; }
-        }
-        throw new ArgumentException(field);
-    }
-
-    static T Get<T>(object target, string field)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null) return (T)info.GetValue(target);
-        }
-        throw new ArgumentException(field);
-    }
-
     // The benchmark's scores as a first run saves them: a fast device is HIGH tier, a slow one LOW.
     static ApplicationServices StartServices(bool highTier, GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER)
     {
@@ -45,18 +25,18 @@ public class VfxTests : EngineTest
         smokeObject.transform.SetParent(visual.transform, false);
         smokeObject.SetActive(false);
         smoke = smokeObject.AddComponent<ParticleSystem>();
-        Set(smoke, "m_PlayOnAwake", false);
+        RaceLayout.Set(smoke, "m_PlayOnAwake", false);
         var smokeVfx = smokeObject.AddComponent<ParticleSystemVFX>();
-        Set(smokeVfx, "m_ParticleSystems", new List<ParticleSystem> { smoke });
-        Set(smokeVfx, "m_TrainVFX", TrainVFXController.eTrainVFX.CHIMNEY_SMOKE);
-        Set(smokeVfx, "m_CutVFXBelowTier", TierService.eDeviceTier.MID);
+        RaceLayout.Set(smokeVfx, "m_ParticleSystems", new List<ParticleSystem> { smoke });
+        RaceLayout.Set(smokeVfx, "m_TrainVFX", TrainVFXController.eTrainVFX.CHIMNEY_SMOKE);
+        RaceLayout.Set(smokeVfx, "m_CutVFXBelowTier", TierService.eDeviceTier.MID);
         smokeObject.SetActive(true);
-        Set(visual.TrainVFXController, "m_TrainVFXList", new List<TrainVFX> { smokeVfx });
+        RaceLayout.Set(visual.TrainVFXController, "m_TrainVFXList", new List<TrainVFX> { smokeVfx });
         visual.TrainVFXController.OverrideBoostType = boost;
 
         var train = UnityEngine.Object.Instantiate(Resources.Load<TrainController>("Prefabs/Trains/Train"));
         var context = UnityEngine.Object.Instantiate(Resources.Load<TrainMovementContext>("Prefabs/Trains/TrainMovementStateMachine"), train.transform);
-        Set(train, "m_TrainMovementContext", context);
+        RaceLayout.Set(train, "m_TrainMovementContext", context);
         context.TrainController = train;
         train.m_EngineRacingStats = new EngineRacingStats(GameEnums.eTrainIDs.GORDON, true);
         train.TrainVisual = visual;
@@ -72,7 +52,7 @@ public class VfxTests : EngineTest
         var train = MakeTrain(GameEnums.eBoostTypes.THUNDER_DRIVE, out var smoke);
         var vfx = train.TrainVisual.TrainVFXController;
         var thunder = Assert.IsType<ThunderDriveVFX>(vfx.CurrentBoostVFX);
-        var bolt = Get<ParticleSystem>(thunder, "m_BoltParticleSystem");
+        var bolt = RaceLayout.Get<ParticleSystem>(thunder, "m_BoltParticleSystem");
 
         // The smoke starts with the race and keeps on.
         EngineHost.Wait(2f);
@@ -81,7 +61,7 @@ public class VfxTests : EngineTest
         // The boost: the bolts play, the train blinks in its copy of the material, and the boost is active.
         var ownMaterial = train.TrainVisual.TrainRenderersSharedMaterial;
         var body = new GameObject("Body").AddComponent<MeshRenderer>();
-        Get<List<Renderer>>(train.TrainVisual, "m_TrainRenderers").Add(body);
+        RaceLayout.Get<List<Renderer>>(train.TrainVisual, "m_TrainRenderers").Add(body);
         vfx.PlayBoostAnimation(4f);
         Assert.True(thunder.IsActive);
         Assert.True(bolt.isPlaying);
@@ -127,7 +107,7 @@ public class VfxTests : EngineTest
     static ParticleSystem Particles(Component prefab, string name)
     {
         var particles = PrefabPart<ParticleSystem>(prefab, name);
-        Set(particles, "m_PlayOnAwake", false);
+        RaceLayout.Set(particles, "m_PlayOnAwake", false);
         return particles;
     }
 
@@ -142,18 +122,18 @@ public class VfxTests : EngineTest
         var starPrefab = Resources.Load<TrainBoostVFX>("Prefabs/Trains/Boosts/ShootingStarVFX_V2");
         var trail = PrefabPart<TrailRenderer>(starPrefab, "Trail");
         trail.sharedMaterial.SetColor("_TintColor", new Color(1f, 1f, 1f, 0.8f));
-        Set(starPrefab, "m_ShootingStarTrailRenderers", new List<TrailRenderer> { trail });
-        Set(starPrefab, "m_SparklesParticleSystem", Particles(starPrefab, "Sparkles"));
-        Set(starPrefab, "m_StarsParticleSystem", Particles(starPrefab, "Stars"));
+        RaceLayout.Set(starPrefab, "m_ShootingStarTrailRenderers", new List<TrailRenderer> { trail });
+        RaceLayout.Set(starPrefab, "m_SparklesParticleSystem", Particles(starPrefab, "Sparkles"));
+        RaceLayout.Set(starPrefab, "m_StarsParticleSystem", Particles(starPrefab, "Stars"));
 
         var train = MakeTrain(GameEnums.eBoostTypes.SHOOTING_STAR, out _);
         var vfx = train.TrainVisual.TrainVFXController;
         var star = Assert.IsType<ShootingStarVFX>(vfx.CurrentBoostVFX);
         var body = new GameObject("Body").AddComponent<MeshRenderer>();
-        Get<List<Renderer>>(train.TrainVisual, "m_TrainRenderers").Add(body);
+        RaceLayout.Get<List<Renderer>>(train.TrainVisual, "m_TrainRenderers").Add(body);
         var ownMaterial = train.TrainVisual.TrainRenderersSharedMaterial;
-        var starTrail = Get<List<TrailRenderer>>(star, "m_ShootingStarTrailRenderers")[0];
-        var stars = Get<ParticleSystem>(star, "m_StarsParticleSystem");
+        var starTrail = RaceLayout.Get<List<TrailRenderer>>(star, "m_ShootingStarTrailRenderers")[0];
+        var stars = RaceLayout.Get<ParticleSystem>(star, "m_StarsParticleSystem");
         Assert.False(starTrail.gameObject.activeSelf);
 
         vfx.PlayBoostAnimation(3f);
@@ -180,14 +160,14 @@ public class VfxTests : EngineTest
         // Whirly wind: clouds and wind streaks; the train squashes, stretches and spins, then lands back to its shape.
         var windPrefab = Resources.Load<TrainBoostVFX>("Prefabs/Trains/Boosts/WhirlyWindVFX");
         var streak = PrefabPart<TrailRenderer>(windPrefab, "Streak");
-        Set(windPrefab, "m_WindStreakTrailRenderers", new List<TrailRenderer> { streak });
-        Set(windPrefab, "m_CloudParticleSystems", new List<ParticleSystem> { Particles(windPrefab, "Clouds") });
+        RaceLayout.Set(windPrefab, "m_WindStreakTrailRenderers", new List<TrailRenderer> { streak });
+        RaceLayout.Set(windPrefab, "m_CloudParticleSystems", new List<ParticleSystem> { Particles(windPrefab, "Clouds") });
 
         train = MakeTrain(GameEnums.eBoostTypes.WHIRLY_WIND, out _);
         vfx = train.TrainVisual.TrainVFXController;
         var wind = Assert.IsType<WhirlyWindVFX>(vfx.CurrentBoostVFX);
-        var clouds = Get<List<ParticleSystem>>(wind, "m_CloudParticleSystems")[0];
-        var windStreak = Get<List<TrailRenderer>>(wind, "m_WindStreakTrailRenderers")[0];
+        var clouds = RaceLayout.Get<List<ParticleSystem>>(wind, "m_CloudParticleSystems")[0];
+        var windStreak = RaceLayout.Get<List<TrailRenderer>>(wind, "m_WindStreakTrailRenderers")[0];
         var bodyAnchor = train.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
         var groundAnchor = train.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.FRONT_GROUND_ANCHOR];
 
@@ -215,13 +195,13 @@ public class VfxTests : EngineTest
 
         // Fire: flames at both wheels, moved onto the train's wheel anchors.
         var firePrefab = Resources.Load<TrainBoostVFX>("Prefabs/Trains/Boosts/FireBoostVFX");
-        Set(firePrefab, "m_FireParticles", new List<ParticleSystem> { Particles(firePrefab, "LeftFlames"), Particles(firePrefab, "RightFlames") });
+        RaceLayout.Set(firePrefab, "m_FireParticles", new List<ParticleSystem> { Particles(firePrefab, "LeftFlames"), Particles(firePrefab, "RightFlames") });
 
         train = MakeTrain(GameEnums.eBoostTypes.FLASH_FIRE, out _);
         vfx = train.TrainVisual.TrainVFXController;
         var fire = Assert.IsType<FireBoostVFX>(vfx.CurrentBoostVFX);
-        var flames = Get<List<ParticleSystem>>(fire, "m_FireParticles");
-        var leftWheels = Get<Transform>(fire, "m_LeftWheelGroup");
+        var flames = RaceLayout.Get<List<ParticleSystem>>(fire, "m_FireParticles");
+        var leftWheels = RaceLayout.Get<Transform>(fire, "m_LeftWheelGroup");
         Assert.Same(train.TrainVisual.BoostAnchorsDictionary[GameEnums.eBoostTypes.FLASH_FIRE][TrainBoostVFX.eBoostAnchor.FIRE_BOOST_LEFT_WHEEL], leftWheels.parent);
 
         vfx.PlayBoostAnimation(2f);
@@ -234,7 +214,7 @@ public class VfxTests : EngineTest
         Assert.False(fire.IsActive);
         Assert.All(flames, f => Assert.False(f.isPlaying));
         vfx.CleanUp();
-        Assert.Same(Get<Transform>(fire, "m_VFXContainer"), leftWheels.parent);
+        Assert.Same(RaceLayout.Get<Transform>(fire, "m_VFXContainer"), leftWheels.parent);
         Assert.DoesNotContain(Debug.Errors, e => e.Contains("Exception"));
     }
 
@@ -257,14 +237,14 @@ public class VfxTests : EngineTest
 
         var spray = PrefabPart<OptionalParticleVFX>(track.transform, "Spray");
         effects.Waterfall = Particles(spray, "Waterfall");
-        Set(spray, "m_OptionalParticleSystems", new List<ParticleSystem> { effects.Waterfall });
-        Set(spray, "m_CutVFXBelowTier", TierService.eDeviceTier.LOW);
+        RaceLayout.Set(spray, "m_OptionalParticleSystems", new List<ParticleSystem> { effects.Waterfall });
+        RaceLayout.Set(spray, "m_CutVFXBelowTier", TierService.eDeviceTier.LOW);
 
         var aerial = PrefabPart<OptionalAerialVFX>(track.transform, "Birds");
         var follower = PrefabPart<AerialPathFollower>(aerial, "Bird");
         effects.Bird = new GameObject("Flyer").transform;
         effects.Bird.SetParent(follower.transform, false);
-        Set(follower, "m_Flyer", effects.Bird);
+        RaceLayout.Set(follower, "m_Flyer", effects.Bird);
         var points = new List<Transform>();
         foreach (var point in new[] { new Vector3(0f, 20f, 0f), new Vector3(40f, 20f, 0f), new Vector3(40f, 20f, 40f), new Vector3(0f, 20f, 40f) })
         {
@@ -272,22 +252,22 @@ public class VfxTests : EngineTest
             waypoint.position = point;
             points.Add(waypoint);
         }
-        Set(follower, "m_Paths", points);
-        Set(aerial, "m_AerialObjects", new List<AerialPathFollower> { follower });
-        Set(aerial, "m_CutVFXBelowTier", TierService.eDeviceTier.LOW);
+        RaceLayout.Set(follower, "m_Paths", points);
+        RaceLayout.Set(aerial, "m_AerialObjects", new List<AerialPathFollower> { follower });
+        RaceLayout.Set(aerial, "m_CutVFXBelowTier", TierService.eDeviceTier.LOW);
 
         var decoration = PrefabPart<OpitonalMeshVFX>(track.transform, "Decoration");
         effects.Bunting = new GameObject("Bunting").transform;
         effects.Bunting.SetParent(decoration.transform, false);
-        Set(decoration, "m_OptionalMeshes", new List<Transform> { effects.Bunting });
-        Set(decoration, "m_CutVFXBelowTier", TierService.eDeviceTier.LOW);
-        Set(decoration, "m_SinglePlayerOnly", true);
+        RaceLayout.Set(decoration, "m_OptionalMeshes", new List<Transform> { effects.Bunting });
+        RaceLayout.Set(decoration, "m_CutVFXBelowTier", TierService.eDeviceTier.LOW);
+        RaceLayout.Set(decoration, "m_SinglePlayerOnly", true);
 
-        Set(effects.Handler, "m_OptionalVFX", new List<OptionalVFX> { spray, aerial, decoration });
+        RaceLayout.Set(effects.Handler, "m_OptionalVFX", new List<OptionalVFX> { spray, aerial, decoration });
         effects.Event = new GameObject("TrackEvent").AddComponent<OptionalEventTrackAttachedComponent>();
-        Set(effects.Event, "m_TrackAttachedComponentPath", "Prefabs/TrackEvents/VignetteTrackAttachedEventComponent");
-        Set(effects.Event, "m_TrackAttachedComponentSpawnAnchor", null);
-        Set(effects.Event, "m_CutVFXBelowTier", TierService.eDeviceTier.LOW);
+        RaceLayout.Set(effects.Event, "m_TrackAttachedComponentPath", "Prefabs/TrackEvents/VignetteTrackAttachedEventComponent");
+        RaceLayout.Set(effects.Event, "m_TrackAttachedComponentSpawnAnchor", null);
+        RaceLayout.Set(effects.Event, "m_CutVFXBelowTier", TierService.eDeviceTier.LOW);
         track.SetActive(true);
         return effects;
     }

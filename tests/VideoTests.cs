@@ -191,14 +191,14 @@ public class VideoTests : EngineTest
         videoTarget.TargetTexture = new RenderTexture(1000, 1000, 24, RenderTextureFormat.ARGB32);
         var audioTarget = new GameObject("AudioTarget").AddComponent<AudioSourceTarget>();
         var audioSource = audioTarget.gameObject.AddComponent<AudioSource>();
-        SetField(audioTarget, "m_AudioSource", audioSource);
-        SetField(audioTarget, "m_Volume", 0.5f);
+        RaceLayout.Set(audioTarget, "m_AudioSource", audioSource);
+        RaceLayout.Set(audioTarget, "m_Volume", 0.5f);
         var holder = new GameObject("LandanoVideoPlayer");
         holder.SetActive(false);
         var player = holder.AddComponent<LandanoVideoPlayer>();
-        SetField(player, "m_Player", videoPlayer);
-        SetField(player, "m_VideoTarget", videoTarget);
-        SetField(player, "m_AudioTarget", audioTarget);
+        RaceLayout.Set(player, "m_Player", videoPlayer);
+        RaceLayout.Set(player, "m_VideoTarget", videoTarget);
+        RaceLayout.Set(player, "m_AudioTarget", audioTarget);
         holder.SetActive(true);
 
         var resource = Resource("Trailer");
@@ -227,7 +227,7 @@ public class VideoTests : EngineTest
         GiveMaterial(prefab, "m_StillFrameRenderer");
         var controller = Object.Instantiate(prefab);
         var packData = new StorePackScriptableObject.StorePackData { PackName = "PercyPack" };
-        SetField(packData, "m_VideoResource", Resource("PercyPack"));
+        RaceLayout.Set(packData, "m_VideoResource", Resource("PercyPack"));
         int completed = 0;
         controller.m_OnVideoCompleted += () => completed++;
         controller.Init("PercyPack", packData);
@@ -371,18 +371,4 @@ public class VideoTests : EngineTest
         prefab.transform.Find(renderer).GetComponent<Renderer>().sharedMaterial = new Material();
     }
 
-    // A reference the scene or asset data would hold.
-    static void SetField(object target, string name, object value)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                field.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
-    }
 }
