@@ -12,6 +12,7 @@ public static class BootScene
         guiCamera.orthographic = true;
         guiCamera.orthographicSize = 384f;
         new GameObject("FlowLauncher").AddComponent<FlowLauncher>();
+        Scenes.Apply();
     }
 
     static Camera ManagedCamera(string name)

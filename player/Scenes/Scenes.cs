@@ -1,0 +1,72 @@
+// What the unwritten scene and prefab files would hold beyond the engine stand-in's filling (DESIGN.md: scene
+// content), applied as each scene loads: the right subclass in a field, list entries, the boot services' data,
+// and each touch target's collider at its own place in the view of the camera that TouchManager raycasts with
+// (the GUI camera: 1024 x 768 GUI units around the origin). One method a scene, named after it; the player and
+// the tests use this same content. Art stays blank placeholders.
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static partial class Scenes
+{
+    const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+    // The boot scene's builder calls this: each scene loaded after it gets its content.
+    public static void Apply()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+        SceneManager.sceneLoaded += OnSceneLoaded;
+    }
+
+    static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+    {
+        foreach (GameObject root in scene.GetRootGameObjects())
+        {
+            switch (root.name)
+            {
+                case "MainMenuView": MainMenu(root); break;
+            }
+        }
+    }
+
+    #region Helpers
+
+    public static object Get(object target, string field)
+    {
+        return Field(target, field).GetValue(target);
+    }
+
+    public static void Set(object target, string field, object value)
+    {
+        Field(target, field).SetValue(target, value);
+    }
+
+    static FieldInfo Field(object target, string field)
+    {
+        for (Type type = target.GetType(); type != null; type = type.BaseType)
+        {
+            FieldInfo info = type.GetField(field, Any);
+            if (info != null) return info;
+        }
+        throw new ArgumentException(field);
+    }
+
+    // A touch target: put at (x, y) in GUI units, keeping its depth, with a collider of the given size.
+    static T Touchable<T>(T target, float x, float y, float width, float height) where T : Component
+    {
+        Vector3 position = target.transform.position;
+        target.transform.position = new Vector3(x, y, position.z);
+        BoxCollider collider = target.GetComponent<BoxCollider>() ?? target.gameObject.AddComponent<BoxCollider>();
+        collider.size = new Vector3(width, height, 1f);
+        return target;
+    }
+
+    // The touch target that the owner's serialized field holds.
+    static Component Touchable(Component owner, string field, float x, float y, float width, float height)
+    {
+        return Touchable((Component)Get(owner, field), x, y, width, height);
+    }
+
+    #endregion
+}
