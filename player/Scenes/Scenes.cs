@@ -25,6 +25,7 @@ public static partial class Scenes
         {
             switch (root.name)
             {
+                case "GameRelatedInitializerView": Services(root); break;
                 case "MainMenuView": MainMenu(root); break;
             }
         }
