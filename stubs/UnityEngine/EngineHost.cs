@@ -287,6 +287,24 @@ namespace UnityEngine
             go.m_Destroyed = true;
         }
 
+        // For scene content whose data reaches deeper than the filling goes: each game behaviour below the root, and
+        // each plain serialized part of it, is filled in its turn, as scene data would hold them.
+        public static void FillDeeper(GameObject root)
+        {
+            foreach (var behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                Serializer.Fill(behaviour, 0);
+                foreach (var field in Serializer.SerializedFields(behaviour.GetType()))
+                {
+                    object value = field.GetValue(behaviour);
+                    if (value != null && !(value is Object) && !(value is string) && field.FieldType.IsClass && field.FieldType.IsDefined(typeof(SerializableAttribute), false))
+                    {
+                        Serializer.FillPlain(value, behaviour, 0);
+                    }
+                }
+            }
+        }
+
         // The full path of an object in its scene, as the player names it ("Root/Child/Leaf").
         public static string PathOf(GameObject go)
         {

@@ -121,7 +121,7 @@ namespace UnityEngine
             return null;
         }
 
-        static void FillPlain(object target, Component owner, int depth)
+        internal static void FillPlain(object target, Component owner, int depth)
         {
             foreach (var field in SerializedFields(target.GetType()))
             {
