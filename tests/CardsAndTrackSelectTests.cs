@@ -13,17 +13,6 @@ public class CardsAndTrackSelectTests : EngineTest
     internal static void StartToMainMenu()
     {
         EngineHost.Boot("Boot", BootScene.Build);
-        ScrollerScene.LayOutEachScene();
-        // The train prefabs' ids and stunts, as the prefabs hold them.
-        foreach (var pair in GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH)
-        {
-            var visual = Resources.Load<TrainVisual>(pair.Value);
-            ScrollerScene.Set(visual, "m_TrainID", pair.Key);
-            foreach (var body in visual.GetComponentsInChildren<TrainBodyAnimationController>(true))
-            {
-                ScrollerScene.Set(body, "m_PossibleStunts", new List<TrainBodyAnimationController.eStuntType> { TrainBodyAnimationController.eStuntType.FRONT_FLIP });
-            }
-        }
         for (int i = 0; i < 40 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MAIN_MENU"); i++)
         {
             EngineHost.Wait(0.5f);
@@ -40,7 +29,7 @@ public class CardsAndTrackSelectTests : EngineTest
 
     static Dictionary<string, object> Parameters(View view)
     {
-        return (Dictionary<string, object>)ScrollerScene.Get(view, "m_Parameters");
+        return (Dictionary<string, object>)Scenes.Get(view, "m_Parameters");
     }
 
     static UIButton Button(Component root, string name)
@@ -51,14 +40,6 @@ public class CardsAndTrackSelectTests : EngineTest
     // Two players pick their trains (the second one the trial train offered first) and reach track select.
     static TrackSelectionView StartToTrackSelect()
     {
-        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            foreach (var two in scene.GetRootGameObjects().SelectMany(r => r.GetComponentsInChildren<TwoPlayerSelectionView>(true)))
-            {
-                ScrollerScene.Set(ScrollerScene.Get(two, "m_P2SelectScrollCtrl_iPhone"), "m_IsPlayerOne", false);
-                ScrollerScene.Set(ScrollerScene.Get(two, "m_P2SelectScrollCtrl_iPad"), "m_IsPlayerOne", false);
-            }
-        };
         StartToMainMenu();
         UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchaseForTests();
         TelraTia.StoreFront.StoreFrontUnityIAPUtility.Instance.Purchase(GameConstants.TRAIN_ID_TO_SINGLE_TRAIN_PACK[GameEnums.eTrainIDs.JAMES]);
@@ -71,8 +52,8 @@ public class CardsAndTrackSelectTests : EngineTest
     static void BothPlayersConfirm()
     {
         var two = Object.FindObjectOfType<TwoPlayerSelectionView>();
-        Press((UIButton)ScrollerScene.Get(ScrollerScene.Get(two, "m_P1SelectScrollCtrl"), "m_ProceedButton"));
-        Press((UIButton)ScrollerScene.Get(ScrollerScene.Get(two, "m_P2SelectScrollCtrl"), "m_ProceedButton"));
+        Press((UIButton)Scenes.Get(Scenes.Get(two, "m_P1SelectScrollCtrl"), "m_ProceedButton"));
+        Press((UIButton)Scenes.Get(Scenes.Get(two, "m_P2SelectScrollCtrl"), "m_ProceedButton"));
         EngineHost.Wait(4f);
         Assert.Equal("TRACK_SELECTION", Flow.CurrentView.Key);
     }
@@ -82,14 +63,14 @@ public class CardsAndTrackSelectTests : EngineTest
     {
         // Back returns to the two players' select; they pick again.
         var view = StartToTrackSelect();
-        Press((UIButton)ScrollerScene.Get(view, "m_BackButton"));
+        Press((UIButton)Scenes.Get(view, "m_BackButton"));
         EngineHost.Wait(3f);
         Assert.Equal("TWO_PLAYER_SELECTION", Flow.CurrentView.Key);
         BothPlayersConfirm();
         view = Object.FindObjectOfType<TrackSelectionView>();
-        var scroller = (GGTTrackScrollController)ScrollerScene.Get(view, "m_TrackSelectScrollCtrl");
-        var proceed = (UIButton)ScrollerScene.Get(view, "m_ProceedButton");
-        var store = (UIButton)ScrollerScene.Get(view, "m_StoreButton");
+        var scroller = (GGTTrackScrollController)Scenes.Get(view, "m_TrackSelectScrollCtrl");
+        var proceed = (UIButton)Scenes.Get(view, "m_ProceedButton");
+        var store = (UIButton)Scenes.Get(view, "m_StoreButton");
 
         // The carousel scrolls in to the free track: Proceed shows.
         Assert.Equal(GameEnums.eTrackTypes.FUNNEL_TUNNEL, scroller.Track.TrackTypeID);
@@ -97,7 +78,7 @@ public class CardsAndTrackSelectTests : EngineTest
         Assert.False(store.gameObject.activeSelf);
 
         // The next track is sold in its pack: Store shows in its place and opens the store at that pack.
-        Press((UIButton)ScrollerScene.Get(scroller, "m_RightArrowButton"));
+        Press((UIButton)Scenes.Get(scroller, "m_RightArrowButton"));
         EngineHost.Wait(1f);
         var locked = scroller.Track;
         Assert.False(locked.Unlocked);
@@ -116,15 +97,15 @@ public class CardsAndTrackSelectTests : EngineTest
         EngineHost.Wait(3f);
         Assert.Equal("TRACK_SELECTION", Flow.CurrentView.Key);
         view = Object.FindObjectOfType<TrackSelectionView>();
-        scroller = (GGTTrackScrollController)ScrollerScene.Get(view, "m_TrackSelectScrollCtrl");
+        scroller = (GGTTrackScrollController)Scenes.Get(view, "m_TrackSelectScrollCtrl");
         Assert.Equal(GameEnums.eTrackTypes.FUNNEL_TUNNEL, scroller.Track.TrackTypeID);
         var card = view.GetComponentsInChildren<GGTScrollRowItemAnchor>().Single(a => a.DataItem == scroller.Track).GetComponentInChildren<TrackCard>();
-        var reversed = (UIToggleButton)ScrollerScene.Get(card, "m_ReversedUIButton");
+        var reversed = (UIToggleButton)Scenes.Get(card, "m_ReversedUIButton");
         Assert.True(reversed.gameObject.activeSelf);
         Assert.False(scroller.Track.IsReversed);
         Press(reversed);
         Assert.True(scroller.Track.IsReversed);
-        Press((UIButton)ScrollerScene.Get(view, "m_ProceedButton"));
+        Press((UIButton)Scenes.Get(view, "m_ProceedButton"));
         var status = ApplicationServices.Instance.GameStatusService;
         Assert.Equal(GameEnums.eTrackTypes.FUNNEL_TUNNEL, status.TrackData.TrackTypeID);
         Assert.True(status.IsReversed);
@@ -142,34 +123,8 @@ public class CardsAndTrackSelectTests : EngineTest
 
     static string CurrentVoiceLine()
     {
-        object voice = ScrollerScene.Get(TelraTia.Voiceovers.VoiceoverManager.Instance, "m_Current");
-        return voice != null ? ((Object)ScrollerScene.Get(voice, "m_Resource")).name : null;
-    }
-
-    // The stat panel's prefab as it is made: its parts, and on its card a row of empty and full cogs per stat, as
-    // many as a stat can hold.
-    static void LayOutStatPanelPrefab()
-    {
-        var panel = Resources.Load<CharacterStatsEditablePanel>("Prefabs/UI/CharacterStatsEditablePanel");
-        MissionMapTests.FillDeeper(panel.gameObject);
-        MissionMapTests.FillDeeper(panel.gameObject);
-        var card = (CogUpgradePanel)ScrollerScene.Get(panel, "m_CogUpgradePanel");
-        foreach (string stat in new[] { "m_StartingSpeedCogStats", "m_AccelerationCogStats", "m_BoostCogStats" })
-        {
-            var cogs = new List<CharacterCard.CogStat>();
-            for (int i = 0; i < 8; i++)
-            {
-                var cog = new CharacterCard.CogStat();
-                foreach (string part in new[] { "m_EmptyCog", "m_StatCog" })
-                {
-                    var renderer = new GameObject(stat + i + part).AddComponent<MeshRenderer>();
-                    renderer.transform.SetParent(card.transform, false);
-                    ScrollerScene.Set(cog, part, renderer);
-                }
-                cogs.Add(cog);
-            }
-            ScrollerScene.Set(card, stat, cogs);
-        }
+        object voice = Scenes.Get(TelraTia.Voiceovers.VoiceoverManager.Instance, "m_Current");
+        return voice != null ? ((Object)Scenes.Get(voice, "m_Resource")).name : null;
     }
 
     [Fact]
@@ -192,34 +147,33 @@ public class CardsAndTrackSelectTests : EngineTest
 
         // Tapping her face-up card opens the preview: her train, her voice line a second later, the edit-stats button.
         var anchor = view.GetComponentsInChildren<GGTScrollRowItemAnchor>(true).First(a => a.Card != null && a.Card.ID == GameEnums.eTrainIDs.LORVOLIA);
-        ((UIButton)ScrollerScene.Get(anchor, "m_ItemClickButton")).OnButtonFire();
+        ((UIButton)Scenes.Get(anchor, "m_ItemClickButton")).OnButtonFire();
         EngineHost.Wait(1.2f);
         Assert.True(overlay.gameObject.activeSelf);
         Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, overlay.PreviewTrain.TrainID);
         string line;
         Assert.True(GameConstants.TRAIN_IDS_TO_STORE_VO.TryGetValue(GameEnums.eTrainIDs.LORVOLIA, out line) || VOUtilities.TRAIN_IDS_TO_VO_NAME.TryGetValue(GameEnums.eTrainIDs.LORVOLIA, out line));
         Assert.Equal(line, CurrentVoiceLine());
-        var editStats = (UIButton)ScrollerScene.Get(overlay, "m_EditStatsButton");
+        var editStats = (UIButton)Scenes.Get(overlay, "m_EditStatsButton");
         Assert.True(editStats.gameObject.activeSelf);
         Assert.Empty(Debug.Errors);
 
         // Edit stats closes the preview and opens the stat panel.
-        LayOutStatPanelPrefab();
         Press(editStats);
         EngineHost.Wait(1f);
         Assert.False(overlay.gameObject.activeSelf);
         var panel = Object.FindObjectOfType<CharacterStatsEditablePanel>();
-        var proceed = (UIButton)ScrollerScene.Get(panel, "m_ProceedButton");
+        var proceed = (UIButton)Scenes.Get(panel, "m_ProceedButton");
         Assert.True(proceed.gameObject.activeSelf);
 
         // A tap on acceleration takes its cog off; the maxed starting speed won't take it; boost does.
-        Press((UIButton)ScrollerScene.Get(panel, "m_AccelerationButton"));
+        Press((UIButton)Scenes.Get(panel, "m_AccelerationButton"));
         Assert.Equal(0, data.CurrentAccelerationStat);
         Assert.False(proceed.gameObject.activeSelf);
-        Press((UIButton)ScrollerScene.Get(panel, "m_StartingSpeedButton"));
+        Press((UIButton)Scenes.Get(panel, "m_StartingSpeedButton"));
         Assert.Equal(maximum, data.CurrentStartingSpeedStat);
         Assert.False(proceed.gameObject.activeSelf);
-        Press((UIButton)ScrollerScene.Get(panel, "m_BoostButton"));
+        Press((UIButton)Scenes.Get(panel, "m_BoostButton"));
         Assert.Equal(1, data.CurrentBoostStat);
         Assert.True(proceed.gameObject.activeSelf);
         Assert.Empty(Debug.Errors);
@@ -235,8 +189,8 @@ public class CardsAndTrackSelectTests : EngineTest
         Assert.True(panel == null);
 
         // Her card in the collection shows the moved cog.
-        var cardCogs = (List<CharacterCard.CogStat>)ScrollerScene.Get(anchor.Card, "m_AccelerationCogStats");
-        var boostCogs = (List<CharacterCard.CogStat>)ScrollerScene.Get(anchor.Card, "m_BoostCogStats");
+        var cardCogs = (List<CharacterCard.CogStat>)Scenes.Get(anchor.Card, "m_AccelerationCogStats");
+        var boostCogs = (List<CharacterCard.CogStat>)Scenes.Get(anchor.Card, "m_BoostCogStats");
         Assert.False(cardCogs[0].StatCog.gameObject.activeSelf);
         Assert.True(boostCogs[0].StatCog.gameObject.activeSelf);
         Assert.Empty(Debug.Errors);
@@ -256,7 +210,7 @@ public class CardsAndTrackSelectTests : EngineTest
         EngineHost.Wait(2.5f);
         var card = Object.FindObjectOfType<CardCollectionView>().GetComponentsInChildren<GGTScrollRowItemAnchor>(true).First(a => a.Card != null && a.Card.ID == GameEnums.eTrainIDs.LORVOLIA).Card;
         Assert.Equal(CharacterCard.eCharacterEvolution.COPPER, card.CurrentEvolution);
-        var materials = (List<Material>)ScrollerScene.Get(card, "m_CachedMaterials");
+        var materials = (List<Material>)Scenes.Get(card, "m_CachedMaterials");
         Assert.NotEmpty(materials);
 
         // Enough cogs for silver: as the evolution sequence does, the card fades to white, evolves behind the
@@ -278,7 +232,7 @@ public class CardsAndTrackSelectTests : EngineTest
         Assert.Equal(0f, materials[0].GetFloat("_ColorOverrideAlpha"));
 
         // A stat rises to its maximum and no further, and falls no lower than empty.
-        var startingSpeed = (List<CharacterCard.CogStat>)ScrollerScene.Get(card, "m_StartingSpeedCogStats");
+        var startingSpeed = (List<CharacterCard.CogStat>)Scenes.Get(card, "m_StartingSpeedCogStats");
         Assert.Same(startingSpeed[maximum - 1].StatCog.transform, card.IncreaseStat(CharacterCard.eCharacterStat.STARTING_SPEED));
         Assert.True(startingSpeed[maximum - 1].StatCog.gameObject.activeSelf);
         Assert.Null(card.IncreaseStat(CharacterCard.eCharacterStat.STARTING_SPEED));

@@ -12,15 +12,7 @@ public class SelectionTests : EngineTest
     // The boot scene holds the flow's launcher and the main camera; the boot runs to the main menu and its intro.
     static void StartToMainMenu(string boughtPack = null)
     {
-        ScrollerScene.BootToTheFlow();
-        // The train prefabs' stunts, as the prefabs hold them.
-        foreach (string path in GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH.Values)
-        {
-            foreach (var body in Resources.Load<TrainVisual>(path).GetComponentsInChildren<TrainBodyAnimationController>(true))
-            {
-                ScrollerScene.Set(body, "m_PossibleStunts", new List<TrainBodyAnimationController.eStuntType> { TrainBodyAnimationController.eStuntType.FRONT_FLIP });
-            }
-        }
+        EngineHost.Boot("Boot", BootScene.Build);
         for (int i = 0; i < 40 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MAIN_MENU"); i++)
         {
             EngineHost.Wait(0.5f);
@@ -55,7 +47,7 @@ public class SelectionTests : EngineTest
 
     static Dictionary<string, object> Parameters(View view)
     {
-        return (Dictionary<string, object>)ScrollerScene.Get(view, "m_Parameters");
+        return (Dictionary<string, object>)Scenes.Get(view, "m_Parameters");
     }
 
     [Fact]
@@ -67,7 +59,7 @@ public class SelectionTests : EngineTest
         Press(Button(Object.FindObjectOfType<MainMenuView>(), "m_OnePlayerButton"));
         EngineHost.Wait(2f);
         Assert.Equal("PLAYER_SELECTION", Flow.CurrentView.Key);
-        Press((UIButton)ScrollerScene.Get(Object.FindObjectOfType<PlayerSelectionView>(), "m_BackButton"));
+        Press((UIButton)Scenes.Get(Object.FindObjectOfType<PlayerSelectionView>(), "m_BackButton"));
         EngineHost.Wait(1f);
         Assert.Equal("MAIN_MENU", Flow.CurrentView.Key);
 
@@ -76,8 +68,8 @@ public class SelectionTests : EngineTest
         EngineHost.Wait(2f);
         var view = Object.FindObjectOfType<PlayerSelectionView>();
         var scroller = view.GetComponentsInChildren<GGTCharacterScrollController>().Single();
-        var proceed = (UIButton)ScrollerScene.Get(view, "m_ProceedButton");
-        var store = (UIButton)ScrollerScene.Get(view, "m_StoreButton");
+        var proceed = (UIButton)Scenes.Get(view, "m_ProceedButton");
+        var store = (UIButton)Scenes.Get(view, "m_StoreButton");
 
         // The carousel settles on the first train, unlocked first: Proceed shows.
         EngineHost.Wait(1f);
@@ -86,7 +78,7 @@ public class SelectionTests : EngineTest
         Assert.False(store.gameObject.activeSelf);
 
         // The down arrow scrolls to the next train, locked and not on trial: Store shows in place of Proceed.
-        Press((UIButton)ScrollerScene.Get(scroller, "m_DownArrowButton"));
+        Press((UIButton)Scenes.Get(scroller, "m_DownArrowButton"));
         EngineHost.Wait(1f);
         var locked = scroller.TrainCard;
         Assert.False(locked.Unlocked);
@@ -108,10 +100,10 @@ public class SelectionTests : EngineTest
         Assert.Equal(locked.TrainID, scroller.TrainCard.TrainID);
 
         // Back to the first train; Proceed picks it and goes on to the mission map.
-        Press((UIButton)ScrollerScene.Get(scroller, "m_UpArrowButton"));
+        Press((UIButton)Scenes.Get(scroller, "m_UpArrowButton"));
         EngineHost.Wait(1f);
         Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, scroller.TrainCard.TrainID);
-        Press((UIButton)ScrollerScene.Get(view, "m_ProceedButton"));
+        Press((UIButton)Scenes.Get(view, "m_ProceedButton"));
         EngineHost.Wait(2f);
         Assert.Equal("MISSION_SELECTION", Flow.CurrentView.Key);
         Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, ApplicationServices.Instance.GameStatusService.TrainData1.TrainID);
@@ -120,15 +112,6 @@ public class SelectionTests : EngineTest
     [Fact]
     public void TwoPlayersPickTheirTrainsNotTheSameOneWhenTheConfigurationLocksItWithATrialTrainThenGoToTrackSelect()
     {
-        // The second player's scroller is the right-hand one, as the scene holds it.
-        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            foreach (var two in scene.GetRootGameObjects().SelectMany(r => r.GetComponentsInChildren<TwoPlayerSelectionView>(true)))
-            {
-                ScrollerScene.Set(ScrollerScene.Get(two, "m_P2SelectScrollCtrl_iPhone"), "m_IsPlayerOne", false);
-                ScrollerScene.Set(ScrollerScene.Get(two, "m_P2SelectScrollCtrl_iPad"), "m_IsPlayerOne", false);
-            }
-        };
         // A bought train frees two players; the remote configuration locks a train picked twice.
         StartToMainMenu(GameConstants.TRAIN_ID_TO_SINGLE_TRAIN_PACK[GameEnums.eTrainIDs.JAMES]);
         ABTestConfiguration.TWO_PLAYERS_LOCK_DUPLICATE_TRAIN = true;
@@ -136,8 +119,8 @@ public class SelectionTests : EngineTest
         EngineHost.Wait(3f);
         Assert.Equal("TWO_PLAYER_SELECTION", Flow.CurrentView.Key);
         var view = Object.FindObjectOfType<TwoPlayerSelectionView>();
-        var one = (GGTCharacterScrollController)ScrollerScene.Get(view, "m_P1SelectScrollCtrl");
-        var two = (GGTCharacterScrollController)ScrollerScene.Get(view, "m_P2SelectScrollCtrl");
+        var one = (GGTCharacterScrollController)Scenes.Get(view, "m_P1SelectScrollCtrl");
+        var two = (GGTCharacterScrollController)Scenes.Get(view, "m_P2SelectScrollCtrl");
         var status = ApplicationServices.Instance.GameStatusService;
 
         // Player one starts on the first unlocked train; player two, offered trials, on the first trial train.
@@ -147,25 +130,25 @@ public class SelectionTests : EngineTest
         Assert.True(ABTestConfiguration.IsTrainAvailableForTrial(trial));
 
         // Player one confirms; player two can't take the same train.
-        Press((UIButton)ScrollerScene.Get(one, "m_ProceedButton"));
+        Press((UIButton)Scenes.Get(one, "m_ProceedButton"));
         Assert.True(one.IsPlayerConfirmed);
         for (int i = 0; i < 5 && two.TrainCard.TrainID != GameEnums.eTrainIDs.LORVOLIA; i++)
         {
-            Press((UIButton)ScrollerScene.Get(two, "m_UpArrowButton"));
+            Press((UIButton)Scenes.Get(two, "m_UpArrowButton"));
             EngineHost.Wait(1f);
         }
         Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, two.TrainCard.TrainID);
-        Assert.False(((UIButton)ScrollerScene.Get(two, "m_ProceedButton")).gameObject.activeSelf);
+        Assert.False(((UIButton)Scenes.Get(two, "m_ProceedButton")).gameObject.activeSelf);
         two.SelectedItemClicked(two.GetComponentsInChildren<GGTScrollRowItemAnchor>().First(a => a.Card != null && a.Card.ID == GameEnums.eTrainIDs.LORVOLIA));
         Assert.False(two.IsPlayerConfirmed);
 
         // Player two picks the trial train: it is the trial in use; both confirmed, track select opens 1.5 s later.
         for (int i = 0; i < 5 && two.TrainCard.TrainID != trial; i++)
         {
-            Press((UIButton)ScrollerScene.Get(two, "m_DownArrowButton"));
+            Press((UIButton)Scenes.Get(two, "m_DownArrowButton"));
             EngineHost.Wait(1f);
         }
-        Press((UIButton)ScrollerScene.Get(two, "m_ProceedButton"));
+        Press((UIButton)Scenes.Get(two, "m_ProceedButton"));
         Assert.True(two.IsPlayerConfirmed);
         Assert.Equal(trial, status.TrialTrainInUse);
         Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, status.TrainData1.TrainID);
@@ -186,7 +169,7 @@ public class SelectionTests : EngineTest
 
     static bool WhistlePlays(CharacterPreview preview)
     {
-        var train = (TrainVisual)ScrollerScene.Get(preview, "m_ActiveTrain");
+        var train = (TrainVisual)Scenes.Get(preview, "m_ActiveTrain");
         return Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip == train.TrainSFXWhistle);
     }
 
@@ -204,7 +187,7 @@ public class SelectionTests : EngineTest
         var scroller = OpenSoloSelect();
 
         // The preview's touch area, at the right of the screen as the scene holds it.
-        var preview = (CharacterPreview)ScrollerScene.Get(scroller, "m_ChrPreview");
+        var preview = (CharacterPreview)Scenes.Get(scroller, "m_ChrPreview");
         var area = preview.gameObject.AddComponent<BoxCollider>();
         area.center = new Vector3(300f, 0f, 10f);
         area.size = new Vector3(300f, 300f, 1f);
@@ -228,15 +211,15 @@ public class SelectionTests : EngineTest
         Assert.True(WhistlePlays(preview));
 
         // On a locked train, 8 s on, a Lorvolia card wiggles in for a user who has not paid; tapping it scrolls to her.
-        var hint = (GGTCharacterSelectionLockedHint)ScrollerScene.Get(scroller, "m_CharacterSelectionLockedHint");
-        Press((UIButton)ScrollerScene.Get(scroller, "m_DownArrowButton"));
+        var hint = (GGTCharacterSelectionLockedHint)Scenes.Get(scroller, "m_CharacterSelectionLockedHint");
+        Press((UIButton)Scenes.Get(scroller, "m_DownArrowButton"));
         EngineHost.Wait(7.5f);
         Assert.False(scroller.TrainCard.Unlocked);
         Assert.False(hint.VisualAnchor.gameObject.activeSelf);
         EngineHost.Wait(1.5f);
         Assert.True(hint.VisualAnchor.gameObject.activeSelf);
         Assert.True(hint.VisualAnchor.localPosition.x < -100f);
-        Press((UIButton)ScrollerScene.Get(hint, "m_UIButton"));
+        Press((UIButton)Scenes.Get(hint, "m_UIButton"));
         EngineHost.Wait(1.5f);
         Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, scroller.TrainCard.TrainID);
         Assert.False(hint.VisualAnchor.gameObject.activeSelf);
@@ -245,11 +228,11 @@ public class SelectionTests : EngineTest
         // A user who bought a pack gets no hint.
         UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchaseForTests();
         TelraTia.StoreFront.StoreFrontUnityIAPUtility.Instance.Purchase("DaringDocksPack");
-        Press((UIButton)ScrollerScene.Get(Object.FindObjectOfType<PlayerSelectionView>(), "m_BackButton"));
+        Press((UIButton)Scenes.Get(Object.FindObjectOfType<PlayerSelectionView>(), "m_BackButton"));
         EngineHost.Wait(4f);
         scroller = OpenSoloSelect();
-        hint = (GGTCharacterSelectionLockedHint)ScrollerScene.Get(scroller, "m_CharacterSelectionLockedHint");
-        Press((UIButton)ScrollerScene.Get(scroller, "m_DownArrowButton"));
+        hint = (GGTCharacterSelectionLockedHint)Scenes.Get(scroller, "m_CharacterSelectionLockedHint");
+        Press((UIButton)Scenes.Get(scroller, "m_DownArrowButton"));
         EngineHost.Wait(10f);
         Assert.False(scroller.TrainCard.Unlocked);
         Assert.False(hint.VisualAnchor.gameObject.activeSelf);
@@ -274,18 +257,18 @@ public class SelectionTests : EngineTest
         EngineHost.Wait(3f);
         Assert.Equal("TWO_PLAYER_SELECTION", Flow.CurrentView.Key);
         var view = Object.FindObjectOfType<TwoPlayerSelectionView>();
-        var popup = (Transform)ScrollerScene.Get(view, "m_TrialContainer");
+        var popup = (Transform)Scenes.Get(view, "m_TrialContainer");
         Assert.True(popup.gameObject.activeSelf);
-        Assert.Equal("MULTIPLAYER_NO_MORE_TRIALS", ((LocalizedText)ScrollerScene.Get(view, "m_TrialLocalizedText")).m_LocalizedKey);
-        var video = ScrollerScene.Get(view, "m_MultiplayerVideoController");
-        Assert.True(((GameObject)ScrollerScene.Get(video, "m_VideoRendererGameObject")).activeSelf);
-        Assert.True(((UnityEngine.Video.VideoPlayer)ScrollerScene.Get(video, "m_VideoPlayer")).frame > 0);
-        Press((UIButton)ScrollerScene.Get(view, "m_TrialCloseButton"));
+        Assert.Equal("MULTIPLAYER_NO_MORE_TRIALS", ((LocalizedText)Scenes.Get(view, "m_TrialLocalizedText")).m_LocalizedKey);
+        var video = Scenes.Get(view, "m_MultiplayerVideoController");
+        Assert.True(((GameObject)Scenes.Get(video, "m_VideoRendererGameObject")).activeSelf);
+        Assert.True(((UnityEngine.Video.VideoPlayer)Scenes.Get(video, "m_VideoPlayer")).frame > 0);
+        Press((UIButton)Scenes.Get(view, "m_TrialCloseButton"));
         Assert.False(popup.gameObject.activeSelf);
         Assert.Empty(Debug.Errors);
 
         // Its button opens the store.
-        Press((UIButton)ScrollerScene.Get(view, "m_TrialButton"));
+        Press((UIButton)Scenes.Get(view, "m_TrialButton"));
         EngineHost.Wait(1.5f);
         Assert.Equal("STORE", Flow.CurrentView.Key);
     }

@@ -27,6 +27,10 @@ public static partial class Scenes
             {
                 case "GameRelatedInitializerView": Services(root); break;
                 case "MainMenuView": MainMenu(root); break;
+                case "PlayerSelectionView": PlayerSelection(root); break;
+                case "TwoPlayerSelectionView": TwoPlayerSelection(root); break;
+                case "TrackSelectionView": TrackSelection(root); break;
+                case "CardCollectionView": CardCollection(root); break;
             }
         }
     }

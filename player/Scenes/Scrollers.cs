@@ -1,0 +1,216 @@
+// The scroller scenes' content (solo and two-player select, track select, the card collection): each scroller's
+// shared parts (scroll data, clipping points, its touch area), its row prefab (one anchor a card, each with its
+// tap button) and the card prefabs' cogs, laid out in the main camera's units around the middle of the screen;
+// the views' buttons, arrows and slider in GUI units at their own places, away from the cards.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static partial class Scenes
+{
+    // Solo select: back at the top left, Proceed (or Store, for a locked train) at the bottom right, the arrows
+    // at the left.
+    static void PlayerSelection(GameObject root)
+    {
+        var view = root.GetComponent<PlayerSelectionView>();
+        Touchable(view, "m_BackButton", -450f, 320f, 100f, 100f);
+        Touchable(view, "m_ProceedButton", 420f, -300f, 160f, 100f);
+        Touchable(view, "m_StoreButton", 220f, -300f, 160f, 100f);
+        foreach (string field in new[] { "m_ChrSelectScrollCtrl_iPad", "m_ChrSelectScrollCtrl_iPhone" })
+        {
+            var scroller = (GGTCharacterScrollController)Get(view, field);
+            Scroller(scroller, 0f);
+            Touchable(scroller, "m_UpArrowButton", -420f, 150f, 100f, 100f);
+            Touchable(scroller, "m_DownArrowButton", -420f, -150f, 100f, 100f);
+        }
+    }
+
+    // Two-player select: player one's scroller on the left, player two's (not player one) on the right, each
+    // with its arrows and its Proceed, Cancel and Store below it.
+    static void TwoPlayerSelection(GameObject root)
+    {
+        var view = root.GetComponent<TwoPlayerSelectionView>();
+        Touchable(view, "m_BackButton", -450f, 320f, 100f, 100f);
+        Touchable(view, "m_TrackSelectionButton", 0f, -330f, 160f, 80f);
+        Touchable(view, "m_TrialButton", 0f, -200f, 160f, 80f);
+        Touchable(view, "m_TrialCloseButton", 300f, 250f, 80f, 80f);
+        foreach (string player in new[] { "P1", "P2" })
+        {
+            float side = player == "P1" ? -1f : 1f;
+            foreach (string device in new[] { "_iPad", "_iPhone" })
+            {
+                var scroller = (GGTCharacterScrollController)Get(view, "m_" + player + "SelectScrollCtrl" + device);
+                Set(scroller, "m_IsPlayerOne", player == "P1");
+                Scroller(scroller, side * 6f);
+                Touchable(scroller, "m_UpArrowButton", side * 460f, 150f, 80f, 80f);
+                Touchable(scroller, "m_DownArrowButton", side * 460f, -150f, 80f, 80f);
+                Touchable(scroller, "m_ProceedButton", side * 420f, -300f, 140f, 80f);
+                Touchable(scroller, "m_CancelButton", side * 420f, -300f, 140f, 80f);
+                Touchable(scroller, "m_StoreButton", side * 250f, -300f, 140f, 80f);
+            }
+        }
+    }
+
+    // Track select: the track cards' carousel, its arrows either side, back, Proceed and Store.
+    static void TrackSelection(GameObject root)
+    {
+        var view = root.GetComponent<TrackSelectionView>();
+        Touchable(view, "m_BackButton", -450f, 320f, 100f, 100f);
+        Touchable(view, "m_ProceedButton", 420f, -300f, 160f, 100f);
+        Touchable(view, "m_StoreButton", 220f, -300f, 160f, 100f);
+        var scroller = (GGTTrackScrollController)Get(view, "m_TrackSelectScrollCtrl");
+        Scroller(scroller, 0f);
+        Touchable(scroller, "m_LeftArrowButton", -440f, 0f, 100f, 100f);
+        Touchable(scroller, "m_RightArrowButton", 440f, 0f, 100f, 100f);
+    }
+
+    // The card collection: the cards' rows with their slider at the right, back at the top left; and the stat
+    // panel that a card's preview opens.
+    static void CardCollection(GameObject root)
+    {
+        var view = root.GetComponent<CardCollectionView>();
+        Touchable(view, "m_BackButton", -450f, 320f, 100f, 100f);
+        foreach (string field in new[] { "m_CardCollectionCtrl_iPad", "m_CardCollectionCtrl_iPhone" })
+        {
+            Scroller((GGTBaseScrollController)Get(view, field), 0f);
+        }
+        StatPanelPrefab();
+    }
+
+    // A scroller centred at x: a horizontal carousel of 4-unit rows (a vertical list of rows for the card
+    // collection) in a 12-unit window, its touch area over it, its row prefab.
+    static void Scroller(GGTBaseScrollController scroller, float x)
+    {
+        if (scroller is GGTTrackScrollController)
+        {
+            Set(scroller, "m_ScrollerType", GGTBaseScrollController.eScrollerTypes.TRACK_COLLECTION);
+        }
+        else if (scroller is GGTCardScrollController)
+        {
+            Set(scroller, "m_ScrollerType", GGTBaseScrollController.eScrollerTypes.CARD_COLLECTION);
+        }
+        var type = (GGTBaseScrollController.eScrollerTypes)Get(scroller, "m_ScrollerType");
+        bool vertical = type == GGTBaseScrollController.eScrollerTypes.CARD_COLLECTION;
+        var centre = new Vector3(x, 0f, 0f);
+        var items = (GGTScrollItemController)Get(scroller, "m_ScrollItemController");
+        Set(items, "m_ScrollData", Get(scroller, "m_ScrollData"));
+        Set(items, "m_IsVertical", vertical);
+        Set(items, "m_ScrollVelocity", 20f);
+        Set(items, "m_IsLoop", !vertical);
+        Vector3 axis = vertical ? Vector3.down : Vector3.right;
+        ((Transform)Get(items, "m_BeginClippingPoint")).position = centre - axis * 6f;
+        ((Transform)Get(items, "m_EndClippingPoint")).position = centre + axis * 6f;
+        // A list of rows rests with the middle of the screen between two rows, where a finger takes the list.
+        ((Transform)Get(items, "m_CenterPoint")).position = vertical ? centre - axis * 2f : centre;
+        var touch = (ScrollTouchController)Get(scroller, "m_ScrollTouchController");
+        Object.DestroyImmediate(((Component)Get(touch, "m_ScrollItemController")).gameObject);
+        Set(touch, "m_ScrollItemController", items);
+        touch.transform.position = centre;
+        touch.GetComponent<BoxCollider>().size = new Vector3(12f, 12f, 0.1f);
+        // The card collection's slider runs up and down at the right of the screen, behind the cards.
+        var slider = (CardCollectionUISlider)Get(scroller, "m_UISlider");
+        if (vertical && slider != null)
+        {
+            slider.m_IsHorizontal = false;
+            slider.transform.position = new Vector3(300f, 0f, 10f);
+            slider.GetComponent<BoxCollider>().size = new Vector3(40f, 600f, 1f);
+        }
+
+        // The row prefab: its own scroll item, its size, one anchor a card with the card's tap button in front.
+        var row = (GGTScrollRow)Get(scroller, "m_ScrollRowPrefab");
+        var rowItem = row.gameObject.AddComponent<GGTScrollDataItem>();
+        rowItem.m_GGTScrollRow = row;
+        Object.DestroyImmediate(row.m_scrollDataItem.gameObject);
+        row.m_scrollDataItem = rowItem;
+        var rowCollider = (BoxCollider)Get(scroller, "m_ScrollRowCollider");
+        rowCollider.size = new Vector3(vertical ? 12f : 4f, vertical ? 4f : 12f, 0.1f);
+        row.gameObject.AddComponent<BoxCollider>().size = rowCollider.size;
+        var anchors = (List<GGTScrollRowItemAnchor>)Get(row, "m_Anchors");
+        int perRow = (int)Get(scroller, "m_ItemsPerRow");
+        for (int i = 0; i < perRow; i++)
+        {
+            var anchor = new GameObject("Anchor" + i);
+            anchor.transform.SetParent(row.transform, false);
+            anchor.transform.localPosition = new Vector3((i - (perRow - 1) / 2f) * 4f, 0f, 0f);
+            var button = new GameObject("m_ItemClickButton").AddComponent<UIButton>();
+            button.transform.SetParent(anchor.transform, false);
+            button.transform.localPosition = new Vector3(0f, 0f, -0.5f);
+            button.gameObject.AddComponent<BoxCollider>().size = new Vector3(3f, 3f, 0.1f);
+            var anchorComponent = anchor.AddComponent<GGTScrollRowItemAnchor>();
+            Set(anchorComponent, "m_ItemClickButton", button);
+            anchors.Add(anchorComponent);
+        }
+        var trackCard = (TrackCard)Get(row, "m_TrackCard");
+        if (type != GGTBaseScrollController.eScrollerTypes.TRACK_COLLECTION)
+        {
+            // A row of character cards holds no track card.
+            Set(trackCard, "m_TrackImage", trackCard.gameObject.AddComponent<MeshRenderer>());
+            Object.DestroyImmediate(trackCard.gameObject);
+            Set(row, "m_TrackCard", null);
+        }
+        else
+        {
+            // A row of track cards holds no character card; the track card's image, title and name renderers.
+            Set(row, "m_ChrCardPrefab", null);
+            foreach (string part in new[] { "m_TrackImage", "m_TitleRenderer", "m_TrackNameRenderer" })
+            {
+                var renderer = new GameObject(part).AddComponent<MeshRenderer>();
+                renderer.transform.SetParent(trackCard.transform, false);
+                Set(trackCard, part, renderer);
+            }
+            foreach (string part in new[] { "m_BorderMaterial", "m_TitleMaterial", "m_MetalMaterial" })
+            {
+                Set(trackCard, part, new Material());
+            }
+            var video = new GameObject("m_TrackSelectionVideoController").AddComponent<TrackSelectionVideoController>();
+            video.transform.SetParent(trackCard.transform, false);
+            var videoRenderer = new GameObject("m_VideoRenderer").AddComponent<MeshRenderer>();
+            videoRenderer.transform.SetParent(video.transform, false);
+            Set(video, "m_VideoRenderer", videoRenderer);
+            Set(video, "m_VideoRendererGameObject", videoRenderer.gameObject);
+            Set(trackCard, "m_TrackSelectionVideoController", video);
+            var reversed = new GameObject("m_ReversedUIButton").AddComponent<UIToggleButton>();
+            reversed.transform.SetParent(trackCard.transform, false);
+            Set(trackCard, "m_ReversedUIButton", reversed);
+            var icon = new GameObject("m_ReversedIcon");
+            icon.transform.SetParent(reversed.transform, false);
+            icon.AddComponent<MeshRenderer>();
+            Set(trackCard, "m_ReversedIcon", icon.AddComponent<AlriLix>());
+        }
+        if (Get(row, "m_ChrCardPrefab") != null)
+        {
+            var card = Resources.Load<CharacterCard>("Prefabs/CharacterCard/CharacterCard");
+            Cogs(card);
+            Set(row, "m_ChrCardPrefab", card);
+        }
+        row.gameObject.SetActive(false);
+    }
+
+    // The stat panel's prefab: its parts, and its card's cogs.
+    static void StatPanelPrefab()
+    {
+        var panel = Resources.Load<CharacterStatsEditablePanel>("Prefabs/UI/CharacterStatsEditablePanel");
+        EngineHost.FillDeeper(panel.gameObject);
+        EngineHost.FillDeeper(panel.gameObject);
+        Cogs((Component)Get(panel, "m_CogUpgradePanel"));
+    }
+
+    // A card's row of empty and full cogs per stat, as many as a stat can hold (8, the stats' maximum).
+    static void Cogs(Component card)
+    {
+        foreach (string stat in new[] { "m_StartingSpeedCogStats", "m_AccelerationCogStats", "m_BoostCogStats" })
+        {
+            var cogs = (List<CharacterCard.CogStat>)Get(card, stat);
+            for (int i = cogs.Count; i < 8; i++)
+            {
+                var cog = new CharacterCard.CogStat();
+                foreach (string part in new[] { "m_EmptyCog", "m_StatCog" })
+                {
+                    var renderer = new GameObject(stat + i + part).AddComponent<MeshRenderer>();
+                    renderer.transform.SetParent(card.transform, false);
+                    Set(cog, part, renderer);
+                }
+                cogs.Add(cog);
+            }
+        }
+    }
+}
