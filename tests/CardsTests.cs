@@ -94,9 +94,9 @@ public class CardsTests : EngineTest
         float scrolled = firstRow.position.y;
         Assert.True(scrolled > near + 20f);
 
-        // A finger pulling the rows down beside the cards brings the slider back up.
+        // A finger pulling the rows down between two cards brings the slider back up.
         EngineHost.Wait(1f);
-        finger = new Vector2(712f, 384f);
+        finger = new Vector2(645f, 384f);
         SelectionTests.Finger(finger, TouchPhase.Began, Vector2.zero);
         for (int i = 0; i < 3; i++)
         {

@@ -76,8 +76,8 @@ public static partial class Scenes
         StatPanelPrefab();
     }
 
-    // A scroller centred at x: a horizontal carousel of 4-unit rows (a vertical list of rows for the card
-    // collection) in a 12-unit window, its touch area over it, its row prefab.
+    // A scroller centred at x: a horizontal carousel of 4-unit rows (a vertical list of 8-unit rows for the card
+    // collection) in a 12-unit window, its touch area over it (a finger takes it between the cards), its row prefab.
     static void Scroller(GGTBaseScrollController scroller, float x)
     {
         if (scroller is GGTTrackScrollController)
@@ -86,7 +86,9 @@ public static partial class Scenes
         }
         else if (scroller is GGTCardScrollController)
         {
+            // Three cards a row, as the collection's zoom places (left, middle, right) have them.
             Set(scroller, "m_ScrollerType", GGTBaseScrollController.eScrollerTypes.CARD_COLLECTION);
+            Set(scroller, "m_ItemsPerRow", 3);
         }
         var type = (GGTBaseScrollController.eScrollerTypes)Get(scroller, "m_ScrollerType");
         bool vertical = type == GGTBaseScrollController.eScrollerTypes.CARD_COLLECTION;
@@ -99,20 +101,25 @@ public static partial class Scenes
         Vector3 axis = vertical ? Vector3.down : Vector3.right;
         ((Transform)Get(items, "m_BeginClippingPoint")).position = centre - axis * 6f;
         ((Transform)Get(items, "m_EndClippingPoint")).position = centre + axis * 6f;
-        // A list of rows rests with the middle of the screen between two rows, where a finger takes the list.
-        ((Transform)Get(items, "m_CenterPoint")).position = vertical ? centre - axis * 2f : centre;
+        ((Transform)Get(items, "m_CenterPoint")).position = centre;
         var touch = (ScrollTouchController)Get(scroller, "m_ScrollTouchController");
         Object.DestroyImmediate(((Component)Get(touch, "m_ScrollItemController")).gameObject);
         Set(touch, "m_ScrollItemController", items);
         touch.transform.position = centre;
         touch.GetComponent<BoxCollider>().size = new Vector3(12f, 12f, 0.1f);
-        // The card collection's slider runs up and down at the right of the screen, behind the cards.
+        // The card collection's slider runs up and down at the right of the screen, behind the cards; the
+        // carousels have none.
         var slider = (CardCollectionUISlider)Get(scroller, "m_UISlider");
-        if (vertical && slider != null)
+        if (vertical)
         {
             slider.m_IsHorizontal = false;
             slider.transform.position = new Vector3(300f, 0f, 10f);
             slider.GetComponent<BoxCollider>().size = new Vector3(40f, 600f, 1f);
+        }
+        else
+        {
+            Object.DestroyImmediate(slider.gameObject);
+            Set(scroller, "m_UISlider", null);
         }
 
         // The row prefab: its own scroll item, its size, one anchor a card with the card's tap button in front.
@@ -122,7 +129,7 @@ public static partial class Scenes
         Object.DestroyImmediate(row.m_scrollDataItem.gameObject);
         row.m_scrollDataItem = rowItem;
         var rowCollider = (BoxCollider)Get(scroller, "m_ScrollRowCollider");
-        rowCollider.size = new Vector3(vertical ? 12f : 4f, vertical ? 4f : 12f, 0.1f);
+        rowCollider.size = new Vector3(vertical ? 12f : 4f, vertical ? 8f : 12f, 0.1f);
         row.gameObject.AddComponent<BoxCollider>().size = rowCollider.size;
         var anchors = (List<GGTScrollRowItemAnchor>)Get(row, "m_Anchors");
         int perRow = (int)Get(scroller, "m_ItemsPerRow");
@@ -134,7 +141,7 @@ public static partial class Scenes
             var button = new GameObject("m_ItemClickButton").AddComponent<UIButton>();
             button.transform.SetParent(anchor.transform, false);
             button.transform.localPosition = new Vector3(0f, 0f, -0.5f);
-            button.gameObject.AddComponent<BoxCollider>().size = new Vector3(3f, 3f, 0.1f);
+            button.gameObject.AddComponent<BoxCollider>().size = new Vector3(3f, vertical ? 7f : 3f, 0.1f);
             var anchorComponent = anchor.AddComponent<GGTScrollRowItemAnchor>();
             Set(anchorComponent, "m_ItemClickButton", button);
             anchors.Add(anchorComponent);
