@@ -186,11 +186,8 @@ public class SelectionTests : EngineTest
         CardsAndTrackSelectTests.StartToMainMenu();
         var scroller = OpenSoloSelect();
 
-        // The preview's touch area, at the right of the screen as the scene holds it.
+        // The preview's touch area is at the right of the screen.
         var preview = (CharacterPreview)Scenes.Get(scroller, "m_ChrPreview");
-        var area = preview.gameObject.AddComponent<BoxCollider>();
-        area.center = new Vector3(300f, 0f, 10f);
-        area.size = new Vector3(300f, 300f, 1f);
 
         // A drag to the right turns the train the other way from its slow spin; lifted away, it doesn't whistle.
         Vector2 finger = new Vector2(812f, 384f);

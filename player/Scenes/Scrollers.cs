@@ -8,7 +8,7 @@ using UnityEngine;
 public static partial class Scenes
 {
     // Solo select: back at the top left, Proceed (or Store, for a locked train) at the bottom right, the arrows
-    // at the left.
+    // at the left, the train's preview (its touch area) at the right.
     static void PlayerSelection(GameObject root)
     {
         var view = root.GetComponent<PlayerSelectionView>();
@@ -21,6 +21,9 @@ public static partial class Scenes
             Scroller(scroller, 0f);
             Touchable(scroller, "m_UpArrowButton", -420f, 150f, 100f, 100f);
             Touchable(scroller, "m_DownArrowButton", -420f, -150f, 100f, 100f);
+            var preview = ((Component)Get(scroller, "m_ChrPreview")).gameObject.AddComponent<BoxCollider>();
+            preview.center = new Vector3(300f, 0f, 10f);
+            preview.size = new Vector3(300f, 300f, 1f);
         }
     }
 
@@ -50,13 +53,15 @@ public static partial class Scenes
         }
     }
 
-    // Track select: the track cards' carousel, its arrows either side, back, Proceed and Store.
+    // Track select: the track cards' carousel, its arrows either side, back, Proceed and Store, and the blocker
+    // that covers the screen while a track's unlock plays.
     static void TrackSelection(GameObject root)
     {
         var view = root.GetComponent<TrackSelectionView>();
         Touchable(view, "m_BackButton", -450f, 320f, 100f, 100f);
         Touchable(view, "m_ProceedButton", 420f, -300f, 160f, 100f);
         Touchable(view, "m_StoreButton", 220f, -300f, 160f, 100f);
+        Touchable(view, "m_TouchBlocker", 0f, 0f, 1024f, 768f);
         var scroller = (GGTTrackScrollController)Get(view, "m_TrackSelectScrollCtrl");
         Scroller(scroller, 0f);
         Touchable(scroller, "m_LeftArrowButton", -440f, 0f, 100f, 100f);
