@@ -12,9 +12,7 @@ public static partial class Scenes
     static void PlayerSelection(GameObject root)
     {
         var view = root.GetComponent<PlayerSelectionView>();
-        Touchable(view, "m_BackButton", -450f, 320f, 100f, 100f);
-        Touchable(view, "m_ProceedButton", 420f, -300f, 160f, 100f);
-        Touchable(view, "m_StoreButton", 220f, -300f, 160f, 100f);
+        BackProceedAndStore(view);
         foreach (string field in new[] { "m_ChrSelectScrollCtrl_iPad", "m_ChrSelectScrollCtrl_iPhone" })
         {
             var scroller = (GGTCharacterScrollController)Get(view, field);
@@ -58,9 +56,7 @@ public static partial class Scenes
     static void TrackSelection(GameObject root)
     {
         var view = root.GetComponent<TrackSelectionView>();
-        Touchable(view, "m_BackButton", -450f, 320f, 100f, 100f);
-        Touchable(view, "m_ProceedButton", 420f, -300f, 160f, 100f);
-        Touchable(view, "m_StoreButton", 220f, -300f, 160f, 100f);
+        BackProceedAndStore(view);
         Touchable(view, "m_TouchBlocker", 0f, 0f, 1024f, 768f);
         var scroller = (GGTTrackScrollController)Get(view, "m_TrackSelectScrollCtrl");
         Scroller(scroller, 0f);
@@ -79,6 +75,14 @@ public static partial class Scenes
             Scroller((GGTBaseScrollController)Get(view, field), 0f);
         }
         StatPanelPrefab();
+    }
+
+    // A select view's back button at the top left, its Proceed (or Store, for what is locked) at the bottom right.
+    static void BackProceedAndStore(View view)
+    {
+        Touchable(view, "m_BackButton", -450f, 320f, 100f, 100f);
+        Touchable(view, "m_ProceedButton", 420f, -300f, 160f, 100f);
+        Touchable(view, "m_StoreButton", 220f, -300f, 160f, 100f);
     }
 
     // A scroller centred at x: a horizontal carousel of 4-unit rows (a vertical list of 8-unit rows for the card
