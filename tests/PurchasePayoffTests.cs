@@ -5,7 +5,6 @@ using TelraTia.PackDefinitionModule;
 using TelraTia.StoreFront;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -51,21 +50,9 @@ public class PurchasePayoffTests : EngineTest
         MissionMapTests.Boot();
         FlowManager.Instance.TriggerAction("GO_TO_SETTINGS");
         EngineHost.Frames(5);
-        SceneManager.sceneLoaded += LayOutPayoff;
         StoreBrowseTests.OpenStore(packName);
         EngineHost.Wait(3f);
         Assert.All(Object.FindObjectsOfType<StoreBuyButton>(), b => Assert.False(b.IsAgeGateEnabled));
-    }
-
-    static void LayOutPayoff(Scene scene, LoadSceneMode mode)
-    {
-        if (scene.name != "LorvoliaStoreView") return;
-        SceneManager.sceneLoaded -= LayOutPayoff;
-        var view = scene.GetRootGameObjects()[0].GetComponent<LorvoliaStoreView>();
-        var unlockAll = Object.Instantiate(Resources.Load<UnlockAllLorvoliaStoreBuyButton>("Prefabs/Store/UnlockAllBuyButton"));
-        unlockAll.transform.SetParent(RaceLayout.Get<UnlockallTriplePanelsVisualController>(view, "m_TriplePanelsController").transform, false);
-        unlockAll.GetComponentInChildren<StorePackController>().PackName = "UltimateBundle";
-        StoreBrowseTests.LayOutPreviewTracks(RaceLayout.Get<StorePayoff>(view, "m_StorePayoff").gameObject);
     }
 
     // Buys the pack through its button (the billing answering paid this once), then plays the payoff when the store

@@ -5,7 +5,6 @@ using TelraTia.PackDefinitionModule;
 using TelraTia.StoreFront;
 using TelraTia.Videos.VideoResources;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.Video;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -90,75 +89,15 @@ public class StoreBrowseTests : EngineTest
         return (LorvoliaStoreScrollDataItem)controller.ScrollData.ComponentList[controller.ScrollItemReferenceIndex[controller.SelectedIndex]];
     }
 
+    // The store as the flow opens it at the named pack; the Percy pack's data holds a video here.
     internal static void OpenStore(string packName)
     {
-        // The store pack prefab: its preview tracks, cards and box as the prefab holds them.
-        var pack = Resources.Load<LorvoliaStoreScrollDataItem>("Prefabs/Store/StorePack").gameObject;
-        // Its collider sets the packs' spacing in the scroll.
-        pack.AddComponent<BoxCollider>().size = new Vector3(400f, 300f, 1f);
-        // A preview track for the train of a pack (the store's packs hold one train at most); its buy button buys
-        // through the pack's own controller.
-        MissionMapTests.FillDeeper(pack);
-        var presentation = pack.GetComponent<LorvoliaStoreScrollDataItem>().StorePackPresentationController;
-        RaceLayout.Set(pack.GetComponent<LorvoliaStoreScrollDataItem>().BuyButton, "m_PackController", pack.GetComponent<LorvoliaStoreScrollDataItem>().StorePackController);
-        var track = new GameObject("m_StoreCharacterPreviewTrackController0");
-        track.transform.SetParent(presentation.transform, false);
-        presentation.StoreCharacterPreviewTrackControllers.Add(track.AddComponent<StoreCharacterPreviewTrackController>());
-        LayOutPreviewTracks(pack);
-        // A card anchor for a single train's pack.
-        RaceLayout.Get<List<Transform>>(presentation.StorePackCardsController, "m_CardAnchors").RemoveRange(1, 7);
-        // The Percy pack's data holds its video.
         var data = Resources.Load<StorePackScriptableObject>("ScriptableObjects/StorePackScriptableObject").GetStorePackData("PercyPack");
         var video = ScriptableObject.CreateInstance<VideoResource>();
         video.Clip = Resources.Load<VideoClip>("Videos/ChillyCastlePack");
         typeof(StorePackScriptableObject.StorePackData).GetField("m_VideoResource", FIELDS).SetValue(data, video);
 
-        SceneManager.sceneLoaded += LayOutStore;
         Flow.TriggerAction("GO_TO_STORE", new Dictionary<string, object> { { LorvoliaStoreView.SNAP_TO_PACK_KEY, packName } });
         EngineHost.Frames(5);
-    }
-
-    // The preview tracks under root (and the lists of parts they hold): each runs its rail pieces, 10 long,
-    // from its start anchor to its end anchor 60 further.
-    internal static void LayOutPreviewTracks(GameObject root)
-    {
-        MissionMapTests.FillLists(root);
-        MissionMapTests.FillDeeper(root);
-        MissionMapTests.FillLists(root);
-        MissionMapTests.FillDeeper(root);
-        foreach (var piece in root.GetComponentsInChildren<CharacterPreviewTrack>(true))
-        {
-            RaceLayout.Get<Transform>(piece, "m_EndAnchor").localPosition = new Vector3(10f, 0f, 0f);
-        }
-        foreach (var track in root.GetComponentsInChildren<StoreCharacterPreviewTrackController>(true))
-        {
-            RaceLayout.Get<List<CharacterPreviewTrack>>(track, "m_Tracks").RemoveRange(2, 6);
-            RaceLayout.Get<Transform>(track, "m_StartAnchor").localPosition = new Vector3(-30f, 0f, 0f);
-            RaceLayout.Get<Transform>(track, "m_EndAnchor").localPosition = new Vector3(30f, 0f, 0f);
-        }
-    }
-
-    // The store scene: its scroll controller is the store's own, over the view's scroll data.
-    static void LayOutStore(Scene scene, LoadSceneMode mode)
-    {
-        if (scene.name != "LorvoliaStoreView") return;
-        SceneManager.sceneLoaded -= LayOutStore;
-        var root = scene.GetRootGameObjects()[0];
-        var view = root.GetComponent<LorvoliaStoreView>();
-        var scrollData = RaceLayout.Get<LorvoliaStoreScrollData>(view, "m_ScrollData");
-        var plain = RaceLayout.Get<ScrollItemController>(view, "m_ScrollItemController");
-        var controller = plain.gameObject.AddComponent<LorvoliaStoreScrollItemController>();
-        Object.DestroyImmediate(plain);
-        typeof(LorvoliaStoreView).GetField("m_ScrollItemController", FIELDS).SetValue(view, controller);
-        MissionMapTests.FillDeeper(root);
-        typeof(ScrollItemController).GetField("m_ScrollData", FIELDS).SetValue(controller, scrollData);
-        foreach (var behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
-        {
-            for (var type = behaviour.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-            {
-                var field = type.GetField("m_ScrollData", FIELDS | BindingFlags.DeclaredOnly);
-                if (field != null && field.FieldType == typeof(ScrollData)) field.SetValue(behaviour, scrollData);
-            }
-        }
     }
 }

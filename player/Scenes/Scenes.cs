@@ -27,6 +27,8 @@ public static partial class Scenes
             {
                 case "GameRelatedInitializerView": Services(root); break;
                 case "MainMenuView": MainMenu(root); break;
+                case "LorvoliaStoreView": Store(root); break;
+                case "TelraTia.AgeGates.Legacy.Views.BirthYearAgeGateView": AgeGate(root); break;
             }
         }
     }

@@ -567,7 +567,7 @@ public class StorePackPresentationController : MonoBehaviour
 
     protected virtual void PlayNextTrainPresentation(VoiceoverResource voiceoverResource = null)
     {
-        if (m_IsActive && m_StoreCharacterPreviewTrackController.Count > m_CurrentTrainPresentationCount)
+        if (m_IsActive && m_TrainsDictionary.Count > m_CurrentTrainPresentationCount)
         {
             m_StoreCharacterPreviewTrackController[m_CurrentTrainPresentationIndex].m_OnPresentationDone += OnCurrentTrainPresentationDone;
             m_StoreCharacterPreviewTrackController[m_CurrentTrainPresentationIndex].MoveToPresentationAnchor();
@@ -577,7 +577,7 @@ public class StorePackPresentationController : MonoBehaviour
 
     protected virtual void MoveCurrentTrainToTrainAnchor()
     {
-        if (m_StoreCharacterPreviewTrackController.Count > m_CurrentTrainPresentationCount)
+        if (m_TrainsDictionary.Count > m_CurrentTrainPresentationCount)
         {
             m_StoreCharacterPreviewTrackController[m_CurrentTrainPresentationIndex].MoveToTrainAnchor();
             m_StorePackCardsController.RemoveFocus();
