@@ -1,7 +1,6 @@
 // Scene 0, the boot scene, as the player builds it in place of the scene file: the flow's launcher and the
 // game's two managed cameras (the world's "MainCamera", set back from the origin, and the orthographic "GUICamera",
-// 768 GUI units high, set back behind the depths at which the flow puts its popups and loading screen), kept across
-// the scenes the flow loads.
+// 768 GUI units high), kept across the scenes the flow loads.
 using UnityEngine;
 
 public static class BootScene
@@ -12,7 +11,6 @@ public static class BootScene
         var guiCamera = ManagedCamera("GUICamera");
         guiCamera.orthographic = true;
         guiCamera.orthographicSize = 384f;
-        guiCamera.transform.position = new Vector3(0f, 0f, -100f);
         new GameObject("FlowLauncher").AddComponent<FlowLauncher>();
         Scenes.Apply();
     }
