@@ -31,6 +31,8 @@ public static partial class Scenes
                 case "TwoPlayerSelectionView": TwoPlayerSelection(root); break;
                 case "TrackSelectionView": TrackSelection(root); break;
                 case "CardCollectionView": CardCollection(root); break;
+                case "LorvoliaStoreView": Store(root); break;
+                case "TelraTia.AgeGates.Legacy.Views.BirthYearAgeGateView": AgeGate(root); break;
             }
         }
     }
