@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -11,12 +10,6 @@ using Object = UnityEngine.Object;
 public class MissionMapTests : EngineTest
 {
     static FlowManager Flow { get { return FlowManager.Instance; } }
-
-    static readonly GameEnums.eTrackTypes[] ZONES =
-    {
-        GameEnums.eTrackTypes.FUNNEL_TUNNEL, GameEnums.eTrackTypes.DARING_DOCKS,
-        GameEnums.eTrackTypes.CHILLY_CASTLE, GameEnums.eTrackTypes.ROARING_FALLS
-    };
 
     [Fact]
     public void FirstMapShowsTheFunnelTunnelRivalOnlyAndItsZoneStartsTheRace()
@@ -122,7 +115,6 @@ public class MissionMapTests : EngineTest
         status.TrainAwaitingPayoff = GameEnums.eTrainIDs.LORVOLIA;
         status.CurrentMissionReward = 2;
 
-        SceneManager.sceneLoaded += LayOutPayoff;
         Flow.TriggerAction("GO_TO_CARD_EVOLUTION");
         EngineHost.Frames(5);
         Assert.Equal("CARD_EVOLUTION", Flow.CurrentView.Key);
@@ -130,7 +122,6 @@ public class MissionMapTests : EngineTest
 
         // The train turns into its card and the reward's cog pieces fly into its wheel (not yet full: no upgrade);
         // then the map comes back.
-        SceneManager.sceneLoaded += LayOutMap;
         EngineHost.Wait(30f);
         Assert.Equal(0, status.CurrentMissionReward);
         Assert.Equal(GameEnums.eTrainIDs.NONE, status.TrainAwaitingPayoff);
@@ -234,11 +225,9 @@ public class MissionMapTests : EngineTest
             var status = ApplicationServices.Instance.GameStatusService;
             status.TrainAwaitingPayoff = GameEnums.eTrainIDs.LORVOLIA;
             status.CurrentMissionReward = 2;
-            SceneManager.sceneLoaded += LayOutPayoff;
             Flow.TriggerAction("GO_TO_CARD_EVOLUTION");
             EngineHost.Frames(5);
             Assert.Equal("CARD_EVOLUTION", Flow.CurrentView.Key);
-            SceneManager.sceneLoaded += LayOutMap;
             for (int i = 0; i < 1200 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MISSION_SELECTION"); i++)
             {
                 EngineHost.Frame();
@@ -269,7 +258,6 @@ public class MissionMapTests : EngineTest
         data.SaveAll();
         int startingSpeed = data.CurrentStartingSpeedStat;
 
-        SceneManager.sceneLoaded += LayOutPayoff;
         Flow.TriggerAction("GO_TO_CARD_EVOLUTION", new Dictionary<string, object> { { CardEvolutionSceneView.FORCE_UPGRADE_KEY, true } });
         EngineHost.Frames(5);
         Assert.Equal(6, status.CurrentMissionReward);
@@ -285,7 +273,6 @@ public class MissionMapTests : EngineTest
         Assert.True(proceed.gameObject.activeSelf);
 
         // Proceed saves the stat and the cogs.
-        SceneManager.sceneLoaded += LayOutMap;
         Tap(proceed);
         return sequence;
     }
@@ -323,20 +310,6 @@ public class MissionMapTests : EngineTest
         }
     }
 
-    static void LayOutPayoff(Scene scene, LoadSceneMode mode)
-    {
-        if (scene.name != "CardEvolutionSceneView") return;
-        FillDeeper(scene.GetRootGameObjects()[0]);
-        FillLists(scene.GetRootGameObjects()[0]);
-        FillDeeper(scene.GetRootGameObjects()[0]);
-        FillDeeper(scene.GetRootGameObjects()[0]);
-        LayOutCards(scene.GetRootGameObjects()[0]);
-        // The tap hint pulses on the proceed (checkmark) button, shown and hidden with it.
-        var sequence = scene.GetRootGameObjects()[0].GetComponentInChildren<CogUpgradeSequence>(true);
-        RaceLayout.Get<TapPulseHint>(sequence, "m_TapPulseHint").transform.SetParent(RaceLayout.Get<UIButton>(sequence, "m_ProceedButton").transform, false);
-        SceneManager.sceneLoaded -= LayOutPayoff;
-    }
-
     internal static void Tap(UIButton button)
     {
         button.OnButtonDown();
@@ -353,69 +326,14 @@ public class MissionMapTests : EngineTest
             EngineHost.Frame();
         }
         EngineHost.Frames(3);
-
-        // The boot scene's services hold the evolution ramp textures of the cards.
-        var maps = new List<CharactersService.CardEvolutionTextureMap>();
-        foreach (CharacterCard.eCharacterEvolution evolution in Enum.GetValues(typeof(CharacterCard.eCharacterEvolution)))
-        {
-            var entry = new CharactersService.CardEvolutionTextureMap();
-            RaceLayout.Set(entry, "m_Evolution", evolution);
-            RaceLayout.Set(entry, "m_EvolutionRampTexturePath", "Textures/Cards/Ramp_" + evolution);
-            maps.Add(entry);
-        }
-        RaceLayout.Set(ApplicationServices.Instance.CharactersService, "m_CardEvolutionTextureMap", maps);
-        // The train visual prefabs, each with its train.
-        foreach (var pair in GameConstants.TRAIN_IDS_TO_TRAIN_VISUALS_PREFAB_PATH)
-        {
-            RaceLayout.Set(Resources.Load<TrainVisual>(pair.Value), "m_TrainID", pair.Key);
-        }
-        var cardPrefab = Resources.Load<CharacterCard>("Prefabs/CharacterCard/CharacterCard").gameObject;
-        LayOutCards(cardPrefab);
-        FillLists(cardPrefab);
-        FillDeeper(cardPrefab);
+        // The store tests that boot here show cards before the store's own scene content lays out the card prefab.
+        Scenes.CharacterCardPrefab();
     }
 
-    // Scene data deeper than the stand-in's filler goes (the particle systems of the attractors, the text meshes
-    // of the counters...): each behaviour of the scene, and each plain serialized part of it, is filled in its turn.
+    // For the store tests' own layouts: the engine host's filling of scene data deeper than the stand-in's filler goes.
     internal static void FillDeeper(GameObject root)
     {
-        const System.Reflection.BindingFlags STATIC = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-        Type serializer = typeof(GameObject).Assembly.GetType("UnityEngine.Serializer");
-        var fill = serializer.GetMethod("Fill", STATIC);
-        var fillPlain = serializer.GetMethod("FillPlain", STATIC);
-        var serializedFields = serializer.GetMethod("SerializedFields", STATIC);
-        foreach (var behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
-        {
-            fill.Invoke(null, new object[] { behaviour, 0 });
-            foreach (System.Reflection.FieldInfo field in (System.Reflection.FieldInfo[])serializedFields.Invoke(null, new object[] { behaviour.GetType() }))
-            {
-                object value = field.GetValue(behaviour);
-                if (value != null && !(value is Object) && !(value is string) && field.FieldType.IsClass && field.FieldType.IsDefined(typeof(SerializableAttribute), false))
-                {
-                    fillPlain.Invoke(null, new object[] { value, behaviour, 0 });
-                }
-            }
-        }
-    }
-
-    // A card as its prefab holds it: a row of empty and full cogs per stat.
-    static void LayOutCards(GameObject root)
-    {
-        foreach (var card in root.GetComponentsInChildren<CharacterCard>(true))
-        {
-            foreach (string stat in new[] { "m_StartingSpeedCogStats", "m_AccelerationCogStats", "m_BoostCogStats" })
-            {
-                var cogs = new List<CharacterCard.CogStat>();
-                for (int i = 0; i < 6; i++)
-                {
-                    var cog = new CharacterCard.CogStat();
-                    RaceLayout.Set(cog, "m_EmptyCog", Child<MeshRenderer>(card.gameObject, stat + "Empty" + i));
-                    RaceLayout.Set(cog, "m_StatCog", Child<MeshRenderer>(card.gameObject, stat + "Full" + i));
-                    cogs.Add(cog);
-                }
-                RaceLayout.Set(card, stat, cogs);
-            }
-        }
+        EngineHost.FillDeeper(root);
     }
 
     internal static void OpenMap(GameEnums.eTrainIDs trainId, Dictionary<string, object> parameters = null)
@@ -423,45 +341,7 @@ public class MissionMapTests : EngineTest
         var status = ApplicationServices.Instance.GameStatusService;
         status.GameMode = GameEnums.eGameModes.SINGLE_PLAYER;
         status.TrainData1 = status.TrainCollection.FindById(trainId);
-        SceneManager.sceneLoaded -= LayOutMap;
-        SceneManager.sceneLoaded += LayOutMap;
         Flow.TriggerAction("GO_TO_MISSION_SELECTION", parameters ?? new Dictionary<string, object> { { MissionSelectionView.FROM_PLAYER_SELECTION_KEY, true } });
         EngineHost.Frames(5);
-    }
-
-    // What the map scene holds: a zone per track, each with its anchor, border, highlights and button.
-    static void LayOutMap(Scene scene, LoadSceneMode mode)
-    {
-        if (scene.name != "MissionSelectionView") return;
-        var map = scene.GetRootGameObjects()[0].GetComponentInChildren<MissionMap>(true);
-        var anchors = new List<MissionMap.MissionAnchor>();
-        foreach (var track in ZONES)
-        {
-            var zone = new GameObject(track.ToString());
-            zone.transform.SetParent(map.transform, false);
-            anchors.Add(new MissionMap.MissionAnchor
-            {
-                m_TrackType = track,
-                m_TrackAnchor = Child<Transform>(zone, "m_TrackAnchor"),
-                m_ZoneBorder = Child<MeshRenderer>(zone, "m_ZoneBorder"),
-                m_SelectedHighlight = Child<Transform>(zone, "m_SelectedHighlight"),
-                m_SelectedZoneHighlight = Child<Transform>(zone, "m_SelectedZoneHighlight"),
-                m_Button = Child<UIButton>(zone, "m_Button"),
-            });
-        }
-        RaceLayout.Set(map, "m_SerializedMissionAnchors", anchors);
-        RaceLayout.Set(RaceLayout.Get<CardEvolutionSequence>(map, "m_CardEvolutionSequence"), "m_MissionMap", map);
-        FillDeeper(scene.GetRootGameObjects()[0]);
-        // The progress bar runs from its bottom anchor to its top anchor, 60 above.
-        RaceLayout.Get<Transform>(map.MissionMapUI, "m_ProgressBarTopAnchor").localPosition = new Vector3(0f, 60f, 0f);
-        LayOutCards(scene.GetRootGameObjects()[0]);
-        SceneManager.sceneLoaded -= LayOutMap;
-    }
-
-    static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        var child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child.GetComponent<T>() ?? child.AddComponent<T>();
     }
 }
