@@ -38,7 +38,10 @@ public static partial class Scenes
             anchors.Add(anchor);
         }
         Set(map, "m_SerializedMissionAnchors", anchors);
-        Set(Get(map, "m_CardEvolutionSequence"), "m_MissionMap", map);
+        // The card evolution sequence works on this map (not on one of its own that the filling gave it).
+        var sequence = (CardEvolutionSequence)Get(map, "m_CardEvolutionSequence");
+        UnityEngine.Object.DestroyImmediate(((MissionMap)Get(sequence, "m_MissionMap")).gameObject);
+        Set(sequence, "m_MissionMap", map);
         EngineHost.FillDeeper(root);
 
         // The progress bar runs from its bottom anchor to its top anchor, 60 above.
