@@ -33,6 +33,8 @@ public static partial class Scenes
                 case "CardCollectionView": CardCollection(root); break;
                 case "LorvoliaStoreView": Store(root); break;
                 case "TelraTia.AgeGates.Legacy.Views.BirthYearAgeGateView": AgeGate(root); break;
+                case "MissionSelectionView": MissionSelection(root); break;
+                case "CardEvolutionSceneView": CardEvolution(root); break;
             }
         }
     }

@@ -194,9 +194,7 @@ public static partial class Scenes
         }
         if (Get(row, "m_ChrCardPrefab") != null)
         {
-            var card = Resources.Load<CharacterCard>("Prefabs/CharacterCard/CharacterCard");
-            Cogs(card);
-            Set(row, "m_ChrCardPrefab", card);
+            Set(row, "m_ChrCardPrefab", CharacterCardPrefab());
         }
         row.gameObject.SetActive(false);
     }
@@ -207,26 +205,6 @@ public static partial class Scenes
         var panel = Resources.Load<CharacterStatsEditablePanel>("Prefabs/UI/CharacterStatsEditablePanel");
         EngineHost.FillDeeper(panel.gameObject);
         EngineHost.FillDeeper(panel.gameObject);
-        Cogs((Component)Get(panel, "m_CogUpgradePanel"));
-    }
-
-    // A card's row of empty and full cogs per stat, as many as a stat can hold (8, the stats' maximum).
-    static void Cogs(Component card)
-    {
-        foreach (string stat in new[] { "m_StartingSpeedCogStats", "m_AccelerationCogStats", "m_BoostCogStats" })
-        {
-            var cogs = (List<CharacterCard.CogStat>)Get(card, stat);
-            for (int i = cogs.Count; i < 8; i++)
-            {
-                var cog = new CharacterCard.CogStat();
-                foreach (string part in new[] { "m_EmptyCog", "m_StatCog" })
-                {
-                    var renderer = new GameObject(stat + i + part).AddComponent<MeshRenderer>();
-                    renderer.transform.SetParent(card.transform, false);
-                    Set(cog, part, renderer);
-                }
-                cogs.Add(cog);
-            }
-        }
+        Cogs((CharacterCard)Get(panel, "m_CogUpgradePanel"));
     }
 }

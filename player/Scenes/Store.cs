@@ -108,42 +108,4 @@ public static partial class Scenes
             Touchable(key, -160f + 100f * (slot % 5), slot < 5 ? 320f : 220f, 80f, 80f);
         }
     }
-
-    #region The character card prefab (the same as the mission map's: one copy stays when both join)
-
-    // The cogs a stat's row holds: the characters' stat maxima (ScriptableObjects/CharactersScriptableObject.json).
-    const int COGS_PER_STAT = 8;
-
-    // The character card prefab (laid out once: the prefab stays loaded).
-    public static CharacterCard CharacterCardPrefab()
-    {
-        var card = Resources.Load<CharacterCard>("Prefabs/CharacterCard/CharacterCard");
-        Cogs(card);
-        return card;
-    }
-
-    static void Cogs(CharacterCard card)
-    {
-        foreach (string stat in new[] { "m_StartingSpeedCogStats", "m_AccelerationCogStats", "m_BoostCogStats" })
-        {
-            var cogs = (List<CharacterCard.CogStat>)Get(card, stat);
-            for (int i = cogs.Count; i < COGS_PER_STAT; i++)
-            {
-                var cog = new CharacterCard.CogStat();
-                Set(cog, "m_EmptyCog", Child<MeshRenderer>(card.gameObject, stat + "Empty" + i));
-                Set(cog, "m_StatCog", Child<MeshRenderer>(card.gameObject, stat + "Full" + i));
-                cogs.Add(cog);
-            }
-        }
-    }
-
-    // A new child of the parent, holding the component.
-    static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        var child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child.GetComponent<T>() ?? child.AddComponent<T>();
-    }
-
-    #endregion
 }
