@@ -45,18 +45,18 @@ public class MenuTests : EngineTest
         Assert.False(ApplicationServices.Instance.GameStatusService.PlayMainMenuIntroAnimation);
         Assert.True(menu.transform.Find("m_CardCollectionHint/m_StarParticles").GetComponent<ParticleSystem>().isPlaying);
 
-        // Two players is locked until a train is bought: its popup opens over the menu; Close returns to it.
+        // Two players is locked until a train is bought: its popup opens over the menu; Close, touched, returns to it.
         Press(menu, "m_TwoPlayerButton");
         EngineHost.Frames(3);
         Assert.Equal("TWO_PLAYER_LOCKED_POPUP", Flow.CurrentView.Key);
-        Press(Object.FindObjectOfType<TwoPlayersLockedPopupView>(), "m_CloseButton");
+        SettingsHomeTests.Touch(Object.FindObjectOfType<TwoPlayersLockedPopupView>().transform.Find("m_CloseButton"));
         EngineHost.Frames(3);
         Assert.Equal("MAIN_MENU", Flow.CurrentView.Key);
 
         // Store from the popup closes it and opens the store.
         Press(menu, "m_TwoPlayerButton");
         EngineHost.Frames(3);
-        Press(Object.FindObjectOfType<TwoPlayersLockedPopupView>(), "m_StoreButton");
+        SettingsHomeTests.Touch(Object.FindObjectOfType<TwoPlayersLockedPopupView>().transform.Find("m_StoreButton"));
         EngineHost.Wait(1f);
         Assert.Equal("STORE", Flow.CurrentView.Key);
     }

@@ -1,64 +1,52 @@
-using TelraTia.BelnoTra;
+using TelraTia.Settings.Configurations;
 using TelraTia.Settings.Views;
+using TelraTia.Settings.Views.Sections;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The settings header's Home button, touched as a finger would.
+// The settings screen's Home button and toggles, touched as a finger would.
 public class SettingsHomeTests : EngineTest
 {
     static FlowManager Flow { get { return FlowManager.Instance; } }
 
-    public override void Dispose()
+    // A finger down then up on the target's collider, where the GUI camera shows it.
+    internal static void Touch(Component target)
     {
-        SceneManager.sceneLoaded -= LayOutSettingsScene;
-        base.Dispose();
+        Vector2 point = CameraManager.Instance.GUICamera.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center);
+        Input.AddTouch(0, point, TouchPhase.Began, Vector2.zero);
+        EngineHost.Frame();
+        Input.AddTouch(0, point, TouchPhase.Ended, Vector2.zero);
+        EngineHost.Frames(3);
     }
 
-    // What the settings scene holds: its header, whose Home button is a touchable BelnoTra button.
-    static void LayOutSettingsScene(Scene scene, LoadSceneMode mode)
+    static SettingsView OpenSettings()
     {
-        if (scene.name != "SettingsView")
-        {
-            return;
-        }
-        var header = Resources.Load<SettingsHeader>("Header");
-        var home = header.transform.Find("m_HomeButtonFlowEffect").gameObject;
-        home.AddComponent<BoxCollider>();
-        home.AddComponent<BUIButton>();
-        Object.Instantiate(header, scene.GetRootGameObjects()[0].transform);
+        CardsAndTrackSelectTests.StartToMainMenu();
+        Assert.True(Flow.TriggerAction("GO_TO_SETTINGS"));
+        EngineHost.Frames(3);
+        Assert.Equal("SETTINGS", Flow.CurrentView.Key);
+        return Object.FindObjectOfType<SettingsView>();
     }
 
     [Fact]
     public void HomeButtonTouchedGoesBackToTheMainMenu()
     {
-        // The GUI camera of the boot scene.
-        var guiCamera = new GameObject("GUICamera");
-        guiCamera.SetActive(false);
-        var camera = guiCamera.AddComponent<Camera>();
-        camera.orthographic = true;
-        guiCamera.transform.position = new Vector3(0f, 0f, -10f);
-        guiCamera.AddComponent<ManagedCamera>().m_CameraName = "GUICamera";
-        guiCamera.SetActive(true);
-
-        SceneManager.sceneLoaded += LayOutSettingsScene;
-        Flow.Initialize("XML/SettingsHomeTestFlow", "MAIN_MENU");
-        Flow.Launch();
-        EngineHost.Frames(3);
-        Assert.True(Flow.TriggerAction("GO_TO_SETTINGS"));
-        EngineHost.Frames(3);
-        Assert.Equal("SETTINGS", Flow.CurrentView.Key);
-
-        // A finger down then up on Home.
-        var home = Object.FindObjectOfType<SettingsHeader>().transform.Find("m_HomeButtonFlowEffect");
-        Vector2 point = camera.WorldToScreenPoint(home.position);
-        Input.AddTouch(0, point, TouchPhase.Began, Vector2.zero);
-        EngineHost.Frame();
-        Input.AddTouch(0, point, TouchPhase.Ended, Vector2.zero);
-        EngineHost.Frames(3);
+        Touch(OpenSettings().GetComponentInChildren<SettingsHeader>().transform.Find("m_HomeButtonFlowEffect"));
 
         Assert.Equal("MAIN_MENU", Flow.CurrentView.Key);
         Assert.Null(Object.FindObjectOfType<SettingsView>());
+    }
+
+    [Fact]
+    public void AToggleTouchedSavesItsPreference()
+    {
+        var toggle = OpenSettings().GetComponentInChildren<SoundEffectsSection>().transform.Find("m_ToggleSwitch");
+        Assert.True(UserPreferences.SoundEffectsEnabled);
+
+        Touch(toggle);
+        Assert.False(UserPreferences.SoundEffectsEnabled);
+        Touch(toggle);
+        Assert.True(UserPreferences.SoundEffectsEnabled);
     }
 }

@@ -3,12 +3,10 @@ using System.Linq;
 using System.Reflection;
 using TelraTia.BelnoTra;
 using TelraTia.Settings.Configurations;
-using TelraTia.Settings.Initialization;
 using TelraTia.Settings.Views;
 using TelraTia.Settings.Views.Sections;
 using TelraTia.Utilities;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -113,50 +111,19 @@ public class SettingsTests : EngineTest
 
     public override void Dispose()
     {
-        SceneManager.sceneLoaded -= LayOutSettingsScene;
         ResetStatics(typeof(ValidatedTime));
         base.Dispose();
     }
 
     // ----- Settings screen ----- //
 
+    // The settings scene as the project's scene content lays it out.
     SettingsView OpenSettings()
     {
-        // The game's switch-side row is one of the configuration's custom rows.
-        var switchRow = Prefab<SwitchPlayerSideSection>("Row02_SwitchPlayerSide", "SWITCH_PLAYER_SIDE");
-        SettingsInitializer.Configuration.CustomButtons.Add(switchRow.gameObject);
-
-        SceneManager.sceneLoaded -= LayOutSettingsScene;
-        SceneManager.sceneLoaded += LayOutSettingsScene;
+        Scenes.Apply();
         Flow.Launch("XML/Flow", "SETTINGS", false);
         EngineHost.Frames(3);
         return Object.FindObjectOfType<SettingsView>();
-    }
-
-    // What the settings scene holds: its header and version, and the rows of its content.
-    static void LayOutSettingsScene(Scene scene, LoadSceneMode mode)
-    {
-        if (scene.name != "SettingsView")
-        {
-            return;
-        }
-        var view = scene.GetRootGameObjects()[0].transform;
-        var content = view.Find("m_Content");
-        Object.Instantiate(Prefab<SettingsHeader>("Header", null), view);
-        Object.Instantiate(Prefab<SoundEffectsSection>("Row00_SoundEffects", "SOUND_EFFECTS"), content);
-        Object.Instantiate(Prefab<VoiceoversSection>("Row01_Voiceovers", "VOICEOVERS"), content);
-        Object.Instantiate(Prefab<SettingsSection>("Row02_Store", "STORE"), content);
-        Object.Instantiate(Prefab<SettingsVersionText>("Version", null), view);
-    }
-
-    static T Prefab<T>(string name, string sectionId) where T : Component
-    {
-        var prefab = Resources.Load<T>(name);
-        if (sectionId != null)
-        {
-            typeof(SettingsSection).GetField("m_SectionId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab, sectionId);
-        }
-        return prefab;
     }
 
     static string Text(Component view, string path)

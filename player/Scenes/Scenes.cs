@@ -27,6 +27,8 @@ public static partial class Scenes
             {
                 case "GameRelatedInitializerView": Services(root); break;
                 case "MainMenuView": MainMenu(root); break;
+                case "SettingsView": Settings(root); break;
+                case "TwoPlayersLockedPopupView": TwoPlayersLockedPopup(root); break;
             }
         }
     }

@@ -1,13 +1,13 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace TelraTia.BelnoTra
 {
     /// <summary>
-    /// An on/off switch. Each time it is flipped, its listeners hear the new value.
+    /// An on/off switch: a BelnoTra button that flips when it is released. Each time it is flipped, its listeners hear
+    /// the new value.
     /// </summary>
-    public class BUIToggleSwitch : Selectable
+    public class BUIToggleSwitch : BUIButton
     {
         [SerializeField] private bool m_IsOn = false;
 
@@ -28,6 +28,11 @@ namespace TelraTia.BelnoTra
                     }
                 }
             }
+        }
+
+        private void Awake()
+        {
+            Released += button => isOn = !isOn;
         }
     }
 }

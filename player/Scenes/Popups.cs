@@ -1,0 +1,26 @@
+// The popups over the main menu: the locked two-player popup's Store and Close buttons, each with its collider.
+// The flow puts a popup over one view at its popup depth, toward the GUI camera; the camera, at the boot scene's
+// origin, sees from there on, so the buttons sit that far back in the popup, level with the menu's buttons. Clear of
+// those at rest; where an idle punch grows them over a popup button, the popup's button comes first (its touch
+// priority, above the menu's).
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static void TwoPlayersLockedPopup(GameObject root)
+    {
+        var view = root.GetComponent<TwoPlayersLockedPopupView>();
+        PopupButton(view, "m_StoreButton", 0f, -260f, 240f, 90f);
+        PopupButton(view, "m_CloseButton", 300f, 220f, 90f, 90f);
+    }
+
+    // A popup's button, its touch priority set as its scene holds it before it registers for touches.
+    static void PopupButton(Component owner, string field, float x, float y, float width, float height)
+    {
+        var button = (UIButton)Touchable(owner, field, x, y, width, height);
+        button.transform.localPosition = new Vector3(x, y, -(FlowManager.POPUP_DEPTH + FlowManager.POPUP_DEPTH_OFFSET));
+        button.enabled = false;
+        Set(button, "m_TouchPriority", TouchHandler.Priority.Interface5);
+        button.enabled = true;
+    }
+}

@@ -1,0 +1,47 @@
+// The settings scene's content: its header (the title and the Home button), the rows of its sections (sound effects,
+// voiceovers, and the store, which the configuration leaves off), the version line, and the switch-side row that the
+// game's configuration adds to the list as its third. The Home button and each row's toggle hold their colliders.
+using TelraTia.BelnoTra;
+using TelraTia.Settings.Initialization;
+using TelraTia.Settings.Views;
+using TelraTia.Settings.Views.Sections;
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static void Settings(GameObject root)
+    {
+        var customRows = SettingsInitializer.Configuration.CustomButtons;
+        if (customRows.Count == 0)
+        {
+            customRows.Add(SettingsRow<SwitchPlayerSideSection>("Row02_SwitchPlayerSide", "SWITCH_PLAYER_SIDE", 2).gameObject);
+        }
+
+        var header = Resources.Load<SettingsHeader>("Header");
+        var home = (FlowButtonEffect)Get(header, "m_HomeButtonFlowEffect");
+        if (home.GetComponent<BUIButton>() == null)
+        {
+            home.gameObject.AddComponent<BUIButton>();
+        }
+        Touchable(home, -440f, 320f, 120f, 100f);
+        Object.Instantiate(header, root.transform);
+
+        Transform content = root.transform.Find("m_Content");
+        Object.Instantiate(SettingsRow<SoundEffectsSection>("Row00_SoundEffects", "SOUND_EFFECTS", 0), content);
+        Object.Instantiate(SettingsRow<VoiceoversSection>("Row01_Voiceovers", "VOICEOVERS", 1), content);
+        Object.Instantiate(SettingsRow<SettingsSection>("Row02_Store", "STORE", 3), content);
+        Object.Instantiate(Resources.Load<SettingsVersionText>("Version"), root.transform);
+    }
+
+    // A row of the settings list: its section, and its toggle, if it has one, at the right of the row's place.
+    static T SettingsRow<T>(string path, string sectionId, int place) where T : SettingsSection
+    {
+        T row = Resources.Load<T>(path);
+        Set(row, "m_SectionId", sectionId);
+        foreach (BUIToggleSwitch toggle in row.GetComponentsInChildren<BUIToggleSwitch>(true))
+        {
+            Touchable(toggle, 300f, 180f - 120f * place, 160f, 80f);
+        }
+        return row;
+    }
+}
