@@ -96,12 +96,12 @@ public class CardsTests : EngineTest
 
         // A finger pulling the rows down between two cards brings the slider back up.
         EngineHost.Wait(1f);
-        finger = new Vector2(645f, 384f);
+        finger = new Vector2(612f, 384f);
         SelectionTests.Finger(finger, TouchPhase.Began, Vector2.zero);
         for (int i = 0; i < 3; i++)
         {
-            finger.y -= 2f;
-            SelectionTests.Finger(finger, TouchPhase.Moved, new Vector2(0f, -2f));
+            finger.y -= 40f;
+            SelectionTests.Finger(finger, TouchPhase.Moved, new Vector2(0f, -40f));
         }
         Assert.True(firstRow.position.y < scrolled);
         Assert.True(slider.CurrentValue > 0.5f);

@@ -10,6 +10,9 @@ using UnityEngine.SceneManagement;
 
 public static partial class Scenes
 {
+    // The layer of the menus' objects, which only the GUI camera sees.
+    public const string GUI_LAYER = "GUI";
+
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
     // The boot scene's builder calls this: each scene loaded after it gets its content.
@@ -35,6 +38,12 @@ public static partial class Scenes
                 case "TelraTia.AgeGates.Legacy.Views.BirthYearAgeGateView": AgeGate(root); break;
                 case "MissionSelectionView": MissionSelection(root); break;
                 case "CardEvolutionSceneView": CardEvolution(root); break;
+                case "SettingsView": Settings(root); break;
+                case "TwoPlayersLockedPopupView": TwoPlayersLockedPopup(root); break;
+            }
+            if (root.GetComponent<View>() != null && root.GetComponent<GameSceneView>() == null)
+            {
+                GenericFunctions.SetLayerRecursively(root, LayerMask.NameToLayer(GUI_LAYER));
             }
         }
     }

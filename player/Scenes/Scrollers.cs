@@ -1,7 +1,7 @@
 // The scroller scenes' content (solo and two-player select, track select, the card collection): each scroller's
 // shared parts (scroll data, clipping points, its touch area), its row prefab (one anchor a card, each with its
-// tap button) and the card prefabs' cogs, laid out in the main camera's units around the middle of the screen;
-// the views' buttons, arrows and slider in GUI units at their own places, away from the cards.
+// tap button) and the card prefabs' cogs, around the middle of the screen; the views' buttons, arrows and slider at
+// their own places, away from the cards. All in GUI units.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -41,7 +41,7 @@ public static partial class Scenes
             {
                 var scroller = (GGTCharacterScrollController)Get(view, "m_" + player + "SelectScrollCtrl" + device);
                 Set(scroller, "m_IsPlayerOne", player == "P1");
-                Scroller(scroller, side * 6f);
+                Scroller(scroller, side * 300f);
                 Touchable(scroller, "m_UpArrowButton", side * 460f, 150f, 80f, 80f);
                 Touchable(scroller, "m_DownArrowButton", side * 460f, -150f, 80f, 80f);
                 Touchable(scroller, "m_ProceedButton", side * 420f, -300f, 140f, 80f);
@@ -85,8 +85,9 @@ public static partial class Scenes
         Touchable(view, "m_StoreButton", 220f, -300f, 160f, 100f);
     }
 
-    // A scroller centred at x: a horizontal carousel of 4-unit rows (a vertical list of 8-unit rows for the card
-    // collection) in a 12-unit window, its touch area over it (a finger takes it between the cards), its row prefab.
+    // A scroller centred at x: a horizontal carousel of rows 200 wide (a vertical list of rows 400 high for the card
+    // collection) in a window 600 across, its touch area over it (a finger takes it between the cards; clear of the
+    // card collection's slider), its row prefab.
     static void Scroller(GGTBaseScrollController scroller, float x)
     {
         if (scroller is GGTTrackScrollController)
@@ -105,17 +106,16 @@ public static partial class Scenes
         var items = (GGTScrollItemController)Get(scroller, "m_ScrollItemController");
         Set(items, "m_ScrollData", Get(scroller, "m_ScrollData"));
         Set(items, "m_IsVertical", vertical);
-        Set(items, "m_ScrollVelocity", 20f);
         Set(items, "m_IsLoop", !vertical);
         Vector3 axis = vertical ? Vector3.down : Vector3.right;
-        ((Transform)Get(items, "m_BeginClippingPoint")).position = centre - axis * 6f;
-        ((Transform)Get(items, "m_EndClippingPoint")).position = centre + axis * 6f;
+        ((Transform)Get(items, "m_BeginClippingPoint")).position = centre - axis * 300f;
+        ((Transform)Get(items, "m_EndClippingPoint")).position = centre + axis * 300f;
         ((Transform)Get(items, "m_CenterPoint")).position = centre;
         var touch = (ScrollTouchController)Get(scroller, "m_ScrollTouchController");
         Object.DestroyImmediate(((Component)Get(touch, "m_ScrollItemController")).gameObject);
         Set(touch, "m_ScrollItemController", items);
         touch.transform.position = centre;
-        touch.GetComponent<BoxCollider>().size = new Vector3(12f, 12f, 0.1f);
+        touch.GetComponent<BoxCollider>().size = new Vector3(vertical ? 550f : 600f, 600f, 1f);
         // The card collection's slider runs up and down at the right of the screen, behind the cards; the
         // carousels have none.
         var slider = (CardCollectionUISlider)Get(scroller, "m_UISlider");
@@ -138,7 +138,7 @@ public static partial class Scenes
         Object.DestroyImmediate(row.m_scrollDataItem.gameObject);
         row.m_scrollDataItem = rowItem;
         var rowCollider = (BoxCollider)Get(scroller, "m_ScrollRowCollider");
-        rowCollider.size = new Vector3(vertical ? 12f : 4f, vertical ? 8f : 12f, 0.1f);
+        rowCollider.size = new Vector3(vertical ? 600f : 200f, vertical ? 400f : 600f, 1f);
         row.gameObject.AddComponent<BoxCollider>().size = rowCollider.size;
         var anchors = (List<GGTScrollRowItemAnchor>)Get(row, "m_Anchors");
         int perRow = (int)Get(scroller, "m_ItemsPerRow");
@@ -146,11 +146,11 @@ public static partial class Scenes
         {
             var anchor = new GameObject("Anchor" + i);
             anchor.transform.SetParent(row.transform, false);
-            anchor.transform.localPosition = new Vector3((i - (perRow - 1) / 2f) * 4f, 0f, 0f);
+            anchor.transform.localPosition = new Vector3((i - (perRow - 1) / 2f) * 200f, 0f, 0f);
             var button = new GameObject("m_ItemClickButton").AddComponent<UIButton>();
             button.transform.SetParent(anchor.transform, false);
-            button.transform.localPosition = new Vector3(0f, 0f, -0.5f);
-            button.gameObject.AddComponent<BoxCollider>().size = new Vector3(3f, vertical ? 7f : 3f, 0.1f);
+            button.transform.localPosition = new Vector3(0f, 0f, -1f);
+            button.gameObject.AddComponent<BoxCollider>().size = new Vector3(150f, vertical ? 350f : 150f, 1f);
             var anchorComponent = anchor.AddComponent<GGTScrollRowItemAnchor>();
             Set(anchorComponent, "m_ItemClickButton", button);
             anchors.Add(anchorComponent);
