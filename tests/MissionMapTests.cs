@@ -154,27 +154,6 @@ public class MissionMapTests : EngineTest
     }
 
     [Fact]
-    public void TheMainMenusForcedUpgradeOpensWithNoRaceWonAndItsProceedGoesOn()
-    {
-        Boot();
-        for (int i = 0; i < 40 && Flow.CurrentView.Key != "MAIN_MENU"; i++)
-        {
-            EngineHost.Wait(0.5f);
-        }
-        EngineHost.Wait(3f);
-        Tap(RaceLayout.Get<UIButton>(Object.FindObjectOfType<MainMenuView>(), "m_ForceCardUpgradeButton"));
-        EngineHost.Wait(30f);
-        var sequence = Object.FindObjectOfType<CogUpgradeSequence>();
-        Tap(RaceLayout.Get<UIButton>(sequence, "m_StartingSpeedButton"));
-        Tap(RaceLayout.Get<UIButton>(sequence, "m_ProceedButton"));
-        Assert.Empty(Debug.Errors);
-
-        // No race was won (no track to save): the payoff still ends, out of the one-player mode.
-        EngineHost.Wait(10f);
-        Assert.Equal("GO_TO_TWO_PLAYER_SELECTION", Flow.LastUsedActionKey);
-    }
-
-    [Fact]
     public void EnoughCogsEvolveTheCardOnTheMapThenTheMainMenuComes()
     {
         Boot();

@@ -549,12 +549,9 @@ public class CogUpgradeSequence : MonoBehaviour
 	
 	protected void OnProceedPressed()
 	{
-		// Save the track in which you won (none when the upgrade was forced from the main menu).
-		if (ApplicationServices.Instance.GameStatusService.TrackData != null)
-		{
-			SaveManager.Instance.Save(MissionMap.GetFormattedSaveKey(m_Card.ID, "_RecentlyDefeatedTrack"),
-			                          (int)ApplicationServices.Instance.GameStatusService.TrackData.TrackTypeID);
-		}
+		// Save the track in which you won.
+		SaveManager.Instance.Save(MissionMap.GetFormattedSaveKey(m_Card.ID, "_RecentlyDefeatedTrack"),
+		                          (int)ApplicationServices.Instance.GameStatusService.TrackData.TrackTypeID);
 
 		int cogPiecesAwarded = ApplicationServices.Instance.GameStatusService.CurrentMissionReward;
 		ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(m_Card.ID).CogPiecesCollected += cogPiecesAwarded;
