@@ -372,48 +372,10 @@ public class MoreVfxTests : EngineTest
         Assert.Null(loaders[PropGroupController.ePropTier.Tier3].PropGroup);
     }
 
-    // The race scene's services as their scene holds them, cameras and race phases included, and the track's dolly
-    // cameras (as RaceSceneTests lays them out for a track scene).
-    static void LayOutGameSceneServicesPrefab()
-    {
-        var servicesPrefab = Resources.Load<GameSceneServices>("GameSceneServices");
-        var context = servicesPrefab.RaceController.RaceContext.gameObject;
-        foreach (var state in new[] { System.Tuple.Create("NONE", typeof(RaceNoneState), ""), System.Tuple.Create("INIT", typeof(RaceInitState), "PREVIEW"),
-            System.Tuple.Create("PREVIEW", typeof(RacePreviewState), "START"), System.Tuple.Create("START", typeof(RaceStartState), "RACING"),
-            System.Tuple.Create("RACING", typeof(RaceRacingState), ""), System.Tuple.Create("END", typeof(RaceEndState), "") })
-        {
-            var raceState = (RaceBaseState)Part<Transform>(context.transform, state.Item1, Vector3.zero).gameObject.AddComponent(state.Item2);
-            raceState.m_RaceStateId = state.Item1;
-            raceState.m_NextRaceStateId = state.Item3;
-        }
-        var fill = typeof(GameObject).Assembly.GetType("UnityEngine.Serializer").GetMethod("FillObject", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-        for (int pass = 0; pass < 2; pass++)
-        {
-            foreach (var t in servicesPrefab.GetComponentsInChildren<Transform>(true)) fill.Invoke(null, new object[] { t.gameObject, 1 });
-        }
-        var cameras = Get<List<PlayerCamerasController>>(servicesPrefab.GameCamerasController, "m_PlayerCamerasControllers");
-        foreach (string side in new[] { "Left", "Right" })
-        {
-            var playerCameras = Resources.Load<PlayerCamerasController>("Cameras/" + side + "/PlayerCamerasController");
-            playerCameras.transform.SetParent(servicesPrefab.GameCamerasController.transform, false);
-            cameras.Add(playerCameras);
-        }
-        FillRaceSceneServices(servicesPrefab);
-
-        // The track's final cameras run along a dolly track.
-        foreach (var dolly in Resources.Load<RaceUtilities>("Track").GetComponentsInChildren<TimeBasedDollyCameraController>(true))
-        {
-            var virtualCamera = dolly.gameObject.AddComponent<Cinemachine.CinemachineVirtualCamera>();
-            Set(dolly, "m_CinemachineVirtualCamera", virtualCamera);
-            virtualCamera.gameObject.AddComponent<Cinemachine.CinemachineTrackedDolly>().m_Path = virtualCamera.gameObject.AddComponent<Cinemachine.CinemachinePath>();
-        }
-    }
-
     [Fact]
     public void TheDevTestSceneStartsTheRaceServicesAndDrivesBothPlayersAlongTheirLanes()
     {
         StartApplicationServices();
-        LayOutGameSceneServicesPrefab();
 
         // The dev scene: the race's services, a small level, and two players on their vehicles, each given the start
         // path of its lane.
@@ -424,7 +386,7 @@ public class MoreVfxTests : EngineTest
         {
             if (scene.name != "TestSceneView") return;
             view = scene.GetRootGameObjects()[0].GetComponent<TestSceneView>();
-            services = UnityEngine.Object.Instantiate(Resources.Load<GameSceneServices>("GameSceneServices"));
+            services = UnityEngine.Object.Instantiate(Scenes.RaceServicesPrefab());
             services.transform.SetParent(view.transform, false);
             Track(400f, out left, out right).transform.SetParent(view.transform, false);
             Set(view, "m_PlayerOneStartTrackPath", left[0]);

@@ -17,55 +17,6 @@ public static class RaceLayout
         throw new System.MissingFieldException(target.GetType().Name, field);
     }
 
-    // What the scene's data gives the fields the filler leaves null: deeper objects than it goes, and a mesh
-    // renderer where a renderer is asked for.
-    public const int ListLength = 6;
-
-    public static void GiveRenderers(GameObject root)
-    {
-        MethodInfo fill = typeof(Object).Assembly.GetType("UnityEngine.Serializer").GetMethod("Fill", BindingFlags.Static | BindingFlags.NonPublic);
-        MethodInfo make = typeof(Object).Assembly.GetType("UnityEngine.Serializer").GetMethod("DefaultFor", BindingFlags.Static | BindingFlags.NonPublic);
-        for (int pass = 0; pass < 3; pass++)
-        {
-            foreach (MonoBehaviour behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
-            {
-                fill.Invoke(null, new object[] { behaviour, 0 });
-                // Lists the scene fills: a few items each (zones, sprites, notches).
-                for (System.Type t = behaviour.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                {
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || !f.FieldType.IsGenericType || f.FieldType.GetGenericTypeDefinition() != typeof(List<>)) continue;
-                        var list = f.GetValue(behaviour) as System.Collections.IList;
-                        System.Type item = f.FieldType.GetGenericArguments()[0];
-                        if (list == null || list.Count > 0 || item.IsAbstract || item == typeof(string)) continue;
-                        if (!typeof(Component).IsAssignableFrom(item) && item != typeof(GameObject) && !(item.IsClass && item.IsDefined(typeof(System.SerializableAttribute), false)) && !(item.IsValueType && !item.IsPrimitive && !item.IsEnum && item.IsDefined(typeof(System.SerializableAttribute), false))) continue;
-                        for (int i = 0; i < ListLength; i++)
-                        {
-                            object value = item.IsValueType ? System.Activator.CreateInstance(item) : make.Invoke(null, new object[] { item, f.Name + i, behaviour, 0 });
-                            if (value != null) list.Add(value);
-                        }
-                    }
-                }
-            }
-        }
-        foreach (MonoBehaviour behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
-        {
-            for (System.Type t = behaviour.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.FieldType == typeof(Renderer) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && (Object)f.GetValue(behaviour) == null)
-                    {
-                        var child = new GameObject(f.Name);
-                        child.transform.SetParent(behaviour.transform, false);
-                        f.SetValue(behaviour, child.AddComponent<MeshRenderer>());
-                    }
-                }
-            }
-        }
-    }
-
     public static object Call(object target, string method, params object[] args)
     {
         return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
@@ -106,17 +57,7 @@ public static class RaceLayout
     // and the race phases, which need the scene's camera rigs, are left out), with the two trains in the race.
     public static GameSceneServices StartGameSceneServices(TrainController left, TrainController right)
     {
-        GameSceneServices services = Object.Instantiate(Resources.Load<GameSceneServices>("GameSceneServices"));
-        GiveRenderers(services.gameObject);
-        // The tachometer's needle is the one its dial turns, its tip a child of it.
-        foreach (Tachometer tachometer in services.GetComponentsInChildren<Tachometer>(true))
-        {
-            Transform needle = Get<Transform>(Get<DialController>(tachometer, "m_NeedleDial"), "m_NeedleAnchor");
-            Set(tachometer, "m_NeedleAnchor", needle);
-            Transform tip = Get<Transform>(tachometer, "m_NeedlePointAnchor");
-            tip.SetParent(needle, false);
-            tip.localPosition = new Vector3(-1f, 0f, 0f);
-        }
+        GameSceneServices services = Object.Instantiate(Scenes.RaceServicesPrefab());
         services.TimeScaleService.Init();
         services.GameUIService.Init();
         services.GameSceneAudioService.Init();
@@ -126,48 +67,12 @@ public static class RaceLayout
         return services;
     }
 
-    public static TrackAnchor Anchor(Transform parent, string name, Vector3 position, Vector3 outward)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.transform.localPosition = position;
-        go.transform.localRotation = Quaternion.LookRotation(outward);
-        var anchor = go.AddComponent<TrackAnchor>();
-        anchor.m_AnchorPosition = go.transform;
-        return anchor;
-    }
+    // The track scene's rails and events (player/Scenes/Track.cs).
+    public static TrackAnchor Anchor(Transform parent, string name, Vector3 position, Vector3 outward) { return Scenes.Anchor(parent, name, position, outward); }
 
-    public static TrackPath Path(Transform parent, string id, TrackAnchor start, TrackAnchor end, params string[] connectingPaths)
-    {
-        var go = new GameObject("Path" + id);
-        go.transform.SetParent(parent, false);
-        var path = go.AddComponent<TrackPath>();
-        path.m_Id = id;
-        path.m_StartAnchor = start;
-        path.m_EndAnchor = end;
-        path.m_ConnectingPaths.AddRange(connectingPaths);
-        return path;
-    }
+    public static TrackPath Path(Transform parent, string id, TrackAnchor start, TrackAnchor end, params string[] connectingPaths) { return Scenes.Path(parent, id, start, end, connectingPaths); }
 
-    // An event at a ratio on a path holding the given components (made as children of the event).
-    public static TrackAttachedEvent Event(TrackPath path, float ratio, string name, params System.Type[] components)
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        go.transform.SetParent(path.transform, false);
-        var trackEvent = go.AddComponent<TrackAttachedEvent>();
-        trackEvent.m_TrackPath = path;
-        trackEvent.m_RatioOnPath = ratio;
-        var list = Get<List<TrackAttachedEventComponent>>(trackEvent, "m_TrackAttachedEventComponents");
-        foreach (System.Type type in components)
-        {
-            var child = new GameObject(type.Name);
-            child.transform.SetParent(go.transform, false);
-            list.Add((TrackAttachedEventComponent)child.AddComponent(type));
-        }
-        go.SetActive(true);
-        return trackEvent;
-    }
+    public static TrackAttachedEvent Event(TrackPath path, float ratio, string name, params System.Type[] components) { return Scenes.Event(path, ratio, name, components); }
 
     // A lane: a square loop of four straight paths of the given side, starting at the origin of the lane going +z;
     // its first event holds the start marker. Ids are prefixed by the lane's name.
@@ -199,7 +104,7 @@ public static class RaceLayout
     // The track scene: two lanes side by side under a RaceUtilities, baked as the editor bakes them (UpdateInfos).
     public static RaceUtilities Track(float side, out List<TrackPath> left, out List<TrackPath> right)
     {
-        RaceUtilities utilities = Object.Instantiate(Resources.Load<RaceUtilities>("Track"));
+        RaceUtilities utilities = Object.Instantiate(Scenes.RaceUtilitiesPrefab());
         RaceLane leftLane = Lane(utilities.transform, "L", Vector3.zero, side, out left);
         RaceLane rightLane = Lane(utilities.transform, "R", new Vector3(-20f, 0f, -20f), side + 40f, out right);
         Get<List<RaceLane>>(utilities, "m_RaceLanes").AddRange(new[] { leftLane, rightLane });
@@ -220,19 +125,5 @@ public static class RaceLayout
         // No camera rig follows it here (the cameras are not in these tests).
         Set(train, "m_TrainCameraAnchorController", null);
         return train;
-    }
-    // The race scene's services as the track scene holds them once the race scene test has laid them out: the
-    // lists and renderers the filler leaves empty, the tachometer's needle turning with its dial.
-    public static void FillRaceSceneServices(GameSceneServices services)
-    {
-        GiveRenderers(services.gameObject);
-        foreach (Tachometer tachometer in services.GetComponentsInChildren<Tachometer>(true))
-        {
-            Transform needle = Get<Transform>(Get<DialController>(tachometer, "m_NeedleDial"), "m_NeedleAnchor");
-            Set(tachometer, "m_NeedleAnchor", needle);
-            Transform tip = Get<Transform>(tachometer, "m_NeedlePointAnchor");
-            tip.SetParent(needle, false);
-            tip.localPosition = new Vector3(-1f, 0f, 0f);
-        }
     }
 }

@@ -20,20 +20,14 @@ public class RaceRunTests : EngineTest
     }
 
     // A race picked from the menus (single-player: the human on the left lane), up to the race scene.
-    internal static GameSceneLoadingManager EnterRace(int reward, int rivalLevel = 5, GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER, float straight = 100f)
+    internal static GameSceneLoadingManager EnterRace(int reward, int rivalLevel = 5, GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER, float straight = Scenes.STRAIGHT)
     {
         RaceSceneTests.Boot();
         RaceSceneTests.PickRace(mode, straight);
-        RaceSceneTests.LoadingScreenStars();
         ApplicationServices.Instance.GameStatusService.CurrentMissionReward = reward;
         ApplicationServices.Instance.GameStatusService.RivalLevel = rivalLevel;
-        // Scene data: no random swap of sides here, and the train's vehicle fires the track's events.
+        // No random swap of sides here.
         Set(ApplicationServices.Instance, "m_DisableTrackRandomization", true);
-        Set(Get<GGTVehicleBase>(Resources.Load<TrainController>("Prefabs/Trains/BasicTrain"), "m_TrainVehicle"), "m_TriggerTrackAttachedEvents", true);
-        SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            if (scene.name == "FunnelTunnel") FillRaceSceneServices(UnityEngine.Object.FindObjectOfType<GameSceneServices>());
-        };
         RaceSceneTests.ShowLoadingScreenThenRace();
         GameSceneLoadingManager loading = null;
         for (int i = 0; i < 900 && (loading == null || loading.TrainControllerTwo == null); i++)
@@ -140,23 +134,6 @@ public class RaceRunTests : EngineTest
         Assert.Equal("RACING", Phase);
     }
 
-    // The track scene's fly-by: two segments, each a 3-second dolly ride.
-    static void LayOutPreview()
-    {
-        RaceUtilities utilities = Resources.Load<RaceUtilities>("RaceUtilities");
-        var segments = Get<System.Collections.Generic.List<RacePreviewCameraSegment>>(utilities, "m_RacePreviewCameraSegments");
-        for (int i = 0; i < 2; i++)
-        {
-            var segmentObject = new GameObject("PreviewSegment" + i);
-            segmentObject.transform.SetParent(utilities.transform, false);
-            var dolly = segmentObject.AddComponent<TimeBasedDollyCameraController>();
-            Set(dolly, "m_Duration", 3f);
-            var segment = segmentObject.AddComponent<RacePreviewCameraSegment>();
-            Set(segment, "m_TimeBasedDollyCameraController", dolly);
-            segments.Add(segment);
-        }
-    }
-
     // From the fly-by's start to the countdown: whether the skip button showed (pressed as soon as it shows), and
     // the time it took.
     static float WatchPreview(out bool skipShown)
@@ -181,8 +158,7 @@ public class RaceRunTests : EngineTest
     [Fact]
     public void TheFlyByCanBeSkippedOnlyOnceItHasBeenSeen()
     {
-        // First time on the track: the whole fly-by, with no skip button; then it counts as seen.
-        LayOutPreview();
+        // First time on the track: the whole fly-by (two 3-second segments), with no skip button; then it counts as seen.
         EnterRace(2);
         float watched = WatchPreview(out bool skipShown);
         Assert.False(skipShown);
@@ -193,7 +169,6 @@ public class RaceRunTests : EngineTest
         EngineHost.Reset(DataPath);
         ResetPlainSingletons();
         EngineHost.Boot();
-        LayOutPreview();
         EnterRace(2);
         float skipped = WatchPreview(out skipShown);
         Assert.True(skipShown);

@@ -25,8 +25,10 @@ public static partial class Scenes
         {
             switch (root.name)
             {
-                case "GameRelatedInitializerView": Services(root); break;
+                case "GameRelatedInitializerView": Services(root); VersusLoadingScreen(); break;
                 case "MainMenuView": MainMenu(root); break;
+                case "GameSceneView": GameScene(root); break;
+                default: if (IsTrackScene(root.name)) Track(root); break;
             }
         }
     }
