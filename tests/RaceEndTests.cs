@@ -188,8 +188,6 @@ public class RaceEndTests : EngineTest
         RaceRunTests.TapUntil(player, () => player.TotalDistance > 30f);
         PauseMenuController menu = UI.PauseMenuController;
         // The scene holds the two sets of controls at the screen's sides; the player's are on the right by default.
-        Get<PlayerControls>(UI, "m_LeftPlayerControls").transform.position = new Vector3(-400f, -250f, 0f);
-        Get<PlayerControls>(UI, "m_RightPlayerControls").transform.position = new Vector3(400f, -250f, 0f);
         Assert.Same(Get<PlayerControls>(UI, "m_RightPlayerControls"), player.PlayerRaceUI.PlayerControls);
         Assert.False(GGTUserPreferences.SwitchPlayerSideEnabled);
         Assert.Equal("Lefty_Up", menu.PauseSwitchControlsButtonSP.m_ButtonUpSpriteName);

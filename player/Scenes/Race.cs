@@ -88,6 +88,8 @@ public static partial class Scenes
             }
         }
 
+        RaceControls(services.GameUIService);
+
         // The tachometers' needles are the ones their dials turn, each needle's tip a child of it.
         foreach (Tachometer tachometer in services.GetComponentsInChildren<Tachometer>(true))
         {
@@ -98,6 +100,50 @@ public static partial class Scenes
             tip.localPosition = new Vector3(-1f, 0f, 0f);
         }
         return services;
+    }
+
+    // What a player touches in a race (GUI units): each player's controls at his side of the screen (the single
+    // player's on the right), the tap area low and the boost and event buttons above it; the pause button in its
+    // panel at the top corner away from the player's controls (the other corner once sides are switched, the middle
+    // in two-player); the fly-by's skip button; the pause menu's and the end menu's buttons in the middle.
+    static void RaceControls(GameUIService ui)
+    {
+        foreach (var side in new[] { Tuple.Create("m_LeftPlayerControls", -400f), Tuple.Create("m_RightPlayerControls", 400f) })
+        {
+            var controls = (PlayerControls)Get(ui, side.Item1);
+            controls.transform.position = new Vector3(side.Item2, -250f, 0f);
+            Touchable(controls, "m_TapButton", side.Item2, -250f, 220f, 220f);
+            Touchable(controls, "m_BoostButton", side.Item2, -30f, 150f, 150f);
+            Touchable(controls, "m_EventButton", side.Item2, 120f, 150f, 150f);
+        }
+        ((Transform)Get(ui, "m_SinglePlayerPausePanelAnchor")).position = new Vector3(-450f, 330f, 0f);
+        ((Transform)Get(ui, "m_SinglePlayerPausePanelSwitchAnchor")).position = new Vector3(450f, 330f, 0f);
+        ((Transform)Get(ui, "m_MultiplayerPausePanelAnchor")).position = new Vector3(0f, 330f, 0f);
+        var pausePanel = (Transform)Get(ui, "m_PauseButtonPanelContainer");
+        pausePanel.position = new Vector3(-450f, 330f, 0f);
+        ((Component)Get(ui, "m_PauseButton")).transform.SetParent(pausePanel, false);
+        Touchable(ui, "m_PauseButton", -450f, 330f, 100f, 100f);
+        Touchable(ui, "m_RacePreviewSkipButton", 0f, -300f, 200f, 100f);
+
+        // The pause menu holds its single-player and its two-player set of buttons, one set shown at a time.
+        PauseMenuController pause = ui.PauseMenuController;
+        var menu = (GameObject)Get(pause, "m_Container");
+        foreach (string set in new[] { "SP", "MP" })
+        {
+            var container = (GameObject)Get(pause, set == "SP" ? "m_SingleplayerContainer" : "m_MultiplayerContainer");
+            container.transform.SetParent(menu.transform, false);
+            string[] buttons = { "m_PauseResumeButton", "m_PauseRestartButton", "m_PauseCharacterSelectButton", "m_PauseSwitchControlsButton" };
+            for (int i = 0; i < (set == "SP" ? 4 : 3); i++)
+            {
+                var button = (Component)Get(pause, buttons[i] + set);
+                button.transform.SetParent(container.transform, false);
+                Touchable(button, 0f, 100f - 100f * i, 200f, 80f);
+            }
+        }
+
+        Touchable(ui, "m_EndRaceRestartButton", -200f, -100f, 150f, 150f);
+        Touchable(ui, "m_EndRaceCharacterSelectButton", 0f, -100f, 150f, 150f);
+        Touchable(ui, "m_EndRaceQuitOrMapSelectionButton", 200f, -100f, 150f, 150f);
     }
 
     // The lists a HUD part holds have an entry per stat level (a base zone and five upgrades: meter zones, notches,
