@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static RaceLayout;
 
-// The end of a race and the pause menu, on the small level RaceSceneTests lays out, the race entered from the flow.
+// The end of a race and the pause menu, on the track scene's small level, the race entered from the flow.
 public class RaceEndTests : EngineTest
 {
     static RaceController Race { get { return RaceRunTests.Race; } }

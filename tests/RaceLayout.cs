@@ -74,41 +74,14 @@ public static class RaceLayout
 
     public static TrackAttachedEvent Event(TrackPath path, float ratio, string name, params System.Type[] components) { return Scenes.Event(path, ratio, name, components); }
 
-    // A lane: a square loop of four straight paths of the given side, starting at the origin of the lane going +z;
-    // its first event holds the start marker. Ids are prefixed by the lane's name.
-    public static RaceLane Lane(Transform track, string name, Vector3 origin, float side, out List<TrackPath> paths)
-    {
-        var laneObject = new GameObject(name);
-        laneObject.SetActive(false);
-        laneObject.transform.SetParent(track, false);
-        laneObject.transform.localPosition = origin;
-        Vector3[] corners = { Vector3.zero, new Vector3(0f, 0f, side), new Vector3(side, 0f, side), new Vector3(side, 0f, 0f) };
-        paths = new List<TrackPath>();
-        for (int i = 0; i < 4; i++)
-        {
-            Vector3 from = corners[i], to = corners[(i + 1) % 4];
-            Vector3 direction = (to - from).normalized;
-            paths.Add(Path(laneObject.transform, name + i,
-                Anchor(laneObject.transform, name + "Start" + i, from, -direction),
-                Anchor(laneObject.transform, name + "End" + i, to, direction),
-                name + ((i + 1) % 4), name + ((i + 3) % 4)));
-        }
-        var lane = laneObject.AddComponent<RaceLane>();
-        Set(lane, "m_StartTrackPath", paths[0]);
-        Set(lane, "m_SecondTrackPath", paths[1]);
-        laneObject.SetActive(true);
-        Event(paths[0], 0.1f, name + "Start", typeof(StartTrackAttachedEventComponent));
-        return lane;
-    }
-
-    // The track scene: two lanes side by side under a RaceUtilities, baked as the editor bakes them (UpdateInfos).
+    // The track scene's two lanes (player/Scenes/Track.cs) under a RaceUtilities, without their lap lines; the
+    // paths of each lane in order from its start.
     public static RaceUtilities Track(float side, out List<TrackPath> left, out List<TrackPath> right)
     {
         RaceUtilities utilities = Object.Instantiate(Scenes.RaceUtilitiesPrefab());
-        RaceLane leftLane = Lane(utilities.transform, "L", Vector3.zero, side, out left);
-        RaceLane rightLane = Lane(utilities.transform, "R", new Vector3(-20f, 0f, -20f), side + 40f, out right);
-        Get<List<RaceLane>>(utilities, "m_RaceLanes").AddRange(new[] { leftLane, rightLane });
-        utilities.UpdateInfos();
+        List<RaceLane> lanes = Scenes.Lanes(utilities, side);
+        left = new List<TrackPath>(lanes[0].GetComponentsInChildren<TrackPath>());
+        right = new List<TrackPath>(lanes[1].GetComponentsInChildren<TrackPath>());
         return utilities;
     }
 

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static RaceLayout;
 
-// The race run from the flow on the small level RaceSceneTests lays out (two lanes, a lap line half-way along the
+// The race run from the flow on the track scene's small level (two lanes, a lap line half-way along the
 // first path, two laps): its phases, the end, the card payoff, pause on focus loss.
 public class RaceRunTests : EngineTest
 {
@@ -20,10 +20,10 @@ public class RaceRunTests : EngineTest
     }
 
     // A race picked from the menus (single-player: the human on the left lane), up to the race scene.
-    internal static GameSceneLoadingManager EnterRace(int reward, int rivalLevel = 5, GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER, float straight = Scenes.STRAIGHT)
+    internal static GameSceneLoadingManager EnterRace(int reward, int rivalLevel = 5, GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER, float side = Scenes.SIDE)
     {
         RaceSceneTests.Boot();
-        RaceSceneTests.PickRace(mode, straight);
+        RaceSceneTests.PickRace(mode, side);
         ApplicationServices.Instance.GameStatusService.CurrentMissionReward = reward;
         ApplicationServices.Instance.GameStatusService.RivalLevel = rivalLevel;
         // No random swap of sides here.
@@ -116,7 +116,7 @@ public class RaceRunTests : EngineTest
     [Fact]
     public void InATwoPlayerRaceTheTrailingPlayersBoostComesBackSooner()
     {
-        // Two players on a long level (2000-unit straights): player one taps on, player two only boosts, once.
+        // Two players on a large level (2000-unit sides): player one taps on, player two only boosts, once.
         GameSceneLoadingManager loading = EnterRace(2, 5, GameEnums.eGameModes.TWO_PLAYERS, 2000f);
         TrainController one = loading.TrainControllerOne, two = loading.TrainControllerTwo;
         for (int i = 0; i < 900 && Phase != "RACING"; i++) EngineHost.Frame();

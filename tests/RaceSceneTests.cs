@@ -21,8 +21,8 @@ public class RaceSceneTests : EngineTest
     }
 
     // A single-player race against a level-5 rival for two cogs (or a two-player race), picked from the menus; on a
-    // level with longer straights than the track scene's if asked (its lanes laid again).
-    internal static void PickRace(GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER, float straight = Scenes.STRAIGHT)
+    // larger level than the track scene's if asked (its lanes laid again).
+    internal static void PickRace(GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER, float side = Scenes.SIDE)
     {
         var status = ApplicationServices.Instance.GameStatusService;
         // The mode first: choosing it clears the trains and track picked.
@@ -32,7 +32,7 @@ public class RaceSceneTests : EngineTest
         status.TrackData = status.TrackCollection.FindByType(GameEnums.eTrackTypes.FUNNEL_TUNNEL);
         status.CurrentMissionReward = 2;
         status.RivalLevel = 5;
-        if (straight == Scenes.STRAIGHT) return;
+        if (side == Scenes.SIDE) return;
         SceneManager.sceneLoaded += (scene, loadMode) =>
         {
             if (scene.name != "FunnelTunnel") return;
@@ -40,7 +40,7 @@ public class RaceSceneTests : EngineTest
             var lanes = RaceLayout.Get<System.Collections.Generic.List<RaceLane>>(utilities, "m_RaceLanes");
             foreach (RaceLane lane in lanes) UnityEngine.Object.DestroyImmediate(lane.gameObject);
             lanes.Clear();
-            Scenes.Lanes(utilities, straight);
+            Scenes.Level(utilities, side);
         };
     }
 

@@ -138,9 +138,9 @@ public class TrackJobsTests : EngineTest
     // A lane of the reversed track: its paths and its start event marked reversed, as the editor bakes them.
     static RaceLane ReversedLane(RaceUtilities utilities, string name, Vector3 origin, float side)
     {
-        RaceLane lane = Lane(utilities.transform, name, origin, side, out List<TrackPath> paths);
+        RaceLane lane = Scenes.Lane(utilities.transform, name, origin, side);
         Set(lane, "m_IsReversed", true);
-        foreach (TrackAttachedEvent trackEvent in paths[0].GetComponentsInChildren<TrackAttachedEvent>()) Set(trackEvent, "m_IsReversed", true);
+        foreach (TrackAttachedEvent trackEvent in lane.GetComponentInChildren<TrackPath>().GetComponentsInChildren<TrackAttachedEvent>()) Set(trackEvent, "m_IsReversed", true);
         Get<List<RaceLane>>(utilities, "m_ReversedRaceLanes").Add(lane);
         return lane;
     }

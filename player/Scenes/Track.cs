@@ -1,19 +1,14 @@
 // Each track scene (every scene that GameConstants.TRACK_IDS_TO_SCENE_NAME names), as the plainest level the race
-// code needs: the race's services, and the track's utilities holding two lanes side by side, each a closed lap of
-// rails with its start and lap events, and the final cameras' dolly tracks. Baked as the editor bakes it.
+// code needs: the race's services, and the track's utilities holding two lanes, each a closed lap of rails with its
+// start and its lap line, the fly-by and the final cameras' dolly tracks. Baked as the editor bakes it.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Scenes
 {
-    // The length of a lap's straights; its turns are 40 units across.
-    public const float STRAIGHT = 100f;
-
-    const float TURN = 40f;
-
-    // The lanes lie 60 units apart.
-    const float LANE_SPACING = 60f;
+    // The side of a lane's square lap.
+    public const float SIDE = 100f;
 
     static bool IsTrackScene(string name)
     {
@@ -25,7 +20,7 @@ public static partial class Scenes
         UnityEngine.Object.Instantiate(RaceServicesPrefab()).transform.SetParent(root.transform, false);
         RaceUtilities utilities = UnityEngine.Object.Instantiate(RaceUtilitiesPrefab());
         utilities.transform.SetParent(root.transform, false);
-        Lanes(utilities, STRAIGHT);
+        Level(utilities, SIDE);
     }
 
     // The track's utilities prefab (made once): the fly-by, two segments each a 3-second dolly ride; the final and
@@ -54,37 +49,52 @@ public static partial class Scenes
         return utilities;
     }
 
-    // The level's two lanes, the left one at the track's origin, with straights of the given length.
-    public static void Lanes(RaceUtilities utilities, float straight)
+    // The level: its two lanes, each with its lap line half-way along its first path.
+    public static void Level(RaceUtilities utilities, float side)
     {
-        var lanes = (List<RaceLane>)Get(utilities, "m_RaceLanes");
-        lanes.Add(Lane(utilities.transform, "Left", Vector3.zero, straight, TURN));
-        lanes.Add(Lane(utilities.transform, "Right", new Vector3(0f, 0f, LANE_SPACING), straight, TURN));
+        foreach (RaceLane lane in Lanes(utilities, side))
+        {
+            Event(lane.GetComponentInChildren<TrackPath>(), 0.5f, lane.name + "Lap", typeof(LapTrackAttachedEventComponent));
+        }
         utilities.UpdateInfos();
     }
 
-    // One lane: a closed lap of four paths (a straight along +x, a turn, a straight back, a turn) starting at the
-    // lane's origin; the start at its beginning and the lap line half-way along the first straight. Path ids are
-    // prefixed by the lane's name. Built inactive, as a scene loads: the paths wake with their ids set.
-    public static RaceLane Lane(Transform track, string name, Vector3 origin, float straight, float turn)
+    // The two lanes, alike: the left one at the track's origin, the right one 20 units beside it.
+    public static List<RaceLane> Lanes(RaceUtilities utilities, float side)
+    {
+        var lanes = (List<RaceLane>)Get(utilities, "m_RaceLanes");
+        lanes.Add(Lane(utilities.transform, "L", Vector3.zero, side));
+        lanes.Add(Lane(utilities.transform, "R", new Vector3(-side - 20f, 0f, 0f), side));
+        utilities.UpdateInfos();
+        return lanes;
+    }
+
+    // One lane: a square loop of four straight paths of the given side, starting at the lane's origin going +z;
+    // its start a tenth along the first. Ids are prefixed by the lane's name. Built inactive, as a scene loads: the
+    // paths wake with their ids set.
+    public static RaceLane Lane(Transform track, string name, Vector3 origin, float side)
     {
         var laneObject = new GameObject(name);
         laneObject.SetActive(false);
         laneObject.transform.SetParent(track, false);
         laneObject.transform.localPosition = origin;
-        Transform lane = laneObject.transform;
-        Vector3 far = new Vector3(straight, 0f, 0f), farAcross = new Vector3(straight, 0f, turn), across = new Vector3(0f, 0f, turn);
-        TrackPath a = Path(lane, name + "A", Anchor(lane, "A0", Vector3.zero, Vector3.left), Anchor(lane, "A1", far, Vector3.right), name + "B");
-        TrackPath b = Path(lane, name + "B", Anchor(lane, "B0", far, Vector3.left), Anchor(lane, "B1", farAcross, Vector3.left), name + "C");
-        Path(lane, name + "C", Anchor(lane, "C0", farAcross, Vector3.right), Anchor(lane, "C1", across, Vector3.left), name + "D");
-        Path(lane, name + "D", Anchor(lane, "D0", across, Vector3.right), Anchor(lane, "D1", Vector3.zero, Vector3.right), name + "A");
-        var raceLane = laneObject.AddComponent<RaceLane>();
-        Set(raceLane, "m_StartTrackPath", a);
-        Set(raceLane, "m_SecondTrackPath", b);
+        Vector3[] corners = { Vector3.zero, new Vector3(0f, 0f, side), new Vector3(side, 0f, side), new Vector3(side, 0f, 0f) };
+        var paths = new List<TrackPath>();
+        for (int i = 0; i < 4; i++)
+        {
+            Vector3 from = corners[i], to = corners[(i + 1) % 4];
+            Vector3 direction = (to - from).normalized;
+            paths.Add(Path(laneObject.transform, name + i,
+                Anchor(laneObject.transform, name + "Start" + i, from, -direction),
+                Anchor(laneObject.transform, name + "End" + i, to, direction),
+                name + ((i + 1) % 4), name + ((i + 3) % 4)));
+        }
+        var lane = laneObject.AddComponent<RaceLane>();
+        Set(lane, "m_StartTrackPath", paths[0]);
+        Set(lane, "m_SecondTrackPath", paths[1]);
         laneObject.SetActive(true);
-        Event(a, 0f, name + "Start", typeof(StartTrackAttachedEventComponent));
-        Event(a, 0.5f, name + "Lap", typeof(LapTrackAttachedEventComponent));
-        return raceLane;
+        Event(paths[0], 0.1f, name + "Start", typeof(StartTrackAttachedEventComponent));
+        return lane;
     }
 
     // A rail's end: its position, facing away from the rail.
