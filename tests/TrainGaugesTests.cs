@@ -26,7 +26,7 @@ public class TrainGaugesTests : EngineTest
     // The race at the countdown, as the race's init state puts it (both trains on their start markers and sides, in
     // RACE_START). `beforeInit` lays out what the
     // scene or the loading manager gives the trains before the race controller starts them.
-    static Race StartRace(System.Action<Race> moreEvents = null, System.Action<Race> beforeInit = null, System.Action<GameSceneServices> sceneData = null)
+    static Race StartRace(System.Action<Race> moreEvents = null, System.Action<Race> beforeInit = null)
     {
         GameStatusService status = ApplicationServices.Instance.GameStatusService;
         status.GameMode = GameEnums.eGameModes.SINGLE_PLAYER;
@@ -44,7 +44,6 @@ public class TrainGaugesTests : EngineTest
         }
         if (beforeInit != null) beforeInit(race);
         race.Services = StartGameSceneServices(race.Player, race.Computer);
-        if (sceneData != null) sceneData(race.Services);
         race.Track.Load();
         race.Track.Initialize();
         for (int i = 0; i < 2; i++)
@@ -109,29 +108,12 @@ public class TrainGaugesTests : EngineTest
         Assert.True(tops[1] > tops[0] + 0.2f, "acceleration 3 tops at " + tops[1] + ", 0 at " + tops[0]);
     }
 
-    // The go button's dial as the scene holds it: the needle turning from its first zone's start, each zone ending
-    // 22° further round.
-    static void LayOutGoDial(GameSceneServices services)
-    {
-        foreach (AccelerationButton button in services.GetComponentsInChildren<AccelerationButton>(true))
-        {
-            Transform needle = Get<Transform>(Get<DialController>(button, "m_Dial"), "m_NeedleAnchor");
-            var zones = Get<System.Collections.IList>(button, "m_GoMeterZones");
-            Get<Transform>(zones[0], "ZoneStartAnchor").position = needle.position + Vector3.left;
-            for (int i = 0; i < zones.Count; i++)
-            {
-                float angle = (i + 1) * 22f * Mathf.Deg2Rad;
-                Get<Transform>(zones[i], "ZoneEndAnchor").position = needle.position + new Vector3(-Mathf.Cos(angle), Mathf.Sin(angle), 0f);
-            }
-        }
-    }
-
     [Fact]
     public void TheGoDialAndTheBoostButtonFollowTheTrainsState()
     {
         SaveStats(GameEnums.eTrainIDs.LORVOLIA, 1, 2, 0);
         StartApplicationServices();
-        Race race = StartRace(sceneData: LayOutGoDial);
+        Race race = StartRace();
         PlayerControls controls = race.Player.PlayerRaceUI.PlayerControls;
         Transform needle = Get<Transform>(Get<DialController>(controls.GoButton, "m_Dial"), "m_NeedleAnchor");
         BoostSequenceManager boost = controls.BoostSequenceManager;

@@ -90,6 +90,19 @@ public static partial class Scenes
 
         RaceControls(services.GameUIService);
 
+        // The go buttons' dials: the needle turning from its first zone's start, each zone ending 22° further round.
+        foreach (AccelerationButton button in services.GetComponentsInChildren<AccelerationButton>(true))
+        {
+            var needle = (Transform)Get(Get(button, "m_Dial"), "m_NeedleAnchor");
+            var zones = (IList)Get(button, "m_GoMeterZones");
+            ((Transform)Get(zones[0], "ZoneStartAnchor")).position = needle.position + Vector3.left;
+            for (int i = 0; i < zones.Count; i++)
+            {
+                float angle = (i + 1) * 22f * Mathf.Deg2Rad;
+                ((Transform)Get(zones[i], "ZoneEndAnchor")).position = needle.position + new Vector3(-Mathf.Cos(angle), Mathf.Sin(angle), 0f);
+            }
+        }
+
         // The tachometers' needles are the ones their dials turn, each needle's tip a child of it.
         foreach (Tachometer tachometer in services.GetComponentsInChildren<Tachometer>(true))
         {
