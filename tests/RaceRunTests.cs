@@ -94,6 +94,33 @@ public class RaceRunTests : EngineTest
         Assert.Equal("CARD_EVOLUTION", FlowManager.Instance.CurrentView.Key);
     }
 
+    // A finger down, then up, on a touch target where the GUI camera shows it.
+    static void Touch(Component target)
+    {
+        Vector2 point = CameraManager.Instance.GUICamera.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center);
+        Input.AddTouch(0, point, TouchPhase.Began, Vector2.zero);
+        EngineHost.Frame();
+        Input.AddTouch(0, point, TouchPhase.Ended, Vector2.zero);
+        EngineHost.Frame();
+    }
+
+    [Fact]
+    public void FingersOnTheTrainsSideOfTheScreenRunAndBoostItAndOnThePauseButtonPauseTheRace()
+    {
+        // On a large level (2000-unit sides), to be racing still once the boost is ready.
+        GameSceneLoadingManager loading = EnterRace(2, 5, GameEnums.eGameModes.SINGLE_PLAYER, 2000f);
+        TrainController player = loading.TrainControllerOne;
+        for (int i = 0; i < 900 && Phase != "RACING"; i++) EngineHost.Frame();
+        PlayerControls controls = player.PlayerRaceUI.PlayerControls;
+        for (int i = 0; i < 300 && !controls.IsBoostReady; i++) Touch(Get<UIButton>(controls, "m_TapButton"));
+        Assert.True(player.TotalDistance > 20f, "the train at " + player.TotalDistance);
+        Touch(Get<UIButton>(controls, "m_BoostButton"));
+        Assert.Same(player.TrainMovementContext.GetState(eTrainStateID.BOOST), player.TrainMovementContext.CurrentState);
+        Touch(Get<UIButton>(GameSceneServices.Instance.GameUIService, "m_PauseButton"));
+        Assert.True(PauseManager.Instance.IsPaused);
+        Assert.True(GameSceneServices.Instance.GameUIService.PauseMenuController.IsPauseUIActive);
+    }
+
     [Fact]
     public void LosingFocusPausesTheRaceAndShowsThePauseMenu()
     {
