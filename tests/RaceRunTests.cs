@@ -98,10 +98,11 @@ public class RaceRunTests : EngineTest
     static void Touch(Component target)
     {
         Vector2 point = CameraManager.Instance.GUICamera.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center);
-        Input.AddTouch(0, point, TouchPhase.Began, Vector2.zero);
-        EngineHost.Frame();
-        Input.AddTouch(0, point, TouchPhase.Ended, Vector2.zero);
-        EngineHost.Frame();
+        foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+        {
+            Input.AddTouch(0, point, phase, Vector2.zero);
+            EngineHost.Frame();
+        }
     }
 
     [Fact]
