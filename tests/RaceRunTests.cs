@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static RaceLayout;
 
-// The race run from the flow on the small level RaceSceneTests lays out (two lanes, a lap line half-way along the
+// The race run from the flow on the track scene's small level (two lanes, a lap line half-way along the
 // first path, two laps): its phases, the end, the card payoff, pause on focus loss.
 public class RaceRunTests : EngineTest
 {
@@ -20,20 +20,14 @@ public class RaceRunTests : EngineTest
     }
 
     // A race picked from the menus (single-player: the human on the left lane), up to the race scene.
-    internal static GameSceneLoadingManager EnterRace(int reward, int rivalLevel = 5, GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER, float straight = 100f)
+    internal static GameSceneLoadingManager EnterRace(int reward, int rivalLevel = 5, GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER, float side = Scenes.SIDE)
     {
         RaceSceneTests.Boot();
-        RaceSceneTests.PickRace(mode, straight);
-        RaceSceneTests.LoadingScreenStars();
+        RaceSceneTests.PickRace(mode, side);
         ApplicationServices.Instance.GameStatusService.CurrentMissionReward = reward;
         ApplicationServices.Instance.GameStatusService.RivalLevel = rivalLevel;
-        // Scene data: no random swap of sides here, and the train's vehicle fires the track's events.
+        // No random swap of sides here.
         Set(ApplicationServices.Instance, "m_DisableTrackRandomization", true);
-        Set(Get<GGTVehicleBase>(Resources.Load<TrainController>("Prefabs/Trains/BasicTrain"), "m_TrainVehicle"), "m_TriggerTrackAttachedEvents", true);
-        SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            if (scene.name == "FunnelTunnel") FillRaceSceneServices(UnityEngine.Object.FindObjectOfType<GameSceneServices>());
-        };
         RaceSceneTests.ShowLoadingScreenThenRace();
         GameSceneLoadingManager loading = null;
         for (int i = 0; i < 900 && (loading == null || loading.TrainControllerTwo == null); i++)
@@ -100,6 +94,34 @@ public class RaceRunTests : EngineTest
         Assert.Equal("CARD_EVOLUTION", FlowManager.Instance.CurrentView.Key);
     }
 
+    // A finger down, then up, on a touch target where the GUI camera shows it.
+    static void Touch(Component target)
+    {
+        Vector2 point = CameraManager.Instance.GUICamera.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center);
+        foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+        {
+            Input.AddTouch(0, point, phase, Vector2.zero);
+            EngineHost.Frame();
+        }
+    }
+
+    [Fact]
+    public void FingersOnTheTrainsSideOfTheScreenRunAndBoostItAndOnThePauseButtonPauseTheRace()
+    {
+        // On a large level (2000-unit sides), to be racing still once the boost is ready.
+        GameSceneLoadingManager loading = EnterRace(2, 5, GameEnums.eGameModes.SINGLE_PLAYER, 2000f);
+        TrainController player = loading.TrainControllerOne;
+        for (int i = 0; i < 900 && Phase != "RACING"; i++) EngineHost.Frame();
+        PlayerControls controls = player.PlayerRaceUI.PlayerControls;
+        for (int i = 0; i < 300 && !controls.IsBoostReady; i++) Touch(Get<UIButton>(controls, "m_TapButton"));
+        Assert.True(player.TotalDistance > 20f, "the train at " + player.TotalDistance);
+        Touch(Get<UIButton>(controls, "m_BoostButton"));
+        Assert.Same(player.TrainMovementContext.GetState(eTrainStateID.BOOST), player.TrainMovementContext.CurrentState);
+        Touch(Get<UIButton>(GameSceneServices.Instance.GameUIService, "m_PauseButton"));
+        Assert.True(PauseManager.Instance.IsPaused);
+        Assert.True(GameSceneServices.Instance.GameUIService.PauseMenuController.IsPauseUIActive);
+    }
+
     [Fact]
     public void LosingFocusPausesTheRaceAndShowsThePauseMenu()
     {
@@ -122,7 +144,7 @@ public class RaceRunTests : EngineTest
     [Fact]
     public void InATwoPlayerRaceTheTrailingPlayersBoostComesBackSooner()
     {
-        // Two players on a long level (2000-unit straights): player one taps on, player two only boosts, once.
+        // Two players on a large level (2000-unit sides): player one taps on, player two only boosts, once.
         GameSceneLoadingManager loading = EnterRace(2, 5, GameEnums.eGameModes.TWO_PLAYERS, 2000f);
         TrainController one = loading.TrainControllerOne, two = loading.TrainControllerTwo;
         for (int i = 0; i < 900 && Phase != "RACING"; i++) EngineHost.Frame();
@@ -138,23 +160,6 @@ public class RaceRunTests : EngineTest
         Assert.InRange(Time.time - cooldownStart, 6f, 8f);
         Assert.True(one.TotalDistance > two.TotalDistance + 1000f);
         Assert.Equal("RACING", Phase);
-    }
-
-    // The track scene's fly-by: two segments, each a 3-second dolly ride.
-    static void LayOutPreview()
-    {
-        RaceUtilities utilities = Resources.Load<RaceUtilities>("RaceUtilities");
-        var segments = Get<System.Collections.Generic.List<RacePreviewCameraSegment>>(utilities, "m_RacePreviewCameraSegments");
-        for (int i = 0; i < 2; i++)
-        {
-            var segmentObject = new GameObject("PreviewSegment" + i);
-            segmentObject.transform.SetParent(utilities.transform, false);
-            var dolly = segmentObject.AddComponent<TimeBasedDollyCameraController>();
-            Set(dolly, "m_Duration", 3f);
-            var segment = segmentObject.AddComponent<RacePreviewCameraSegment>();
-            Set(segment, "m_TimeBasedDollyCameraController", dolly);
-            segments.Add(segment);
-        }
     }
 
     // From the fly-by's start to the countdown: whether the skip button showed (pressed as soon as it shows), and
@@ -181,8 +186,7 @@ public class RaceRunTests : EngineTest
     [Fact]
     public void TheFlyByCanBeSkippedOnlyOnceItHasBeenSeen()
     {
-        // First time on the track: the whole fly-by, with no skip button; then it counts as seen.
-        LayOutPreview();
+        // First time on the track: the whole fly-by (two 3-second segments), with no skip button; then it counts as seen.
         EnterRace(2);
         float watched = WatchPreview(out bool skipShown);
         Assert.False(skipShown);
@@ -193,7 +197,6 @@ public class RaceRunTests : EngineTest
         EngineHost.Reset(DataPath);
         ResetPlainSingletons();
         EngineHost.Boot();
-        LayOutPreview();
         EnterRace(2);
         float skipped = WatchPreview(out skipShown);
         Assert.True(skipShown);

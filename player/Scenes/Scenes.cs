@@ -28,7 +28,7 @@ public static partial class Scenes
         {
             switch (root.name)
             {
-                case "GameRelatedInitializerView": Services(root); break;
+                case "GameRelatedInitializerView": Services(root); VersusLoadingScreen(); break;
                 case "MainMenuView": MainMenu(root); break;
                 case "PlayerSelectionView": PlayerSelection(root); break;
                 case "TwoPlayerSelectionView": TwoPlayerSelection(root); break;
@@ -40,6 +40,8 @@ public static partial class Scenes
                 case "CardEvolutionSceneView": CardEvolution(root); break;
                 case "SettingsView": Settings(root); break;
                 case "TwoPlayersLockedPopupView": TwoPlayersLockedPopup(root); break;
+                case "GameSceneView": GameScene(root); break;
+                default: if (IsTrackScene(root.name)) Track(root); break;
             }
             if (root.GetComponent<View>() != null && root.GetComponent<GameSceneView>() == null)
             {
