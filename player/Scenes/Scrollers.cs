@@ -86,8 +86,8 @@ public static partial class Scenes
     }
 
     // A scroller centred at x: a horizontal carousel of rows 200 wide (a vertical list of rows 400 high for the card
-    // collection) in a window 600 across, its touch area over it (a finger takes it between the cards; clear of the
-    // card collection's slider), its row prefab.
+    // collection) in a window 600 across, its touch area over the list (a finger takes it between the cards; clear of
+    // the card collection's slider) or, for a carousel, the band below its cards, its row prefab.
     static void Scroller(GGTBaseScrollController scroller, float x)
     {
         if (scroller is GGTTrackScrollController)
@@ -115,7 +115,9 @@ public static partial class Scenes
         Object.DestroyImmediate(((Component)Get(touch, "m_ScrollItemController")).gameObject);
         Set(touch, "m_ScrollItemController", items);
         touch.transform.position = centre;
-        touch.GetComponent<BoxCollider>().size = new Vector3(vertical ? 550f : 600f, 600f, 1f);
+        var area = touch.GetComponent<BoxCollider>();
+        area.center = vertical ? Vector3.zero : new Vector3(0f, -150f, 0f);
+        area.size = vertical ? new Vector3(550f, 600f, 1f) : new Vector3(600f, 100f, 1f);
         // The card collection's slider runs up and down at the right of the screen, behind the cards; the
         // carousels have none.
         var slider = (CardCollectionUISlider)Get(scroller, "m_UISlider");
