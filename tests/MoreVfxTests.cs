@@ -14,51 +14,11 @@ public class MoreVfxTests : EngineTest
         return go.AddComponent<T>();
     }
 
-    // The water boost's prefab: three wagons trailing behind the train on the rails, and the water plane (a 2×2-cell
-    // skew plane, one row of its mesh a wagon: each row's control point holds the row's three vertices).
-    static void LayOutWaterBoostPrefab()
-    {
-        var prefab = Resources.Load<TrainBoostVFX>("Prefabs/Trains/Boosts/WaterBoostVFX");
-        var wagons = new List<Wagon>();
-        for (int i = 0; i < 3; i++)
-        {
-            wagons.Add(Part<Wagon>(prefab, "Wagon" + i, new Vector3(0f, 0f, -6f * i)));
-        }
-        Set(prefab, "m_Wagons", wagons);
-
-        var plane = Part<SkewPlane>(prefab, "WaterPlane", Vector3.zero);
-        var filter = plane.gameObject.AddComponent<MeshFilter>();
-        var vertices = new List<Vector3>();
-        var points = new List<SkewPlaneControlPoint>();
-        for (int row = 0; row < 3; row++)
-        {
-            var point = Part<SkewPlaneControlPoint>(plane, "Row" + row, new Vector3(0f, 0f, -6f * row));
-            var subPoints = new List<Transform>();
-            for (int column = 0; column < 3; column++)
-            {
-                subPoints.Add(Part<Transform>(point, "Vertex" + column, new Vector3(column - 1f, 0f, 0f)));
-                vertices.Add(new Vector3(column - 1f, 0f, -6f * row));
-            }
-            Set(point, "m_SubControlPoints", subPoints);
-            points.Add(point);
-        }
-        filter.sharedMesh = new Mesh { vertices = vertices.ToArray() };
-        Set(plane, "m_PlaneDimensions", new Vector2(2f, 2f));
-        Set(plane, "m_MeshFilter", filter);
-        Set(plane, "m_ControlPoints", points);
-        Set(prefab, "m_WaterPlane", plane);
-        Set(prefab, "m_WaterPlaneRenderer", plane.gameObject.AddComponent<MeshRenderer>());
-
-        var wave = Part<ParticleSystem>(prefab, "WaveFront", Vector3.zero);
-        Set(wave, "m_PlayOnAwake", false);
-        Set(prefab, "m_WaveFrontParticles", new List<ParticleSystem> { wave });
-    }
-
     [Fact]
     public void TheWaterBoostRaisesTheTrainOnAWaveCarriedByItsWagonsAndCleansUp()
     {
         StartApplicationServices();
-        LayOutWaterBoostPrefab();
+        Scenes.BoostPrefabs();
         List<TrackPath> left, right;
         RaceUtilities track = Track(4000f, out left, out right);
         // Gordon's visual prefab names its train, whose boost is the water.

@@ -117,14 +117,13 @@ public class VfxTests : EngineTest
         StartServices(true);
         UnityEngine.Object.Instantiate(Resources.Load<GameSceneServices>("GameSceneServices"));
 
-        // Shooting star (its prefab is the second version, ShootingStarVFX_V2): trails and two particle systems;
-        // the train wears a rainbow copy of its material while it lasts.
+        // The boosts' prefabs as the game scene holds them.
+        Scenes.BoostPrefabs();
+
+        // Shooting star (its prefab is the second version, ShootingStarVFX_V2): a trail, tinted half-seen here, and
+        // two particle systems; the train wears a rainbow copy of its material while it lasts.
         var starPrefab = Resources.Load<TrainBoostVFX>("Prefabs/Trains/Boosts/ShootingStarVFX_V2");
-        var trail = PrefabPart<TrailRenderer>(starPrefab, "Trail");
-        trail.sharedMaterial.SetColor("_TintColor", new Color(1f, 1f, 1f, 0.8f));
-        RaceLayout.Set(starPrefab, "m_ShootingStarTrailRenderers", new List<TrailRenderer> { trail });
-        RaceLayout.Set(starPrefab, "m_SparklesParticleSystem", Particles(starPrefab, "Sparkles"));
-        RaceLayout.Set(starPrefab, "m_StarsParticleSystem", Particles(starPrefab, "Stars"));
+        RaceLayout.Get<List<TrailRenderer>>(starPrefab, "m_ShootingStarTrailRenderers")[0].sharedMaterial.SetColor("_TintColor", new Color(1f, 1f, 1f, 0.8f));
 
         var train = MakeTrain(GameEnums.eBoostTypes.SHOOTING_STAR, out _);
         var vfx = train.TrainVisual.TrainVFXController;
@@ -158,11 +157,6 @@ public class VfxTests : EngineTest
         Assert.Null(vfx.CurrentBoostVFX);
 
         // Whirly wind: clouds and wind streaks; the train squashes, stretches and spins, then lands back to its shape.
-        var windPrefab = Resources.Load<TrainBoostVFX>("Prefabs/Trains/Boosts/WhirlyWindVFX");
-        var streak = PrefabPart<TrailRenderer>(windPrefab, "Streak");
-        RaceLayout.Set(windPrefab, "m_WindStreakTrailRenderers", new List<TrailRenderer> { streak });
-        RaceLayout.Set(windPrefab, "m_CloudParticleSystems", new List<ParticleSystem> { Particles(windPrefab, "Clouds") });
-
         train = MakeTrain(GameEnums.eBoostTypes.WHIRLY_WIND, out _);
         vfx = train.TrainVisual.TrainVFXController;
         var wind = Assert.IsType<WhirlyWindVFX>(vfx.CurrentBoostVFX);
@@ -194,9 +188,6 @@ public class VfxTests : EngineTest
         Assert.Null(vfx.CurrentBoostVFX);
 
         // Fire: flames at both wheels, moved onto the train's wheel anchors.
-        var firePrefab = Resources.Load<TrainBoostVFX>("Prefabs/Trains/Boosts/FireBoostVFX");
-        RaceLayout.Set(firePrefab, "m_FireParticles", new List<ParticleSystem> { Particles(firePrefab, "LeftFlames"), Particles(firePrefab, "RightFlames") });
-
         train = MakeTrain(GameEnums.eBoostTypes.FLASH_FIRE, out _);
         vfx = train.TrainVisual.TrainVFXController;
         var fire = Assert.IsType<FireBoostVFX>(vfx.CurrentBoostVFX);
