@@ -36,8 +36,8 @@ public static partial class Scenes
     }
 
     // The water: three wagons trailing behind the train on the rails, and the water plane over them (a 2×2-cell skew
-    // plane, one row of its mesh a wagon: each row's control point holds the row's three vertices) with its renderer;
-    // the wave front's particles in their holder.
+    // plane, one row of its mesh a wagon: each row's control point holds the row's three vertices); the wave front's
+    // particles in their holder.
     static void WaterBoost()
     {
         var water = Resources.Load<TrainBoostVFX>(BOOSTS + "WaterBoostVFX");
@@ -65,7 +65,6 @@ public static partial class Scenes
         }
         ((MeshFilter)Get(plane, "m_MeshFilter")).sharedMesh = new Mesh { vertices = vertices.ToArray() };
         Set(plane, "m_PlaneDimensions", new Vector2(2f, 2f));
-        Set(water, "m_WaterPlaneRenderer", plane.gameObject.AddComponent<MeshRenderer>());
         var holder = (Transform)Get(water, "m_ParticleHolder");
         ((List<ParticleSystem>)Get(water, "m_WaveFrontParticles")).Add(Child<ParticleSystem>(holder.gameObject, "WaveFront"));
     }
