@@ -109,38 +109,20 @@ public static partial class Scenes
         Entries(card, "m_CardMainColorRenderers", 1);
     }
 
-    // The owner's serialized list, given entries up to the count: each a part (a child of the owner), or a plain
-    // entry whose parts are children of the owner and whose lists are empty.
+    // The owner's serialized list, given entries up to the count (each as Entry makes it, below the owner).
     static void Entries(Component owner, string field, int count)
     {
         var list = (IList)Get(owner, field);
         Type type = list.GetType().GetGenericArguments()[0];
         for (int i = list.Count; i < count; i++)
         {
-            list.Add(Part(owner.gameObject, type, field + i));
+            list.Add(Entry(type, field + i, owner.transform));
         }
-    }
-
-    static object Part(GameObject parent, Type type, string name)
-    {
-        if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            return type == typeof(GameObject) ? child : child.GetComponent(type) ?? child.AddComponent(type);
-        }
-        object entry = Activator.CreateInstance(type, true);
-        foreach (FieldInfo info in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
-        {
-            if (typeof(IList).IsAssignableFrom(info.FieldType)) info.SetValue(entry, Activator.CreateInstance(info.FieldType));
-            else if (!info.FieldType.IsValueType) info.SetValue(entry, Part(parent, info.FieldType, name + info.Name));
-        }
-        return entry;
     }
 
     // A new child of the parent, holding the component.
     static T Child<T>(GameObject parent, string name) where T : Component
     {
-        return (T)Part(parent, typeof(T), name);
+        return (T)Entry(typeof(T), name, parent.transform);
     }
 }

@@ -186,7 +186,7 @@ public static partial class Scenes
         }
     }
 
-    // One entry of a list: a child holding the part, or a plain item whose parts are children.
+    // One entry of a list: a child holding the part, or a plain item (class or struct) whose parts are children.
     static object Entry(Type type, string name, Transform parent)
     {
         if (type == typeof(Renderer)) type = typeof(MeshRenderer);
@@ -198,7 +198,7 @@ public static partial class Scenes
             return type == typeof(Transform) ? child.transform : child.AddComponent(type);
         }
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
-        if (!type.IsClass || type == typeof(string) || !type.IsDefined(typeof(SerializableAttribute), false)) return null;
+        if (type.IsPrimitive || type.IsEnum || type == typeof(string) || !type.IsDefined(typeof(SerializableAttribute), false)) return null;
         object item = Activator.CreateInstance(type, true);
         foreach (FieldInfo field in type.GetFields(Any))
         {
