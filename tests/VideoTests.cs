@@ -144,7 +144,6 @@ public class VideoTests : EngineTest
         EngineHost.Frames(3);
         view = Object.FindObjectOfType<VideoPlayerView>();
         player = view.GetComponentInChildren<VideoPlayer>();
-        LayOut(view);
         Tap(Control(view, "m_FullscreenButton"));
         Tap(Control(view, "m_SkipButton"));
         Assert.Equal(new[] { "completed Intro", "skipped Intro" }, heard);
@@ -324,29 +323,11 @@ public class VideoTests : EngineTest
         Flow.Initialize("XML/VideoTestFlow", "HOME");
         Flow.Launch();
         EngineHost.Frames(3);
+        Scenes.Apply();
         LandanoVideoPlayer.TriggerVideoView(resource, callbacks);
         EngineHost.Frames(3);
         Assert.Equal("VIDEO_PLAYER", Flow.CurrentView.Key);
-        var view = Object.FindObjectOfType<VideoPlayerView>();
-        LayOut(view);
-        return view;
-    }
-
-    // The controls where the view's scene would put them, each with a collider: the buttons along the top, the slider below.
-    static void LayOut(VideoPlayerView view)
-    {
-        Place(view, "m_FullscreenButton", new Vector2(0f, 250f));
-        Place(view, "m_SkipButton", new Vector2(350f, 250f));
-        Place(view, "m_PauseButton", new Vector2(-350f, 250f));
-        Place(view, "m_VideoSlider", new Vector2(0f, -250f));
-        Control(view, "m_PauseButton").AddComponent<UnityEngine.UI.Image>();
-    }
-
-    static void Place(VideoPlayerView view, string control, Vector2 position)
-    {
-        var go = Control(view, control);
-        go.transform.position = new Vector3(position.x, position.y, view.transform.position.z);
-        go.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+        return Object.FindObjectOfType<VideoPlayerView>();
     }
 
     // The touchable part of a control: its BelnoTra button or slider.
