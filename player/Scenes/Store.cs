@@ -1,9 +1,9 @@
 // The store scene's content (STORE) and the age gate popup that a buy asks first (AGE_GATE). The store: its own
 // scroll controller over the view's scroll data, the packs scrolling along x from the screen's left edge to its right
-// edge, centred at the middle, with a touch area across them above the middle (the middle is in the world camera's
-// view too, which TouchManager also raycasts with); the close button; the unlock-all pack's buy button on
-// the offer's panels; the payoff's preview tracks and card anchors. The store pack prefab: its size in the scroll, its
-// buy button (buying through the pack's own controller) under it, the preview track of its train and a card anchor.
+// edge, centred at the middle, with a touch area across them above the middle; the close button; the unlock-all pack's
+// buy button on the offer's panels; the payoff's preview tracks and card anchors. The store pack prefab: its size in
+// the scroll, its buy button (buying through the pack's own controller) under it, the preview track of its train and
+// a card anchor.
 // The age gate: its keypad, the digits of a birth year, clear of the store's touch targets under it.
 using System.Collections.Generic;
 using TelraTia.StoreFront;
