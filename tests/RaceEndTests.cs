@@ -44,7 +44,8 @@ public class RaceEndTests : EngineTest
     [Fact]
     public void TheComputerWinsTheEndMenuOffersTheMapAfterTheInterstitialAndALowEndDeviceGoesThroughTheBuffer()
     {
-        GameSceneLoadingManager loading = RaceRunTests.EnterRace(2);
+        // On a short level (100-unit sides), where the rival's start keeps it ahead.
+        GameSceneLoadingManager loading = RaceRunTests.EnterRace(2, 5, GameEnums.eGameModes.SINGLE_PLAYER, 100f);
         TrainController player = loading.TrainControllerOne;
 
         // The level-5 rival laps first; the race ends once the player is home too.

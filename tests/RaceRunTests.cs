@@ -58,8 +58,8 @@ public class RaceRunTests : EngineTest
     [Fact]
     public void TheRaceGoesThroughItsPhasesAndTheHumanWinnerGetsTheCardPayoff()
     {
-        // Against the slowest rival.
-        GameSceneLoadingManager loading = EnterRace(2, 1);
+        // Against the slowest rival, on a short level (100-unit sides).
+        GameSceneLoadingManager loading = EnterRace(2, 1, GameEnums.eGameModes.SINGLE_PLAYER, 100f);
         TrainController player = loading.TrainControllerOne;
         int cogs = ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA).CogPiecesCollected;
 

@@ -7,8 +7,9 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-    // The side of a lane's square lap.
-    public const float SIDE = 100f;
+    // The side of a lane's square lap: long enough for a race to outlast the delay before the first boost
+    // (EngineRacingStats.DEFAULT_FIRST_TIME_BOOST_DELAY), as a track's laps do.
+    public const float SIDE = 400f;
 
     static bool IsTrackScene(string name)
     {
