@@ -20,10 +20,11 @@ public class RaceRunTests : EngineTest
     }
 
     // A race picked from the menus (single-player: the human on the left lane), up to the race scene.
-    internal static GameSceneLoadingManager EnterRace(int reward, int rivalLevel = 5, GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER, float side = Scenes.SIDE)
+    internal static GameSceneLoadingManager EnterRace(int reward, int rivalLevel = 5, GameEnums.eGameModes mode = GameEnums.eGameModes.SINGLE_PLAYER, float side = Scenes.SIDE, bool reversed = false)
     {
         RaceSceneTests.Boot();
         RaceSceneTests.PickRace(mode, side);
+        ApplicationServices.Instance.GameStatusService.IsReversed = reversed;
         ApplicationServices.Instance.GameStatusService.CurrentMissionReward = reward;
         ApplicationServices.Instance.GameStatusService.RivalLevel = rivalLevel;
         // No random swap of sides here.
@@ -120,6 +121,19 @@ public class RaceRunTests : EngineTest
         Touch(Get<UIButton>(GameSceneServices.Instance.GameUIService, "m_PauseButton"));
         Assert.True(PauseManager.Instance.IsPaused);
         Assert.True(GameSceneServices.Instance.GameUIService.PauseMenuController.IsPauseUIActive);
+    }
+
+    // Every track can be raced the other way round (as a rival heading the other way on the map asks): the race runs
+    // on the level's reversed lanes to its end.
+    [Fact]
+    public void AReversedRaceRunsOnTheLevelsReversedLanesToItsEnd()
+    {
+        GameSceneLoadingManager loading = EnterRace(2, 1, reversed: true);
+        TrainController player = loading.TrainControllerOne;
+        for (int i = 0; i < 900 && Phase != "RACING"; i++) EngineHost.Frame();
+        Assert.Contains(player.RaceLane, Get<System.Collections.Generic.List<RaceLane>>(RaceUtilities.Instance, "m_ReversedRaceLanes"));
+        TapUntil(player, () => Race.Winner != null);
+        Assert.Empty(Debug.Errors);
     }
 
     [Fact]

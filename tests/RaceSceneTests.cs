@@ -37,9 +37,12 @@ public class RaceSceneTests : EngineTest
         {
             if (scene.name != "FunnelTunnel") return;
             var utilities = scene.GetRootGameObjects()[0].GetComponentInChildren<RaceUtilities>();
-            var lanes = RaceLayout.Get<System.Collections.Generic.List<RaceLane>>(utilities, "m_RaceLanes");
-            foreach (RaceLane lane in lanes) UnityEngine.Object.DestroyImmediate(lane.gameObject);
-            lanes.Clear();
+            foreach (string field in new[] { "m_RaceLanes", "m_ReversedRaceLanes" })
+            {
+                var lanes = RaceLayout.Get<System.Collections.Generic.List<RaceLane>>(utilities, field);
+                foreach (RaceLane lane in lanes) UnityEngine.Object.DestroyImmediate(lane.gameObject);
+                lanes.Clear();
+            }
             Scenes.Level(utilities, side);
         };
     }

@@ -50,36 +50,45 @@ public static partial class Scenes
         return utilities;
     }
 
-    // The level: its two lanes, each with its lap line half-way along its first path.
+    // The level: its two lanes each way round (every track can be raced reversed), each with its lap line half-way
+    // along its first path.
     public static void Level(RaceUtilities utilities, float side)
     {
-        foreach (RaceLane lane in Lanes(utilities, side))
+        foreach (bool reversed in new[] { false, true })
         {
-            Event(lane.GetComponentInChildren<TrackPath>(), 0.5f, lane.name + "Lap", typeof(LapTrackAttachedEventComponent));
+            foreach (RaceLane lane in Lanes(utilities, side, reversed))
+            {
+                Event(lane.GetComponentInChildren<TrackPath>(), 0.5f, lane.name + "Lap", typeof(LapTrackAttachedEventComponent));
+            }
         }
         utilities.UpdateInfos();
     }
 
     // The two lanes, alike: the left one at the track's origin, the right one 20 units beside it.
-    public static List<RaceLane> Lanes(RaceUtilities utilities, float side)
+    public static List<RaceLane> Lanes(RaceUtilities utilities, float side, bool reversed = false)
     {
-        var lanes = (List<RaceLane>)Get(utilities, "m_RaceLanes");
-        lanes.Add(Lane(utilities.transform, "L", Vector3.zero, side));
-        lanes.Add(Lane(utilities.transform, "R", new Vector3(-side - 20f, 0f, 0f), side));
+        var lanes = (List<RaceLane>)Get(utilities, reversed ? "m_ReversedRaceLanes" : "m_RaceLanes");
+        string prefix = reversed ? "Reversed" : "";
+        lanes.Add(Lane(utilities.transform, prefix + "L", Vector3.zero, side, reversed));
+        lanes.Add(Lane(utilities.transform, prefix + "R", new Vector3(-side - 20f, 0f, 0f), side, reversed));
         utilities.UpdateInfos();
         return lanes;
     }
 
-    // One lane: a square loop of four straight paths of the given side, starting at the lane's origin going +z;
-    // its start a tenth along the first. Ids are prefixed by the lane's name. Built inactive, as a scene loads: the
-    // paths wake with their ids set.
-    public static RaceLane Lane(Transform track, string name, Vector3 origin, float side)
+    // One lane: a square loop of four straight paths of the given side, starting at the lane's origin going +z (or,
+    // reversed, at its far corner going the other way round); its start a tenth along the first. Ids are prefixed by
+    // the lane's name. Built inactive, as a scene loads: the paths wake with their ids set.
+    public static RaceLane Lane(Transform track, string name, Vector3 origin, float side, bool reversed = false)
     {
         var laneObject = new GameObject(name);
         laneObject.SetActive(false);
         laneObject.transform.SetParent(track, false);
         laneObject.transform.localPosition = origin;
         Vector3[] corners = { Vector3.zero, new Vector3(0f, 0f, side), new Vector3(side, 0f, side), new Vector3(side, 0f, 0f) };
+        if (reversed)
+        {
+            Array.Reverse(corners);
+        }
         var paths = new List<TrackPath>();
         for (int i = 0; i < 4; i++)
         {
