@@ -10,7 +10,8 @@ public class CardsAndTrackSelectTests : EngineTest
     static FlowManager Flow { get { return FlowManager.Instance; } }
 
     // The boot scene holds the flow's launcher and the main and GUI cameras, kept across scenes; the boot runs to the main menu and its intro.
-    internal static void StartToMainMenu()
+    // A pack may be bought first (through the billing stand-in's own test call).
+    internal static void StartToMainMenu(string boughtPack = null)
     {
         EngineHost.Boot("Boot", BootScene.Build);
         for (int i = 0; i < 40 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MAIN_MENU"); i++)
@@ -18,6 +19,11 @@ public class CardsAndTrackSelectTests : EngineTest
             EngineHost.Wait(0.5f);
         }
         EngineHost.Wait(3f);
+        if (boughtPack != null)
+        {
+            UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchaseForTests();
+            TelraTia.StoreFront.StoreFrontUnityIAPUtility.Instance.Purchase(boughtPack);
+        }
     }
 
     static void Press(UIButton button)

@@ -11,17 +11,7 @@ public class CardsTests : EngineTest
 
     static CardCollectionView OpenCardCollection(string boughtPack = null)
     {
-        EngineHost.Boot("Boot", BootScene.Build);
-        for (int i = 0; i < 40 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MAIN_MENU"); i++)
-        {
-            EngineHost.Wait(0.5f);
-        }
-        EngineHost.Wait(3f);
-        if (boughtPack != null)
-        {
-            UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchaseForTests();
-            TelraTia.StoreFront.StoreFrontUnityIAPUtility.Instance.Purchase(boughtPack);
-        }
+        CardsAndTrackSelectTests.StartToMainMenu(boughtPack);
         var cards = Object.FindObjectOfType<MainMenuView>().GetComponentsInChildren<UIButton>().First(b => b.name == "m_CardsCollectionButton");
         cards.OnButtonFire();
         EngineHost.Wait(1.5f);

@@ -7,30 +7,14 @@ using UnityEngine;
 public static class RaceLayout
 {
     // Sets a serialized field, as scene or prefab data would.
-    public static void Set(object target, string field, object value)
-    {
-        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(target, value); return; }
-        }
-        throw new System.MissingFieldException(target.GetType().Name, field);
-    }
+    public static void Set(object target, string field, object value) { Scenes.Set(target, field, value); }
 
     public static object Call(object target, string method, params object[] args)
     {
         return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
     }
 
-    public static T Get<T>(object target, string field)
-    {
-        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(target);
-        }
-        throw new System.MissingFieldException(target.GetType().Name, field);
-    }
+    public static T Get<T>(object target, string field) { return (T)Scenes.Get(target, field); }
 
     // The application's services, started as GameRelatedInitializerView starts them.
     public static ApplicationServices StartApplicationServices()

@@ -95,17 +95,6 @@ public class RaceRunTests : EngineTest
         Assert.Equal("CARD_EVOLUTION", FlowManager.Instance.CurrentView.Key);
     }
 
-    // A finger down, then up, on a touch target where the GUI camera shows it.
-    static void Touch(Component target)
-    {
-        Vector2 point = CameraManager.Instance.GUICamera.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center);
-        foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
-        {
-            Input.AddTouch(0, point, phase, Vector2.zero);
-            EngineHost.Frame();
-        }
-    }
-
     [Fact]
     public void FingersOnTheTrainsSideOfTheScreenRunAndBoostItAndOnThePauseButtonPauseTheRace()
     {
@@ -114,11 +103,11 @@ public class RaceRunTests : EngineTest
         TrainController player = loading.TrainControllerOne;
         for (int i = 0; i < 900 && Phase != "RACING"; i++) EngineHost.Frame();
         PlayerControls controls = player.PlayerRaceUI.PlayerControls;
-        for (int i = 0; i < 300 && !controls.IsBoostReady; i++) Touch(Get<UIButton>(controls, "m_TapButton"));
+        for (int i = 0; i < 300 && !controls.IsBoostReady; i++) SettingsHomeTests.Touch(Get<UIButton>(controls, "m_TapButton"));
         Assert.True(player.TotalDistance > 20f, "the train at " + player.TotalDistance);
-        Touch(Get<UIButton>(controls, "m_BoostButton"));
+        SettingsHomeTests.Touch(Get<UIButton>(controls, "m_BoostButton"));
         Assert.Same(player.TrainMovementContext.GetState(eTrainStateID.BOOST), player.TrainMovementContext.CurrentState);
-        Touch(Get<UIButton>(GameSceneServices.Instance.GameUIService, "m_PauseButton"));
+        SettingsHomeTests.Touch(Get<UIButton>(GameSceneServices.Instance.GameUIService, "m_PauseButton"));
         Assert.True(PauseManager.Instance.IsPaused);
         Assert.True(GameSceneServices.Instance.GameUIService.PauseMenuController.IsPauseUIActive);
     }

@@ -9,22 +9,6 @@ public class SelectionTests : EngineTest
 {
     static FlowManager Flow { get { return FlowManager.Instance; } }
 
-    // The boot scene holds the flow's launcher and the main camera; the boot runs to the main menu and its intro.
-    static void StartToMainMenu(string boughtPack = null)
-    {
-        EngineHost.Boot("Boot", BootScene.Build);
-        for (int i = 0; i < 40 && (Flow.CurrentView == null || Flow.CurrentView.Key != "MAIN_MENU"); i++)
-        {
-            EngineHost.Wait(0.5f);
-        }
-        EngineHost.Wait(3f);
-        if (boughtPack != null)
-        {
-            UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchaseForTests();
-            TelraTia.StoreFront.StoreFrontUnityIAPUtility.Instance.Purchase(boughtPack);
-        }
-    }
-
     // A tap on a button of a filled scene: the handlers it is wired to, as its collider would carry the finger.
     static void Press(UIButton button)
     {
@@ -53,7 +37,7 @@ public class SelectionTests : EngineTest
     [Fact]
     public void SoloSelectScrollsTheTrainsLockedGoesToTheStoreUnlockedToTheMissionMapAndBackToTheMenu()
     {
-        StartToMainMenu();
+        CardsAndTrackSelectTests.StartToMainMenu();
 
         // Back returns to the main menu.
         Press(Button(Object.FindObjectOfType<MainMenuView>(), "m_OnePlayerButton"));
@@ -113,7 +97,7 @@ public class SelectionTests : EngineTest
     public void TwoPlayersPickTheirTrainsNotTheSameOneWhenTheConfigurationLocksItWithATrialTrainThenGoToTrackSelect()
     {
         // A bought train frees two players; the remote configuration locks a train picked twice.
-        StartToMainMenu(GameConstants.TRAIN_ID_TO_SINGLE_TRAIN_PACK[GameEnums.eTrainIDs.JAMES]);
+        CardsAndTrackSelectTests.StartToMainMenu(GameConstants.TRAIN_ID_TO_SINGLE_TRAIN_PACK[GameEnums.eTrainIDs.JAMES]);
         ABTestConfiguration.TWO_PLAYERS_LOCK_DUPLICATE_TRAIN = true;
         Press(Button(Object.FindObjectOfType<MainMenuView>(), "m_TwoPlayerButton"));
         EngineHost.Wait(3f);
