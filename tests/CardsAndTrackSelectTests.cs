@@ -164,6 +164,16 @@ public class CardsAndTrackSelectTests : EngineTest
         Assert.True(editStats.gameObject.activeSelf);
         Assert.Empty(Debug.Errors);
 
+        // The back key closes the preview and leaves the collection open; her card opens it again.
+        Input.PressKey(KeyCode.Escape);
+        EngineHost.Frame();
+        Input.ReleaseKey(KeyCode.Escape);
+        EngineHost.Frames(3);
+        Assert.False(overlay.gameObject.activeSelf);
+        Assert.Equal("CARD_COLLECTION", Flow.CurrentView.Key);
+        ((UIButton)Scenes.Get(anchor, "m_ItemClickButton")).OnButtonFire();
+        EngineHost.Wait(1.2f);
+
         // Edit stats closes the preview and opens the stat panel.
         Press(editStats);
         EngineHost.Wait(1f);

@@ -58,7 +58,10 @@ public class MissionMapTests : EngineTest
         Assert.Equal("STORE", Flow.CurrentView.Key);
         Assert.Equal(GameConstants.TRACK_ID_TO_TRACK_PACK[lockedTrack], ((Dictionary<string, object>)typeof(View).GetField("m_Parameters", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Flow.CurrentView))["SnapToPack"]);
 
-        OpenMap(GameEnums.eTrainIDs.LORVOLIA);
+        // The store's close goes back to the map, whose back key goes to character select.
+        Tap(RaceLayout.Get<UIButton>(Object.FindObjectOfType<LorvoliaStoreView>(), "m_BackButton"));
+        EngineHost.Frames(5);
+        Assert.Equal("MISSION_SELECTION", Flow.CurrentView.Key);
         Input.PressKey(KeyCode.Escape);
         EngineHost.Frame();
         Input.ReleaseKey(KeyCode.Escape);

@@ -111,15 +111,16 @@ public class RaceEndTests : EngineTest
         PauseMenuController menu = UI.PauseMenuController;
         UIButton pause = Get<UIButton>(UI, "m_PauseButton");
 
-        // Pause: the menu, and the race stands still.
-        Press(pause);
+        // A finger on each button, through the touch manager and the boot scene's cameras. Pause: the menu, and
+        // the race stands still.
+        SettingsHomeTests.Touch(pause);
         EngineHost.Frame();
         Assert.True(PauseManager.Instance.IsPaused);
         Assert.True(menu.IsPauseUIActive);
         float distance = rival.TotalDistance;
 
         // Resume: the menu goes, a 3-2-1 countdown, then the race runs on.
-        Press(menu.PauseResumeButtonSP);
+        SettingsHomeTests.Touch(menu.PauseResumeButtonSP);
         EngineHost.Wait(2f);
         Assert.False(menu.IsPauseUIActive);
         Assert.True(PauseManager.Instance.IsPaused);
@@ -129,9 +130,9 @@ public class RaceEndTests : EngineTest
         Assert.True(rival.TotalDistance > distance);
 
         // Restart: the white screen comes over the race, which starts again from the line.
-        Press(pause);
+        SettingsHomeTests.Touch(pause);
         EngineHost.Frame();
-        Press(menu.PauseRestartButtonSP);
+        SettingsHomeTests.Touch(menu.PauseRestartButtonSP);
         EngineHost.Wait(0.1f);
         Assert.Equal(WhiteScreenController.eWhiteScreenStatus.SHOWING, UI.WhiteScreenController.CurrentStatus);
         EngineHost.Wait(0.3f);
@@ -144,9 +145,9 @@ public class RaceEndTests : EngineTest
         Assert.Equal("RACING", Phase);
 
         // Character select: out of the race to the solo character select.
-        Press(pause);
+        SettingsHomeTests.Touch(pause);
         EngineHost.Frame();
-        Press(menu.PauseCharacterSelectButtonSP);
+        SettingsHomeTests.Touch(menu.PauseCharacterSelectButtonSP);
         WaitForView("PLAYER_SELECTION");
         Assert.False(PauseManager.Instance.IsPaused);
     }

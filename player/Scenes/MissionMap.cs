@@ -1,6 +1,6 @@
 // The mission map scene's content (a zone per track, each with its anchor, border, highlights and button, the
-// back button and the card's button), the card payoff scene's (the cog upgrade's stat buttons and its proceed
-// button), and the character card prefab that both show (a row of cogs per stat).
+// rival icon's button, the back button and the card's button), the card payoff scene's (the cog upgrade's stat
+// buttons and its proceed button), and the character card prefab that both show (a row of cogs per stat).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -38,6 +38,10 @@ public static partial class Scenes
             anchors.Add(anchor);
         }
         Set(map, "m_SerializedMissionAnchors", anchors);
+        // A zone's rival: its icon on the zone's anchor with its button, in front of the zone's.
+        var rival = Resources.Load<RivalMissionIcon>("Prefabs/MissionSelection/RivalMissionIcon");
+        Touchable(rival.Button, 0f, 0f, 150f, 150f).transform.localPosition = new Vector3(0f, 0f, -1f);
+        OnGuiLayer(rival.gameObject);
         // The card evolution sequence works on this map (not on one of its own that the filling gave it).
         var sequence = (CardEvolutionSequence)Get(map, "m_CardEvolutionSequence");
         UnityEngine.Object.DestroyImmediate(((MissionMap)Get(sequence, "m_MissionMap")).gameObject);
@@ -68,10 +72,16 @@ public static partial class Scenes
 
         // The tap hint pulses on the proceed (checkmark) button, shown and hidden with it.
         ((Component)Get(sequence, "m_TapPulseHint")).transform.SetParent(((Component)Get(sequence, "m_ProceedButton")).transform, false);
-        Touchable(sequence, "m_StartingSpeedButton", 250f, 120f, 300f, 100f);
-        Touchable(sequence, "m_AccelerationButton", 250f, 0f, 300f, 100f);
-        Touchable(sequence, "m_BoostButton", 250f, -120f, 300f, 100f);
-        Touchable(sequence, "m_ProceedButton", 400f, -300f, 120f, 120f);
+        StatButtons(sequence);
+    }
+
+    // A cog upgrade's buttons: its stats' rows one above the other at the right, its proceed button below them.
+    static void StatButtons(Component owner)
+    {
+        Touchable(owner, "m_StartingSpeedButton", 250f, 120f, 300f, 100f);
+        Touchable(owner, "m_AccelerationButton", 250f, 0f, 300f, 100f);
+        Touchable(owner, "m_BoostButton", 250f, -120f, 300f, 100f);
+        Touchable(owner, "m_ProceedButton", 400f, -300f, 120f, 120f);
     }
 
     // The character card prefab (laid out once: the prefab stays loaded).

@@ -157,6 +157,9 @@ public static partial class Scenes
         Touchable(ui, "m_EndRaceRestartButton", -200f, -100f, 150f, 150f);
         Touchable(ui, "m_EndRaceCharacterSelectButton", 0f, -100f, 150f, 150f);
         Touchable(ui, "m_EndRaceQuitOrMapSelectionButton", 200f, -100f, 150f, 150f);
+
+        // The HUD is seen, and touched, through the GUI camera only, as the menus are.
+        OnGuiLayer(ui.gameObject);
     }
 
     // The lists a HUD part holds have an entry per stat level (a base zone and five upgrades: meter zones, notches,

@@ -46,7 +46,7 @@ public static partial class Scenes
             }
             if (root.GetComponent<View>() != null && root.GetComponent<GameSceneView>() == null)
             {
-                GenericFunctions.SetLayerRecursively(root, LayerMask.NameToLayer(GUI_LAYER));
+                OnGuiLayer(root);
             }
         }
     }
@@ -81,6 +81,12 @@ public static partial class Scenes
         BoxCollider collider = target.GetComponent<BoxCollider>() ?? target.gameObject.AddComponent<BoxCollider>();
         collider.size = new Vector3(width, height, 1f);
         return target;
+    }
+
+    // An object, with its children, seen and touched through the GUI camera only.
+    static void OnGuiLayer(GameObject target)
+    {
+        GenericFunctions.SetLayerRecursively(target, LayerMask.NameToLayer(GUI_LAYER));
     }
 
     // The touch target that the owner's serialized field holds.

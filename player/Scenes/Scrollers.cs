@@ -8,7 +8,7 @@ using UnityEngine;
 public static partial class Scenes
 {
     // Solo select: back at the top left, Proceed (or Store, for a locked train) at the bottom right, the arrows
-    // at the left, the train's preview (its touch area) at the right.
+    // at the left, the train's preview (its touch area) at the right, the locked-card hint at the top right.
     static void PlayerSelection(GameObject root)
     {
         var view = root.GetComponent<PlayerSelectionView>();
@@ -17,16 +17,36 @@ public static partial class Scenes
         {
             var scroller = (GGTCharacterScrollController)Get(view, field);
             Scroller(scroller, 0f);
+            // The view holds Proceed: the scroller has no Proceed or Cancel of its own, and a tap on the middle card
+            // proceeds through the view.
+            foreach (string button in new[] { "m_ProceedButton", "m_CancelButton" })
+            {
+                Object.DestroyImmediate(((Component)Get(scroller, button)).gameObject);
+                Set(scroller, button, null);
+            }
             Touchable(scroller, "m_UpArrowButton", -420f, 150f, 100f, 100f);
             Touchable(scroller, "m_DownArrowButton", -420f, -150f, 100f, 100f);
             var preview = ((Component)Get(scroller, "m_ChrPreview")).gameObject.AddComponent<BoxCollider>();
             preview.center = new Vector3(300f, 0f, 10f);
             preview.size = new Vector3(300f, 300f, 1f);
+            LockedHint(scroller, 580f);
         }
     }
 
+    // The locked-card hint: its card, with its button on it, waits at the screen's edge above the carousel, to
+    // slide in (the hint's own move: left for player one's side, right for player two's).
+    static void LockedHint(GGTCharacterScrollController scroller, float x)
+    {
+        var hint = (Component)Get(scroller, "m_CharacterSelectionLockedHint");
+        hint.transform.position = new Vector3(x, 250f, 0f);
+        var visual = (Transform)Get(hint, "m_VisualAnchor");
+        ((Transform)Get(hint, "m_CharacterCardAnchor")).SetParent(visual, false);
+        ((Component)Get(hint, "m_UIButton")).transform.SetParent(visual, false);
+        Touchable(hint, "m_UIButton", x, 250f, 150f, 150f);
+    }
+
     // Two-player select: player one's scroller on the left, player two's (not player one) on the right, each
-    // with its arrows and its Proceed, Cancel and Store below it.
+    // with its arrows and its Proceed, Cancel and Store below it, and its locked-card hint in the middle.
     static void TwoPlayerSelection(GameObject root)
     {
         var view = root.GetComponent<TwoPlayerSelectionView>();
@@ -47,6 +67,7 @@ public static partial class Scenes
                 Touchable(scroller, "m_ProceedButton", side * 420f, -300f, 140f, 80f);
                 Touchable(scroller, "m_CancelButton", side * 420f, -300f, 140f, 80f);
                 Touchable(scroller, "m_StoreButton", side * 250f, -300f, 140f, 80f);
+                LockedHint(scroller, side * -80f);
             }
         }
     }
@@ -64,8 +85,8 @@ public static partial class Scenes
         Touchable(scroller, "m_RightArrowButton", 440f, 0f, 100f, 100f);
     }
 
-    // The card collection: the cards' rows with their slider at the right, back at the top left; and the stat
-    // panel that a card's preview opens.
+    // The card collection: the cards' rows with their slider at the right, back at the top left, a card's preview;
+    // and the stat panel that the preview opens.
     static void CardCollection(GameObject root)
     {
         var view = root.GetComponent<CardCollectionView>();
@@ -74,6 +95,17 @@ public static partial class Scenes
         {
             Scroller((GGTBaseScrollController)Get(view, field), 0f);
         }
+        // The train preview, in front of the cards: the train (its touch area) in the middle, close at the top
+        // right, the whistle below the train (right of edit stats, when that shows), the view's back button hidden
+        // while it shows.
+        var overlay = (GGTTrainPreviewOverlay)Get(view, "m_TrainPreviewOverlay");
+        overlay.transform.position = new Vector3(0f, 0f, -10f);
+        Object.DestroyImmediate(((Component)Get(overlay, "m_BackButton")).gameObject);
+        Set(overlay, "m_BackButton", Get(view, "m_BackButton"));
+        Touchable(overlay, "m_ChrPreview", 0f, 0f, 300f, 300f);
+        Touchable(overlay, "m_CloseButton", 450f, 320f, 100f, 100f);
+        Touchable(overlay, "m_WhistleButton", 100f, -300f, 120f, 100f);
+        Touchable(overlay, "m_EditStatsButton", -100f, -300f, 120f, 100f);
         StatPanelPrefab();
     }
 
@@ -201,12 +233,16 @@ public static partial class Scenes
         row.gameObject.SetActive(false);
     }
 
-    // The stat panel's prefab: its parts, and its card's cogs.
+    // The stat panel's prefab: its parts, its card's cogs, and, in front of the collection's cards, its stats' rows
+    // and its proceed button where the card payoff has them.
     static void StatPanelPrefab()
     {
         var panel = Resources.Load<CharacterStatsEditablePanel>("Prefabs/UI/CharacterStatsEditablePanel");
         EngineHost.FillDeeper(panel.gameObject);
         EngineHost.FillDeeper(panel.gameObject);
         Cogs((CharacterCard)Get(panel, "m_CogUpgradePanel"));
+        panel.transform.position = new Vector3(0f, 0f, -10f);
+        StatButtons(panel);
+        OnGuiLayer(panel.gameObject);
     }
 }

@@ -37,6 +37,7 @@ public static partial class Scenes
     static T SettingsRow<T>(string path, string sectionId, int place) where T : SettingsSection
     {
         T row = Resources.Load<T>(path);
+        OnGuiLayer(row.gameObject);
         Set(row, "m_SectionId", sectionId);
         foreach (BUIToggleSwitch toggle in row.GetComponentsInChildren<BUIToggleSwitch>(true))
         {

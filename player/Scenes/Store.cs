@@ -76,6 +76,7 @@ public static partial class Scenes
         var presentation = pack.StorePackPresentationController;
         presentation.StoreCharacterPreviewTrackControllers.Add(PreviewTrack(presentation.gameObject, "m_StoreCharacterPreviewTrackController0"));
         ((List<Transform>)Get(presentation.StorePackCardsController, "m_CardAnchors")).Add(Child<Transform>(presentation.StorePackCardsController.gameObject, "m_CardAnchors0"));
+        OnGuiLayer(pack.gameObject);
     }
 
     // A preview track: its two rail pieces, 10 long, run from its start anchor to its end anchor 60 further.
