@@ -265,19 +265,34 @@ public class MissionMapTests : EngineTest
         EngineHost.Frames(5);
         Assert.Equal(6, status.CurrentMissionReward);
 
-        // The full wheel flies out and the new cog waits to be placed; a tap on a stat takes it there.
+        // The full wheel flies out and the new cog waits to be placed; a finger drags it: dropped off the stats' rows,
+        // it goes back to its place; dropped on a stat's row, it raises that stat.
         var sequence = Object.FindObjectOfType<CogUpgradeSequence>();
         var proceed = RaceLayout.Get<UIButton>(sequence, "m_ProceedButton");
         EngineHost.Wait(25f);
-        Assert.True(RaceLayout.Get<DraggableCog>(sequence, "m_DraggableCog").VisualContainer.gameObject.activeInHierarchy);
+        var cog = RaceLayout.Get<DraggableCog>(sequence, "m_DraggableCog");
+        Assert.True(cog.VisualContainer.gameObject.activeInHierarchy);
         Assert.False(proceed.gameObject.activeSelf);
-        Tap(RaceLayout.Get<UIButton>(sequence, "m_StartingSpeedButton"));
+        Drag(cog, proceed);
+        Assert.Equal(Vector3.zero, cog.transform.localPosition);
+        Assert.False(proceed.gameObject.activeSelf);
+        Drag(cog, RaceLayout.Get<UIButton>(sequence, "m_StartingSpeedButton"));
         Assert.Equal(startingSpeed + 1, data.CurrentStartingSpeedStat);
         Assert.True(proceed.gameObject.activeSelf);
 
         // Proceed saves the stat and the cogs.
         Tap(proceed);
         return sequence;
+    }
+
+    // A finger from one collider's place on the screen to another's, through the touch manager and the GUI camera.
+    static void Drag(Component from, Component onto)
+    {
+        Vector2 start = CameraManager.Instance.GUICamera.WorldToScreenPoint(from.GetComponent<Collider>().bounds.center);
+        Vector2 end = CameraManager.Instance.GUICamera.WorldToScreenPoint(onto.GetComponent<Collider>().bounds.center);
+        SelectionTests.Finger(start, TouchPhase.Began, Vector2.zero);
+        SelectionTests.Finger(end, TouchPhase.Moved, end - start);
+        SelectionTests.Finger(end, TouchPhase.Ended, Vector2.zero);
     }
 
     internal static void Tap(UIButton button)

@@ -24,18 +24,13 @@ public class VideoTests : EngineTest
 
     readonly StringWriter m_Log = new StringWriter();
     readonly TextWriter m_Out = Console.Out;
-    readonly Camera m_Camera;
 
     public VideoTests()
     {
         Console.SetOut(m_Log);
 
-        // The camera the touches come through: one world unit a pixel on the 1024 × 768 screen.
-        m_Camera = new GameObject("Camera").AddComponent<Camera>();
-        m_Camera.tag = "MainCamera";
-        m_Camera.orthographic = true;
-        m_Camera.orthographicSize = 384f;
-        m_Camera.transform.position = new Vector3(0f, 0f, -10f);
+        // The boot scene's cameras: the touches come through the GUI camera, one GUI unit a pixel on the 1024 × 768 screen.
+        BootScene.Cameras();
     }
 
     public override void Dispose()
@@ -92,7 +87,7 @@ public class VideoTests : EngineTest
 
         // Dragging the slider's handle to three quarters pauses, then seeks there (1.5 s) and plays on.
         var slider = Control(view, "m_VideoSlider");
-        Vector2 centre = m_Camera.WorldToScreenPoint(slider.transform.position);
+        Vector2 centre = CameraManager.Instance.GUICamera.WorldToScreenPoint(slider.transform.position);
         Input.AddTouch(0, centre, TouchPhase.Began, Vector2.zero);
         EngineHost.Frame();
         Assert.False(player.isPlaying);
@@ -339,7 +334,7 @@ public class VideoTests : EngineTest
 
     void Tap(GameObject control)
     {
-        Vector2 point = m_Camera.WorldToScreenPoint(control.transform.position);
+        Vector2 point = CameraManager.Instance.GUICamera.WorldToScreenPoint(control.transform.position);
         Input.AddTouch(0, point, TouchPhase.Began, Vector2.zero);
         EngineHost.Frame();
         Input.AddTouch(0, point, TouchPhase.Ended, Vector2.zero);

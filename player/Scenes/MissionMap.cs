@@ -72,15 +72,30 @@ public static partial class Scenes
         // The tap hint pulses on the proceed (checkmark) button, shown and hidden with it.
         ((Component)Get(sequence, "m_TapPulseHint")).transform.SetParent(((Component)Get(sequence, "m_ProceedButton")).transform, false);
         StatButtons(sequence);
+        Touchable(sequence, "m_DraggableCog", 0f, 0f, 30f, 30f);
     }
 
-    // A cog upgrade's buttons: its stats' rows one above the other at the right, its proceed button below them.
+    // A cog upgrade's stats' rows one above the other at the right, its proceed button below them; its upgrade panel
+    // lays each stat's cogs along its row, a cog's width apart.
     static void StatButtons(Component owner)
     {
-        Touchable(owner, "m_StartingSpeedButton", 250f, 120f, 300f, 100f);
-        Touchable(owner, "m_AccelerationButton", 250f, 0f, 300f, 100f);
-        Touchable(owner, "m_BoostButton", 250f, -120f, 300f, 100f);
+        var panel = (Component)Get(owner, "m_CogUpgradePanel");
+        ((Transform)Get(panel, "m_CogSpacingRightAnchor")).position = ((Transform)Get(panel, "m_CogSpacingLeftAnchor")).position + new Vector3(30f, 0f, 0f);
+        StatRow(owner, panel, "m_StartingSpeed", 120f);
+        StatRow(owner, panel, "m_Acceleration", 0f);
+        StatRow(owner, panel, "m_Boost", -120f);
         Touchable(owner, "m_ProceedButton", 400f, -300f, 120f, 120f);
+    }
+
+    // A stat's row: its button, the box that a cog dropped on the row lands in (as deep as the screen's cogs may be),
+    // and where the panel's cogs of that stat begin.
+    static void StatRow(Component owner, Component panel, string stat, float y)
+    {
+        float z = Touchable(owner, stat + "Button", 250f, y, 300f, 100f).transform.position.z;
+        var box = Touchable((Component)Get(owner, stat + "BoxCollider"), 250f, y, 300f, 100f).GetComponent<BoxCollider>();
+        box.size = new Vector3(300f, 100f, 100f);
+        Set(owner, stat + "BoxCollider", box);
+        ((Transform)Get(panel, stat + "StatAnchor")).position = new Vector3(145f, y, z);
     }
 
     // The character card prefab (laid out once: the prefab stays loaded).

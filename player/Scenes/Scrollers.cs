@@ -234,7 +234,7 @@ public static partial class Scenes
     }
 
     // The stat panel's prefab: its parts, its card's cogs, and, in front of the collection's cards, its stats' rows
-    // and its proceed button where the card payoff has them.
+    // and its proceed button where the card payoff has them; the prefab of the cogs it places, which a finger drags.
     static void StatPanelPrefab()
     {
         var panel = Resources.Load<CharacterStatsEditablePanel>("Prefabs/UI/CharacterStatsEditablePanel");
@@ -244,5 +244,6 @@ public static partial class Scenes
         panel.transform.position = new Vector3(0f, 0f, -10f);
         StatButtons(panel);
         OnGuiLayer(panel.gameObject);
+        OnGuiLayer(Touchable(Resources.Load<DraggableCog>("Prefabs/UI/DraggableCog"), 0f, 0f, 30f, 30f).gameObject);
     }
 }

@@ -117,10 +117,10 @@ namespace TelraTia.BelnoTra
             }
         }
 
-        // The value under a screen position: where it falls between the slider's left and right edges, as the camera shows them.
+        // The value under a screen position: where it falls between the slider's left and right edges, as the GUI camera shows them.
         private void SetValueAt(Vector2 screenPosition)
         {
-            Camera camera = Camera.main;
+            Camera camera = CameraManager.Instance.GUICamera;
             RectTransform rectTransform = transform as RectTransform;
 
             if (camera != null && rectTransform != null)
