@@ -134,7 +134,7 @@ public static class Program
             if (component is Transform) continue;
             var behaviour = component as Behaviour;
             string part = component.GetType().Name + (behaviour != null && !behaviour.enabled ? " (off)" : "");
-            foreach (var property in new[] { "text", "CurrentSprite", "sprite", "isOn", "isPlaying" })
+            foreach (var property in new[] { "text", "Value", "CurrentSprite", "sprite", "isOn", "isPlaying" })
             {
                 var info = component.GetType().GetProperty(property);
                 if (info == null || info.GetIndexParameters().Length > 0) continue;

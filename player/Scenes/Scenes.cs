@@ -40,6 +40,7 @@ public static partial class Scenes
                 case "CardEvolutionSceneView": CardEvolution(root); break;
                 case "SettingsView": Settings(root); break;
                 case "TwoPlayersLockedPopupView": TwoPlayersLockedPopup(root); break;
+                case "TelraTia.BelnoTra.Views.Dialogs.DialogPromptView": DialogPrompt(root); break;
                 case "VideoPlayerView": VideoPlayer(root); break;
                 case "GameSceneView": GameScene(root); BoostPrefabs(); break;
                 default: if (IsTrackScene(root.name)) Track(root); break;
