@@ -20,7 +20,7 @@ public class SettingsHomeTests : EngineTest
         EngineHost.Frames(3);
     }
 
-    static SettingsView OpenSettings()
+    internal static SettingsView OpenSettings()
     {
         CardsAndTrackSelectTests.StartToMainMenu();
         Assert.True(Flow.TriggerAction("GO_TO_SETTINGS"));

@@ -1,41 +1,26 @@
-using System.Collections.Generic;
+using TelraTia.BelnoTra;
 using TelraTia.BelnoTra.Views.Dialogs;
 using UnityEngine;
 using Xunit;
 
-// The dialog prompt as a scene would hold it (the first commit has no dialog view): it shows the builder it is given
-// and answers through it, as its buttons would.
-public class TestDialogPromptView : View
-{
-    public DialogBuilder Builder { get; private set; }
-
-    public override void OnViewLoaded(Dictionary<string, object> parameters)
-    {
-        base.OnViewLoaded(parameters);
-        Builder = (DialogBuilder)parameters[DialogBuilder.DIALOG_BUILDER_PARAMETER_KEY];
-    }
-}
-
-// Settings' Reset: confirmed, it clears the saved game and returns to the splash.
+// Settings' reset row and the dialog it opens, touched as a finger would: cancelled, nothing changes; confirmed, it
+// clears the saved game and the completion message returns to the splash.
 public class SettingsResetTests : EngineTest
 {
     static FlowManager Flow { get { return FlowManager.Instance; } }
 
-    static TestDialogPromptView Dialog()
+    // The open dialog's part at the path.
+    static Transform Dialog(string path)
     {
-        EngineHost.Frames(3);
         Assert.Equal("DIALOG_PROMPT", Flow.CurrentView.Key);
-        return Object.FindObjectOfType<TestDialogPromptView>();
+        return Object.FindObjectOfType<DialogPromptView>().transform.Find(path);
     }
 
     [Fact]
     public void ResetConfirmedClearsTheSavedGameMapProgressAndAudioStateThenReturnsToTheSplash()
     {
-        Object.Instantiate(Resources.Load<ApplicationServices>("ApplicationServices")).Init();
+        var reset = SettingsHomeTests.OpenSettings().GetComponentInChildren<ResetSection>().transform.Find("m_ResetButton");
         var services = ApplicationServices.Instance;
-        Flow.Initialize("XML/ResetTestFlow", "HOME");
-        Flow.Launch();
-        EngineHost.Frames(3);
 
         // A game in progress: a train's upgrades, a mission map rival beaten, a voiceover heard this session.
         var lorvolia = services.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA);
@@ -49,25 +34,21 @@ public class SettingsResetTests : EngineTest
         Assert.True(SaveManager.Instance.ContainsKey(cogs));
 
         // Cancelled: nothing changes.
-        var reset = new GGTResetHandler();
-        reset.ShowConfirmationPrompt();
-        var dialog = Dialog();
-        Assert.Equal("RESET_ALL_CONFIRM_MSG", dialog.Builder.MessageText);
-        dialog.Builder.Cancelled();
-        EngineHost.Frames(3);
-        Assert.Equal("HOME", Flow.CurrentView.Key);
+        SettingsHomeTests.Touch(reset);
+        Assert.Equal("RESET_ALL_CONFIRM_MSG", Dialog("m_MessageText").GetComponent<BUIText>().Value);
+        SettingsHomeTests.Touch(Dialog("m_CancelButton"));
+        Assert.Equal("SETTINGS", Flow.CurrentView.Key);
         Assert.True(SaveManager.Instance.ContainsKey(cogs));
 
-        // Confirmed: the data goes, and the completion message leads back to the splash.
-        reset.ShowConfirmationPrompt();
-        Dialog().Builder.Confirmed();
+        // Confirmed: the data goes, and the completion message, with one button, leads back to the splash.
+        SettingsHomeTests.Touch(reset);
+        SettingsHomeTests.Touch(Dialog("m_ConfirmButton"));
         Assert.False(SaveManager.Instance.ContainsKey(cogs));
         Assert.False(SaveManager.Instance.ContainsKey(rivalLevel));
         Assert.True(services.AudioService.CanPlayOncePerSessionVO("TITLESCREEN_MULTI_LOCKED_ALT"));
-        var done = Dialog();
-        Assert.Equal("RESET_ALL_COMPLETE", done.Builder.MessageText);
-        done.Builder.Confirmed();
-        EngineHost.Frames(3);
-        Assert.Equal("SPLASH", Flow.CurrentView.Key);
+        Assert.Equal("RESET_ALL_COMPLETE", Dialog("m_MessageText").GetComponent<BUIText>().Value);
+        Assert.False(Dialog("m_CancelButton").gameObject.activeSelf);
+        SettingsHomeTests.Touch(Dialog("m_ConfirmButton"));
+        Assert.True(Flow.IsViewOnTheStack("SPLASH"));
     }
 }

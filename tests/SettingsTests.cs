@@ -23,11 +23,12 @@ public class SettingsTests : EngineTest
         Assert.Equal("SETTINGS", Flow.CurrentView.Key);
         Assert.Equal(View.eStateId.OPENED, view.State);
 
-        // The configuration enables sound effects, voiceovers and the side switch, not the store; its switch row goes in third.
+        // The configuration enables sound effects, voiceovers, the side switch and the reset, not the store; its switch
+        // row goes in third, its reset row last.
         var content = view.transform.Find("m_Content");
-        Assert.Equal(new[] { "Row00_SoundEffects(Clone)", "Row01_Voiceovers(Clone)", "Row02_SwitchPlayerSide(Clone)", "Row03" },
+        Assert.Equal(new[] { "Row00_SoundEffects(Clone)", "Row01_Voiceovers(Clone)", "Row02_SwitchPlayerSide(Clone)", "Row03", "Row04_Reset(Clone)" },
             Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).name));
-        Assert.Equal(new[] { true, true, true, false },
+        Assert.Equal(new[] { true, true, true, false, true },
             Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).Find("m_SectionContainer").gameObject.activeSelf));
 
         Assert.Equal("v" + Application.version, Text(view, "Version(Clone)/m_Text"));

@@ -1,6 +1,7 @@
 // The settings scene's content: its header (the title and the Home button), the rows of its sections (sound effects,
-// voiceovers, and the store, which the configuration leaves off), the version line, and the switch-side row that the
-// game's configuration adds to the list as its third. The Home button and each row's toggle hold their colliders.
+// voiceovers, and the store, which the configuration leaves off), the version line, and the switch-side and reset rows
+// that the game's configuration adds to the list, third and last. The Home button, each row's toggle and the reset
+// row's button hold their colliders.
 using TelraTia.BelnoTra;
 using TelraTia.Settings.Initialization;
 using TelraTia.Settings.Views;
@@ -15,6 +16,9 @@ public static partial class Scenes
         if (customRows.Count == 0)
         {
             customRows.Add(SettingsRow<SwitchPlayerSideSection>("Row02_SwitchPlayerSide", "SWITCH_PLAYER_SIDE", 2).gameObject);
+            var reset = SettingsRow<ResetSection>("Row04_Reset", "RESET", 4);
+            Touchable(reset, "m_ResetButton", 300f, -300f, 160f, 80f);
+            customRows.Add(reset.gameObject);
         }
 
         var header = Resources.Load<SettingsHeader>("Header");
