@@ -61,7 +61,7 @@ public class TrackAttachedAnchor : MonoBehaviour {
         if (closestTrackAttachedAnchorPosition != null && closestTrackAttachedAnchorPosition.m_TrackPath != null) {
             transform.position = closestTrackAttachedAnchorPosition.m_TrackPathPointPosition;
             m_PreviousPosition = transform.position;
-            m_TrackPath = closestTrackAttachedAnchorPosition.m_TrackPath;
+            TrackPath = closestTrackAttachedAnchorPosition.m_TrackPath;
             m_RatioOnPath = closestTrackAttachedAnchorPosition.m_TrackPath.GetNearestPoint(closestTrackAttachedAnchorPosition.m_TrackPathPointPosition, 0.01f, Space.World);
             Vector3 localForward = closestTrackAttachedAnchorPosition.m_TrackPath.GetLocalForward(m_RatioOnPath);
             Vector3 up = closestTrackAttachedAnchorPosition.m_TrackPath.GetUp(m_RatioOnPath);
