@@ -827,6 +827,7 @@ public class FlowManager : Subject
 			bool isViewWillBeLoaded = false;
 			bool isViewWillGainFocus = false;
 			m_IsLoading = true;
+			m_CurrentOnViewDisplayedDelegate = onViewDisplayed;
 
 			bool isDestroyNow = actionNode.Loading;
 			string actionNodeView = actionNode.View;
