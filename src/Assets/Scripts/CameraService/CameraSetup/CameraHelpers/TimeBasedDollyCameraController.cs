@@ -121,6 +121,7 @@ public class TimeBasedDollyCameraController : MonoBehaviour
         if(m_EndTimer != null && m_EndTimer.IsStarted)
         {
             m_EndTimer.Stop();
+            OnEndTimerDone();
         }
     }
 
