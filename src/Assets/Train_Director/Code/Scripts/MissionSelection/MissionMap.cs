@@ -390,6 +390,13 @@ public class MissionMap : MonoBehaviour
 
         LoadDefeatedRivals();
 
+        // Restore track rotation progress from saved played tracks
+        m_TrackRotationCounter = 0;
+        while (SaveManager.Instance.ContainsKey(GetFormattedSaveKey(m_PlayerTrainId, TRACK_PLAYED_SAVE_KEY, m_TrackRotationCounter)))
+        {
+            m_TrackRotationCounter++;
+        }
+
         // Get mission anchors
         m_MissionAnchors.AddRange(m_SerializedMissionAnchors);
         for (int i = 0; i < m_MissionAnchors.Count; i++)
