@@ -91,6 +91,8 @@ public class RaceRunTests : EngineTest
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(cogs + 2, ApplicationServices.Instance.CharactersService.CharacterDatas.GetData(GameEnums.eTrainIDs.LORVOLIA).CogPiecesCollected);
         Assert.Equal(GameEnums.eTrainIDs.LORVOLIA, ApplicationServices.Instance.GameStatusService.TrainAwaitingPayoff);
+        // The level has no jump: the player's saved jump score, which sets the next rival's jumps, stays a number.
+        Assert.False(float.IsNaN(SaveManager.Instance.Load("PlayerJumpScore", 0f)));
         for (int i = 0; i < 300 && FlowManager.Instance.CurrentView == null; i++) EngineHost.Frame();
         Assert.Equal("CARD_EVOLUTION", FlowManager.Instance.CurrentView.Key);
     }

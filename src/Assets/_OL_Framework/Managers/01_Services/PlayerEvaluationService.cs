@@ -209,7 +209,8 @@ public class PlayerEvaluationService : GGTGameService
 
 	private void CalculateJumpScore()
 	{
-		m_PlayerScore.m_JumpScore = m_JumpSuccessCount / (float)m_JumpAttemptsCount;
+		if (m_JumpAttemptsCount > 0)
+			m_PlayerScore.m_JumpScore = m_JumpSuccessCount / (float)m_JumpAttemptsCount;
 	}
 
 	private void CalculateInitialBoostScore()
