@@ -79,7 +79,10 @@ public class LoopingSFXTrackAttachedEventComponent : SFXTrackAttachedEventCompon
 				{
 					DelayCall.BySeconds(m_DelayStartTime, delegate
 					{
-						PlayAudio(vehicleBase);
+						if (m_IsVehiclesListening)
+						{
+							PlayAudio(vehicleBase);
+						}
 					});
 				}
 				else
