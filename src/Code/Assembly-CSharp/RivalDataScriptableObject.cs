@@ -71,7 +71,7 @@ public class RivalDataScriptableObject : ScriptableObject {
 		list.Add(GameEnums.eTrainIDs.SPENCER);
 		list.Remove(rivalIdToExclude);
 		list.Shuffle();
-		return list.GetRange(0, 6);
+		return list.GetRange(0, Math.Min(6, list.Count));
 	} // GetRandomPoolOfRivals()
 
 	// Private Methods
