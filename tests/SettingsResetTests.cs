@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // Settings' reset row and the dialog it opens, touched as a finger would: cancelled, nothing changes; confirmed, it
-// clears the saved game and the completion message returns to the splash.
+// clears the saved game and the loaded trains' upgrades, and the completion message returns to the splash.
 public class SettingsResetTests : EngineTest
 {
     static FlowManager Flow { get { return FlowManager.Instance; } }
@@ -44,6 +44,8 @@ public class SettingsResetTests : EngineTest
         SettingsHomeTests.Touch(reset);
         SettingsHomeTests.Touch(Dialog("m_ConfirmButton"));
         Assert.False(SaveManager.Instance.ContainsKey(cogs));
+        Assert.Equal(0, lorvolia.CogWheelProgression);
+        Assert.Equal(0, lorvolia.CurrentBoostStat);
         Assert.False(SaveManager.Instance.ContainsKey(rivalLevel));
         Assert.True(services.AudioService.CanPlayOncePerSessionVO("TITLESCREEN_MULTI_LOCKED_ALT"));
         Assert.Equal("RESET_ALL_COMPLETE", Dialog("m_MessageText").GetComponent<BUIText>().Value);

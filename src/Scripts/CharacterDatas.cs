@@ -190,6 +190,12 @@ public class CharacterDatas
             SaveManager.Instance.Remove(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + CURRENT_BOOST_STAT_SAVE_KEY);
             SaveManager.Instance.Remove(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PROGRESSION_SAVE_KEY);
             SaveManager.Instance.Remove(GameConstants.TRAIN_IDS_TO_CHARACTER_NAME[m_CharacterId] + COG_PIECES_COLLECTED_SAVE_KEY);
+
+            m_CurrentStartingSpeedStat = 0;
+            m_CurrentAccelerationStat = 0;
+            m_CurrentBoostStat = 0;
+            m_CogWheelProgression = 0;
+            m_CogPiecesCollected = 0;
         }
 
         public CharacterCard.eCharacterEvolution GetCurrentCharacterEvolution()
