@@ -353,6 +353,10 @@ public class CharacterPreviewTrackController : MonoBehaviour
 
         if (trainVisualToRemove == m_ActiveTrain)
         {
+            if (m_TrainMovementTimer != null)
+            {
+                m_TrainMovementTimer.Stop();
+            }
             m_ActiveTrain = null;
         }
 
@@ -448,7 +452,7 @@ public class CharacterPreviewTrackController : MonoBehaviour
     /// </summary>
     protected virtual void OnTrainAnchorMovementUpdate()
     {
-        float ratio = DG.Tweening.Core.Easing.EaseManager.Evaluate(TRAIN_IN_MOVEMENT_EASE_TYPE, TRAIN_IN_EASE_FUNCTION, m_TrainMovementTimer.Ratio, m_TrainMovementTimer.StartTime);
+        float ratio = DG.Tweening.Core.Easing.EaseManager.Evaluate(TRAIN_IN_MOVEMENT_EASE_TYPE, TRAIN_IN_EASE_FUNCTION, m_TrainMovementTimer.Ratio, 1f);
         m_ActiveTrain.transform.localPosition = Vector3.Lerp(m_TrainAppearanceAnchor.localPosition - GetTrainOffset(m_ActiveTrain), m_TrainAnchor.localPosition - GetTrainOffset(m_ActiveTrain), ratio);
         if (m_TrainMovementTimer.Ratio <= TRAIN_SCALING_TIMER_RATIO) 
         {
