@@ -207,4 +207,17 @@ public class RaceEndTests : EngineTest
         Assert.False(Get<Transform>(menu, "m_SwitchPanelContainer").gameObject.activeSelf);
         Assert.Equal("Righty_Up", menu.PauseSwitchControlsButtonSP.m_ButtonUpSpriteName);
     }
+
+    [Fact]
+    public void WithSidesSwitchedARaceGivesThePlayerTheLeftControlsAndTheSinglePlayerBoostMeterMovedToTheirSide()
+    {
+        // Sides switched in an earlier run.
+        RaceSceneTests.Boot();
+        GGTUserPreferences.SwitchPlayerSideEnabled = true;
+        TrainController player = RaceRunTests.EnterRace(2).TrainControllerOne;
+        for (int i = 0; i < 900 && Phase != "RACING"; i++) EngineHost.Frame();
+        Assert.Same(Get<PlayerControls>(UI, "m_LeftPlayerControls"), player.PlayerRaceUI.PlayerControls);
+        Assert.Same(Get<BoostMeter>(UI, "m_SinglePlayerBoostMeter"), player.PlayerRaceUI.BoostMeter);
+        Assert.Same(Get<Transform>(UI, "m_SinglePlayerBoostMeterSideSwitchAnchor"), player.PlayerRaceUI.BoostMeter.transform.parent);
+    }
 }

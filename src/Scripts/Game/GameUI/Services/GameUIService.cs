@@ -602,13 +602,13 @@ public class GameUIService : GGTGameService
 		m_PlayerOneRaceUI.PlayerControls	= isRightSide ? m_RightPlayerControls : m_LeftPlayerControls;
 		m_PlayerOneRaceUI.Tachometer		= m_CenterTachometer;
 		m_PlayerOneRaceUI.RaceUISide		= isRightSide ? PlayerRaceUI.eRaceUISide.RIGHT : PlayerRaceUI.eRaceUISide.LEFT;
-		m_PlayerOneRaceUI.BoostMeter		= isRightSide ? m_SinglePlayerBoostMeter : m_RightPlayerBoostMeter;
+		m_PlayerOneRaceUI.BoostMeter		= m_SinglePlayerBoostMeter;
 		m_PlayerOneRaceUI.SpeedLinesUI		= m_SinglePlayerSpeedLinesUI;
 
 		m_PlayerTwoRaceUI.PlayerControls	= isRightSide ? m_LeftPlayerControls : m_RightPlayerControls;
 		m_PlayerTwoRaceUI.Tachometer		= m_RightTachometer;
 		m_PlayerTwoRaceUI.RaceUISide		= isRightSide ? PlayerRaceUI.eRaceUISide.LEFT : PlayerRaceUI.eRaceUISide.RIGHT;
-		m_PlayerTwoRaceUI.BoostMeter		= !isRightSide ? m_SinglePlayerBoostMeter : m_LeftPlayerBoostMeter;
+		m_PlayerTwoRaceUI.BoostMeter		= isRightSide ? m_LeftPlayerBoostMeter : m_RightPlayerBoostMeter;
 		m_PlayerTwoRaceUI.SpeedLinesUI		= m_SinglePlayerSpeedLinesUI;
 
 		//Attach to correct side
