@@ -359,6 +359,10 @@ public class StoreCharacterPreviewTrackController : CharacterPreviewTrackControl
         {
             VOController.PlayVoiceOver(GameConstants.TRAIN_IDS_TO_STORE_VO[m_ActiveTrain.TrainID], OnTrainVODone, 0f, string.Empty, null);
         }
+        else
+        {
+            OnTrainVODone(null);
+        }
     }
 
     /// <summary>
@@ -411,7 +415,7 @@ public class StoreCharacterPreviewTrackController : CharacterPreviewTrackControl
     /// </summary>
     protected void OnFadeBackEndExtensionUpdate()
     {
-        float ratio = DG.Tweening.Core.Easing.EaseManager.Evaluate(FADE_END_EXTENSION_EASE_TYPE, FADE_END_EXTENSION_EASE_FUNCTION, m_FadeEndExtensionTimer.Ratio, m_FadeEndExtensionTimer.StartTime);
+        float ratio = DG.Tweening.Core.Easing.EaseManager.Evaluate(FADE_END_EXTENSION_EASE_TYPE, FADE_END_EXTENSION_EASE_FUNCTION, m_FadeEndExtensionTimer.Ratio, 1f);
 
         m_TracksBackFadeStartAnchor.localPosition = Vector3.Lerp(Vector3.zero, m_PayoffFadeBackStartPosition, ratio);
         m_TracksFrontFadeStartAnchor.localPosition = Vector3.Lerp(Vector3.zero, m_PayoffFadeFrontStartPosition, ratio);
@@ -433,7 +437,7 @@ public class StoreCharacterPreviewTrackController : CharacterPreviewTrackControl
     /// </summary>
     protected void OnMoveToPayoffAnchorUpdate()
     {
-        float ratio = DG.Tweening.Core.Easing.EaseManager.Evaluate(PAYOFF_MOVEMENT_EASE_TYPE, PAYOFF_MOVEMENT_EASE_FUNCTION, m_MoveToPayoffAnchorTimer.Ratio, m_MoveToPayoffAnchorTimer.StartTime);
+        float ratio = DG.Tweening.Core.Easing.EaseManager.Evaluate(PAYOFF_MOVEMENT_EASE_TYPE, PAYOFF_MOVEMENT_EASE_FUNCTION, m_MoveToPayoffAnchorTimer.Ratio, 1f);
         transform.localPosition = Vector3.Lerp(m_PrepayoffLocalPosition, m_PayoffAnchor.localPosition, ratio);
         transform.localEulerAngles = Vector3.Lerp(m_PrepayoffLocalEulerAngle, m_PayoffAnchor.localEulerAngles, ratio);
         transform.localScale = Vector3.Lerp(m_PrepayoffLocalScale, m_PayoffAnchor.localScale, ratio);
