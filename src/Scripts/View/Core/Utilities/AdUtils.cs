@@ -68,8 +68,8 @@ public static class AdExtensions
     {
         try
         {
-            return (value.GetType().IsEnum)
-              ? (T)Enum.Parse(value.GetType(), value.ToString(), true)
+            return (typeof(T).IsEnum)
+              ? (T)Enum.Parse(typeof(T), value.ToString(), true)
               : (T)Convert.ChangeType(value, typeof(T));
         }
 
