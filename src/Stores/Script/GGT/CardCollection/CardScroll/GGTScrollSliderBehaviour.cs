@@ -15,7 +15,8 @@ public class GGTScrollSliderBehaviour : ScrollBehaviour
         m_BoxCollider = rowCollider;
         m_ScrollerLength = uiSlider.m_IsHorizontal ? m_ScrollData.ComponentList.Count * m_BoxCollider.size.x - (scrollItemController.EndClippingPoint.position.x - scrollItemController.BeginClippingPoint.position.x) :
                                                         m_ScrollData.ComponentList.Count * m_BoxCollider.size.y - (scrollItemController.BeginClippingPoint.position.y - scrollItemController.EndClippingPoint.position.y);
-        m_IntialFirstRowToCenterDistance = (m_BoxCollider.size.y / 2f) - (scrollItemController.BeginClippingPoint.position.y - scrollItemController.CenterPoint.position.y);
+        m_IntialFirstRowToCenterDistance = uiSlider.m_IsHorizontal ? (m_BoxCollider.size.x / 2f) - (scrollItemController.CenterPoint.position.x - scrollItemController.BeginClippingPoint.position.x) :
+                                                        (m_BoxCollider.size.y / 2f) - (scrollItemController.BeginClippingPoint.position.y - scrollItemController.CenterPoint.position.y);
     }
 
     public bool IsDriven
@@ -66,7 +67,8 @@ public class GGTScrollSliderBehaviour : ScrollBehaviour
 
     private void ChangeSliderScrollRatio()
     {
-        m_UISlider.CurrentValue = 1 - (GetDistanceToCenter().y + m_IntialFirstRowToCenterDistance) / m_ScrollerLength;
+        m_UISlider.CurrentValue = m_UISlider.m_IsHorizontal ? 1 - (m_IntialFirstRowToCenterDistance - GetDistanceToCenter().x) / m_ScrollerLength :
+                                                              1 - (GetDistanceToCenter().y + m_IntialFirstRowToCenterDistance) / m_ScrollerLength;
     }
 
     private Vector3 GetDistanceToCenter()
