@@ -136,7 +136,8 @@ public static class DelayCall
 	static void InvokeDelayedCalls()
 	{
 		if(m_DelayedInvoke != null)
-			InvokeCallback(m_DelayedInvoke);
+			foreach(System.Delegate d in m_DelayedInvoke.GetInvocationList())
+				InvokeCallback((DelayedDelegate)d);
 
 		m_DelayedInvoke = m_QueuedDelayedInvoke;
 		m_QueuedDelayedInvoke = null;
