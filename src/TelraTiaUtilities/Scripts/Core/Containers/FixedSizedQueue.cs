@@ -96,7 +96,8 @@ namespace System.Collections.Generic
 
         public override bool Equals(object queue)
         {
-            return q.Equals(queue);
+            FixedSizedQueue<T> other = queue as FixedSizedQueue<T>;
+            return other != null && q.Equals(other.q);
         }
 
         public override int GetHashCode()
