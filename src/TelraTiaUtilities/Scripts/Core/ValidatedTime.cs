@@ -1,6 +1,7 @@
 using UnityEngine;
 using TelraTia.Configurations;
 using System;
+using System.Globalization;
 
 namespace TelraTia.Utilities
 {
@@ -364,7 +365,12 @@ namespace TelraTia.Utilities
 			DateTime defaultTime = DateTime.MinValue;
 			string defaultTimeString = defaultTime.ToString();
 			string timeString = SaveManager.Instance.Load(key, defaultTimeString);
-			defaultTime = DateTime.Parse(timeString);
+			DateTime parsed;
+			if (DateTime.TryParse(timeString, out parsed)
+				|| DateTime.TryParse(timeString, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed))
+			{
+				defaultTime = parsed;
+			}
 			return defaultTime;
 		}
 
