@@ -60,7 +60,7 @@ public class TrainAutopilotState : BasicTrainState
         base.UpdateState();
 
         float velocityDifference                          = m_TargetVelocity - TrainMovementContext.CurrentVelocity;
-        float rateOfChangeToReachTargetVelocityInDuration = velocityDifference / m_TimeToReachTargetVelocity;
+        float rateOfChangeToReachTargetVelocityInDuration = m_TimeToReachTargetVelocity > 0 ? velocityDifference / m_TimeToReachTargetVelocity : 0f;
         float currentVelocity                             = TrainMovementContext.CurrentVelocity + rateOfChangeToReachTargetVelocityInDuration * Time.deltaTime;
         TrainMovementContext.CurrentVelocity              = currentVelocity;
     }
