@@ -526,6 +526,11 @@ public class StorePackPresentationController : MonoBehaviour
 
     protected virtual void ShowGlow(bool snap)
     {
+        if (m_GlowMaterialCopy == null)
+        {
+            return;
+        }
+
         if (m_GlowTweener != null)
         {
             m_GlowTweener.Kill();
@@ -548,6 +553,11 @@ public class StorePackPresentationController : MonoBehaviour
 
     protected virtual void HideGlow(bool snap)
     {
+        if (m_GlowMaterialCopy == null)
+        {
+            return;
+        }
+
         if (m_GlowTweener != null)
         {
             m_GlowTweener.Kill();
@@ -571,7 +581,10 @@ public class StorePackPresentationController : MonoBehaviour
         {
             m_StoreCharacterPreviewTrackController[m_CurrentTrainPresentationIndex].m_OnPresentationDone += OnCurrentTrainPresentationDone;
             m_StoreCharacterPreviewTrackController[m_CurrentTrainPresentationIndex].MoveToPresentationAnchor();
-            m_StorePackCardsController.FocusOnCard(m_CurrentTrainPresentationIndex);
+            if (m_StorePackCardsController != null)
+            {
+                m_StorePackCardsController.FocusOnCard(m_CurrentTrainPresentationIndex);
+            }
         }
     }
 
@@ -580,7 +593,10 @@ public class StorePackPresentationController : MonoBehaviour
         if (m_TrainsDictionary.Count > m_CurrentTrainPresentationCount)
         {
             m_StoreCharacterPreviewTrackController[m_CurrentTrainPresentationIndex].MoveToTrainAnchor();
-            m_StorePackCardsController.RemoveFocus();
+            if (m_StorePackCardsController != null)
+            {
+                m_StorePackCardsController.RemoveFocus();
+            }
         }
     }
 
@@ -614,7 +630,10 @@ public class StorePackPresentationController : MonoBehaviour
     {
         if (m_IsActive && m_StoreVideoController != null)
         {
-            m_StorePackCardsController.Hide(false);
+            if (m_StorePackCardsController != null)
+            {
+                m_StorePackCardsController.Hide(false);
+            }
             m_StoreVideoController.Show(false);
         }
     }
