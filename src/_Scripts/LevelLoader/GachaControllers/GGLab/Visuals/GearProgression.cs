@@ -67,6 +67,10 @@ public class GearProgression : MonoBehaviour
             Material cacheMaterial = new Material(cogPiece.sharedMaterial); //We need to clone material or once we change the overrideColor the transition of the animation will be weird
             cogPiece.sharedMaterial = cacheMaterial;
             m_CachedMaterials.Add(cacheMaterial);
+            if (rampTexture != null)
+            {
+                cacheMaterial.SetTexture(RAMP_TEXTURE_PROPERTY, rampTexture);
+            }
             
             cogPiece.transform.Rotate(new Vector3(0f, i * cogPieceRotationOffset, 0f), Space.Self);
             cogPiece.gameObject.SetActive(i < currentCogProgression);
