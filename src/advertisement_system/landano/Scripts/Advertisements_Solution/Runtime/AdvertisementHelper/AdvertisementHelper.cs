@@ -667,7 +667,7 @@ namespace Landano.Advertisements
             if (m_ListOfAdServices.Count > 0)
             {
                 DictionaryEntry adServices = m_ListOfAdServices.Dequeue();
-                m_CurrentProcessingAdService = m_Advertisements[(adServices.Key as string).ToUpper()];
+                m_Advertisements.TryGetValue((adServices.Key as string).ToUpper(), out m_CurrentProcessingAdService);
                 m_LastCachedAdService = (m_CurrentProcessingAdService == null) ? string.Empty : m_CurrentProcessingAdService.ServiceName;
                 m_IsProcessCaching = true;
                 int attempt = 0;
@@ -721,7 +721,7 @@ namespace Landano.Advertisements
                 attempt = m_LocationAttemptCount[m_LocationBeingShown];
             }
 
-            m_CurrentProcessingAdService = m_Advertisements[(ad.Key as string).ToUpper()];
+            m_Advertisements.TryGetValue((ad.Key as string).ToUpper(), out m_CurrentProcessingAdService);
             if (m_CurrentProcessingAdService != null)
             {
                 AdvertisementStatusHandler.CurrentAdvertisementService
