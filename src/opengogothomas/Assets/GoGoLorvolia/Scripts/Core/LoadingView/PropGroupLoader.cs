@@ -133,7 +133,7 @@ public class PropGroupLoader : MonoBehaviour
 				}
 				else
 				{
-					m_OnPropGroupLoaded?.Invoke(false);
+					yield break;
 				}
 			}
 		}
