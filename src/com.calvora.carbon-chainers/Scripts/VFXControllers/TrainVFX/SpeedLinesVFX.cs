@@ -150,7 +150,7 @@ public class SpeedLinesVFX : TrainVFX
             }
 
             m_SpeedLineDatas.Clear();
-            m_SpeedLineDatas = null;
+            m_SpeedLineDatas = new List<SpeedLineData>();
         }
     }
 

@@ -142,7 +142,7 @@ public class ThunderDriveVFX : TrainBoostVFX
             }
 
             m_InstantiatedWagonParticleSystems.Clear();
-            m_InstantiatedWagonParticleSystems = null;
+            m_InstantiatedWagonParticleSystems = new List<ParticleSystem>();
         }
 
         if (m_BlinkingTweener != null)
@@ -159,7 +159,7 @@ public class ThunderDriveVFX : TrainBoostVFX
             }
 
             m_ScaleTweeners.Clear();
-            m_ScaleTweeners = null;
+            m_ScaleTweeners = new List<Tweener>();
         }
     }
 
