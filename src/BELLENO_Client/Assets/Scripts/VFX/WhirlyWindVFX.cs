@@ -67,7 +67,7 @@ public class WhirlyWindVFX : TrainBoostVFX
 
 	private Material m_WindStreakSharedMaterialCopy;
 
-	private Timer m_FadeTimer = new Timer(0.5f, false);
+	private Timer m_FadeTimer = new Timer(FADE_DURATION, false);
 
 	private Tweener m_TrailOffsetTweener;
 
@@ -93,8 +93,8 @@ public class WhirlyWindVFX : TrainBoostVFX
 	{
 		base.Update();
 		UpdateTrailTime();
-		m_SpinAnchorSpeed = m_TrainVisual.CurrentTrainVelocity / 4f;
-		m_SpinAnchor.localEulerAngles += Vector3.forward * 360f * Time.deltaTime * m_SpinAnchorSpeed;
+		m_SpinAnchorSpeed = m_TrainVisual.CurrentTrainVelocity / SPIN_BASELINE_SPEED;
+		m_SpinAnchor.localEulerAngles += Vector3.forward * FULL_SPIN_ROTATION * Time.deltaTime * m_SpinAnchorSpeed;
 		m_FadeTimer.Update();
 		m_TrainScaleTimer.Update();
 	}
@@ -124,27 +124,27 @@ public class WhirlyWindVFX : TrainBoostVFX
 	{
 		base.InitPosition();
 		base.transform.position = m_TrainVisual.BoostAnchorsDictionary[BoostType][eBoostAnchor.DEFAULT].position;
-		TrainBoostState trainBoostState = m_TrainController.TrainMovementContext.GetState((string)eTrainStateID.BOOST) as TrainBoostState;
-		float num = ((trainBoostState != null) ? trainBoostState.BoostDuration : 1.5f);
-		Transform transform = m_TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
-		num -= 0.15f;
-		int num2 = (int)(num / 0.5f);
-		Tweener tweener = transform.DOLocalRotate(Vector3.forward * 360f * (float)num2, num, RotateMode.LocalAxisAdd).SetEase(Ease.InSine);
-		tweener.SetAutoKill(autoKillOnCompletion: false).Rewind();
-		m_TrainSpinTweeners.Add(tweener);
-		Tweener item = transform.DOLocalRotate(Vector3.zero, 0.5f, RotateMode.LocalAxisAdd);
-		item.SetAutoKill(autoKillOnCompletion: false).Rewind();
-		m_TrainSpinResetTweeners.Add(item);
+		TrainBoostState trainBoostState = m_TrainController.TrainMovementContext.GetState(eTrainStateID.BOOST) as TrainBoostState;
+		float spinDuration = ((trainBoostState != null) ? trainBoostState.BoostDuration : FALLBACK_BOOST_DURATION);
+		Transform bodyAnchor = m_TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
+		spinDuration -= SQUASH_DURATION;
+		int spinCount = (int)(spinDuration / TRAIN_SPIN_DURATION);
+		Tweener spinTweener = bodyAnchor.DOLocalRotate(Vector3.forward * FULL_SPIN_ROTATION * spinCount, spinDuration, RotateMode.LocalAxisAdd).SetEase(Ease.InSine);
+		spinTweener.SetAutoKill(autoKillOnCompletion: false).Rewind();
+		m_TrainSpinTweeners.Add(spinTweener);
+		Tweener spinResetTweener = bodyAnchor.DOLocalRotate(Vector3.zero, TRAIN_SPIN_RESET_DURATION, RotateMode.LocalAxisAdd);
+		spinResetTweener.SetAutoKill(autoKillOnCompletion: false).Rewind();
+		m_TrainSpinResetTweeners.Add(spinResetTweener);
 		for (int i = 0; i < m_TrainController.Wagons.Count; i++)
 		{
 			Wagon wagon = m_TrainController.Wagons[i];
-			Transform transform2 = wagon.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
-			Tweener tweener2 = transform2.DOLocalRotate(Vector3.forward * 360f * (float)num2, num, RotateMode.LocalAxisAdd).SetEase(Ease.InSine);
-			tweener2.SetAutoKill(autoKillOnCompletion: false).Rewind();
-			m_TrainSpinTweeners.Add(tweener2);
-			Tweener item2 = transform2.DOLocalRotate(Vector3.zero, 0.5f, RotateMode.LocalAxisAdd);
-			item2.SetAutoKill(autoKillOnCompletion: false).Rewind();
-			m_TrainSpinResetTweeners.Add(item2);
+			Transform wagonBodyAnchor = wagon.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
+			Tweener wagonSpinTweener = wagonBodyAnchor.DOLocalRotate(Vector3.forward * FULL_SPIN_ROTATION * spinCount, spinDuration, RotateMode.LocalAxisAdd).SetEase(Ease.InSine);
+			wagonSpinTweener.SetAutoKill(autoKillOnCompletion: false).Rewind();
+			m_TrainSpinTweeners.Add(wagonSpinTweener);
+			Tweener wagonSpinResetTweener = wagonBodyAnchor.DOLocalRotate(Vector3.zero, TRAIN_SPIN_RESET_DURATION, RotateMode.LocalAxisAdd);
+			wagonSpinResetTweener.SetAutoKill(autoKillOnCompletion: false).Rewind();
+			m_TrainSpinResetTweeners.Add(wagonSpinResetTweener);
 		}
 		m_ScaleAnchors.Add(m_TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.FRONT_GROUND_ANCHOR]);
 		for (int j = 0; j < m_TrainController.Wagons.Count; j++)
@@ -347,12 +347,12 @@ public class WhirlyWindVFX : TrainBoostVFX
 
 	private void UpdateTrailTime()
 	{
-		float num = 0.5f;
-		num -= 0.05f * m_TrainVisual.CurrentTrainVelocity;
-		num = Mathf.Clamp(num, 0.15f, 0.5f);
+		float trailTime = MAX_TRAIL_TIME;
+		trailTime -= TRAIL_TIME_PER_VELOCITY_UNIT * m_TrainVisual.CurrentTrainVelocity;
+		trailTime = Mathf.Clamp(trailTime, MIN_TRAIL_TIME, MAX_TRAIL_TIME);
 		for (int i = 0; i < m_WindStreakTrailRenderers.Count; i++)
 		{
-			m_WindStreakTrailRenderers[i].time = num;
+			m_WindStreakTrailRenderers[i].time = trailTime;
 		}
 	}
 
@@ -374,19 +374,19 @@ public class WhirlyWindVFX : TrainBoostVFX
 
 	private void ResetBodyParent()
 	{
-		Transform transform = m_TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
-		Transform transform2 = m_TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.CENTER];
-		transform.SetParent(transform2, worldPositionStays: true);
-		transform.localScale = Vector3.one;
-		transform.localPosition = Vector3.zero;
+		Transform bodyAnchor = m_TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
+		Transform centerAnchor = m_TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.CENTER];
+		bodyAnchor.SetParent(centerAnchor, worldPositionStays: true);
+		bodyAnchor.localScale = Vector3.one;
+		bodyAnchor.localPosition = Vector3.zero;
 		ResetWagonParent();
 	}
 
 	private void SetBodyParent()
 	{
-		Transform transform = m_TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
-		Transform transform2 = m_TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.FRONT_GROUND_ANCHOR];
-		transform.SetParent(transform2, worldPositionStays: true);
+		Transform bodyAnchor = m_TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
+		Transform groundAnchor = m_TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.FRONT_GROUND_ANCHOR];
+		bodyAnchor.SetParent(groundAnchor, worldPositionStays: true);
 		SetWagonParent();
 	}
 
@@ -395,11 +395,11 @@ public class WhirlyWindVFX : TrainBoostVFX
 		for (int i = 0; i < m_TrainController.Wagons.Count; i++)
 		{
 			Wagon wagon = m_TrainController.Wagons[i];
-			Transform transform = wagon.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
-			Transform transform2 = wagon.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.CENTER];
-			transform.SetParent(transform2, worldPositionStays: true);
-			transform.localScale = Vector3.one;
-			transform.localPosition = Vector3.zero;
+			Transform bodyAnchor = wagon.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
+			Transform centerAnchor = wagon.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.CENTER];
+			bodyAnchor.SetParent(centerAnchor, worldPositionStays: true);
+			bodyAnchor.localScale = Vector3.one;
+			bodyAnchor.localPosition = Vector3.zero;
 		}
 	}
 
@@ -408,9 +408,9 @@ public class WhirlyWindVFX : TrainBoostVFX
 		for (int i = 0; i < m_TrainController.Wagons.Count; i++)
 		{
 			Wagon wagon = m_TrainController.Wagons[i];
-			Transform transform = wagon.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
-			Transform transform2 = wagon.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.FRONT_GROUND_ANCHOR];
-			transform.SetParent(transform2, worldPositionStays: true);
+			Transform bodyAnchor = wagon.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.BODY_ANIMATION_ANCHOR];
+			Transform groundAnchor = wagon.TrainVisual.TrainVisualAnchorsDictionary[TrainVisual.eTrainVisualAnchors.FRONT_GROUND_ANCHOR];
+			bodyAnchor.SetParent(groundAnchor, worldPositionStays: true);
 		}
 	}
 
@@ -420,7 +420,7 @@ public class WhirlyWindVFX : TrainBoostVFX
 		m_CurrentScaleEaseType = m_SquashEaseType;
 		m_CurrentScaleEaseFunction = m_SquashEaseFunction;
 		m_ScaleTarget = SQUASH_TARGET_SCALE;
-		m_TrainScaleTimer.Start(0.15f);
+		m_TrainScaleTimer.Start(SQUASH_DURATION);
 	}
 
 	private void StartStretch()
@@ -428,7 +428,7 @@ public class WhirlyWindVFX : TrainBoostVFX
 		m_CurrentScaleEaseType = m_StretchEaseType;
 		m_CurrentScaleEaseFunction = m_StretchEaseFunction;
 		m_ScaleTarget = STRETCH_TARGET_SCALE;
-		m_TrainScaleTimer.Start(0.125f);
+		m_TrainScaleTimer.Start(STRETCH_DURATION);
 	}
 
 	private void StartScaleToNormal()
@@ -436,7 +436,7 @@ public class WhirlyWindVFX : TrainBoostVFX
 		m_CurrentScaleEaseType = m_ScaleToNormalEaseType;
 		m_CurrentScaleEaseFunction = m_ScaleToNormalEaseFunction;
 		m_ScaleTarget = Vector3.one;
-		m_TrainScaleTimer.Start(0.25f);
+		m_TrainScaleTimer.Start(SCALE_TO_NORMAL_DURATION);
 	}
 
 	private void OnJumpSquashDone()
