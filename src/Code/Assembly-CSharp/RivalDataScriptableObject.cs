@@ -15,15 +15,14 @@ public class RivalDataScriptableObject : ScriptableObject {
 
 	// Private Static Constructors
 	static RivalDataScriptableObject() {
-		var dictionary = new Dictionary<int, List<int>>();
-		dictionary.Add(1, new List<int> {1});
-		dictionary.Add(2, new List<int> {2, 3});
-		dictionary.Add(3, new List<int> {2, 3});
-		dictionary.Add(4, new List<int> {4, 5, 6});
-		dictionary.Add(5, new List<int> {4, 5, 6});
-		dictionary.Add(6, new List<int> {4, 5, 6});
-		dictionary.Add(7, new List<int> {1, 2, 3, 4, 5, 6, 7});
-		RivalLevelToEntireRivalPool = dictionary;
+		RivalLevelToEntireRivalPool = new Dictionary<int, List<int>>();
+		RivalLevelToEntireRivalPool.Add(1, new List<int> {1});
+		RivalLevelToEntireRivalPool.Add(2, new List<int> {2, 3});
+		RivalLevelToEntireRivalPool.Add(3, new List<int> {2, 3});
+		RivalLevelToEntireRivalPool.Add(4, new List<int> {4, 5, 6});
+		RivalLevelToEntireRivalPool.Add(5, new List<int> {4, 5, 6});
+		RivalLevelToEntireRivalPool.Add(6, new List<int> {4, 5, 6});
+		RivalLevelToEntireRivalPool.Add(7, new List<int> {1, 2, 3, 4, 5, 6, 7});
 	}
 
 	// Public Methods
@@ -41,37 +40,37 @@ public class RivalDataScriptableObject : ScriptableObject {
 
 	public RivalStats GetRivalStats(GameEnums.eTrainIDs rivalId, int rivalLevel) {
 		RivalData rivalData = m_CharacterIdToRivalData[rivalId];
-		int num = Mathf.Clamp(rivalLevel - 1, 0, rivalData.RivalStats.Count - 1);
-		return rivalData.RivalStats[num];
+		int statsIndex = Mathf.Clamp(rivalLevel - 1, 0, rivalData.RivalStats.Count - 1);
+		return rivalData.RivalStats[statsIndex];
 	} // GetRivalStats()
 
 	public List<GameEnums.eTrainIDs> GetPoolOfRivals(GameEnums.eTrainIDs rivalId, int rivalLevel) {
 		RivalData rivalData = m_CharacterIdToRivalData[rivalId];
 		if (IsFinalRivalLevel(rivalLevel, rivalData)) {
-			List<GameEnums.eTrainIDs> list = new List<GameEnums.eTrainIDs>();
-			foreach (GameEnums.eTrainIDs item in GGTTrainCollectionData.s_IntegratedTrainIds) {
-				list.Add(item);
+			List<GameEnums.eTrainIDs> allTrains = new List<GameEnums.eTrainIDs>();
+			foreach (GameEnums.eTrainIDs trainId in GGTTrainCollectionData.s_IntegratedTrainIds) {
+				allTrains.Add(trainId);
 			}
-			return list;
+			return allTrains;
 		}
-		List<GameEnums.eTrainIDs> list2 = new List<GameEnums.eTrainIDs>();
+		List<GameEnums.eTrainIDs> pool = new List<GameEnums.eTrainIDs>();
 		for (int i = 0; i < RivalLevelToEntireRivalPool[rivalLevel].Count; i++) {
 			List<GameEnums.eTrainIDs> rivals = rivalData.RivalPools[RivalLevelToEntireRivalPool[rivalLevel][i] - 1].Rivals;
 			for (int j = 0; j < rivals.Count; j++) {
-				list2.Add(rivals[j]);
+				pool.Add(rivals[j]);
 			}
 		}
-		return list2;
+		return pool;
 	} // GetPoolOfRivals()
 
 	// Protected Methods
 	protected List<GameEnums.eTrainIDs> GetRandomPoolOfRivals(GameEnums.eTrainIDs rivalIdToExclude) {
-		List<GameEnums.eTrainIDs> list = new List<GameEnums.eTrainIDs>();
-		list.Add(GameEnums.eTrainIDs.LORVOLIA);
-		list.Add(GameEnums.eTrainIDs.SPENCER);
-		list.Remove(rivalIdToExclude);
-		list.Shuffle();
-		return list.GetRange(0, Math.Min(6, list.Count));
+		List<GameEnums.eTrainIDs> rivals = new List<GameEnums.eTrainIDs>();
+		rivals.Add(GameEnums.eTrainIDs.LORVOLIA);
+		rivals.Add(GameEnums.eTrainIDs.SPENCER);
+		rivals.Remove(rivalIdToExclude);
+		rivals.Shuffle();
+		return rivals.GetRange(0, Math.Min(6, rivals.Count));
 	} // GetRandomPoolOfRivals()
 
 	// Private Methods
