@@ -90,10 +90,10 @@ public class LandanoCullingGroup : MonoBehaviour
 	{
 		if (m_Removal != null)
 		{
-			int num = m_Renderers.IndexOf(m_Removal);
-			if (num >= 0 && num < m_Renderers.Count)
+			int index = m_Renderers.IndexOf(m_Removal);
+			if (index >= 0 && index < m_Renderers.Count)
 			{
-				m_Renderers.RemoveAt(num);
+				m_Renderers.RemoveAt(index);
 			}
 			else
 			{
@@ -109,12 +109,12 @@ public class LandanoCullingGroup : MonoBehaviour
 		group.SetBoundingSphereCount(m_BoundingSpheres.Count);
 		group.SetBoundingSpheres(m_BoundingSpheres.ToArray());
 		group.onStateChanged = (CullingGroup.StateChanged)Delegate.Combine(group.onStateChanged, callback);
-		bool flag = group.IsVisible(0);
+		bool isVisible = group.IsVisible(0);
 		for (int i = 1; i < m_BoundingSpheres.Count; i++)
 		{
-			flag |= group.IsVisible(i);
+			isVisible |= group.IsVisible(i);
 		}
-		if (!flag)
+		if (!isVisible)
 		{
 			Hide();
 		}
