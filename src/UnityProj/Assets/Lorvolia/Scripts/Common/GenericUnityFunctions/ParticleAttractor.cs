@@ -32,9 +32,9 @@ public class ParticleAttractor : MonoBehaviour
 			int particles = m_ParticleSystem.GetParticles(m_Particles);
 			for (int i = 0; i < particles; i++)
 			{
-				float num = (m_Particles[i].startLifetime - m_Particles[i].remainingLifetime) / m_Particles[i].startLifetime;
-				float num2 = Mathf.Clamp01(num * m_Speed);
-				m_Particles[i].position = Vector3.Lerp(m_Particles[i].position, base.transform.position, num2);
+				float lifetimeRatio = (m_Particles[i].startLifetime - m_Particles[i].remainingLifetime) / m_Particles[i].startLifetime;
+				float attraction = Mathf.Clamp01(lifetimeRatio * m_Speed);
+				m_Particles[i].position = Vector3.Lerp(m_Particles[i].position, base.transform.position, attraction);
 			}
 			m_ParticleSystem.SetParticles(m_Particles, particles);
 		}
