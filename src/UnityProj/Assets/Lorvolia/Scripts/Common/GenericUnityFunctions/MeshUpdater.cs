@@ -18,34 +18,34 @@ public class MeshUpdater : MonoBehaviour
 	[ContextMenu("Update all missing meshes")]
 	public void UpdateAllMeshes()
 	{
-		Dictionary<string, Mesh> dictionary = new Dictionary<string, Mesh>();
+		Dictionary<string, Mesh> nameToMesh = new Dictionary<string, Mesh>();
 		foreach (NameToMesh item in m_NameToMesh)
 		{
-			if (!dictionary.ContainsKey(item.m_Name))
+			if (!nameToMesh.ContainsKey(item.m_Name))
 			{
-				dictionary.Add(item.m_Name, item.m_Mesh);
+				nameToMesh.Add(item.m_Name, item.m_Mesh);
 			}
 		}
-		List<MeshFilter> list = FindObjectsOfType<MeshFilter>().ToList();
-		foreach (MeshFilter item2 in list)
+		List<MeshFilter> meshFilters = FindObjectsOfType<MeshFilter>().ToList();
+		foreach (MeshFilter meshFilter in meshFilters)
 		{
-			if (item2.sharedMesh == null)
+			if (meshFilter.sharedMesh == null)
 			{
-				string text = item2.gameObject.name;
-				if (text.Contains("("))
+				string meshName = meshFilter.gameObject.name;
+				if (meshName.Contains("("))
 				{
-					int num = text.IndexOf("(");
-					int num2 = text.LastIndexOf(")") + 2;
-					text = text.Remove(num - 1, num2 - num);
+					int suffixStart = meshName.IndexOf("(");
+					int suffixEnd = meshName.LastIndexOf(")") + 2;
+					meshName = meshName.Remove(suffixStart - 1, suffixEnd - suffixStart);
 				}
-				if (dictionary.ContainsKey(text))
+				if (nameToMesh.ContainsKey(meshName))
 				{
-					item2.sharedMesh = dictionary[text];
-					item2.gameObject.SetActive(true);
+					meshFilter.sharedMesh = nameToMesh[meshName];
+					meshFilter.gameObject.SetActive(true);
 				}
 				else
 				{
-					Debug.Log("Missing Mesh On " + item2.gameObject.name);
+					Debug.Log("Missing Mesh On " + meshFilter.gameObject.name);
 				}
 			}
 		}
