@@ -41,23 +41,23 @@ public class InStorePackLocalization : MonoBehaviour
 	private void SetAtlas()
 	{
 		string language = string.Empty;
-		bool flag = false;
+		bool isSwitched = false;
 		if (!LocalizationManager.IsInstanceNull)
 		{
 			language = LocalizationManager.Instance.Language;
-			flag = TrySwitchSprite(language);
+			isSwitched = TrySwitchSprite(language);
 		}
-		if (!flag && !LocalizationManager.IsInstanceNull && !language.Equals(LocalizationManager.Instance.BaseLanguage))
+		if (!isSwitched && !LocalizationManager.IsInstanceNull && !language.Equals(LocalizationManager.Instance.BaseLanguage))
 		{
 			language = LocalizationManager.Instance.BaseLanguage;
-			flag = TrySwitchSprite(language);
+			isSwitched = TrySwitchSprite(language);
 		}
-		if (!flag && !LocalizationManager.IsInstanceNull)
+		if (!isSwitched && !LocalizationManager.IsInstanceNull)
 		{
 			language = LocalizationManager.Instance.BaseLanguageFallback;
-			flag = TrySwitchSprite(language);
+			isSwitched = TrySwitchSprite(language);
 		}
-		if (!flag)
+		if (!isSwitched)
 		{
 			language = "EN";
 			TrySwitchSprite(language);
@@ -75,10 +75,10 @@ public class InStorePackLocalization : MonoBehaviour
 				if (alriLixAtlasData != null)
 				{
 					m_Sprite.SwitchCollection(alriLixAtlasData);
-					string text = string.Format("{0}_{1}", m_SpriteBaseName, language);
-					if (!string.IsNullOrEmpty(text))
+					string spriteName = string.Format("{0}_{1}", m_SpriteBaseName, language);
+					if (!string.IsNullOrEmpty(spriteName))
 					{
-						m_Sprite.SwitchSprite(text);
+						m_Sprite.SwitchSprite(spriteName);
 						return true;
 					}
 				}
