@@ -45,7 +45,7 @@ public class TimeScaleTrackAttachedEventComponent : TrackAttachedEventComponent
 	{
 		float value = (currentVelocity - m_MinimumVelocity) / (m_MaximumVelocity - m_MinimumVelocity);
 		value = Mathf.Clamp01(value);
-		float num = m_MaximumTimeScale - m_MinimumTimeScale;
-		return m_MinimumTimeScale + value * num;
+		float timeScaleRange = m_MaximumTimeScale - m_MinimumTimeScale;
+		return m_MinimumTimeScale + value * timeScaleRange;
 	}
 }
