@@ -129,7 +129,6 @@ public class FireBoostVFX : TrainBoostVFX
 		if (m_FireParticleSystems != null)
 		{
 			m_FireParticleSystems.Clear();
-			m_FireParticleSystems = new List<ParticleSystem>();
 		}
 	}
 	

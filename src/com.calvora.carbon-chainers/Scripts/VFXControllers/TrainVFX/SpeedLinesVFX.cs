@@ -150,7 +150,6 @@ public class SpeedLinesVFX : TrainVFX
             }
 
             m_SpeedLineDatas.Clear();
-            m_SpeedLineDatas = new List<SpeedLineData>();
         }
     }
 

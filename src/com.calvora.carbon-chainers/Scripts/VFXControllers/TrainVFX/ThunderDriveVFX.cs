@@ -142,7 +142,6 @@ public class ThunderDriveVFX : TrainBoostVFX
             }
 
             m_InstantiatedWagonParticleSystems.Clear();
-            m_InstantiatedWagonParticleSystems = new List<ParticleSystem>();
         }
 
         if (m_BlinkingTweener != null)
@@ -159,7 +158,6 @@ public class ThunderDriveVFX : TrainBoostVFX
             }
 
             m_ScaleTweeners.Clear();
-            m_ScaleTweeners = new List<Tweener>();
         }
     }
 
