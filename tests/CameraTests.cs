@@ -98,6 +98,21 @@ public class CameraTests : EngineTest
         EngineHost.Wait(3f);
         Assert.True(Mathf.Abs(camera.transform.position.x - stopped) < 0.01f, "camera at " + camera.transform.position);
 
+        // A tap while it glides stops it there.
+        Touch(TouchPhase.Began, finger);
+        for (int i = 0; i < 2; i++)
+        {
+            finger.x -= 10f;
+            Touch(TouchPhase.Moved, finger);
+        }
+        Touch(TouchPhase.Ended, finger);
+        EngineHost.Frames(2);
+        Touch(TouchPhase.Began, finger);
+        Touch(TouchPhase.Ended, finger);
+        float tapped = manager.CameraPositionTarget.x;
+        EngineHost.Frames(10);
+        Assert.Equal(tapped, manager.CameraPositionTarget.x);
+
         // A long drag on: the camera stops at the edge of its bounds.
         Touch(TouchPhase.Began, finger);
         for (int i = 0; i < 20; i++)
@@ -157,6 +172,15 @@ public class CameraTests : EngineTest
         marker.transform.position += new Vector3(20f, 0f, 0f);
         EngineHost.Wait(5f);
         Assert.True(Vector3.Distance(camera.transform.position, followPosition + new Vector3(20f, 0f, 0f)) < 0.01f, "camera at " + camera.transform.position);
+
+        // Three fingers down and the first lifted: the other two pinch the camera out again.
+        Touch(TouchPhase.Began, new Vector2(312f, 384f), new Vector2(512f, 384f), new Vector2(712f, 384f));
+        Input.AddTouch(0, new Vector2(312f, 384f), TouchPhase.Ended, Vector2.zero);
+        EngineHost.Frame();
+        Input.AddTouch(1, new Vector2(550f, 384f), TouchPhase.Moved, Vector2.zero);
+        Input.AddTouch(2, new Vector2(650f, 384f), TouchPhase.Moved, Vector2.zero);
+        EngineHost.Frame();
+        Assert.Same(zoomOut, context.CurrentState);
     }
 
     [Fact]
