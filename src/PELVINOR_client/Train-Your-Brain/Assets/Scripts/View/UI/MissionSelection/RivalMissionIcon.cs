@@ -268,7 +268,7 @@ public class RivalMissionIcon : MonoBehaviour
 
         m_SpinSequence.Append(this.transform.DOScaleX(scaleX, SPIN_DURATION / 2f).SetEase(Ease.Linear).OnComplete(() =>
         {
-            ScaleVisual(false, false, onComplete);
+            ScaleVisual(false, false, onComplete ?? delegate { });
             m_CogRewardAnchor.transform.SetParent(m_CogRewardAnchorParent);
         }));
     }
