@@ -1,4 +1,5 @@
 using System;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -112,6 +113,11 @@ public class RaceRunTests : EngineTest
         SettingsHomeTests.Touch(Get<UIButton>(GameSceneServices.Instance.GameUIService, "m_PauseButton"));
         Assert.True(PauseManager.Instance.IsPaused);
         Assert.True(GameSceneServices.Instance.GameUIService.PauseMenuController.IsPauseUIActive);
+
+        // Resumed, once its countdown is over, the boost meter runs on.
+        SettingsHomeTests.Touch(GameSceneServices.Instance.GameUIService.PauseMenuController.PauseResumeButtonSP);
+        for (int i = 0; i < 600 && PauseManager.Instance.IsPaused; i++) EngineHost.Frame();
+        Assert.True(Get<Tweener>(player.PlayerRaceUI.BoostMeter, "m_BoostTweener").IsPlaying());
     }
 
     // Every track can be raced the other way round (as a rival heading the other way on the map asks): the race runs

@@ -142,6 +142,11 @@ public class PlayerRaceUI
 			m_Tachometer.Resume();
 		}
 
+		if(m_BoostMeter != null)
+		{
+			m_BoostMeter.ResumeMeter();
+		}
+
 		if(m_SpeedLinesUI != null)
 		{
 			m_SpeedLinesUI.Resume();
