@@ -384,4 +384,29 @@ public class TrackEventsAndMeshTests : EngineTest
         trackMesh.BakeProps(new Dictionary<string, float>());
         Assert.Equal(9 + 4, meshObject.GetComponentsInChildren<TrackProp>(true).Length);
     }
+
+    [Fact]
+    public void CombinedTheBakedPropsOfEveryTypeAreReplacedOnARebakeAndATypeWithNoRoomLeavesNoProp()
+    {
+        TrackPath path = LonePath(new Vector3(0f, 0f, 20f), Vector3.forward);
+        var meshObject = new GameObject("TrackMesh");
+        var trackMesh = meshObject.AddComponent<DynamicTrackMesh>();
+        trackMesh.SetPath(path);
+        Set(trackMesh, "m_CombineProps", true);
+        Get<List<DynamicTrackMesh.TrackPropsData>>(trackMesh, "m_TrackProps").AddRange(new[]
+        {
+            new DynamicTrackMesh.TrackPropsData { m_PropsPrefab = PropPrefab("Sleeper", 1f), m_SpacingOnTrack = 1f },
+            new DynamicTrackMesh.TrackPropsData { m_PropsPrefab = PropPrefab("Post", 1f), m_SpacingOnTrack = 3f },
+            new DynamicTrackMesh.TrackPropsData { m_PropsPrefab = PropPrefab("Lamp", 1f), m_SpacingOnTrack = 3f, m_StartRatio = 0.8f, m_EndRatio = 0.5f },
+        });
+
+        trackMesh.BakeProps(new Dictionary<string, float>());
+        trackMesh.BakeProps(new Dictionary<string, float>());
+
+        // One combined container a type, the lamps' empty; the props themselves are all gone into the meshes.
+        Transform[] containers = meshObject.GetComponentsInChildren<Transform>(true).Where(t => t.name.EndsWith("_COMBINED_container")).ToArray();
+        Assert.Equal(new[] { "Lamp", "Post", "Sleeper" }, containers.Select(t => t.name.Split('_')[0]).OrderBy(n => n));
+        Assert.Equal(0, containers.Single(t => t.name.StartsWith("Lamp")).childCount);
+        Assert.DoesNotContain(Object.FindObjectsOfType<TrackProp>(), p => p.name.EndsWith("(Clone)"));
+    }
 }
