@@ -4,6 +4,8 @@ using System.Reflection;
 using TelraTia.PackDefinitionModule;
 using TelraTia.StoreFront;
 using TelraTia.Videos.VideoResources;
+using TelraTia.Voiceovers;
+using TelraTia.Voiceovers.VoiceoverResources;
 using UnityEngine;
 using UnityEngine.Video;
 using Xunit;
@@ -47,6 +49,8 @@ public class StoreBrowseTests : EngineTest
         Assert.Equal("JamesPack", Centred(controller).ItemId);
         Assert.False(RaceLayout.Get<bool>(presentation, "m_IsActive"));
         Assert.True(RaceLayout.Get<bool>(Centred(controller).StorePackPresentationController, "m_IsActive"));
+        // That pack has no video: its own voice-over presents it.
+        Assert.Same(RaceLayout.Get<AudioClip>(Resources.Load<VoiceoverResource>("Voiceovers/STORE_PACK_JAMES"), "m_AudioClip"), VoiceoverManager.Instance.GetComponent<AudioSource>().clip);
         // (The train visuals hold no possible stunts here: their empty stunt bags' complaint is left out.)
         Assert.Empty(Debug.Errors.Where(e => !e.StartsWith("There are no elements added to the Probability Shuffle Bag")));
     }

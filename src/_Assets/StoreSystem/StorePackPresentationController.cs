@@ -649,7 +649,7 @@ public class StorePackPresentationController : MonoBehaviour
     {
         m_PackVOPlayDelayTimer.Stop();
 
-        VOController.PlayVoiceOver("STORE_PACK_2_ENGINES_BUNDLE_1", PlayNextTrainPresentation, 0f, string.Empty, null);
+        VOController.PlayVoiceOver(GameConstants.PACK_IDS_TO_STORE_VO[m_ItemId], PlayNextTrainPresentation, 0f, string.Empty, null);
     }
 
     protected void OnPayoffDelayDone()
