@@ -181,6 +181,10 @@ public class SaveManager : SingletonComponent<SaveManager>
 		{
 			return text == "1" || string.Equals(text, bool.TrueString, StringComparison.OrdinalIgnoreCase);
 		}
+		if (type.IsEnum)
+		{
+			return Enum.Parse(type, text);
+		}
 		return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
