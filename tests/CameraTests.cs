@@ -30,6 +30,18 @@ public class CameraTests : EngineTest
         EngineHost.Frame();
     }
 
+    // One finger down, slid left by the given step a frame for the given number of frames, then lifted.
+    static void SlideLeft(ref Vector2 finger, int moves, float step)
+    {
+        Touch(TouchPhase.Began, finger);
+        for (int i = 0; i < moves; i++)
+        {
+            finger.x -= step;
+            Touch(TouchPhase.Moved, finger);
+        }
+        Touch(TouchPhase.Ended, finger);
+    }
+
     [Fact]
     public void MapCameraDragPansWithinBoundsWithInertiaAndPinchZoomsOutAndBackIn()
     {
@@ -78,13 +90,7 @@ public class CameraTests : EngineTest
 
         // A finger slides left: the map follows it, so the camera pans right; let go, it glides on, slows and stops.
         var finger = new Vector2(512f, 384f);
-        Touch(TouchPhase.Began, finger);
-        for (int i = 0; i < 3; i++)
-        {
-            finger.x -= 20f;
-            Touch(TouchPhase.Moved, finger);
-        }
-        Touch(TouchPhase.Ended, finger);
+        SlideLeft(ref finger, 3, 20f);
         float released = manager.CameraPositionTarget.x;
         Assert.True(released > 3f, "dragged to " + released);
         EngineHost.Frames(2);
@@ -99,13 +105,7 @@ public class CameraTests : EngineTest
         Assert.True(Mathf.Abs(camera.transform.position.x - stopped) < 0.01f, "camera at " + camera.transform.position);
 
         // A tap while it glides stops it there.
-        Touch(TouchPhase.Began, finger);
-        for (int i = 0; i < 2; i++)
-        {
-            finger.x -= 10f;
-            Touch(TouchPhase.Moved, finger);
-        }
-        Touch(TouchPhase.Ended, finger);
+        SlideLeft(ref finger, 2, 10f);
         EngineHost.Frames(2);
         Touch(TouchPhase.Began, finger);
         Touch(TouchPhase.Ended, finger);
@@ -114,13 +114,7 @@ public class CameraTests : EngineTest
         Assert.Equal(tapped, manager.CameraPositionTarget.x);
 
         // A long drag on: the camera stops at the edge of its bounds.
-        Touch(TouchPhase.Began, finger);
-        for (int i = 0; i < 20; i++)
-        {
-            finger.x -= 30f;
-            Touch(TouchPhase.Moved, finger);
-        }
-        Touch(TouchPhase.Ended, finger);
+        SlideLeft(ref finger, 20, 30f);
         EngineHost.Wait(3f);
         Assert.InRange(manager.CameraPositionTarget.x, 27f, 30f);
         Assert.Equal(-40f, manager.CameraPositionTarget.z, 3);
