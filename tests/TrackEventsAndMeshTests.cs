@@ -350,20 +350,25 @@ public class TrackEventsAndMeshTests : EngineTest
         return prop;
     }
 
+    // A track mesh on a straight path 20 long going +z, with the given prop types, combining them or not.
+    static DynamicTrackMesh PropsMesh(bool combine, params DynamicTrackMesh.TrackPropsData[] props)
+    {
+        TrackPath path = LonePath(new Vector3(0f, 0f, 20f), Vector3.forward);
+        var trackMesh = new GameObject("TrackMesh").AddComponent<DynamicTrackMesh>();
+        trackMesh.SetPath(path);
+        Set(trackMesh, "m_CombineProps", combine);
+        Get<List<DynamicTrackMesh.TrackPropsData>>(trackMesh, "m_TrackProps").AddRange(props);
+        return trackMesh;
+    }
+
     [Fact]
     public void TheTrackMeshBakesThePropsOfEveryTypeAtTheirPlaces()
     {
-        // A straight path 20 long going +z; sleepers (1 long, 1 apart) and posts (1 long, 3 apart, 1.5 to the right).
-        TrackPath path = LonePath(new Vector3(0f, 0f, 20f), Vector3.forward);
-        var meshObject = new GameObject("TrackMesh");
-        var trackMesh = meshObject.AddComponent<DynamicTrackMesh>();
-        trackMesh.SetPath(path);
-        Set(trackMesh, "m_CombineProps", false);
-        Get<List<DynamicTrackMesh.TrackPropsData>>(trackMesh, "m_TrackProps").AddRange(new[]
-        {
+        // Sleepers (1 long, 1 apart) and posts (1 long, 3 apart, 1.5 to the right).
+        DynamicTrackMesh trackMesh = PropsMesh(false,
             new DynamicTrackMesh.TrackPropsData { m_PropsPrefab = PropPrefab("Sleeper", 1f), m_SpacingOnTrack = 1f },
-            new DynamicTrackMesh.TrackPropsData { m_PropsPrefab = PropPrefab("Post", 1f), m_SpacingOnTrack = 3f, m_TrackOffset = new Vector3(1.5f, 0f, 0f) },
-        });
+            new DynamicTrackMesh.TrackPropsData { m_PropsPrefab = PropPrefab("Post", 1f), m_SpacingOnTrack = 3f, m_TrackOffset = new Vector3(1.5f, 0f, 0f) });
+        GameObject meshObject = trackMesh.gameObject;
 
         // The previous path left half a unit of the sleepers' spacing over: the first sleeper comes that much sooner.
         var leftovers = trackMesh.BakeProps(new Dictionary<string, float> { { "Sleeper", 0.5f } });
@@ -388,23 +393,16 @@ public class TrackEventsAndMeshTests : EngineTest
     [Fact]
     public void CombinedTheBakedPropsOfEveryTypeAreReplacedOnARebakeAndATypeWithNoRoomLeavesNoProp()
     {
-        TrackPath path = LonePath(new Vector3(0f, 0f, 20f), Vector3.forward);
-        var meshObject = new GameObject("TrackMesh");
-        var trackMesh = meshObject.AddComponent<DynamicTrackMesh>();
-        trackMesh.SetPath(path);
-        Set(trackMesh, "m_CombineProps", true);
-        Get<List<DynamicTrackMesh.TrackPropsData>>(trackMesh, "m_TrackProps").AddRange(new[]
-        {
+        DynamicTrackMesh trackMesh = PropsMesh(true,
             new DynamicTrackMesh.TrackPropsData { m_PropsPrefab = PropPrefab("Sleeper", 1f), m_SpacingOnTrack = 1f },
             new DynamicTrackMesh.TrackPropsData { m_PropsPrefab = PropPrefab("Post", 1f), m_SpacingOnTrack = 3f },
-            new DynamicTrackMesh.TrackPropsData { m_PropsPrefab = PropPrefab("Lamp", 1f), m_SpacingOnTrack = 3f, m_StartRatio = 0.8f, m_EndRatio = 0.5f },
-        });
+            new DynamicTrackMesh.TrackPropsData { m_PropsPrefab = PropPrefab("Lamp", 1f), m_SpacingOnTrack = 3f, m_StartRatio = 0.8f, m_EndRatio = 0.5f });
 
         trackMesh.BakeProps(new Dictionary<string, float>());
         trackMesh.BakeProps(new Dictionary<string, float>());
 
         // One combined container a type, the lamps' empty; the props themselves are all gone into the meshes.
-        Transform[] containers = meshObject.GetComponentsInChildren<Transform>(true).Where(t => t.name.EndsWith("_COMBINED_container")).ToArray();
+        Transform[] containers = trackMesh.GetComponentsInChildren<Transform>(true).Where(t => t.name.EndsWith("_COMBINED_container")).ToArray();
         Assert.Equal(new[] { "Lamp", "Post", "Sleeper" }, containers.Select(t => t.name.Split('_')[0]).OrderBy(n => n));
         Assert.Equal(0, containers.Single(t => t.name.StartsWith("Lamp")).childCount);
         Assert.DoesNotContain(Object.FindObjectsOfType<TrackProp>(), p => p.name.EndsWith("(Clone)"));
